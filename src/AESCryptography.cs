@@ -17,6 +17,7 @@ public  class AESCryptography
 				AES.Key = Encoding.UTF8.GetBytes("REPLACE_WITH_32_BYTE_SECRET_KEY!");
 				AES.Mode = CipherMode.CBC;
 				AES.Padding = PaddingMode.PKCS7;
+				AES.IV = new byte[16];
 				using (var cs = new CryptoStream(ms, AES.CreateEncryptor(), CryptoStreamMode.Write))
 				{
 					cs.Write(bytesToBeEncrypted, 0, bytesToBeEncrypted.Length);
@@ -41,6 +42,7 @@ public  class AESCryptography
 				AES.Key = Encoding.UTF8.GetBytes("REPLACE_WITH_32_BYTE_SECRET_KEY!");
 				AES.Mode = CipherMode.CBC;
 				AES.Padding = PaddingMode.PKCS7;
+				AES.IV = outputBuffer;
 				using (var cs = new CryptoStream(ms, AES.CreateDecryptor(), CryptoStreamMode.Write))
 				{
 					cs.Write(bytesToBeDecrypted, 0, bytesToBeDecrypted.Length);

@@ -25,6 +25,9 @@ public class AMManager : MonoBehaviour {
 		UP,DOWN,LEFT,RIGHT
 	};
 
+	// Result of a skill roll (checkRandom returns 1 on success).
+	public enum SUCCESS { NO, YES };
+
 	private static AMManager _instance;
 	public AMStateMachine amsm;
 
@@ -2762,22 +2765,22 @@ public class AMManager : MonoBehaviour {
 		// neither slot holds the requested action, the result is 0, a failure.
 		if(action == ActionType.Diplomacy)
 		{
-			if(esm.action1 == IOManager.ACTION_TYPE.Diplomacy)
+			if(esm.action1 == ActionType.Diplomacy)
 			{
 				resultVal1 = checkRandom (skillCheck (psm.diplomacySkills, esm.action1SkillPoints));
 			}
-			else if(esm.action2 == IOManager.ACTION_TYPE.Diplomacy)
+			else if(esm.action2 == ActionType.Diplomacy)
             {
             	resultVal1 = checkRandom (skillCheck (psm.diplomacySkills, esm.action2SkillPoints));
 			}
 		}
 		else if(action == ActionType.Science)
 		{
-			if(esm.action1 == IOManager.ACTION_TYPE.Science)
+			if(esm.action1 == ActionType.Science)
 			{
 				resultVal1 = checkRandom (skillCheck (psm.scienceSkills, esm.action1SkillPoints));
 			}
-			else if(esm.action2 == IOManager.ACTION_TYPE.Science)
+			else if(esm.action2 == ActionType.Science)
 			{
 				resultVal1 = checkRandom (skillCheck (psm.scienceSkills, esm.action2SkillPoints));
 			}
@@ -3346,7 +3349,7 @@ public class AMManager : MonoBehaviour {
 		esm.Invoke(animToDisable,2);
 		
 		PopUp.Instance().Destroy(0);
-		PopUp.Instance().SetPopupExistsStatus();
+		PopUp.Instance().SetPopupExistsStatus(false);
 		if(returnToSystem)
 		{
 			// Enabling the common footer maneu

@@ -1,4 +1,3 @@
-using DarkTonic.MasterAudio;
 using Framework.StateMachine;
 using System;
 using System.Collections.Generic;
@@ -156,7 +155,7 @@ public class AMTutorialIntroduction : State
         
         MainDriver.Instance()._tutManager.focusUI.transform.SetParent(objectivePanel.transform, false);
 
-        instance.StartCoroutine(instance.StepBuildRoomFocus(0.1f));
+        instance.StartCoroutine(instance.StepBuildRoomFocus(0.1f, 0f, 0f));
 
       
     }

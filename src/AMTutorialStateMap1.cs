@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using DarkTonic.MasterAudio;
 using Framework.StateMachine;
 
 public class AMTutorialStateMap1 : State

@@ -289,7 +289,7 @@ public class AMTutorialStateMap2 : State
                     Step10();
             }
 
-            STAnalytics.Instance().OnLogEvent(STAnalytics.ANALYTICS_TYPE.ALL, STAnalytics.EVENT_NAME.MISSION2_TUT_10);
+            STAnalytics.Instance().OnLogEvent(STAnalytics.ANALYTICS_TYPE.ALL, STAnalytics.EVENT_NAME.MISSION2_TUT_10, new Dictionary<string, object>());
 
         }
     }
@@ -630,7 +630,7 @@ public class AMTutorialStateMap2 : State
         instance.ActivateOrDeactivateAllDirectionalButtons(false);
         ShowInstruction(AM_TUTORIAL_INSTRUCTION8, false);
         PointOutDilithiumMine();
-        STAnalytics.Instance().OnLogEvent(STAnalytics.ANALYTICS_TYPE.ALL, STAnalytics.EVENT_NAME.MISSION2_TUT_20);
+        STAnalytics.Instance().OnLogEvent(STAnalytics.ANALYTICS_TYPE.ALL, STAnalytics.EVENT_NAME.MISSION2_TUT_20, new Dictionary<string, object>());
     }
 
     void Step7()

@@ -48,7 +48,7 @@ public class AMTutorialStateMap3 : State
 
         base.Enter ();
 
-		STGameManager.Instance().TriggerTutorialEventForKongregate(STGameManager.TUTORIAL_TYPE.AWAY_MISSION.ToString(), "AMTutorialStateMap3", 4);
+		STGameManager.Instance().TriggerTutorialEventForKongregate(STGameManager.TUTORIAL_TYPE.AWAY_MISSION.ToString(), "AMTutorialStateMap3", 4, false);
 
         // Every flag and counter is reset here so re-entering the state starts the walkthrough
         // from the beginning; playerActivatedFirstTime and handPosSetForFoundOfficerBulb are not
@@ -361,7 +361,7 @@ public class AMTutorialStateMap3 : State
         }
         triggeredOfficer = true;
         instance.ActivateOrDeactivateAllDirectionalButtons(false);
-        instance.StartCoroutine(instance.WaitAndActivateTutorialUI(instance.TutorialHandTapGesture));
+        instance.StartCoroutine(instance.WaitAndActivateTutorialUI(instance.TutorialHandTapGesture, 0.15f));
         ShowInstruction(AM_TUTORIAL_INSTRUCTION4, false, true);
         STGameManager.Instance().TriggerTutorialEventOtherThanKongregate(STAnalytics.EVENT_NAME.MISSION3_TUT_9);
         STAnalytics.Instance().OnLogEvent(STAnalytics.ANALYTICS_TYPE.ALL, STAnalytics.EVENT_NAME.MISSION3_TUT_10, new Dictionary<string, object>(), false);
@@ -422,7 +422,7 @@ public class AMTutorialStateMap3 : State
         GameObject popUpActionButtonTransponder = AlienTransponderManager.Instance()._alienTransponderList[0].transform.Find("popupAction").gameObject;
         // Fixed anchored screen position for the hand over the transponder.
         instance.TutorialHandTapGesture.GetComponent<RectTransform>().anchoredPosition = new Vector2(554f, 810f);
-        instance.StartCoroutine(instance.WaitAndActivateTutorialUI(instance.TutorialHandTapGesture));
+        instance.StartCoroutine(instance.WaitAndActivateTutorialUI(instance.TutorialHandTapGesture, 0.15f));
         ShowInstruction(AM_TUTORIAL_INSTRUCTION2, false, true);
         ShowOrHideHandGesture(true);
     }

@@ -268,7 +268,7 @@ public class AchievementItem: MonoBehaviour
         dic.Add("Probe", 1);
         STAnalytics.Instance ().OnLogEvent (STAnalytics.ANALYTICS_TYPE.ALL, STAnalytics.EVENT_NAME.ACHEIVEMENT_CLAIM, dic);
 
-		STGameManager.Instance().TriggerTaskCompletesEvent(code, "Achievement", achievementStructreff.description, dilithium, command, research, power);
+		STGameManager.Instance().TriggerTaskCompletesEvent(code, "Achievement", achievementStructreff.description, dilithium, command, research, power, null);
 
 		// The reward fields are cleared before the refresh, since UpdateAchievementRewards sets
 		// only the one matching the new type and stale values would otherwise be granted again.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using STCommonDataNameSpace;
 
 /// <summary>
 /// State machine for one alien device: shows the action marker, builds the science/engineering
@@ -42,8 +41,8 @@ public class AlienDeviceStateMachine : IOBase
 
 
 
-    public IOManager.ACTION_TYPE action1;
-    public IOManager.ACTION_TYPE action2;
+    public ActionType action1;
+    public ActionType action2;
 
     public int action1SkillPoints;
     public int action2SkillPoints;

@@ -22,8 +22,8 @@ public class AlienTransponderStateMachine : IOBase
     public string label;
     public string description;
     public string categoryCode;
-    public IOManager.ACTION_TYPE action1;
-    public IOManager.ACTION_TYPE action2;
+    public ActionType action1;
+    public ActionType action2;
     public int action1SkillPoints;
     public int action2SkillPoints;
     public string action1Description;

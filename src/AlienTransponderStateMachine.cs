@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Framework.StateMachine;
-using STCommonDataNameSpace;
-using STRestAPIModelNameSpace;
 
 /// <summary>
 /// Initial transponder state: builds the range triggers and marker, then restores any saved session

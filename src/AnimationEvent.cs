@@ -78,7 +78,7 @@ public class AnimationEvent : MonoBehaviour {
 			{
 				PlayerStateMachine tempPlSM = tempPlayerGO.GetComponent<PlayerStateMachine>();
 				tempPlSM.StartCoroutine(tempPlSM.ShakeCameraAnim());
-				tempPlSM.playAnimation((int)PlayerStateMachine.ANIM_TYPE.HIT);
+				tempPlSM.playAnimation(GlobalVariable.ANIMATION_HURT_ELECTRIC);
 				
 				// Only survivors are sent back to idle, so a killed unit keeps its hit pose
 				// instead of being switched to idle after one second.
@@ -115,7 +115,7 @@ public class AnimationEvent : MonoBehaviour {
 		{
 			if (tempPlayerGO.GetComponent<PlayerStateMachine>() != null)
 			{
-				tempPlayerGO.GetComponent<PlayerStateMachine>().playAnimation((int)PlayerStateMachine.ANIM_TYPE.IDLE);
+				tempPlayerGO.GetComponent<PlayerStateMachine>().playAnimation(GlobalVariable.ANIMATION_IDLE);
 			}
 			else
 			{

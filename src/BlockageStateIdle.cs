@@ -1,5 +1,4 @@
 using Framework.StateMachine;
-using STMiniGames;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using Framework.StateMachine;
 using UnityEngine;
-using STMiniGames;
 
 /// <summary>
 /// Plays out a blockage result on timers: combat lasts 5 ticks; engineering success and failure 3

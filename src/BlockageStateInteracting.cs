@@ -8,7 +8,7 @@ using UnityEngine;
 public class BlockageStateInteracting : State
 {
     private BlockageStateMachine instance;
-    private STMiniGames.Timer timer;
+    private Timer timer;
     public BlockageStateInteracting() { }
 
     public override void Execute()
@@ -36,7 +36,7 @@ public class BlockageStateInteracting : State
         instance = GetMachine<BlockageStateMachine>();
         instance.EnableBlockagePopUp(false);
         // One-tick timer; the second argument is passed as given.
-        timer = new STMiniGames.Timer(1, 3);
+        timer = new Timer(1, 3);
     }
 
     public override void Exit()

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Framework.StateMachine;
-using Keeper.Store;
 using Framework;
 
 public enum BLOCKAGE_CATEGORY
@@ -33,8 +32,8 @@ public class BlockageStateMachine : IOBase
     public string label;
     public string description;
     public string categoryCode;
-    public IOManager.ACTION_TYPE action1;
-    public IOManager.ACTION_TYPE action2;
+    public ActionType action1;
+    public ActionType action2;
     public int action1SkillPoints;
     public int action2SkillPoints;
 

@@ -19,7 +19,7 @@ public class CloakedStateMachine : IOBase
     public string description;
     public string categoryCode;
     
-    public IOManager.ACTION_TYPE action1;
+    public ActionType action1;
     public int action1SkillPoints;
     public string action1Description;
     public int action1Points;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using NorvaDor2;
-using Stores;
 using UnityEngine;
 using UnityEngine.UI;
 

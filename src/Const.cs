@@ -110,6 +110,12 @@ public class Const {
 	public const float TWEEN_ANIMATION_OFFSET_Z=0.06f;
 	public const int COMMON_ZERO_INT=0;
 	public const float COMMON_ZERO_FLOAT=0f;
+	public const int ZERO=0;
+	public const int ONE=1;
+	public const float FLOAT_ZERO=0f;
+	public const float FLOAT_POINTFIVE=0.5f;
+	public const float FLOAT_THREE=3f;
+	public const float FLOAT_FOURSECS=4f;
 	
 	/// <summary>
 	/// Renaming a member changes the text that ToString() returns for it, as well as its numeric
@@ -210,6 +216,14 @@ public class Const {
 	/// Builds a sprite name by joining the officer's generation, uniform colour and gender with
 	/// underscores and appending "_S". For example, the parts "a", "b" and "c" give "a_b_c_S".
 	/// </summary>
+	/// <summary>
+	/// Name of the officer's head sprite, the officer code plus "_head" (as in OfficerPopUp/PackOpen).
+	/// </summary>
+	public static string HeadSpriteSheet(SessionOfficerData officerData)
+	{
+		return officerData.code + "_head";
+	}
+
 	public static string BodyIdleSpriteWithColor(string officerCode)
 	{
 		// The dictionary indexer throws KeyNotFoundException when officerCode has no entry, so
@@ -897,5 +911,72 @@ public	const string FRIEND_SHIP_VISIT_REMAINING_TIMER = "RemainingTimer";
 		recurringIncome,
 		repaircost,
 		upgradeCost
+	}
+	/// <summary>
+	/// Animation ids for PlayerStateMachine.playAnimation: indices into
+	/// GlobalVariable.characterAnimations.
+	/// </summary>
+	public enum PLAYER_CHARACTER_ANIMATION
+	{
+		IDLE = GlobalVariable.ANIMATION_IDLE,
+		WALK = GlobalVariable.ANIMATION_WALK,
+		BEAM_IN = GlobalVariable.ANIMATION_BEAMIN,
+		BEAM_OUT = GlobalVariable.ANIMATION_BEAMOUT,
+		INTERACT = GlobalVariable.ANIMATION_KNEEL_USE_TOOL,
+		SCIENCE = GlobalVariable.ANIMATION_STAND_AND_USE_CONSOLE,
+		DIPLOMACY = GlobalVariable.ANIMATION_STAND_TALK,
+		ATTACK_PRIMARY_SWIPE = GlobalVariable.ANIMATION_STAND_FIRE_PHASER,
+		BODYSWING = GlobalVariable.ANIMATION_STAND_GESTURE,
+		BREATHING = GlobalVariable.ANIMATION_IDLE
+	}
+
+	/// <summary>
+	/// Durations in seconds of the away-mission officer timers.
+	/// </summary>
+	public enum GAME_TIMER
+	{
+		PLAYER_BEAM_IN = 2,
+		PLAYER_BEAM_OUT = 2
+	}
+
+	/// <summary>
+	/// Room kinds compared with the int RoomSessionData.roomType/roomState (FleetBattleSetup).
+	/// </summary>
+	public static class Room_Type
+	{
+		public const int Half = 0;
+	}
+
+	public static class Room_State
+	{
+		public const int OFFICERS_QUARTERS = 0;
+		public const int PARKINGLOT = 1;
+		public const int BRIDGE = 2;
+		public const int ENGINEERING = 3;
+		public const int SCIENCELAB = 4;
+		public const int TRAININGROOM = 5;
+		public const int CARGOBAY = 6;
+		public const int LAUNCHBAY = 7;
+		public const int GENERATOR = 8;
+		public const int BARRACKS = 9;
+	}
+
+	/// <summary>
+	/// Tutorial keys of TutorialSessionSavedData, as the strings GetTutorialData takes.
+	/// </summary>
+	public static class TUTORIAL_STATUS
+	{
+		public const string SHIPVIEWCOMPLETED = "SHIPVIEWCOMPLETED";
+		public const string FLEETSETUPCOMPLETED = "FLEETSETUPCOMPLETED";
+		public const string SYSCOMPLETED = "SYSCOMPLETED";
+		public const string PVPCOMPLETED = "PVPCOMPLETED";
+	}
+
+	/// <summary>
+	/// Tutorial keys; ToString() gives the key of TutorialSessionSavedData.
+	/// </summary>
+	public enum TUTORIAL_KEY
+	{
+		SYSCOMPLETED
 	}
 }

@@ -19,8 +19,8 @@ public class DilithiumOutcropStateMachine : IOBase
     [HideInInspector] public string label;
     [HideInInspector] public string description;
     [HideInInspector] public string categoryCode;
-    [HideInInspector] public IOManager.ACTION_TYPE action1;
-    [HideInInspector] public IOManager.ACTION_TYPE action2;
+    [HideInInspector] public ActionType action1;
+    [HideInInspector] public ActionType action2;
     [HideInInspector] public int action1SkillPoints;
     [HideInInspector] public int action2SkillPoints;
     [HideInInspector] public string action1Description;

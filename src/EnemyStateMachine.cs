@@ -187,9 +187,9 @@ public class EnemyStateMachine : MachineBehaviour
 
 	public string description;
 
-	public IOManager.ACTION_TYPE action1;
+	public ActionType action1;
 
-	public IOManager.ACTION_TYPE action2;
+	public ActionType action2;
 
 	public string action1Description;
 
@@ -773,7 +773,7 @@ public class EnemyStateMachine : MachineBehaviour
 		// even if the interaction later fails.
 		actualPlayer.UpdatePlayerStepCount(actionPoint);
 		getPopupActionObject().SetActive(value: false);
-		ammamanagerInstance.StartDiplomacy(actualPlayer, this, isPlayerAttacker: true);
+		ammamanagerInstance.StartDiplomacy(actualPlayer, this, true);
 	}
 
 	public void StartScience(GameObject collObj, int actionPoints)
@@ -783,7 +783,7 @@ public class EnemyStateMachine : MachineBehaviour
 		PlayerStateMachine actualPlayer = collObj.GetComponent<PlayerStateMachine>();
 		actualPlayer.UpdatePlayerStepCount(actionPoints);
 		getPopupActionObject().SetActive(value: false);
-		ammamanagerInstance.StartScience(actualPlayer, this, isPlayerAttacker: true);
+		ammamanagerInstance.StartScience(actualPlayer, this, true);
 	}
 
 	/// <summary>
@@ -811,7 +811,7 @@ public class EnemyStateMachine : MachineBehaviour
 			setPreviousEnemyData();
 			if (_subType == SubType.InjuredNPC && !bIsRevealedFOW)
 			{
-				ammamanagerInstance.revealRangeInteractibles(base.gameObject, enemyCurrentTile);
+				ammamanagerInstance.revealRangeInteractibles(base.gameObject, enemyCurrentTile, 0, true);
 			}
 			ammamanagerInstance.UpdateCharsIndex();
 			ammamanagerInstance.SwitchChars();
@@ -1374,7 +1374,9 @@ public class EnemyStateMachine : MachineBehaviour
 		Basic = 0,
 		Medium = 1,
 		Hard = 2,
-		Afraid = 3
+		Afraid = 3,
+		Default = 4,
+		Special = 5
 	}
 
 	/// <summary>

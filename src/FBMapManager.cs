@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using System;
 using System.Linq;
-using DG.Tweening;
 using X_UniTMX;
 
 public class FBMapManager : MonoBehaviour {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Framework.StateMachine;
 using System.Collections.Generic;
-using DG.Tweening;
 using System;
 
 /*-----------------------------------------------------------

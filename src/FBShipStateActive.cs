@@ -1,7 +1,6 @@
 using Framework.StateMachine;
 using UnityEngine;
 using System.Linq;
-using Assets.Script.FB;
 
 public class FBShipStateActive : State
 {
@@ -84,13 +83,13 @@ public class FBShipStateActive : State
                         // hit under the same click, because both rays are cast independently and
                         // the tile branch is tested first.
                         if (_enemyTile != null && _enemyTile.collider != null && _enemyTile.transform.tag == Const.WALKABLE
-                            && _instance._shipAbilityList.Contains(ShipAbility._LIST_NAME.ABILITY_197))
+                            && _instance._shipAbilityList.Contains(ShipAbility.ABILITY_197))
                         {
                             // Dropping a mine on the ship's own tile is ignored; any other
                             // walkable tile in reach of the ray receives one.
                             if (_instance._currentTile != _enemyTile.collider.gameObject)
                             {
-                                FBShipAbilityData data = _instance._shipAbilityDict[((int)ShipAbility._LIST_NAME.ABILITY_197).ToString()];
+                                FBShipAbilityData data = _instance._shipAbilityDict[((int)ShipAbility.ABILITY_197).ToString()];
                                 _instance.DeployWeapon(Const.DEPLOYABLE_WEAPON_TYPE.Mines, _enemyTile.transform, data._mineRange, data._increaseShortRangeVolleyShieldDamage);
                             }
                         }

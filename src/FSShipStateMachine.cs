@@ -226,7 +226,7 @@ public class FSShipStateMachine : MachineBehaviour
 		if(Hud.Instance().IsQuarkOpen() || Hud.Instance().IsLevelUpOpen())
 		{
 			System.Action<ShipSessionData> ShipReadyCallBack = CreateShipReadyPopUp;
-			System.Object shipData = ship;
+			ShipSessionData shipData = ship;
 			Hud.Instance().StartCoroutine(Hud.Instance().ShowShipReadyPopUpOnOtherPopUpClose(ShipReadyCallBack,shipData));
 			return;
 		}

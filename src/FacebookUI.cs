@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System;
 using System.Linq;
-using ServerDefines;
-using com.fenrerio.ServerApi;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using NorvaDor2;
@@ -58,7 +56,7 @@ public class FacebookUI : SocialNetworkUI
         if (!FB.IsLoggedIn)
         {
             FacebookManager.Instance.LoginToFacebook();
-            STGameManager.Instance().TriggerSocialActionsEvent("Facebook","Log In");
+            STGameManager.Instance().TriggerSocialActionsEvent("Facebook","Log In", null);
         }
         else
         {

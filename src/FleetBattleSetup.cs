@@ -172,7 +172,7 @@ public class FleetBattleSetup : MonoBehaviour
 			MainDriver.Instance()._tutManager.FireEvent("SHIPSPEEDUP");
 
 		//for right top corner Hud
-		Hud.Instance().UpdateResources(0,0,0,cost);
+		Hud.Instance().UpdateResources(0,0,0,cost, true);
 		// Marking the timer as complete finishes the construction; the station is then reset so
 		// the platform shows the finished ship.
 		SpaceStation.Instance().currentShipStateMachine._timer.isTimerCompleted = true;
@@ -212,7 +212,7 @@ public class FleetBattleSetup : MonoBehaviour
 	/// </summary>
 	void shipUpgradeYesButtonAction()
 	{
-		Hud.Instance().UpdateResources(_cost.command, _cost.research, _cost.power);
+		Hud.Instance().UpdateResources(_cost.command, _cost.research, _cost.power, 0, true);
 		string shipCode = SpaceStation.Instance().currentShipStateMachine.pvpShipPlatform.shipCode;
 
 		ShipSessionData shipData = SessionShipSavedData.Instance().getShipData(shipCode);
@@ -235,7 +235,7 @@ public class FleetBattleSetup : MonoBehaviour
 		}
 
 		SpaceStation.Instance().ResetFleetStation();
-		Hud.Instance().UpdateResources(0,0,0,speedCost);
+		Hud.Instance().UpdateResources(0,0,0,speedCost, true);
 		Hud.Instance().ShowPopUpMsg("UPGRADE_SUCCESSFUL_MSG", Const.DEFAULT_MESSAGE_POPUP_TIME, Const.COLOR_NORMAL);
 		SpeedUpUpgrade();
 
@@ -316,7 +316,7 @@ public class FleetBattleSetup : MonoBehaviour
 		// popup, which may be confirmed after the player has bought more.
 		if(Hud.Instance().CheckIfResourceAvailable(cost) == true)
 		{
-			Hud.Instance().UpdateResources(cost.command, cost.research, cost.power);
+			Hud.Instance().UpdateResources(cost.command, cost.research, cost.power, 0, true);
 			SpaceStation.Instance().currentShipStateMachine.ChangeState<FSShipStateRepair>();
 		}
 	}
@@ -332,7 +332,7 @@ public class FleetBattleSetup : MonoBehaviour
 			return;
 		}
 
-		Hud.Instance().UpdateResources(0,0,0,speedCost);
+		Hud.Instance().UpdateResources(0,0,0,speedCost, true);
 		SpaceStation.Instance().currentShipStateMachine._timer.isTimerCompleted = true;
 		SpaceStation.Instance().ResetFleetStation();
 		Hud.Instance().ShowPopUpMsg("REPAIR_SUCCESSFUL_MSG", Const.DEFAULT_MESSAGE_POPUP_TIME, Const.COLOR_NORMAL);

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using UnityEngine.SceneManagement;
-using DG.Tweening;
 
 /// <summary>
 /// Lobby controller for player-versus-player fleet battles. It runs either in networked mode

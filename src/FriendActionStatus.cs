@@ -1,7 +1,4 @@
 using UnityEngine;
-using com.fenrerio.ServerApi;
-using DarkTable;
-using Security.Cryptography;
 using UnityEngine.UI;
 
 /// <summary>

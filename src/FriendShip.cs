@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using MovementEffects;
-using ELRIRIX.Zerker.Stores;
 
 /// <summary>
 /// Shows a friend's ship on the room grid. A cell's grid index is row * MAX_COL + col, and every

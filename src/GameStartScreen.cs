@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using P31RestKit;
 	
 public class GameStartScreen : MonoBehaviour {
 	// Use this for initialization

@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Prime31;
 using Stopwatch = System.Diagnostics.Stopwatch;
-using DG.Tweening;
 using SimpleJSON;
 
 using System.Xml.Serialization;
@@ -178,7 +176,7 @@ public class GlobalVariable
                 PSectorStateMachine psm = PSectorManager.Instance().planetsPanel.transform.Find(this.planetCodeSelected).GetComponent<PSectorStateMachine>();
                 // An unprobed planet follows a fixed order of maps. A probed planet gets a random
                 // map unless one is already saved.
-                if (psm.currentProgressLevel == PSectorStateMachine.PlanetProgressLevel.NotProbed)
+                if (psm.currentProgressLevel == PSectorStateMachine.ProgressLevel.Bronze)
                 {
                     if (string.IsNullOrEmpty(psd.currentActiveMission))
                     {

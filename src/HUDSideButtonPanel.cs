@@ -45,7 +45,7 @@ public class HUDSideButtonPanel : MonoBehaviour
     /// five known buttons are kept, duplicates are dropped, and a null entry throws. Resets the
     /// counter to -1 so the first animation raises it to 0.
     /// </summary>
-    public void EnableButtons(GameObject[] buttonArray)
+    public void EnableButtons(params GameObject[] buttonArray)
     {
         DisableAllButtons();
         buttonCounterForAnimation = -1;

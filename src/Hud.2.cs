@@ -6,8 +6,6 @@ using System.Linq;
 using System;
 using UnityEngine.SceneManagement;
 using Facebook.Unity;
-using Stores;
-using DG.Tweening;
 public partial class Hud : MonoBehaviour
 {
     /// <summary>
@@ -136,7 +134,7 @@ public partial class Hud : MonoBehaviour
             if (listOfUnlockedShipNotVisited.Count > 0)
             {
                 // The fleet badge is not switched on while the player is already in the map view.
-                if (SceneManager.GetActiveScene().buildIndex != (int)Const.SCENE.MapView)
+                if (SceneManager.GetActiveScene().buildIndex != (int)Const.SCENE.FleetSetup)
                 {
                     FleetCounter.SetActive(true);
                     FleetCounter.transform.Find("FleetCounter").GetComponent<Text>().text = listOfUnlockedShipNotVisited.Count.ToString();
@@ -474,7 +472,7 @@ public partial class Hud : MonoBehaviour
                     (() =>
                     {
                         SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_TAP_CONFIRM);
-                        TweenAnimationManager.Instance().ButtonFeedback(continueButton.transform);
+                        TweenAnimationManager.Instance().ButtonFeedback(continueButton.transform, Vector3.one, Vector3.one * 0.8f);
 
                         if (TweenAnimationManager.Instance() != null)
                         {
@@ -494,7 +492,7 @@ public partial class Hud : MonoBehaviour
             closeButton.GetComponent<Button>().onClick.AddListener(
                     (() =>
                     {
-                        TweenAnimationManager.Instance().ButtonFeedback(closeButton.transform);
+                        TweenAnimationManager.Instance().ButtonFeedback(closeButton.transform, Vector3.one, Vector3.one * 0.8f);
                         ProfileCloseButtonAction();
                     })
                 );
@@ -591,6 +589,7 @@ public partial class Hud : MonoBehaviour
 
     void Awake()
     {
+        _instance = this;
         mvController = MVController.Instance();
         hudBottomPanel = transform.Find("HUD BottomPanel").GetComponent<HUDBottomPanel>();
         roomStorePanelRoot = transform.Find("StorePanelRoot").gameObject;

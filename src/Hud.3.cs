@@ -2,9 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System;
-using Ionic.Zip;
-using DG.Tweening;
-using Const;
 
 /**
  * Hud class will have all the logics related to toolbar panel that stays on top of screen everytime
@@ -29,7 +26,7 @@ public partial class Hud : MonoBehaviour
         // counting keeps its finish time, so spending more probes does not restart the countdown.
         if (probeTimer == null)
         {
-            probeTimer = new Timer(probeGenerationTimeInSeconds);
+            probeTimer = new Timer(probeGenerationTimeInSeconds, 1212);
             probeTimerFinishTime = probeTimer.getFinishTime();
         }
         //schedule a local alert for the moment all probes are refilled
@@ -616,7 +613,7 @@ public partial class Hud : MonoBehaviour
 			}
 			break;
 
-            case (int)Const.SCENE.PVPBattle:
+            case (int)Const.SCENE.PvP:
             {
                 UploadFilesOnSceneChange();
 
@@ -639,7 +636,7 @@ public partial class Hud : MonoBehaviour
             }
             break;
 
-            case (int)Const.SCENE.LLChairBanner:
+            case (int)Const.SCENE.FriendShipView:
             {
                 UploadFilesOnSceneChange();
                 SoundManager.Instance().playSound(SoundManager.SOUND_ID.LOOP_SV, true, false, 1.0f, false);

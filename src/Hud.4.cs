@@ -1,14 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using DG.Tweening;
 using UnityEngine.Events;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System;
-using ST_Overrides;
-using STUI;
-using STPopup;
 
 public partial class Hud : MonoBehaviour
 {

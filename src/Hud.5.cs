@@ -1,11 +1,9 @@
 using UnityEngine;
-using DG.Tweening;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.Networking;
-using Facebook;
 using Facebook.MiniJSON;
 
 public partial class Hud : MonoBehaviour
@@ -23,8 +21,7 @@ public partial class Hud : MonoBehaviour
              researchCost > _CollectibleResearch ? researchCost - _CollectibleResearch : 0,
              powerCost > _CollectiblePower ? powerCost - _CollectiblePower : 0,
              dilithiumCost > _CollectibleDilithium ? dilithiumCost - _CollectibleDilithium : 0,
-             ignoreuserInput: true,
-             callback: _callback
+             _callback: _callback
          );
     }
 
@@ -802,7 +799,7 @@ public partial class Hud : MonoBehaviour
                 Destroy(iconToMove);
                 TweenAnimationManager.Instance().MoveObjectToResourceAnimation(type);
                 UpdateHUDData();
-                TweenAnimationManager.Instance().LoopBump(destObj.transform.parent);
+                TweenAnimationManager.Instance().LoopBump(destObj.transform.parent, false, Vector3.one, Vector3.one * 0.8f);
             }, 0);
         }
 

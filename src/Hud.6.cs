@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
-using DG.Tweening;
 
 public partial class Hud: MonoBehaviour
 {

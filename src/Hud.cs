@@ -3,11 +3,214 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using NorvaDor2;
-using DG.Tweening;
 using System;
 
 public partial class Hud : MonoBehaviour
 {
+    // The HUD canvas ("CommonHUDCanvas") of the Loader scene, kept across scenes. Set in Awake;
+    // null while no HUD has woken yet (for example when a scene is started on its own).
+    private static Hud _instance;
+
+    public static Hud Instance()
+    {
+        return _instance;
+    }
+
+    // Animator values of "storeAnimState" on the room store panel: DisableStore writes -1,
+    // ShowStore/BuildButtonAction write 1, and -1 or 0 count as closed.
+    public enum STORE_ANIM_STATE
+    {
+        DISABLED = -1,
+        INACTIVE = 0,
+        ENABLED = 1
+    }
+
+    // XP rewards per action, read from the "DefaultXPForActions" master value in initValues.
+    public static int XP_ROOM_UPGRADED;
+    public static int XP_ROOM_REPIAR;
+    public static int XP_OFFICER_TRAINING_COMPLETE;
+    public static int XP_RUSH_SUCCESS;
+    public static int XP_SHIP_CONSTRUCTED;
+    public static int XP_SHIP_REPAIR;
+    public static int XP_SHIP_UPGRADE;
+    public static int XP_PVP_SUCCESS;
+    public static int XP_OFFICER_HEAL;
+
+    public MVController mvController;
+    public bool initSuccess;
+
+    // Panels and objects of the HUD hierarchy.
+    public HUDBottomPanel hudBottomPanel;
+    public HUDSideButtonPanel go_SideButtonPanel;
+    public GameObject go_HUDInfoBox, go_HUDInfoBoxMiddlePanel, go_ResourcePanel, go_HUDBottomPanel;
+    public GameObject crewButtonObject, probeButtonObject;
+    public GameObject go_QuestButton, go_AchievementsButton, go_SocialButton, go_ObjectiveButton;
+    public GameObject SystemCounter, FleetCounter, ShipViewCounter, QuarkCounter, StoreCounter, SocialCounter, QuestCounter, AchievementCounter, objectiveCounter;
+    public GameObject counterOnBuildBtn, counterOnCommand, counterOnResearch, counterOnPower, counterOnOther, counterOnInventory;
+    public GameObject go_fleetLock;
+    public GameObject go_RoomOptionsPanel, shipOptionpanel;
+    public ShipOption shipOption;
+    public SocialActivityScreen socialActivityScreen;
+    public GameObject popupMsgGO;
+    public GameObject roomStorePanelRoot, roomStorePanel;
+    public Animator storepanelAnim;
+    public GameObject pvpShipInfoPanel;
+    public Text shipNameText, shipHPText, shipSPText, shipPhaserText, shipPhotonText;
+    public GameObject fireAlert;
+    public GameObject go_Shop, go_QuarkObject, go_SettingPanel, go_objectivePanel;
+    public GameObject quarkPrefab, spinWheelPrefab;
+    public GameObject go_HUD_SupportButton, go_HUD_GooglePlayButton;
+    public GameObject socialCloseButton, friendVisitListPanel;
+    public GameObject sortByNameGO, sortByJobGO, sortBySkillGO;
+    public GameObject connectingToStoreTextPanel;
+    public GameObject ShopResourceIcon;
+    public GameObject flyingShipPanel;
+    public GameObject cheatPanel, cheatPanelButton;
+    public GameObject productionMultiplierIcon;
+    public GameObject rateMePopup;
+    public GameObject getPlayerNameGO, avatarPrev;
+    public GameObject purchaseContent;
+    public TrainingOfficerUI trainingOfficerUI;
+    public SpecialOfferManager specialOfferManager;
+    public Camera FlyResourceCamera;
+    public Toggle purchaseToggle, awaymissionToggle;
+    public Sprite officerPanelActiveTabSprite, officerPanelInactiveTabSprite;
+    // Offsets of the room options panel per room size (Hud.5 ShowRoomOptions).
+    public Vector2[] roomSizeOffsetMultiplier;
+
+    // Labels, bars and buttons.
+    public Text CommandCountText, ResearchCountText, PowerCountText, DilithiumCountText;
+    public Text XPText, XPLevel, XPLevelText;
+    public Text crewTotalText, muiscOnOffText, publicRankPointsText, friendActionText;
+    public Text probeCountText, probeTimerText;
+    public Image _commandBar, _powerBar, _researchBar, _xpBar;
+    public Button dilithiumButton, storeCloseButton, settingButton;
+    public Text _playerNameText;
+    public Image _avatarImage;
+    public Button _avatarButton;
+    public Image selectedImage;
+    public string STR_LEVEL_PREFIX = "LEVEL";
+
+    // Player values.
+    public string _playerName;
+    public string _playerProfileImgCode;
+    public string _emailAddress;
+    public string _currentShip;
+    public string countryCode;
+    public string preveousScene;
+    public string _planetNameEvent;
+    public int _currentLevel, _currentXP, _currentXPTotal;
+    public int _rankPoints, _publicRank, _publicRankOfOpponent;
+    public int _rateMeIndex;
+    public int _crewTotal, _crewFreeCount;
+
+    // Resources and capacities.
+    public int _CollectibleCommand, _CollectibleResearch, _CollectiblePower, _CollectibleDilithium;
+    public int _commandTotal, _researchTotal, _powerTotal;
+    public int BASE_COMMAND_VALUE, BASE_RESEARCH_VALUE, BASE_POWER_VALUE;
+    public int COMMAND_DEFAULT_VALUE, RESEARCH_DEFAULT_VALUE, POWER_DEFAULT_VALUE, DILITHUM_DEFAULT_VALUE;
+    public bool bUpdateStorageValues;
+    public bool isInstantAdded;
+    public int tempQuantity;
+    public ShipView.RoomType tempRoomType;
+
+    // Master values.
+    public int PVP_RANKPOINTS_REWARD, PVP_RANKPOINTS_PENALTY;
+    public int MIN_LVL_FOR_SOCIAL_BUTTON, MIN_LVL_FOR_ACHIEVEMENT_BUTTON, MIN_LVL_FOR_PVP, MIN_LVL_TO_REWADVIDEO, MIN_LVL_TO_FLEET;
+    public int hurryResetTime;
+    public float roomCostMultiplier, roomCostDilithiumMultiplier;
+    public float dollarDilithiumRation, bonusDilithiumPercent;
+    public string shopDatafullString, officerPackCodes, freeOfficerString;
+    public string[] freeOfficerDetailsString;
+    public int deepLinkHealCost;
+    public string versionNumber;
+    public int planetIndexMax;
+    public bool bEnablePatchForCollection, bEnableInstantUnlock, bEnableCHeat;
+    public int productionMultiplierIndex, doubleProductionResetTime;
+    public bool isMultiplierPackActive;
+    public int isFreeOfficerPackUnlocked;
+    public int purchasedCount, rareSelectedNo, superRareSelectedNo;
+
+    // Counters of the notification badges.
+    public int COUNTER_SYSTEM, COUNTER_QUEST, COUNTER_ACHIEVEMENT, COUNTER_QUARK, COUNTER_STORE, COUNTER_SPIN, COUNTER_PROBE;
+    public int social_counters;
+    public ArrayList listOfUnlockedRoomsNotVisited, listOfUnlockedShipNotVisited;
+    public int openedPanelType;
+
+    // Probes.
+    public int _probeCount;
+    public int maxProbes = 5;
+    public Timer probeTimer, infiniteProbeTimer;
+    public int probeTimerFinishTime;
+    public int ProbrGenerationTime, probeGenerationTimeInSeconds;
+    public int probeFullPackCost, speedUpCost;
+    public string probeIAPCost;
+    public int probeIAPTotalTime;
+    public int totalTimeInterval, probeTimerCurrentTime;
+    public GameObject probePopUp;
+    public ProbePurchaseScript probePurchaseUIScript;
+    public Text probePurchaseTimer, updatedProbePurchaseAmount;
+
+    // Spin wheel, quark and rewarded videos.
+    public Button SpinWheelButton;
+    public GameObject go_closeButton, spinCostObject, watchVideoToSpin;
+    public Text spinCosttext;
+    public Text commandBaseValueText1, commandBaseValueText2, researchBaseValueText1, researchBaseValueText2, powerbaseValuetext1, powerbaseValuetext2, dilithiumBaseValueText, xpBaseValueText1, xpBaseValueText2, probeBaseValueText, officerBaseValueText;
+    public int commandBaseValue, researchBaseValue, powerBaseValue, dilithiumBaseValue, xpBasevalue, probeBaseValue;
+    public float spinRewardValue1, spinRewardValue2, paidSpinBonusPercentage;
+    public int SPINWHEEL_RESET_TIME, spinwheelResetTime;
+    public bool isBuySpin, isPaidSpin, isSpinWheelActive;
+    public int VIDEO_REWARD_COUNT;
+    public int spinWheelCount, spinWheelTimeStamp, doubleRewardCount, doubleRewardTimeStamp, quarkVideoCount, quarkVideoTimeStamp, reviveRewardCount, reviveRewardTimeStamp;
+    public bool isQuarkVisitFirstTime, isShopVisitFirstTime;
+    public int currentDailyRewardDay, lastRewardClaimTime, lastSeenDailyReward;
+
+    // State flags.
+    public bool isFirstLaunch = true;
+    public bool isTutorialBtn;
+    public bool isLevelUpAnimationOver, isLevelUpDuringAwayMission;
+    public bool isMultiTouchForDelay;
+
+    // Targets of the store links from the officer heal popups (Hud.7).
+    public OfficerDataStruct odStructForStoreLink;
+    public SessionOfficerData sessionODForStoreLink;
+    public SVPlayerStateMachine psmForStoreLink;
+    public RoomStateMachine rsmForStoreLink;
+    public ShipSessionData purchasedShipData;
+    public ProfileInfo fbFriendInfo;
+
+    /// <summary>
+    /// Runs initValues again after the given delay in seconds.
+    /// </summary>
+    public void InitvaluesInDelay(float delay)
+    {
+        Invoke("initValues", delay);
+    }
+
+    /// <summary>
+    /// Credits the amounts (no spend): the short form of UpdateResources.
+    /// </summary>
+    public void UpdateResources(int command, int research, int power, int dilithium)
+    {
+        UpdateResources(command, research, power, dilithium, false);
+    }
+
+    /// <summary>
+    /// Shows the message for the default time in the normal colour.
+    /// </summary>
+    public void ShowPopUpMsg(string textToShow_key)
+    {
+        ShowPopUpMsg(textToShow_key, Const.DEFAULT_MESSAGE_POPUP_TIME, Const.COLOR_NORMAL);
+    }
+
+    /// <summary>
+    /// Shows the black backdrop at the first sibling index.
+    /// </summary>
+    public void ShowBlackBg()
+    {
+        ShowBlackBg(true);
+    }
+
     /// <summary>
     /// Builds the HUD state: scene references, translated labels, saved player values, server-tuned
     /// master values, button listeners, layout and purchasing. initSuccess stays false until the

@@ -3,7 +3,7 @@ using System.Collections;
 
 /// <summary>
 /// Interactive map object built from one server record given as a Hashtable. Action ids are
-/// IOManager.ACTION_TYPE values stored as int.
+/// ActionType values stored as int.
 /// </summary>
 public struct InteractibleData
 {
@@ -140,22 +140,22 @@ public struct InteractibleData
         };
     }
 
-    private IOManager.ACTION_TYPE GetActionType(string action)
+    private ActionType GetActionType(string action)
     {
-        IOManager.ACTION_TYPE actionType = IOManager.ACTION_TYPE.None;
+        ActionType actionType = ActionType.None;
         switch (action)
         {
             case "Science":
-                actionType = IOManager.ACTION_TYPE.Science;
+                actionType = ActionType.Science;
             break;
             case "Engineering":
-                actionType = IOManager.ACTION_TYPE.Engineering;
+                actionType = ActionType.Engineering;
             break;
             case "Diplomacy":
-                actionType = IOManager.ACTION_TYPE.Diplomacy;
+                actionType = ActionType.Diplomacy;
             break;
             case "Combat":
-                actionType = IOManager.ACTION_TYPE.Combat;
+                actionType = ActionType.Combat;
             break;
         }
 

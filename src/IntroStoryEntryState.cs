@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using DG.Tweening;
 using Framework.StateMachine;
 using UnityEngine;
-using UnityEngine.Video;
 using UnityEngine.UI;
 
 /// <summary>

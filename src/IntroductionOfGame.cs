@@ -174,7 +174,7 @@ public class IntroductionOfGame : State
             // Cancels the pending NextIntroInstruction so no step fires after the skip.
             instance.CancelInvoke();
 			SoundManager.Instance().stopMusic();
-            SoundManager.Instance().stopSound(SoundManager.SOUND_ID.SFX_INTRO_COMMITTEE_001);
+            SoundManager.Instance().stopSound((int)SoundManager.SOUND_ID.SFX_INTRO_COMMITTEE_001);
 			instance.ShowChooseCaptain ();
 		});
 	}
@@ -384,7 +384,7 @@ public class IntroductionOfGame : State
         instance.instructionEventDict.Add(8, (a) =>
         {
             MainDriver.Instance()._tutManager._tutorialGO.GetComponent<Image>().enabled = true;
-            SoundManager.Instance().stopSound(SoundManager.SOUND_ID.SFX_INTRO_COMMITTEE_001);
+            SoundManager.Instance().stopSound((int)SoundManager.SOUND_ID.SFX_INTRO_COMMITTEE_001);
             // Destroys the panel here; Exit destroys it again through the same call.
             instance.DestroyElement(_ptrIntroPanel, 0);
 			instance.TutorialPanel.SetActive(false);

@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Prime31;
 using Stopwatch = System.Diagnostics.Stopwatch;
-using DG.Tweening;
 
 /// <summary>
 /// Builds one toggle per language code by cloning the inactive languageItem template under the

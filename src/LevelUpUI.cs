@@ -1,5 +1,3 @@
-using com.fenrerio.ServerApi;
-using DarkTable;
 using NorvaDor2;
 using System;
 using System.Collections;
@@ -7,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using UnitySocialSharing;
 #pragma warning disable 0168
 #pragma warning disable 0219
 /// <summary>

@@ -18,6 +18,7 @@ using NGUI_Texture = UITexture;
 
 #endif
 
+using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DarkTable;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BestHTTP.JSON.LitJson;
 
 #region Enums
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using deVoid.Utils;
 using UnityEngine.Networking;
 using Debug = UnityEngine.Debug;
 using System.Linq;

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Unity;
 using UnityEngine;
 
 public class OnMouseHandler : MonoBehaviour

@@ -7,8 +7,6 @@ using System;
 using System.Linq;
 using System.Text;
 using UnityEngine.EventSystems;
-using Prime31;
-using DG.Tweening;
 
 /// <summary>
 /// Drives the star-map screen: builds a clickable icon per planet from the planet data, routes
@@ -484,7 +482,7 @@ public class PSectorManager : MonoBehaviour
         okButton.onClick.RemoveAllListeners();
         okButton.onClick.AddListener(() => {
             SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_TAP_CONFIRM, false, false, 1, false);
-            TweenAnimationManager.Instance().ButtonFeedback(okButton.transform);
+            TweenAnimationManager.Instance().ButtonFeedback(okButton.transform, Vector3.one, Vector3.one * 0.8f);
             PopUp.Instance().Destroy();
         });
 
@@ -492,7 +490,7 @@ public class PSectorManager : MonoBehaviour
         cancelButton.onClick.RemoveAllListeners();
         cancelButton.onClick.AddListener(() => {
             SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_POPUP_CLOSE, false, false, 1, false);
-            TweenAnimationManager.Instance().ButtonFeedback(cancelButton.transform);
+            TweenAnimationManager.Instance().ButtonFeedback(cancelButton.transform, Vector3.one, Vector3.one * 0.8f);
             PopUp.Instance().Destroy();
         });
         // Storing this button lets the popup system treat it as the dismiss or back action.
@@ -506,7 +504,7 @@ public class PSectorManager : MonoBehaviour
         okButton.onClick.RemoveAllListeners();
         okButton.onClick.AddListener(() => {
             SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_TAP_CONFIRM, false, false, 1, false);
-            TweenAnimationManager.Instance().ButtonFeedback(okButton.transform);
+            TweenAnimationManager.Instance().ButtonFeedback(okButton.transform, Vector3.one, Vector3.one * 0.8f);
             PopUp.Instance().Destroy();
             // The planet switches to the PvP-active state before the battle checks run. If those
             // checks fail, the planet stays in that state.
@@ -518,7 +516,7 @@ public class PSectorManager : MonoBehaviour
         Button cancelButton = popupGo.transform.Find("Panel/Button2").GetComponent<Button>();
         cancelButton.onClick.RemoveAllListeners();
         cancelButton.onClick.AddListener(() => {
-            TweenAnimationManager.Instance().ButtonFeedback(cancelButton.transform);
+            TweenAnimationManager.Instance().ButtonFeedback(cancelButton.transform, Vector3.one, Vector3.one * 0.8f);
             PopUp.Instance().Destroy();
         });
         PopUp.Instance().negativeActionButton = cancelButton;
@@ -733,7 +731,7 @@ public class PSectorManager : MonoBehaviour
         Button yesButton = PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>();
         yesButton.onClick.RemoveAllListeners();
         yesButton.onClick.AddListener(() => {
-            TweenAnimationManager.Instance().ButtonFeedback(yesButton.transform);
+            TweenAnimationManager.Instance().ButtonFeedback(yesButton.transform, Vector3.one, Vector3.one * 0.8f);
             PopUp.Instance().Destroy();
             // The probe is only taken in the callback after the animation, not when "Yes" is
             // clicked.
@@ -752,7 +750,7 @@ public class PSectorManager : MonoBehaviour
         noButton.onClick.RemoveAllListeners();
         noButton.onClick.AddListener(() => {
             SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_POPUP_CLOSE, false, false, 1, false);
-            TweenAnimationManager.Instance().ButtonFeedback(noButton.transform);
+            TweenAnimationManager.Instance().ButtonFeedback(noButton.transform, Vector3.one, Vector3.one * 0.8f);
             PopUp.Instance().Destroy();
         });
         PopUp.Instance().negativeActionButton = noButton;
@@ -804,7 +802,7 @@ public class PSectorManager : MonoBehaviour
             okButton.onClick.RemoveAllListeners();
             okButton.onClick.AddListener(() => {
                 SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_TAP_CONFIRM, false, false, 1, false);
-                TweenAnimationManager.Instance().ButtonFeedback(okButton.transform);
+                TweenAnimationManager.Instance().ButtonFeedback(okButton.transform, Vector3.one, Vector3.one * 0.8f);
                 PopUp.Instance().Destroy();
             });
         }

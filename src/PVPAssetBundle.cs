@@ -4,8 +4,6 @@ using Debug = UnityEngine.Debug;
 using System.Collections.Generic;
 using UnityEngine.Networking;
 using System;
-using Ionic.Zip;
-using deVoid.Utils;
 
 /// <summary>
 /// Loads the shared gameplay, PVP element, common and map bundles in that fixed order, then creates

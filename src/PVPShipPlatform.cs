@@ -51,7 +51,7 @@ public class PVPShipPlatform : MonoBehaviour
         {
             ssd.occupiedSpaceStationPlatformIndex = index;
             SessionShipSavedData.Instance().UpdateShipData(
-                shipCode, ssd, mustSaveImmediately: true);
+                shipCode, ssd, true);
         }
 
         emptyPlatformIndicator.SetActive(false);
@@ -153,7 +153,7 @@ public class PVPShipPlatform : MonoBehaviour
     {
         timerText.text         = new Time_HHMMSS(
             timer.getRemainingTime(),
-            zeroPadding: false
+            false
         ).formattedTime;
         // Fill grows from 0 to 1 as time runs out, e.g. 30 of 120 seconds remaining gives 1 - 0.25
         // = 0.75. A zero duration gives a division by zero in float, not an exception.

@@ -1,4 +1,3 @@
-using STFramework;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -125,10 +124,7 @@ public class PlacementVideoReward
             levelDataStruct.rewards.research,
             levelDataStruct.rewards.power,
             levelDataStruct.rewards.dilithium,
-            speedUp: false,
-            playSound: false,
-            isShowLevelReward: false,
-            animate: true, commitEvent: true);
+            false, false, false, true, true);
         });
     }
 

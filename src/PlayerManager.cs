@@ -4,12 +4,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using X_UniTMX_Example;
 using X_UniTMX;
 using X_UniTMX.Utils;
-using SickDev.CommandSystem;
 using UnityEngine.EventSystems;
-using DG.Tweening;
 
 #region PlayerState
 /// <summary>
@@ -515,7 +512,7 @@ public class PlayerManager
 						//injured npc as a hunter.
 						if(AMObjective.Instance ().IsObjectiveAvailableInCurrentMission (AMObjective.OBJECTIVES.HEALINJUREDNPC, tmpEsm._enemyRaceType, AMObjective.RESOURCE_TYPE.NONE) &&
 						   tmpEsm._actualSubType == EnemyStateMachine.ActualSubType.InjuredNPC) {
-							PopUp.Instance().CreatePopUp(2, "ALERT_TITLE", LocalizationManager.Instance.GetText("NeutralNPC_Failed"), "ENGAGE", "CANCEL");
+							PopUp.Instance().CreatePopUp(2, "ALERT_TITLE", LocalizationManager.Instance.GetText("NeutralNPC_Failed"), "ENGAGE", "CANCEL", string.Empty);
 							GameObject _panel = PopUp.Instance()._popupObject;
 							Button okButton = _panel.transform.Find("Panel/Button1").GetComponent<Button>();
 							// Listeners are cleared first so only the handler below runs on this

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using DarkTable;
 
 public class PlayerPVPRankItem : MonoBehaviour{
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using Framework.StateMachine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using DG.Tweening;
 
 /// <summary>
 /// Revive state: offers a timed choice to revive a fallen officer with premium currency or a

@@ -25,6 +25,22 @@ public class PopUp : MonoBehaviour
     public bool isOfficerTrainingPopUpShowing;
 
     /// <summary>
+    /// Popup kinds, passed as the button-count case of CreatePopUp.
+    /// </summary>
+    public static class PopUpType
+    {
+        public const int ALERT = 1;
+    }
+
+    /// <summary>
+    /// Button layouts, cast to the button-count case of CreatePopUp.
+    /// </summary>
+    public enum POPUP_BUTTONS
+    {
+        DOUBLE = 2
+    }
+
+    /// <summary>
     /// Lazy accessor for the shared PopUp. The cached reference is kept across calls, and it is
     /// found by the GameObject name, not by type.
     /// </summary>

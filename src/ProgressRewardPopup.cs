@@ -162,7 +162,7 @@ public class ProgressRewardPopup : MonoBehaviour {
 
                 // Below Level_3 the planet moves up one level and restarts at stage one with zero
                 // progress.
-                if (_instance.currentProgressLevel < PSectorStateMachine.ProgressLevel.Level_3)
+                if (_instance.currentProgressLevel < PSectorStateMachine.ProgressLevel.Gold)
                 {
                     int progressLevel = (int)_instance.currentProgressLevel;
                     if ((int)_instance.currentProgressLevel < (int)PSectorStateMachine.ProgressLevel.Count)

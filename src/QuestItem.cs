@@ -297,6 +297,6 @@ public class QuestItem : MonoBehaviour
 
         STAnalytics.Instance().OnLogEvent(STAnalytics.ANALYTICS_TYPE.ALL, STAnalytics.EVENT_NAME.TASK_CLAIM, parameter);
 
-        STGameManager.Instance().TriggerTaskCompletesEvent(code, "Quest", questData.description, dilithium, command, research, power);
+        STGameManager.Instance().TriggerTaskCompletesEvent(code, "Quest", questData.description, dilithium, command, research, power, null);
     }
 }

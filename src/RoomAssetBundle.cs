@@ -4,7 +4,6 @@ using Debug = UnityEngine.Debug;
 using System.Collections.Generic;
 using UnityEngine.Networking;
 using System;
-using deVoid.Utils;
 
 /// <summary>
 /// Loads the room tile sheet and room animation prefabs from a single "roomasset" bundle.

@@ -193,7 +193,7 @@ public class RoomOptions_v3 : MonoBehaviour
 			// step, then raised by the room's boost percentage.
 			int percentageIncrement = MVController.Instance().getRoomResourceUpgradeIncrementBasedOnLevel(parentRSM.upgradeLevelCount);
 			RoomDataStruct rds = RoomStore.Instance.roomthumbnailDict[parentRSM.code]._roomData;
-			Cost roomProductivity = STGameManager.Instance().getCostWithPercentage(rds.roomRecurringIncome, percentageIncrement);
+			Cost roomProductivity = STGameManager.Instance().getCostWithPercentage(rds.roomRecurringIncome, percentageIncrement, true);
 
 			int amount = 0;
 			if (parentRSM.GetRoomType() == ShipView.RoomType.CommandGenRoom)
@@ -1081,7 +1081,7 @@ public class RoomOptions_v3 : MonoBehaviour
 		Ship.Instance().getBoostPercentage(parentRSM);
 		//Calculate the hurry success value
 		int percentageIncrement = MVController.Instance().getRoomResourceUpgradeIncrementBasedOnLevel(parentRSM.upgradeLevelCount);
-		Cost roomProductivity = STGameManager.Instance().getCostWithPercentage(rds.roomRecurringIncome, percentageIncrement);
+		Cost roomProductivity = STGameManager.Instance().getCostWithPercentage(rds.roomRecurringIncome, percentageIncrement, true);
 
 		int sucessvalue = 0;
 		string sucessValueSuffix = string.Empty;
@@ -1323,10 +1323,10 @@ public class RoomOptions_v3 : MonoBehaviour
 			}
 
 			int currPercentageIncrement = MVController.Instance().getRoomUpgradePriceIncrementBasedOnLevel(rsm.upgradeLevelCount);
-			Cost currUpgradeCost = STGameManager.Instance().getCostWithPercentage(roomData.roomUpgradeCost, currPercentageIncrement);
+			Cost currUpgradeCost = STGameManager.Instance().getCostWithPercentage(roomData.roomUpgradeCost, currPercentageIncrement, true);
 
 			int nextPercentageIncrement = MVController.Instance().getRoomUpgradePriceIncrementBasedOnLevel(nextLevel);
-			Cost nextUpgradeCost = STGameManager.Instance().getCostWithPercentage(roomData.roomUpgradeCost, nextPercentageIncrement);
+			Cost nextUpgradeCost = STGameManager.Instance().getCostWithPercentage(roomData.roomUpgradeCost, nextPercentageIncrement, true);
 
 			_currentUpgradeCostForStoreLinked = currUpgradeCost;
 			if (!Hud.Instance().HasEnoughResources(currUpgradeCost.command, currUpgradeCost.research, currUpgradeCost.power, currUpgradeCost.dilithium))
@@ -1347,10 +1347,10 @@ public class RoomOptions_v3 : MonoBehaviour
 			}
 
 			int currPercentageIncrement2 = MVController.Instance().getRoomResourceUpgradeIncrementBasedOnLevel(rsm.upgradeLevelCount);
-			Cost currProductivityCost = STGameManager.Instance().getCostWithPercentage(roomProductivity, currPercentageIncrement2);
+			Cost currProductivityCost = STGameManager.Instance().getCostWithPercentage(roomProductivity, currPercentageIncrement2, true);
 
 			int nextPercentageIncrement2 = MVController.Instance().getRoomResourceUpgradeIncrementBasedOnLevel(nextLevel);
-			Cost nextProductivityCost = STGameManager.Instance().getCostWithPercentage(roomProductivity, nextPercentageIncrement2);
+			Cost nextProductivityCost = STGameManager.Instance().getCostWithPercentage(roomProductivity, nextPercentageIncrement2, true);
 
 			if (rsm.GetRoomType() == ShipView.RoomType.CommandGenRoom || rsm.GetRoomType() == ShipView.RoomType.BinCommandRoom)
 			{
@@ -1580,7 +1580,7 @@ public class RoomOptions_v3 : MonoBehaviour
 			// The repair cost is the base repair cost scaled by the percentage for the room's
 			// level.
 			int percentageIncrement = MVController.Instance().getUpgradedRoomRepairCostsBasedOnLevel(parentRSM.upgradeLevelCount);
-			Cost upgradedRoomRepairCost = STGameManager.Instance().getCostWithPercentage(roomData.roomRepairCost, percentageIncrement);
+			Cost upgradedRoomRepairCost = STGameManager.Instance().getCostWithPercentage(roomData.roomRepairCost, percentageIncrement, true);
 
 			repairCostForStoreLinked = upgradedRoomRepairCost;
 			if (!Hud.Instance().HasEnoughResources(upgradedRoomRepairCost.command, upgradedRoomRepairCost.research,
@@ -1739,7 +1739,7 @@ public class RoomOptions_v3 : MonoBehaviour
 
 	public void PopUP(string description)
 	{
-		PopUp.Instance().CreatePopUp(1, "ALERT_TITLE", description, "OK");
+		PopUp.Instance().CreatePopUp(1, "ALERT_TITLE", description, "OK", string.Empty, string.Empty);
 		GameObject _popup = PopUp.Instance()._popupObject;
 
 		Button okButton = _popup.transform.Find("Panel/Button1").GetComponent<Button>();
@@ -1757,7 +1757,7 @@ public class RoomOptions_v3 : MonoBehaviour
 	{
 		STGameManager.Instance()._bROButtonTapped = true;
 		SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_RUSH_FAIL);
-		PopUp.Instance().CreatePopUp(2, string.Empty, "CONFIRM_DECONSTRUCTION", "UI_YES", "UI_NO");
+		PopUp.Instance().CreatePopUp(2, string.Empty, "CONFIRM_DECONSTRUCTION", "UI_YES", "UI_NO", string.Empty);
 		GameObject _popup = PopUp.Instance()._popupObject;
 
 		Button yesButton = _popup.transform.Find("Panel/Button1").GetComponent<Button>();

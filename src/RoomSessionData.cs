@@ -5,6 +5,14 @@ using System.Collections;
 /// </summary>
 public class RoomSessionData
 {
+    /// <summary>
+    /// Stage of a room bought from the store (written to roomState by RoomThumbnail).
+    /// </summary>
+    public enum RoomStatus
+    {
+        UNPAID = 1
+    }
+
     public string code;
     public string categoryCode;
     public string label;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Framework.StateMachine;using Framework.OOScript; using Valteren.Util;
+using Framework.StateMachine;
 using System;
 using System.Collections.Generic;
 using UnityEngine.UI;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Framework.StateMachine;using Framework.OOScript; using Valteren.Util;
+using Framework.StateMachine;
 
 /// <summary>
 /// State reached when the player collects: plays the resource sound, then restarts the work cycle

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Framework;
-using Framework.Extensions;
 using Framework.StateMachine;
 
 /// <summary>

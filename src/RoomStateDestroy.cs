@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Framework;
-using Framework.Extensions;
 using Framework.StateMachine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Framework;
-using Framework.Extensions;
 using Framework.StateMachine;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using Framework;
-using Framework.Extensions;
 using Framework.StateMachine;
 
 /// <summary>

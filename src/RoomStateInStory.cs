@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Framework;
-using Framework.Extensions;
 using Framework.StateMachine;
 
 /// <summary>

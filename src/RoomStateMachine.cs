@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening;
 
 public class RoomStateMachine : global::Framework.StateMachine.MachineBehaviour 
 {
@@ -885,7 +884,7 @@ public class RoomStateMachine : global::Framework.StateMachine.MachineBehaviour
 									//check for room type Training
 									if(psmCode.IsTrainingRoom())
 									{
-										if(psm._playerType == SVPlayerStateMachine.PLAYER_TYPE.TRAINEE)
+										if(psm._playerType == SVPlayerManager.PLAYER_TYPE.OFFICER)
 										{	
 											//selected for code red scenario, if training stopped, psm TrainingState mainitained
 											if(psmCode.roomState != ShipView.RoomState.Training)

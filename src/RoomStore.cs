@@ -198,7 +198,7 @@ public class RoomStore : MonoBehaviour
                 OfficerStatsItem officerStatsScript = officerItem.GetComponent<OfficerStatsItem>();
                 if (officerStatsList.Contains(officerStatsScript) == false)
                 {
-                    officerStatsScript.SetOfficerStats(officerData);
+                    officerStatsScript.SetOfficerStats(officerData, true, 0);
                     officerStatsScript.transform.localScale = Vector3.one;
                     officerStatsList.Add(officerStatsScript);
                 }
@@ -604,7 +604,7 @@ public class RoomStore : MonoBehaviour
 
                     // Only an empty slot accepts a build. Dropping on any other collider, or on
                     // nothing, just discards the dragged tile.
-                    if (_rsm.GetRoomState() == RoomStateMachine.RoomState.EMPTY_STATE) //if it is not currently Selected
+                    if (_rsm.GetRoomState() == ShipView.RoomState.Empty) //if it is not currently Selected
                     {
                         // The hit slot is handed to the ship view before BuildButtonAction runs,
                         // because the build reads the target from there.
@@ -640,7 +640,7 @@ public class RoomStore : MonoBehaviour
                 return;
         }
 
-        if (rsm.GetRoomType() == RoomStateMachine.RoomType.NONE_TYPE)
+        if (rsm.GetRoomType() == ShipView.RoomType.EmptyRoom)
         {
             if (isMultiple)
             {
@@ -920,7 +920,7 @@ public class RoomStore : MonoBehaviour
             {
                 if (ShipStore.Instance().prevShipThumbnail.isInfoPanelOpened)
                 {
-                    ShipStore.Instance().InfoButtonAction(ShipStore.Instance().prevShipThumbnail);
+                    ShipStore.Instance().InfoButtonAction(ShipStore.Instance().prevShipThumbnail, string.Empty);
                 }
                 ShipStore.Instance().prevShipThumbnail = null;
             }

@@ -834,7 +834,7 @@ public class RoomThumbnail : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
     public void BuildButtonAction()
     {
         SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_TAP_CONFIRM);
-        TweenAnimationManager.Instance().ButtonFeedback(buildButton.transform);
+        TweenAnimationManager.Instance().ButtonFeedback(buildButton.transform, Vector3.one, Vector3.one * 0.8f);
 
         if (isFromInventory)
         {

@@ -33,6 +33,16 @@ public class STAnalytics
 	}
 
 	/// <summary>
+	/// Event parameter names; ToString() gives the key (as the literal "Current_level" elsewhere).
+	/// </summary>
+	public enum PARAMETER
+	{
+		Map_code,
+		Current_level,
+		Planet_Name
+	}
+
+	/// <summary>
 	/// Each value is used as an index into EventNames, so the order here must match that array
 	/// entry for entry. Inserting or removing a member shifts every later name.
 	/// </summary>

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using UnityEngine.UI;
-using DG.Tweening;
 
 /// <summary>
 /// S t game manager.
@@ -939,6 +938,16 @@ public class STGameManager {
 		SYSTEM,
 		AWAY_MISSION,
 		PVP
+	}
+
+	/// <summary>
+	/// Step numbers of a tutorial for TriggerTutorialEventForKongregate: START is step 1 and
+	/// MIDDLE step 2 (the away-mission maps that follow report 3 and 4).
+	/// </summary>
+	public enum TUTORIAL_STATE
+	{
+		START = 1,
+		MIDDLE = 2
 	}
 
 

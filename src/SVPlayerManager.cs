@@ -1,11 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;
-using DG.Tweening;
 
 /// <summary>
 /// SV player manager.

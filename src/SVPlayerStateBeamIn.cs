@@ -2,9 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Framework.StateMachine;
-using DG.Tweening;
 using System.Linq;
-using DG.Tweening.Core;
 
 /// <summary>
 /// State shown while an officer appears. Entry places the officer by last step, and Execute hands

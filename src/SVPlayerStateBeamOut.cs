@@ -1,6 +1,5 @@
 using UnityEngine;
 using Framework.StateMachine;
-using DG.Tweening;
 
 /// <summary>
 /// State shown while an officer leaves. After its timer it always returns to beam-in, which

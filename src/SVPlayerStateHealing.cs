@@ -1,9 +1,7 @@
 using UnityEngine;
 using System;
 using Framework.StateMachine;
-using DG.Tweening;
 using System.Linq;
-using DG.Tweening.Core;
 
 
 /// <summary>

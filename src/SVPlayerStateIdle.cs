@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using Framework.StateMachine;
-using DG.Tweening;
-using DG.Tweening.Core;
 
 /// <summary>
 /// Idle state. After a random delay of 2 to 4 seconds, it picks patrol, beam-out or a reassignment

@@ -1,7 +1,5 @@
 using UnityEngine;
 using Framework.StateMachine;
-using DG.Tweening;
-using DG.Tweening.Core;
 
 /// <summary>
 /// Initial state. It loads saved session data into the officer, then hands off to the state stored

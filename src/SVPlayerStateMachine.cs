@@ -1,5 +1,4 @@
 using Framework.StateMachine;
-using Scripts.Utills.ST.Fb;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

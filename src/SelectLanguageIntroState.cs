@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Framework.StateMachine;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LitJson;
 
 /// <summary>
 /// Plain record of one recruited officer as kept in the session save; key names in the saved

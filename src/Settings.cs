@@ -4,7 +4,6 @@ using UnityEngine.SceneManagement;
 using System;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using DG.Tweening;
 using TwitterKit.Unity;
 using Facebook.Unity;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using System.Linq;
-using DG.Tweening;
 
 public class ShipStore
 {
@@ -293,7 +292,7 @@ public class ShipStore
 
         if (IsEnoughResourceAvailableForPurchase(shipCost))
         {
-            Hud.Instance().UpdateResources(shipCost.command,shipCost.research, shipCost.power, shipCost.dilithium, suppressFxEvents:true, suppressUIEvents:true);
+            Hud.Instance().UpdateResources(shipCost.command,shipCost.research, shipCost.power, shipCost.dilithium, true);
             Hud.Instance().ShowPopUpMsg("SV_BUY_SUCCESSFUL", Const.DEFAULT_MESSAGE_POPUP_TIME, Const.COLOR_NORMAL);
             SessionShipSavedData.Instance().UpdateShipPurchaseStatus(shipCode, true);
 			SessionShipSavedData.Instance().UpdateShipUnlockedStatus(shipCode, true);
@@ -395,7 +394,7 @@ public class ShipStore
         });
 
         // Charges only the unlock dilithium. The cheat sets this to 0.
-        Hud.Instance().UpdateResources(0, 0, 0, diliCost, suppressFxEvents:true, suppressUIEvents:true);
+        Hud.Instance().UpdateResources(0, 0, 0, diliCost, true);
 
         Dictionary<string, System.Object> analyticsData = new Dictionary<string, System.Object>() {
                 { "Current_level", Hud.Instance()._currentLevel },

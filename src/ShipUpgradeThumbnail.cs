@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Unity;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
-using DG.Tweening;
 
 //Script for individual upgraded thumbnail in main screen carosuel
 public class ShipUpgradeThumbnail : MonoBehaviour {

@@ -110,7 +110,8 @@ public class ShipView:MonoBehaviour
 		ShuttleBay,
 		ConferenceRoom,
 		UnlockRewardRoom,
-		Lift
+		Lift,
+		Inventory
 	}
 
 	public enum RoomState
@@ -127,7 +128,8 @@ public class ShipView:MonoBehaviour
 		Move,
 		Generate,
 		Decay,
-		Story
+		Story,
+		Sale
 	};
 
 	public enum TrainingType
@@ -222,8 +224,8 @@ public class ShipView:MonoBehaviour
 		for(int i = 0; i < RoomData.Count; i++)
 		{
 			PlayerPrefs.SetFloat("PositionOfRoomX" + i, RoomData[i]._positionOfRoomX);
-			PlayerPrefs.SetFloat("PositionOfRoomX" + i, RoomData[i]._positionOfRoomY);
-			PlayerPrefs.SetFloat("PositionOfRoomX" + i, RoomData[i]._positionOfRoomZ);
+			PlayerPrefs.SetFloat("PositionOfRoomY" + i, RoomData[i]._positionOfRoomY);
+			PlayerPrefs.SetFloat("PositionOfRoomZ" + i, RoomData[i]._positionOfRoomZ);
 			PlayerPrefs.SetString("TextureName" + i, RoomData[i]._textureName);
 			PlayerPrefs.SetInt("SpriteIndex" + i, RoomData[i]._spriteIndex);
 			PlayerPrefs.Save();

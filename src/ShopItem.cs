@@ -1,4 +1,3 @@
-using DG.Tweening;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -114,7 +113,7 @@ public class ShopItem : MonoBehaviour
 		this.hudInstance = Hud.Instance();
 		this.shopItemDetail = shopItem;
 		this.packName.text = LocalizationManager.Instance.GetText(this.shopItemDetail.title);
-		LocalizationManager.Instance.AddText(this.packName, this.shopItemDetail.title, new object[0]);
+		LocalizationManager.Instance.AddText(this.packName, this.shopItemDetail.title);
 		bool flag2 = !string.IsNullOrEmpty(shopItem.iapIdentifier);
 		if (flag2)
 		{
@@ -579,7 +578,7 @@ public class ShopItem : MonoBehaviour
 				SessionCommon.Instance().SaveFreeOfficerPackStatus();
 				this.claimButton.interactable = false;
 				this.superRareOfficerGO.text = LocalizationManager.Instance.GetText("UNLOCK_LEVEL") + ": " + this.hudInstance.FreeOfficerNextLevel().ToString();
-				LocalizationManager.Instance.AddText(this.superRareOfficerGO, "UNLOCK_LEVEL", new object[0]);
+				LocalizationManager.Instance.AddText(this.superRareOfficerGO, "UNLOCK_LEVEL");
 				this.superRareOfficerGO.color = Color.red;
 			}
 		}
@@ -685,7 +684,7 @@ public class ShopItem : MonoBehaviour
 			SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_TAP_CONFIRM, false, false, 1f);
 			TweenAnimationManager.Instance().ButtonFeedback(okButton.transform, Vector3.one, Vector3.one * 0.8f);
 			base.StartCoroutine(this.RecruitmentPackPurchaseSuccess(this.shopItemDetail.hybridOfficerpackCode));
-			StorePopUp.Instance().Destroy(0f);
+			StorePopUp.Instance().Destroy();
 		});
 		Button button = StorePopUp.Instance()._popupObject.transform.Find("Panel/Button2").GetComponent<Button>();
 		button.gameObject.SetActive(false);

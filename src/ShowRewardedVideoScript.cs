@@ -58,7 +58,7 @@ public class ShowRewardedVideoScript : MonoBehaviour
         }
         if (IronSource.Agent.isRewardedVideoAvailable())
         {
-            SoundManager.Instance().stopSound(SoundManager.SOUND_ID.LOOP_QUARK_MUSIC);
+            SoundManager.Instance().stopSound((int)SoundManager.SOUND_ID.LOOP_QUARK_MUSIC);
             Utility.CheckAndCancelNotification();
             // An empty tag falls back to the default placement.
             if (string.IsNullOrEmpty(this.RewardPlacementTag))

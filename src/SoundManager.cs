@@ -154,7 +154,9 @@ public class SoundManager : MonoBehaviour
 		PLAYER_DEAD3,
 		PLAYER_DEAD4,
 		LOOP_PROBING,
-		SFX_UNLOCK_ITEM
+		SFX_UNLOCK_ITEM,
+		SFX_INTR_BG,
+		SFX_INTRO_COMMITTEE_001
 	}
 
 	public int amRandomMusicID;

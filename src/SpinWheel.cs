@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using System;
 using UnityEngine.Events;
 using System.Linq;
-using P31RestKit;
 /// <summary>
 /// Reward kinds a wheel slot can grant; NONE is the default for the temp reward fields below.
 /// </summary>

@@ -1,5 +1,4 @@
 using System.Collections;
-using Boomlagoon.JSON;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using STCommonDataNameSpace;
 
 /// <summary>
 /// Range trigger for one device: tracks whether the active player is within one tile and shows or

@@ -1,10 +1,7 @@
 using Framework.StateMachine;
-using Kongregate.Exchange;
-using STMiniGames;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 /// <summary>

@@ -283,7 +283,7 @@ public class TriggerCombat : MonoBehaviour {
             if(psm.IsPlayerActive()) {
                 int totalSteps = psm.GetMaxStepCount() - psm.GetPlayerStepCount();
                 if(totalSteps >= actionpoints) {
-                    psm.playAnimation((int)PlayerStateMachine.playerAnimationType.APPROVE, string.Empty);
+                    psm.playAnimation(GlobalVariable.ANIMATION_STAND_GESTURE, string.Empty);
 						interactingESM.StartScience(psm.gameObject, actionpoints);
                 } else {
                     ShowWarning();

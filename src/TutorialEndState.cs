@@ -48,7 +48,7 @@ public class TutorialEndState : State
                     TutorialSessionSavedData.Instance().SaveTutorialData("SVENDED", true);
                 }
 
-                SoundManager.Instance().stopSound((int)SoundManager.SOUND_ID.SHIP_VIEW_LOOP);
+                SoundManager.Instance().stopSound((int)SoundManager.SOUND_ID.LOOP_SV);
                 SoundManager.Instance().playSound(SoundManager.SOUND_ID.LAUNCH_MUSIC);
                 Hud.Instance().isFirstLaunch = false;
                 Hud.Instance().StartCoroutine(Hud.Instance().PlayMusicAfterDelay(44f, SoundManager.SOUND_ID.LOOP_SV, Const.SCENE.ShipView)); //44 - rough timer before music starts looping

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Framework.StateMachine;
 using System.Collections.Generic;
 using System.Linq;
@@ -370,7 +369,7 @@ public class TutorialGenerateCommand : State
         inventoryBtn.interactable = false;
         destroyBtn.interactable = false;
         MainDriver.Instance()._tutManager.focusUI.transform.SetParent(assignBtn.transform, false);
-        instance.StartCoroutine(instance.StepBuildRoomFocus(0.2f, 0f));
+        instance.StartCoroutine(instance.StepBuildRoomFocus(0.2f, 0f, 0f));
     }
 
     /// <summary>
@@ -463,7 +462,7 @@ public class TutorialGenerateCommand : State
         isRushDone = true;
         STGameManager.Instance().TriggerTutorialEventOtherThanKongregate(STAnalytics.EVENT_NAME.SHIP_TUT_15);
         MainDriver.Instance()._tutManager.focusUI.transform.SetParent(rushBtn.transform, false);
-        instance.StartCoroutine(instance.StepBuildRoomFocus(0.2f, 0f));
+        instance.StartCoroutine(instance.StepBuildRoomFocus(0.2f, 0f, 0f));
     }
 
 
@@ -509,7 +508,7 @@ public class TutorialGenerateCommand : State
         }
         isPreAssignMessageShown = true;
         ShowInstruction(LocalizationManager.Instance.GetText("TUTORIAL_GENERATE_COMMAND1"));
-        instance.StartCoroutine(instance.EnableDisableObject(instance.TutorialPanel, 0.3f));
+        instance.StartCoroutine(instance.EnableDisableObject(instance.TutorialPanel, 0.3f, true));
         instance.Invoke("NextIntroInstruction", 8);
         instance._iEventIndex = 3;
         instance.TutorialNextButton.onClick.RemoveAllListeners();

@@ -7,6 +7,24 @@ using UnityEngine;
 /// </summary>
 public class TutorialManager : MonoBehaviour
 {
+    /// <summary>
+    /// Tutorial step keys; ToString() gives the key saved in TutorialSessionSavedData.
+    /// </summary>
+    public enum TUTORIALKEY
+    {
+        SHIPCONSTRUCTING,
+        BUYSHIP,
+        FINISHSHIP,
+        FLEETINS,
+        ASSIGNOFFICER
+    }
+
+    public enum TutorialData
+    {
+        BUYROOM,
+        SHIPVIEWCOMPLETED
+    }
+
     public GameObject _tutorialGO;
     public string _officerToUse = string.Empty;
     public bool isSpeedUpShipDone = false;

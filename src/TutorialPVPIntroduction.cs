@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DG.Tweening;
 using Framework.StateMachine;
 using UnityEngine;
 using UnityEngine.UI;
@@ -39,7 +38,7 @@ public class TutorialPVPIntroduction : State
         instance = GetMachine<TutorialStateMachine>();
 
         base.Enter();
-        STGameManager.Instance().TriggerTutorialEventForKongregate(STAnalytics.EVENT_NAME.FLEETBATLLES_TUT_3.ToString(), "TutorialPVPIntroduction");
+        STGameManager.Instance().TriggerTutorialEventForKongregate(STAnalytics.EVENT_NAME.FLEETBATLLES_TUT_3.ToString(), "TutorialPVPIntroduction", 1, false);
         Hud.Instance().hudBottomPanel.ShowCommonBottomPanel(false);
         instance.ShowAllButton(false);
         instance.DisablePlanet(string.Empty);

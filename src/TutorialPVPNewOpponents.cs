@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Framework.StateMachine;
 using UnityEngine;
 using UnityEngine.UI;
@@ -31,7 +30,7 @@ public class TutorialPVPNewOpponents : State
         instance = GetMachine<TutorialStateMachine>();
 
         base.Enter();
-        STGameManager.Instance().TriggerTutorialEventForKongregate(STGameManager.TUTORIAL_TYPE.AWAY_MISSION.ToString(), "TutorialPVPNewOpponents", 2);
+        STGameManager.Instance().TriggerTutorialEventForKongregate(STGameManager.TUTORIAL_TYPE.AWAY_MISSION.ToString(), "TutorialPVPNewOpponents", 2, false);
 
         instance.CreateTutorialSpeechBubble(Hud.Instance().transform);
 

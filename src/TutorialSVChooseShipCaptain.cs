@@ -1,8 +1,6 @@
-using Quicksand;
 using System;
 using System.Collections.Generic;
 using System.Security;
-using TinyJSON;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -35,7 +33,7 @@ public class TutorialSVChooseShipCaptain : Framework.StateMachine.State
 		// The machine must be resolved before anything below touches instance fields.
 		instance = (TutorialStateMachine)GetMachine<TutorialStateMachine>();
 		base.Enter();
-		STGameManager.Instance().TriggerTutorialEventForKongregate(STGameManager.TUTORIAL_TYPE.SHIP_VIEW.ToString(), "TutorialSVChooseShipCaptain", 2); //Kongregate
+		STGameManager.Instance().TriggerTutorialEventForKongregate(STGameManager.TUTORIAL_TYPE.SHIP_VIEW.ToString(), "TutorialSVChooseShipCaptain", 2, false); //Kongregate
 
 		// The picker is built only when no ship-view step is saved yet or only the intro video is
 		// done; otherwise Enter builds nothing and Execute does nothing, since inputField stays
@@ -82,7 +80,7 @@ public class TutorialSVChooseShipCaptain : Framework.StateMachine.State
 				shipName.text = SessionShipSavedData.Instance().getShipData(playerPart[0]).label;
 				officerName.text = sod.label;
 				officerImageHead.sprite = ResourceDatabase.Instance().GetIdleSprite(Const.HeadSpriteSheet(sod));
-				officerImageBody.sprite = ResourceDatabase.Instance().GetSprite(Const.BodyIdleSpriteWithColor(sod));
+				officerImageBody.sprite = ResourceDatabase.Instance().GetSprite(Const.BodyIdleSpriteWithColor(sod.code));
 
 				// The ship sprite is the one named shipCode + "_1"; with no match the card keeps
 				// its default sprite, and with duplicates the last match wins.
@@ -119,7 +117,7 @@ public class TutorialSVChooseShipCaptain : Framework.StateMachine.State
 
 				SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_TAP_CONFIRM, false, false, 1f);
 				MainDriver.Instance()._tutManager._tutorialGO.GetComponent<Image>().enabled = false;
-				this.instance.SetShipAndCaptain();
+				this.instance.SetShipAndCaptain(inputField.text);
 				MainDriver.Instance().Unload(instance.getPlayerNameGO, false, true, 3f);
 				instance.StartCoroutine(MainDriver.Instance().StartGameAfterGameinfoLoaded());
 				// Saving CHOOSESHIPCAP moves the saved step past the values checked above, so

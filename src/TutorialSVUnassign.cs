@@ -42,7 +42,7 @@ public class TutorialSVUnassign : Framework.StateMachine.State
 		instance = (TutorialStateMachine)GetMachine<TutorialStateMachine>();
 		base.Enter();
 		MainDriver.Instance()._tutManager.focusUI.gameObject.SetActive(false);
-		STGameManager.Instance().TriggerTutorialEventForKongregate(STGameManager.TUTORIAL_TYPE.SHIP_VIEW.ToString(), "TutorialSVUnassign", 6); //Kongregate
+		STGameManager.Instance().TriggerTutorialEventForKongregate(STGameManager.TUTORIAL_TYPE.SHIP_VIEW.ToString(), "TutorialSVUnassign", 6, false); //Kongregate
 
 		crewQuarterBuildBtn = null;
         // When resuming from COLLRESOURCE or CREWUNASSIGNED, the target room comes from the first
@@ -50,7 +50,7 @@ public class TutorialSVUnassign : Framework.StateMachine.State
         // gives 0.
         if (MainDriver.Instance()._tutManager.tutorialLastCompletedForShipView == "COLLRESOURCE" || MainDriver.Instance()._tutManager.tutorialLastCompletedForShipView == "CREWUNASSIGNED")
         {
-			ShipSessionData shipData = SessionShipSavedData.instance.getShipData(SessionShipSavedData.Instance().currentFlagShipCode);
+			ShipDataStruct shipData = GameInfoController.Instance().GetShipsDataDict()[SessionShipSavedData.Instance().currentFlagShipCode];
 			int.TryParse(shipData.defaultshiproom[0].ToString(), out instance.row);
 			int.TryParse(shipData.defaultshiproom[1].ToString(), out instance.col);
         }

@@ -45,7 +45,7 @@ public class TutorialSVUnassignCrew : State
 
 		MainDriver.Instance()._tutManager.focusUI.gameObject.SetActive(false); //Compulsorily hide focus at this point
 
-        STGameManager.Instance().TriggerTutorialEventForKongregate(STGameManager.TUTORIAL_TYPE.SHIP_VIEW.ToString(), "TutorialSVUnassign", 6);
+        STGameManager.Instance().TriggerTutorialEventForKongregate(STGameManager.TUTORIAL_TYPE.SHIP_VIEW.ToString(), "TutorialSVUnassign", 6, false);
 
 		crewQuarterBuildBtn = null;
 
@@ -85,7 +85,7 @@ public class TutorialSVUnassignCrew : State
 
 		//Focus on unassign button
 		MainDriver.Instance()._tutManager.focusUI.transform.SetParent(unAssignBtnGO.transform,false);
-		instance.StartCoroutine(instance.StepBuildRoomFocus(0.5f));
+		instance.StartCoroutine(instance.StepBuildRoomFocus(0.5f, 0f, 0f));
 
 		tabHolder = RoomStore.Instance._tabHolderObj.transform.Find ("OtherTab").gameObject;
 		tabHolderButton = tabHolder.GetComponent<Button> ();

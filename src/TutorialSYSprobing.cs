@@ -128,7 +128,7 @@ public class TutorialSYSprobing : State
 	#region Private Functions
 	private void ShowInstruction(string instruction, bool withNextButton = false)
 	{
-		instance.ShowInstruction(instruction, OnInstructionNextButtonClick,withNextButton:withNextButton);
+		instance.ShowInstruction(instruction, OnInstructionNextButtonClick, new string[0], withNextButton);
 	}
 
 	//NextButtonClickCallback

@@ -1392,6 +1392,31 @@ public class TutorialStateMachine : MachineBehaviour
         skipTurnButton.GetComponent<Button>().enabled = false;
     }
 
+    /// <summary>
+    /// Moves the intro on to choosing the ship and its captain.
+    /// </summary>
+    public void ShowChooseCaptain()
+    {
+        ChangeState<TutorialSVChooseShipCaptain>();
+    }
+
+    // Voice-overs of the intro screens (IntroductionOfGame): the first and third intro alerts,
+    // then the committee line that the intro stops when it ends or is skipped.
+    public void Intro_VO_One()
+    {
+        SoundManager.Instance().playSound(SoundManager.SOUND_ID.VO_INTRO_ALERT1);
+    }
+
+    public void Intro_VO_Three()
+    {
+        SoundManager.Instance().playSound(SoundManager.SOUND_ID.VO_INTRO_ALERT3);
+    }
+
+    public void Intro_VO_Four()
+    {
+        SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_INTRO_COMMITTEE_001);
+    }
+
     public void ShowInstructionAtCutScene(string msg)
     {
         StartCoroutine(WaitForCutSceneToBeLoaded(msg));

@@ -26,7 +26,7 @@ public class TutorialSystemAfterProbe : State
 		instance = this.GetMachine<TutorialStateMachine>();
 		base.Enter ();
 
-        STGameManager.Instance().TriggerTutorialEventForKongregate(STGameManager.TUTORIAL_TYPE.SYSTEM.ToString(), "TutorialSystemAfterProbe", 3);
+        STGameManager.Instance().TriggerTutorialEventForKongregate(STGameManager.TUTORIAL_TYPE.SYSTEM.ToString(), "TutorialSystemAfterProbe", 3, false);
 
         checkForOfficerPanelIsOpened = false;
 

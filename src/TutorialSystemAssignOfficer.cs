@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using DG.Tweening;
 using System.Collections.Generic;
 /// <summary>
 /// Tutorial state that walks the player through assigning two officers to the away mission and then

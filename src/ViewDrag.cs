@@ -1,5 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
 
 /// <summary>
 /// Moves this object with one finger and keeps its position inside the minX..maxX, minY..maxY box.

@@ -4,7 +4,6 @@ namespace NorvaDor2{
 	using UnityEngine.UI;
 	using System.Collections;
 	using System.Collections.Generic;
-	using DG.Tweening;
 
 	public class SpinWheel : MonoBehaviour
 	{

@@ -1,0 +1,50 @@
+using UnityEngine;
+using System.Collections.Generic;
+using Framework.StateMachine;
+
+/// <summary>
+/// Leaving the away mission after the beam-out (HUDUI.YesButtonAction). A mission left before it
+/// was finished keeps its state in SessionAwayMissionData (the interactables, enemies, officers,
+/// turn order and fog), so its objects come back as they were on the next visit to this map; then
+/// the mission's managers are torn down and the System scene is loaded.
+/// </summary>
+public class AMStateQuit : State
+{
+	public override void Enter()
+	{
+		base.Enter();
+
+		AMManager am = AMManager.Instance();
+		SessionAwayMissionData sessionData = SessionAwayMissionData.getSessionAwayMissionData();
+		// A finished mission was reset by the result screen and is not saved again.
+		if (!am.showWinLoosePopup && !am.isMissionFailed && am._combatCharsList != null)
+		{
+			sessionData.awayMissionCode = am.mapCode;
+			sessionData.saveInteractables();
+			sessionData.saveEnemyData();
+			sessionData.savePlayerData();
+			sessionData.saveMissionData();
+			sessionData.awayFogOfwarData = am.GetColorFogLayer();
+		}
+
+		am.CancelInvoke();
+		am.StopReattackTimer(true);
+		if (am._combatCharsList != null)
+		{
+			am.Destroy();
+		}
+
+		Hud.Instance().enableCommonHudCanvas(true);
+		MainDriver.Instance().setLoadingHint(0);
+		MainDriver.Instance().systemAssetDownloader.LoadAssetBundle(new Dictionary<int, object>());
+	}
+
+	public override void Execute()
+	{
+	}
+
+	public override void Exit()
+	{
+		base.Exit();
+	}
+}

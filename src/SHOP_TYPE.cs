@@ -1,0 +1,11 @@
+/// <summary>
+/// Shop tab a store item belongs to.
+/// </summary>
+public enum SHOP_TYPE
+{
+	NONE,
+	BUX,
+	OFFICERS,
+	BASICPACK,
+	RESOURCES
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Asset holding a set of sprites looked up by name (officer skins).
+/// </summary>
+public class SpriteCollection : ScriptableObject
+{
+	public Sprite[] sprites;
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Touch state tracked by OnMouseHandler.
+/// </summary>
+public enum TapState
+{
+	NONE,
+	TAP,
+	IDEL
+}
