@@ -633,9 +633,9 @@ public class RoomOptions_v3 : MonoBehaviour
 						else
 						{
 							EnableAllButtonObjects(false);
-							Text label = btnUpgrade.transform.Find("Text").GetComponent<Text>();
-							label.text = LocalizationManager.Instance.GetText("UI_TRAIN_TITLE");
-							LocalizationManager.Instance.AddText(label, "UI_TRAIN_TITLE");
+							Text trainLabel = btnUpgrade.transform.Find("Text").GetComponent<Text>();
+							trainLabel.text = LocalizationManager.Instance.GetText("UI_TRAIN_TITLE");
+							LocalizationManager.Instance.AddText(trainLabel, "UI_TRAIN_TITLE");
 							Button[] temp = { btnMove, btnDeconstructButton, btnInventoryButton, btnUpgrade};
 							EnableOrDisableButtons(temp, true);
 						}

@@ -1242,7 +1242,7 @@ public class RoomStateMachine : global::Framework.StateMachine.MachineBehaviour
 			{
 				for(int i=0; i < this.assignedCharacters.Count; i++)
 				{
-					this.assignedCharacters[i].currentMoveTypeState = EMoveType.EUREKA;
+					this.assignedCharacters[i].currentMoveTypeState = SVPlayerStateMachine.EMoveType.EUREKA;
 					this.assignedCharacters[i].m_EurekaTimer = new Timer(4, 45, 0, 0);
 				}
 			}

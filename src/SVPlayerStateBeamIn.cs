@@ -101,7 +101,7 @@ public class SVPlayerStateBeamIn : State
             {
                 // Any other last step spawns the officer at a random point on a roaming path of a
                 // random floor.
-                _instance.currentMoveTypeState = EMoveType.PATROL;
+                _instance.currentMoveTypeState = SVPlayerStateMachine.EMoveType.PATROL;
 
                 //Get Random floor
                 _instance.currentFloor = _instance.GetRandomFloorValue();
@@ -174,7 +174,7 @@ public class SVPlayerStateBeamIn : State
             }
             else if (_instance.officerPatrolTime == null && _instance.lastStep == OfficerLastStep.PATROL)
             {
-                _instance.currentMoveTypeState = EMoveType.MOVE_BETWEEN_HOTSPOT_IN_ROOM;
+                _instance.currentMoveTypeState = SVPlayerStateMachine.EMoveType.MOVE_BETWEEN_HOTSPOT_IN_ROOM;
                 // The officer is marked as just beamed into the associated room, and idle entry
                 // turns this into a request for a new assignment.
                 _instance.lastStep = OfficerLastStep.BEAM_IN_ASSOCIATEROOM;

@@ -39,7 +39,7 @@ public class SVPlayerStateBeamOut : State
         }
         // Patrol is set here so the next beam-in behaves like a patrol or roaming spawn unless
         // lastStep says otherwise.
-        _instance.currentMoveTypeState = EMoveType.PATROL;
+        _instance.currentMoveTypeState = SVPlayerStateMachine.EMoveType.PATROL;
 
         /*! Update player animation. */
         _instance.playAnimation(3);

@@ -20,7 +20,7 @@ public class SVPlayerStatePatrol : Framework.StateMachine.State
 		_instance = GetMachine<SVPlayerStateMachine>();
 
 		_instance.playerState = Const.CHARACTER_STATE.PATROL;
-		_instance.currentMoveTypeState = EMoveType.PATROL;
+		_instance.currentMoveTypeState = SVPlayerStateMachine.EMoveType.PATROL;
 		_instance.patrolState = OfficerPatrolSteps.WALK;
 		// Picks one of three standing spots for this leg: 0 is left, 1 is centre, 2 is right of
 		// the destination.

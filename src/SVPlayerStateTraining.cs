@@ -57,8 +57,8 @@ public class SVPlayerStateTraining : Framework.StateMachine.State
           SessionOfficerSavedData.Instance().UpdateOfficerData(_instance);
       } else
       {
-        if (_instance.currentMoveTypeState == EMoveType.PATROL) {
-          _instance.currentMoveTypeState = EMoveType.ENTERED_ROOM;
+        if (_instance.currentMoveTypeState == SVPlayerStateMachine.EMoveType.PATROL) {
+          _instance.currentMoveTypeState = SVPlayerStateMachine.EMoveType.ENTERED_ROOM;
         }
       }
     }

@@ -24,7 +24,7 @@ public class SVPlayerStoryState : Framework.StateMachine.State
 		_instance = GetMachine<SVPlayerStateMachine>();
 		
 		_instance.playerState = Const.CHARACTER_STATE.IN_STORY;
-    _instance.currentMoveTypeState = EMoveType.IN_STORY;
+    _instance.currentMoveTypeState = SVPlayerStateMachine.EMoveType.IN_STORY;
     _instance.patrolState = OfficerPatrolSteps.WALK;
 
     if (_instance.roomObj) {

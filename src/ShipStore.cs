@@ -284,7 +284,7 @@ public class ShipStore
         // Before the fleet setup tutorial is complete, a shortfall shows the deficiency popup with
         // cost minus held for command, research and power, and 0 for dilithium. For example, a
         // cost of 500 command with 300 held passes 200.
-        if (!TutorialSessionSavedData.Instance().GetTutorialData("FLEETSETUPCOMPLETED") && !IsEnoughResourceAvailableForPurchase(shipCost))
+        if (!(bool)TutorialSessionSavedData.Instance().GetTutorialData("FLEETSETUPCOMPLETED") && !IsEnoughResourceAvailableForPurchase(shipCost))
         {
             PopUp.Instance().DirectToAnotherScenePopUp(LocalizationManager.Instance.GetText("ALERT_RESOURCE_DEFICIENCY"), "ok", shipCost.command - Hud.Instance()._CollectibleCommand, shipCost.research - Hud.Instance()._CollectibleResearch, shipCost.power - Hud.Instance()._CollectiblePower, 0);
             return;
@@ -323,7 +323,7 @@ public class ShipStore
         }
         else
         {
-            if (!TutorialSessionSavedData.Instance().GetTutorialData("FLEETSETUPCOMPLETED"))
+            if (!(bool)TutorialSessionSavedData.Instance().GetTutorialData("FLEETSETUPCOMPLETED"))
             {
                 if ((Hud.Instance()._CollectibleCommand < shipCost.command) || (Hud.Instance()._CollectibleResearch < shipCost.research) ||
                     (Hud.Instance()._CollectiblePower < shipCost.power))

@@ -276,7 +276,7 @@ public class ShipView:MonoBehaviour
 		int masterValueFromServer = MVController.Instance().getMasterValueBasedOnKey("MainCameraUniverseSVDepth");
 		cameraUniverse.depth = masterValueFromServer;
 
-		if(TutorialSessionSavedData.Instance().GetTutorialData("SHIPVIEWCOMPLETED") && PlayerPrefs.GetInt("LAUNCHMUSIC") == 1) {  
+		if((bool)TutorialSessionSavedData.Instance().GetTutorialData("SHIPVIEWCOMPLETED") && PlayerPrefs.GetInt("LAUNCHMUSIC") == 1) {  
 			PlayerPrefs.SetInt("LAUNCHMUSIC",0);
 			if(Hud.Instance().isFirstLaunch)
 				SoundManager.Instance().playSound(SoundManager.SOUND_ID.LAUNCH_MUSIC, false, false, 1f, false);
@@ -1114,7 +1114,7 @@ public class ShipView:MonoBehaviour
 					// During the tutorial, room options appear only after the ship view tutorial
 					// is marked complete.
 					if(MainDriver.Instance()._tutManager._tutorialGO != null ){
-						if(TutorialSessionSavedData.Instance().GetTutorialData("SHIPVIEWCOMPLETED"))
+						if((bool)TutorialSessionSavedData.Instance().GetTutorialData("SHIPVIEWCOMPLETED"))
 						{
 							Hud.Instance().ShowRoomOptions(true, rsm);
 						}
@@ -2297,7 +2297,7 @@ public class ShipView:MonoBehaviour
 		Hud.Instance().UpdateAllResourceCapacityOfShipInHUD();
 
 		//added check to make sure collider are not enabled inorder to open up the room , during tutorial. 
-		if(MainDriver.Instance()._tutManager._tutorialGO != null && !TutorialSessionSavedData.Instance().GetTutorialData("SHIPVIEWCOMPLETED"))
+		if(MainDriver.Instance()._tutManager._tutorialGO != null && !(bool)TutorialSessionSavedData.Instance().GetTutorialData("SHIPVIEWCOMPLETED"))
 		{
 			return;
 		}
