@@ -86,8 +86,9 @@ public class DailyRewardManager : MonoBehaviour
 	#region Checks
 
 	/// <summary>
-	/// Whether the popup may open by itself: daily rewards are on, there are rewards, the ship
-	/// view tutorial is done, no popup is open and a reward is waiting.
+	/// Whether the popup may open by itself: daily rewards are on, there are rewards, no popup is
+	/// open and a reward is waiting. (The callers open it only once the ship view tutorial is
+	/// done.)
 	/// </summary>
 	public bool CanPopUp()
 	{
@@ -96,8 +97,6 @@ public class DailyRewardManager : MonoBehaviour
 		if (MVController.Instance().getMasterValueBasedOnKey(MVController.ENABLE_DAILY_REWARDS) != 1)
 			return false;
 		if (RewardList().Count == 0)
-			return false;
-		if (!MainDriver.Instance().IsShipViewTutorialCompleted())
 			return false;
 		if (dailyRewardPopup != null)
 			return false;

@@ -605,6 +605,9 @@ public partial class Hud : MonoBehaviour
         shipPhotonText = pvpShipInfoPanel.transform.Find("Phasers/count").GetComponent<Text>();
 
         fireAlert = transform.Find("FireAlertPanel").gameObject;
+        // The training window starts hidden, so inactive children are searched too.
+        trainingOfficerUI = GetComponentInChildren<TrainingOfficerUI>(true);
+        specialOfferManager = GetComponentInChildren<SpecialOfferManager>(true);
         // The country lookup starts only if no code is known yet.
         if (string.IsNullOrEmpty(countryCode))
         {

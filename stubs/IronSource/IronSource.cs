@@ -39,6 +39,20 @@ public class IronSource
 		IronSourceEvents.RaiseRewardedVideoShowFailed(new IronSourceError(509, "No ads to show"));
 	}
 
+	public void loadInterstitial()
+	{
+		Record("loadInterstitial");
+		IronSourceEvents.RaiseInterstitialAdLoadFailed(new IronSourceError(509, "No ads to load"));
+	}
+
+	public bool isInterstitialReady() { return false; }
+
+	public void showInterstitial(string placementName = null)
+	{
+		Record("showInterstitial " + placementName);
+		IronSourceEvents.RaiseInterstitialAdShowFailed(new IronSourceError(509, "No ads to show"));
+	}
+
 	public bool isOfferwallAvailable() { return false; }
 
 	public void showOfferwall(string placementName = null)
@@ -65,6 +79,21 @@ public static class IronSourceEvents
 	public static event Action<Dictionary<string, object>> onOfferwallAdCreditedEvent;
 	public static event Action<IronSourceError> onGetOfferwallCreditsFailedEvent;
 	public static event Action<bool> onOfferwallAvailableEvent;
+
+	public static event Action onInterstitialAdReadyEvent;
+	public static event Action<IronSourceError> onInterstitialAdLoadFailedEvent;
+	public static event Action<IronSourceError> onInterstitialAdShowFailedEvent;
+	public static event Action onInterstitialAdClosedEvent;
+
+	internal static void RaiseInterstitialAdLoadFailed(IronSourceError error)
+	{
+		if (onInterstitialAdLoadFailedEvent != null) onInterstitialAdLoadFailedEvent(error);
+	}
+
+	internal static void RaiseInterstitialAdShowFailed(IronSourceError error)
+	{
+		if (onInterstitialAdShowFailedEvent != null) onInterstitialAdShowFailedEvent(error);
+	}
 
 	internal static void RaiseRewardedVideoShowFailed(IronSourceError error)
 	{

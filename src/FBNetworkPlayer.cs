@@ -1,0 +1,283 @@
+using UnityEngine;
+using UnityEngine.Networking;
+
+/// <summary>
+/// The networked player of an online fleet battle: one per connected player, spawned by
+/// FBNetworkManager.OnServerAddPlayer. The game talks to the other player through the object of
+/// the joining player (m_NetPlayer on both devices: on the host it is the remote player's object,
+/// on the joining device its own): the host's side sends calls to the clients (CallRpcX), the
+/// joining side sends commands to the host (CallCmdX), and the two "battle started" values are
+/// synchronised fields.
+///
+/// Messages over the engine stand-in (one process, see stubs/UnityEngine/Networking/UNet.cs). The
+/// game's scripts were built through the UNet code generator and call its generated names; here
+/// they are plain methods that deliver the message by a direct call:
+/// - CallCmdX(...) is a command of the joining player: it runs CmdX(...) on the host's copy of this
+///   object. The stand-in keeps one object for both sides, so that is this object, and the host's
+///   game is this process's game when the object is seen from the host (isServer). When this
+///   process's game is the joining player, the host is another party of the process (a test) and
+///   the game does not run the host's part.
+/// - CallRpcX(...) is a call to the clients: it runs RpcX(...) on each client's copy, that is on
+///   this object. The host is a client too; RpcX does nothing there (the host has already done
+///   the work itself), so only a joining player's game reacts.
+/// - NetworkserverBattleStarted / NetworkclientBattleStarted set the synchronised value (on the
+///   one object both sides share) and call FleetBattleUIManager's hook for it.
+/// The stand-in sets the flags of a spawned object from the host's point of view. When this
+/// process's game is the joining player (its manager's connection is not the host's local one),
+/// the object is turned to the game's point of view when it starts: not the server, and the local
+/// player only if it belongs to the game's own connection.
+/// </summary>
+public class FBNetworkPlayer : NetworkBehaviour
+{
+	public bool serverBattleStarted;
+	public bool clientBattleStarted;
+
+	public bool NetworkserverBattleStarted
+	{
+		get { return serverBattleStarted; }
+		set
+		{
+			serverBattleStarted = value;
+			SetDirtyBit(1u);
+			if (FleetBattleUIManager.Instance() != null)
+				FleetBattleUIManager.Instance().OnServerBattleStartedChanged(value);
+		}
+	}
+
+	public bool NetworkclientBattleStarted
+	{
+		get { return clientBattleStarted; }
+		set
+		{
+			clientBattleStarted = value;
+			SetDirtyBit(2u);
+			if (FleetBattleUIManager.Instance() != null)
+				FleetBattleUIManager.Instance().OnClientBattleStartedChanged(value);
+		}
+	}
+
+	public override void OnStartClient()
+	{
+		base.OnStartClient();
+		LookFromThisGame();
+
+		// The joining player's object carries the match: the host sees it as a remote player, the
+		// joining device as its own.
+		if (isServer != isLocalPlayer && FleetBattleUIManager.Instance() != null)
+		{
+			FleetBattleUIManager.Instance().Init(this);
+		}
+		if (FBNetworkManager.Instance != null)
+		{
+			FBNetworkManager.Instance.RegisterNetworkPlayer(this);
+		}
+	}
+
+	public override void OnNetworkDestroy()
+	{
+		base.OnNetworkDestroy();
+		if (FBNetworkManager.Instance != null)
+		{
+			FBNetworkManager.Instance.DeregisterNetworkPlayer(this);
+		}
+	}
+
+	// See the class comment: the object as this process's game sees it.
+	private void LookFromThisGame()
+	{
+		FBNetworkManager manager = FBNetworkManager.Instance;
+		if (manager == null || manager.client == null || manager.client.connection == null)
+			return;
+		// The host's own client has the local connection (host id -1).
+		if (manager.client.connection.hostId == -1)
+			return;
+		bool ownPlayer = connectionToServer == manager.client.connection;
+		netIdentity.StandInSetFlags(false, true, ownPlayer, ownPlayer);
+	}
+
+	// ---- the data of the two players ----
+
+	public void CallCmdClientData(string payload)
+	{
+		if (isServer) CmdClientData(payload);
+	}
+
+	public void CallRpcServerData(string payload)
+	{
+		RpcServerData(payload);
+	}
+
+	private void CmdClientData(string payload)
+	{
+		FBOnlineGameplayHandler.Instance().OnClientDataReceived(payload);
+	}
+
+	private void RpcServerData(string payload)
+	{
+		if (isServer) return;
+		FBOnlineGameplayHandler.Instance().OnServerDataReceived(payload);
+	}
+
+	// ---- engage in the lobby ----
+
+	public void CallCmdClientReady()
+	{
+		if (isServer) CmdClientReady();
+	}
+
+	public void CallRpcServerReady()
+	{
+		RpcServerReady();
+	}
+
+	private void CmdClientReady()
+	{
+		NetworkclientBattleStarted = true;
+		FBOnlineGameplayHandler.Instance().OnOpponentReady();
+	}
+
+	private void RpcServerReady()
+	{
+		if (isServer) return;
+		NetworkserverBattleStarted = true;
+		FBOnlineGameplayHandler.Instance().OnOpponentReady();
+	}
+
+	// ---- a player leaves the lobby for a new opponent ----
+
+	public void CallCmdPlayerLeft()
+	{
+		if (isServer) CmdPlayerLeft();
+	}
+
+	public void CallRpcPlayerLeft()
+	{
+		RpcPlayerLeft();
+	}
+
+	private void CmdPlayerLeft()
+	{
+		OpponentLeft();
+	}
+
+	private void RpcPlayerLeft()
+	{
+		if (isServer) return;
+		OpponentLeft();
+	}
+
+	private void OpponentLeft()
+	{
+		if (FleetBattleUIManager.Instance() != null && FleetBattleUIManager.Instance().lobbyPanel.activeSelf)
+		{
+			FleetBattleUIManager.Instance().OnOpponentSideBackButonPressed();
+		}
+	}
+
+	// ---- the battle: the other player's attacks and abilities ----
+
+	public void CallCmdAttack(string targetShipCode, string selectedShipCode)
+	{
+		if (isServer) CmdAttack(targetShipCode, selectedShipCode);
+	}
+
+	public void CallRpcAttack(string targetShipCode, string selectedShipCode)
+	{
+		RpcAttack(targetShipCode, selectedShipCode);
+	}
+
+	private void CmdAttack(string targetShipCode, string selectedShipCode)
+	{
+		Attack(targetShipCode, selectedShipCode);
+	}
+
+	private void RpcAttack(string targetShipCode, string selectedShipCode)
+	{
+		if (isServer) return;
+		Attack(targetShipCode, selectedShipCode);
+	}
+
+	// The active ship (the other player's) fires at the ship it selected; the shot hits the target
+	// its line of sight gave on the other device.
+	private void Attack(string targetShipCode, string selectedShipCode)
+	{
+		FBGameplayHandler handler = FBGameplayHandler.Instance();
+		if (handler == null || handler._currentPlayerGo == null)
+			return;
+		FBShipStateMachine attacker = handler._currentPlayerGo.GetComponent<FBShipStateMachine>();
+		FBShipStateMachine target = FindShip(targetShipCode, attacker._onlinetype, false);
+		FBShipStateMachine selected = FindShip(selectedShipCode, attacker._onlinetype, false);
+		if (target == null || selected == null)
+			return;
+		attacker.StartAttack(selected.gameObject, target.gameObject);
+	}
+
+	public void CallCmdApplyAbilityOnButtonClick(string shipCode, ShipAbility shipAbility, int actionPoints)
+	{
+		if (isServer) CmdApplyAbilityOnButtonClick(shipCode, shipAbility, actionPoints);
+	}
+
+	public void CallRpcApplyAbilityOnButtonClick(string shipCode, ShipAbility shipAbility, int actionPoints)
+	{
+		RpcApplyAbilityOnButtonClick(shipCode, shipAbility, actionPoints);
+	}
+
+	private void CmdApplyAbilityOnButtonClick(string shipCode, ShipAbility shipAbility, int actionPoints)
+	{
+		// From the joining player: one of its ships (PLAYER2).
+		FBShipStateMachine fbsm = FindShip(shipCode, FBShipStateMachine.OnlinePlayerType.PLAYER2, true);
+		if (fbsm != null)
+			FBShipManager.Instance().ApplyAbility(fbsm, shipAbility, actionPoints);
+	}
+
+	private void RpcApplyAbilityOnButtonClick(string shipCode, ShipAbility shipAbility, int actionPoints)
+	{
+		if (isServer) return;
+		// From the host: one of its ships (PLAYER1).
+		FBShipStateMachine fbsm = FindShip(shipCode, FBShipStateMachine.OnlinePlayerType.PLAYER1, true);
+		if (fbsm != null)
+			FBShipManager.Instance().ApplyAbility(fbsm, shipAbility, actionPoints);
+	}
+
+	public void CallCmdApplyOfficerAbilityOnButtonClick(string abilityCode, string shipCode, int actionPoints)
+	{
+		if (isServer) CmdApplyOfficerAbilityOnButtonClick(abilityCode, shipCode, actionPoints);
+	}
+
+	public void CallRpcApplyOfficerAbilityOnButtonClick(string abilityCode, string shipCode, int actionPoints)
+	{
+		RpcApplyOfficerAbilityOnButtonClick(abilityCode, shipCode, actionPoints);
+	}
+
+	private void CmdApplyOfficerAbilityOnButtonClick(string abilityCode, string shipCode, int actionPoints)
+	{
+		FBShipStateMachine fbsm = FindShip(shipCode, FBShipStateMachine.OnlinePlayerType.PLAYER2, true);
+		if (fbsm != null)
+			FBShipManager.Instance().ApplyOfficerAbility(abilityCode, fbsm, actionPoints);
+	}
+
+	private void RpcApplyOfficerAbilityOnButtonClick(string abilityCode, string shipCode, int actionPoints)
+	{
+		if (isServer) return;
+		FBShipStateMachine fbsm = FindShip(shipCode, FBShipStateMachine.OnlinePlayerType.PLAYER1, true);
+		if (fbsm != null)
+			FBShipManager.Instance().ApplyOfficerAbility(abilityCode, fbsm, actionPoints);
+	}
+
+	// A living ship of the battle by its code, of the given side (sameSide) or of the other side.
+	// Both fleets may hold ships of the same kind, so the side tells them apart.
+	private FBShipStateMachine FindShip(string shipCode, FBShipStateMachine.OnlinePlayerType side, bool sameSide)
+	{
+		if (FBShipManager.Instance()._playerList == null)
+			return null;
+		for (int i = 0; i < FBShipManager.Instance()._playerList.Count; i++)
+		{
+			FBShipStateMachine fbsm = FBShipManager.Instance()._playerList[i].GetComponent<FBShipStateMachine>();
+			if (fbsm._code != shipCode || fbsm._isDead)
+				continue;
+			if ((fbsm._onlinetype == side) == sameSide)
+				return fbsm;
+		}
+		return null;
+	}
+}
