@@ -1,6 +1,6 @@
 // The start: what the engine's player does and no more. It sets the settings (data folder,
 // persistent folder, server address on 127.0.0.1), starts the game-server stand-in on loopback,
-// loads the first scene and runs frames at about real time, printing the log and each scene it
+// loads the first scene and runs frames at about real time, printing the log and each scene as it
 // loads, until Application.Quit or the given number of frames or seconds.
 //
 //   dotnet run --project host -- [--frames N] [--seconds S] [--scene NAME] [--port P] [--persistent DIR]
@@ -51,6 +51,7 @@ public static class Program
 		Say("data " + data + ", persistent " + persistent + ", server " + EngineSettings.ServerUrl);
 
 		SceneRoots.Install();
+		EngineLoop.SceneBuilder = name => { Say("frame " + Time.frameCount + ": scene " + name); SceneRoots.Build(name); };
 		if (Array.IndexOf(EngineLoop.SceneNames, scene) < 0)
 		{
 			Console.Error.WriteLine("unknown scene " + scene + "; scenes: " + string.Join(", ", EngineLoop.SceneNames));
@@ -62,18 +63,11 @@ public static class Program
 		// ---- frames ----
 		var clock = Stopwatch.StartNew();
 		double frameMs = EngineLoop.FrameTime * 1000.0;
-		Scene shown = default;
 		int frame = 0;
 		while ((frames <= 0 || frame < frames) && (seconds <= 0 || clock.Elapsed.TotalSeconds < seconds))
 		{
 			EngineLoop.Frame();
 			frame++;
-			Scene active = SceneManager.GetActiveScene();
-			if (active != shown)
-			{
-				shown = active;
-				Say("frame " + frame + ": scene " + active.name);
-			}
 			if (EngineLoop.QuitRequested)
 			{
 				Say("frame " + frame + ": Application.Quit");
@@ -100,7 +94,7 @@ public static class Program
 		lock (EngineLoop.Log) EngineLoop.Log.WriteLine("[host] " + text);
 	}
 
-	// The logged exceptions, grouped by type and the place they were thrown.
+	// The logged exceptions, grouped by type and the first source line they passed.
 	static void Summary()
 	{
 		List<Exception> all;
@@ -113,7 +107,8 @@ public static class Program
 
 	static string Where(Exception e)
 	{
-		string line = (e.StackTrace ?? "").Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.Length > 0) ?? "?";
+		string[] lines = (e.StackTrace ?? "").Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).ToArray();
+		string line = lines.FirstOrDefault(l => l.Contains(".cs:line")) ?? lines.FirstOrDefault() ?? "?";
 		return line.StartsWith("at ") ? line.Substring(3) : line;
 	}
 

@@ -5,12 +5,15 @@
 // references set in the inspector) is not there. Map prefabs of the asset bundles are built from the
 // Tiled maps in data/maps; any other prefab is not written and loads as null.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using X_UniTMX;
+using Object = UnityEngine.Object;
 
 public static class SceneRoots
 {
@@ -20,6 +23,11 @@ public static class SceneRoots
 		EngineLoop.SceneNames = Enum.GetNames(typeof(Const.SCENE));
 		EngineLoop.SceneBuilder = Build;
 		AssetBundle.StandInPrefabBuilder = MapPrefab;
+		// The prefabs the boot instantiates by name, in their plainest form: an object with the
+		// component the code takes from it.
+		Resources.StandInPrefabs["TutorialSM"] = EngineLoop.Prefab("TutorialSM", go => go.AddComponent<TutorialStateMachine>());
+		// The hidden key holder LocalizationManager.AddText puts under each translated label.
+		Resources.StandInPrefabs["LocalizeText"] = EngineLoop.Prefab("LocalizeText", null);
 	}
 
 	/// <summary>Creates the root objects of the scene just loaded.</summary>
@@ -40,15 +48,60 @@ public static class SceneRoots
 				Child(driver, "SkApiHandler", typeof(SKApiHandler));
 				Child(driver, "IronSourceAds", typeof(ShowRewardedVideoScript), typeof(ShowOfferwallScript));
 				Child(driver, "EventSystem", typeof(EventSystem));
-				UIRoot("LoadingCanvas", typeof(Canvas), typeof(TweenAnimationManager));
+				Contents(UIRoot("LoadingCanvas", typeof(Canvas), typeof(TweenAnimationManager)),
+					"Panel : Fade", "Panel/Hint : Text", "UserId : Text",
+					"DownloadPanel/ProgressBar : Image", "DownloadPanel/ProgressText : Text");
 				UIRoot("SplashScreenCanvas", typeof(Canvas));
 				// The HUD canvas is kept across scenes by its DoNotDestroy component.
-				GameObject hud = UIRoot("CommonHUDCanvas", typeof(Canvas), typeof(GraphicRaycaster), typeof(Hud), typeof(DoNotDestroy));
-				UIChild(hud, "InGameAlerts", typeof(PopUp), typeof(StorePopUp));
-				GameObject infoBox = UIChild(UIChild(hud, "HudPanel"), "HUD Info Box");
-				UIChild(infoBox, "Crew Button", typeof(HUDCrewDragManager));
-				UIChild(infoBox, "Probe Button", typeof(HudProbeDragManager));
-				Child(hud, "FlyResourceIconCamera", typeof(Camera));
+				Contents(UIRoot("CommonHUDCanvas", typeof(Canvas), typeof(CanvasScaler), typeof(GraphicRaycaster), typeof(Hud), typeof(DoNotDestroy)),
+					"InGameAlerts : PopUp, StorePopUp",
+					"FocusUI : Animator",
+					"FlyResourceIconCamera : Camera",
+					"HudPanel/HUD Info Box/Crew Button : HUDCrewDragManager",
+					"HudPanel/HUD Info Box/Probe Button : HudProbeDragManager",
+					"HudPanel/HUD Info Box/PlayerName/Text : Text",
+					"HudPanel/HUD Info Box/ProfilePanel : Button",
+					"HudPanel/HUD Info Box/ProfilePanel/AvtarImage : Image",
+					"HudPanel/HUD Info Box/XP&Level/Level Fill : Image",
+					"HudPanel/HUD Info Box/HUD Info Box Middle/UI_QUEST/Text : Text",
+					"HudPanel/HUD Info Box/HUD Info Box Middle/UI_QUEST/CounterBg/QuestCounter : Text",
+					"HudPanel/HUD Info Box/HUD Info Box Middle/UI_ACHIEVEMENT : Button",
+					"HudPanel/HUD Info Box/HUD Info Box Middle/UI_ACHIEVEMENT/Text : Text",
+					"HudPanel/HUD Info Box/HUD Info Box Middle/UI_ACHIEVEMENT/CounterBg/AchievementCounter : Text",
+					"HudPanel/HUD Info Box/HUD Info Box Middle/UI_SOCIAL/Text : Text",
+					"HudPanel/HUD Info Box/HUD Info Box Middle/UI_SOCIAL/CounterBg/SocialCounter : Text",
+					"HudPanel/HUD Info Box/HUD Info Box Middle/UI_OBJECTIVES/Text : Text",
+					"HudPanel/HUD Info Box/HUD Info Box Middle/UI_OBJECTIVES/CounterBg",
+					"HudPanel/ResourcePanel/CommandBtn/Fill : Image",
+					"HudPanel/ResourcePanel/PowerBtn/Fill  : Image",
+					"HudPanel/ResourcePanel/ResearchBtn/Fill : Image",
+					"HudPanel/ResourcePanel/DilithiumBtn : Button",
+					"HudPanel/SideButtonPanel/XPcheatButton",
+					"HUD BottomPanel : HUDBottomPanel",
+					"HUD BottomPanel/UI_SYSTEM/Text : Text", "HUD BottomPanel/UI_SYSTEM/CounterBg/SystemCounter : Text",
+					"HUD BottomPanel/UI_FLEET/Text : Text", "HUD BottomPanel/UI_FLEET/CounterBg/FleetCounter : Text",
+					"HUD BottomPanel/UI_FLEET/FleetLock", "HUD BottomPanel/UI_FLEET/DamagedShipIndicator",
+					"HUD BottomPanel/UI_SHIP/Text : Text", "HUD BottomPanel/UI_SHIP/CounterBg/ShipViewCounter : Text",
+					"HUD BottomPanel/UI_QUARK/Text : Text", "HUD BottomPanel/UI_QUARK/CounterBg/QuarkCounter : Text",
+					"HUD BottomPanel/UI_STORE_TITLE/Text : Text", "HUD BottomPanel/UI_STORE_TITLE/CounterBg/StoreCounter : Text",
+					"{go_SideButtonPanel}/Build Button/CounterBg/ShipViewCounter : Text",
+					"{go_SideButtonPanel}/Settings Button  : Button",
+					"{go_SideButtonPanel}/Officer Button", "{go_SideButtonPanel}/Abort Button", "{go_SideButtonPanel}/Ship Button",
+					"StorePanelRoot/StorePanel : Animator",
+					"StorePanelRoot/StorePanel/CloseButton/CloseButton (1) : Button",
+					"StorePanelRoot/StorePanel/TabHolder/CommandTab/CommandCounter/Text : Text",
+					"StorePanelRoot/StorePanel/TabHolder/ResearchTab/ResearchCounter/Text : Text",
+					"StorePanelRoot/StorePanel/TabHolder/PowerTab/PowerCounter/Text : Text",
+					"StorePanelRoot/StorePanel/TabHolder/OtherTab/OtherCounter/Text : Text",
+					"StorePanelRoot/StorePanel/TabHolder/InventoryTab/InventoryCounter/Text : Text",
+					"PVP_ShipInfoBox/ShipName : Text", "PVP_ShipInfoBox/HP/count : Text", "PVP_ShipInfoBox/SP/count : Text",
+					"PVP_ShipInfoBox/Photons/count : Text", "PVP_ShipInfoBox/Phasers/count : Text",
+					"FireAlertPanel",
+					"FriendActionText/Text : Text",
+					"RoomOptionsPanel",
+					"ShipOptionsPanel : ShipOption [hidden]",
+					"Social : SocialActivityScreen",
+					"PopUpMsg");
 				break;
 			}
 
@@ -125,6 +178,97 @@ public static class SceneRoots
 		if (file == null) return null;
 		return EngineLoop.Prefab(asset, go => go.AddComponent<TiledMapComponent>().Initialize(File.ReadAllText(file), asset, Path.GetDirectoryName(file)));
 	}
+
+	// ---- what the scene editor set on a root: named children and object links ----
+
+	/// <summary>
+	/// Gives a root object what the scene held under it and the code takes from it: first every null
+	/// serialized link of the game components on the root (a public or [SerializeField] field of type
+	/// GameObject or an engine component) is set to a blank child named after the field, with a
+	/// component of that type; then each path is created under the root as named children, each entry
+	/// "a/b/c" or "a/b/c : Type, Type" (the components the code takes from the last object), ending in
+	/// " [hidden]" for a panel the scene keeps inactive until it is opened. A path
+	/// starting "{field}/" is under the object that serialized field links to (made blank, with the
+	/// field's type, when unset). Links to prefabs and the fields listed in MadeByCode stay null.
+	/// </summary>
+	static GameObject Contents(GameObject root, params string[] paths)
+	{
+		foreach (MonoBehaviour c in root.GetComponents<MonoBehaviour>())
+			foreach (FieldInfo f in SerializedLinks(c.GetType()))
+				if (f.GetValue(c) as Object == null && IsEngineType(f.FieldType))
+					f.SetValue(c, Blank(root, f.Name, f.FieldType));
+		foreach (string entry in paths)
+		{
+			bool hidden = entry.EndsWith(" [hidden]");
+			string[] parts = (hidden ? entry.Substring(0, entry.Length - " [hidden]".Length) : entry).Split(" : ");
+			string path = parts[0];
+			Transform at = root.transform;
+			if (path.StartsWith("{"))
+			{
+				int close = path.IndexOf('}');
+				string fieldName = path.Substring(1, close - 1);
+				path = path.Substring(close + 1).TrimStart('/');
+				at = LinkedObject(root, fieldName).transform;
+			}
+			foreach (string name in path.Split('/'))
+				if (name.Length > 0) at = at.Find(name) ?? Child(at.gameObject, name, UI(root)).transform;
+			if (parts.Length > 1)
+				foreach (string typeName in parts[1].Split(','))
+				{
+					Type type = TypeNamed(typeName.Trim());
+					if (at.GetComponent(type) == null) at.gameObject.AddComponent(type);
+				}
+			if (hidden) at.gameObject.SetActive(false);
+		}
+		return root;
+	}
+
+	// Fields that the code itself fills (with a prefab it instantiates, or at run time): the scene
+	// leaves them empty.
+	static readonly string[] MadeByCode = { "Hud.getPlayerNameGO", "Hud.rateMePopup", "Hud.go_SettingPanel", "Hud.probePopUp", "Hud.avatarPrev" };
+
+	static IEnumerable<FieldInfo> SerializedLinks(Type type)
+	{
+		for (Type t = type; t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsDefined(typeof(NonSerializedAttribute), false)
+					&& (f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType))
+					&& f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0
+					&& !MadeByCode.Contains(t.Name + "." + f.Name))
+					yield return f;
+	}
+
+	static bool IsEngineType(Type type) => type.Namespace != null && type.Namespace.StartsWith("UnityEngine");
+
+	// The object a serialized field of the root's components links to; a blank one when unset.
+	static GameObject LinkedObject(GameObject root, string fieldName)
+	{
+		foreach (MonoBehaviour c in root.GetComponents<MonoBehaviour>())
+		{
+			FieldInfo f = SerializedLinks(c.GetType()).FirstOrDefault(x => x.Name == fieldName);
+			if (f == null) continue;
+			if (f.GetValue(c) as Object == null) f.SetValue(c, Blank(root, f.Name, f.FieldType));
+			object value = f.GetValue(c);
+			return value as GameObject ?? ((Component)value).gameObject;
+		}
+		throw new ArgumentException("no serialized link " + fieldName + " on " + root.name);
+	}
+
+	// A blank child named after a field, holding the field's type (the object itself for GameObject).
+	static object Blank(GameObject root, string name, Type type)
+	{
+		GameObject go = Child(root, name, UI(root));
+		if (type == typeof(GameObject)) return go;
+		if (type == typeof(Transform) || type == typeof(RectTransform)) return go.transform;
+		return go.GetComponent(type) ?? go.AddComponent(type);
+	}
+
+	static Type[] UI(GameObject root) => root.GetComponent<RectTransform>() != null ? [typeof(RectTransform)] : [];
+
+	static Type TypeNamed(string name) =>
+		typeof(Hud).Assembly.GetTypes().Concat(typeof(GameObject).Assembly.GetTypes())
+			.FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t))
+		?? throw new ArgumentException("no component type " + name);
 
 	// ---- building blocks ----
 

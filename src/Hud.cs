@@ -134,7 +134,9 @@ public partial class Hud : MonoBehaviour
     // Counters of the notification badges.
     public int COUNTER_SYSTEM, COUNTER_QUEST, COUNTER_ACHIEVEMENT, COUNTER_QUARK, COUNTER_STORE, COUNTER_SPIN, COUNTER_PROBE;
     public int social_counters;
-    public ArrayList listOfUnlockedRoomsNotVisited, listOfUnlockedShipNotVisited;
+    public ArrayList listOfUnlockedRoomsNotVisited;
+    // Read without a null check (UpdateNotificationCounter) and never assigned: a list from the start.
+    public ArrayList listOfUnlockedShipNotVisited = new ArrayList();
     public int openedPanelType;
 
     // Probes.

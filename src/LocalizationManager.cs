@@ -56,10 +56,12 @@ public class LocalizationManager
 		/// Load the language pack
 		
 		TextAsset langAsset = ResourceDatabase.Instance().GetTextAsset(newLanguage);
-		// A language with no asset falls back to English.
+		// A language with no asset falls back to English; with no English asset either, the pack
+		// stays empty and GetText answers with the keys.
 		if(langAsset == null)
 		{
-			LoadLanguage(LocalizationConstants.ENGLISH);
+			if(newLanguage != LocalizationConstants.ENGLISH)
+				LoadLanguage(LocalizationConstants.ENGLISH);
 			return;
 		}
 		LanguageData languageData = (LanguageData)new ST.JSON { serialized = langAsset.text };

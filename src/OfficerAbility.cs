@@ -1,6 +1,6 @@
 /// <summary>
 /// Fleet-battle officer abilities; each value is the numeric part of the ability code
-/// ("a201" gives 201).
+/// ("o201" gives 201).
 /// </summary>
 public enum OfficerAbility
 {

@@ -2,7 +2,8 @@
 // its tile layers, object layers, tilesets, tiles and objects, read from a Tiled .tmx (XML) text with
 // System.Xml. Tile layer data may be XML <tile> elements, CSV, or base64 (plain, gzip or zlib).
 // External tilesets (source="x.tsx") are read when the map was loaded from a file; otherwise only
-// their firstgid is known.
+// their firstgid is known. Image layers (<imagelayer>) are read as ImageLayer (name, properties and
+// the image's source); the ship maps of the ship view use them for their background and foreground.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -81,6 +82,7 @@ namespace X_UniTMX
 					case "tileset": map.TileSets.Add(TileSet.Read(e, baseDirectory)); break;
 					case "layer": map.Layers.Add(TileLayer.Read(e, map)); break;
 					case "objectgroup": map.Layers.Add(MapObjectLayer.Read(e)); break;
+					case "imagelayer": map.Layers.Add(ImageLayer.Read(e)); break;
 				}
 			}
 			return map;
@@ -266,6 +268,21 @@ namespace X_UniTMX
 				Map.ReadProperties(o, obj.Properties);
 				layer.Objects.Add(obj);
 			}
+			return layer;
+		}
+	}
+
+	public class ImageLayer : Layer
+	{
+		/// <summary>The image's source as written in the .tmx (e.g. "o116bg0.png").</summary>
+		public string Image;
+
+		internal static ImageLayer Read(XmlElement e)
+		{
+			var layer = new ImageLayer();
+			layer.ReadCommon(e);
+			XmlElement image = e["image"];
+			if (image != null) layer.Image = image.GetAttribute("source");
 			return layer;
 		}
 	}

@@ -3,11 +3,14 @@
 // GameObjects built from it. src gets a map object from an asset bundle or prefab and reads
 // GetComponent<TiledMapComponent>().TiledMap.Width/Height and the built children:
 //   map object
-//     └ child 0 (named after the map)
+//     └ child 0 (named after the map, or after the map property "-name": the name of the .tmx asset
+//         │   in the original, e.g. "o116_xml" for the ship bundle's prefab "o116")
 //         ├ one child per tile layer, named after the layer, holding one child per non-empty tile
 //         │   named "<layer>[x, y]" with a SpriteRenderer whose sprite is named by the tile's id in
 //         │   its tileset; its tag is the tile's "-tag" property, else the layer's "-tag", else
 //         │   "Untagged"
+//         ├ one child per image layer, named after the layer, with a SpriteRenderer whose sprite is
+//         │   named after the image file without extension
 //         └ one child per object layer, named after the layer, holding one child per object named
 //             "<object name or layer name>[x, y]" (x, y = the tile the object stands on)
 // Object properties: "-tag" sets the tag; "-addComp" adds the named components (comma-separated type
@@ -87,7 +90,9 @@ namespace X_UniTMX
 
 		private void Build()
 		{
-			var root = new GameObject(string.IsNullOrEmpty(tiledMap.Name) ? "Map" : tiledMap.Name);
+			string rootName;
+			if (!tiledMap.Properties.TryGetValue("-name", out rootName)) rootName = string.IsNullOrEmpty(tiledMap.Name) ? "Map" : tiledMap.Name;
+			var root = new GameObject(rootName);
 			root.transform.SetParent(transform, false);
 			foreach (Layer layer in tiledMap.Layers)
 			{
@@ -96,6 +101,7 @@ namespace X_UniTMX
 				layer.LayerGameObject = layerGO;
 				if (!layer.Visible) layerGO.SetActive(false);
 				if (layer is TileLayer) BuildTiles((TileLayer)layer, layerGO.transform);
+				else if (layer is ImageLayer) BuildImage((ImageLayer)layer, layerGO);
 				else BuildObjects((MapObjectLayer)layer, layerGO.transform);
 			}
 		}
@@ -119,6 +125,14 @@ namespace X_UniTMX
 					sr.sprite = TileSprite(tile);
 				}
 			}
+		}
+
+		private void BuildImage(ImageLayer layer, GameObject layerGO)
+		{
+			int w = Math.Max(1, tiledMap.TileWidth), h = Math.Max(1, tiledMap.TileHeight);
+			Sprite sprite = Sprite.Create(new Texture2D(w, h), new Rect(0, 0, w, h), new Vector2(0.5f, 0.5f));
+			sprite.name = Path.GetFileNameWithoutExtension(layer.Image ?? layer.Name);
+			layerGO.AddComponent<SpriteRenderer>().sprite = sprite;
 		}
 
 		private void BuildObjects(MapObjectLayer layer, Transform parent)

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: AndroidJavaObject / AndroidJavaClass as empty shells (there is no Java VM here):
-// calls do nothing; a call that returns an object gives another empty shell, a string gives "".
+// calls do nothing; a call that returns an object gives another empty shell, a string gives "". The device's
+// locale (java.util.Locale.getDefault().getLanguage()/getCountry()) answers from this machine's culture.
 using System;
 
 namespace UnityEngine
@@ -19,9 +20,24 @@ namespace UnityEngine
         }
 
         public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) => Empty<T>();
+        public T Call<T>(string methodName, params object[] args)
+        {
+            if (ClassName == "java.util.Locale" && typeof(T) == typeof(string))
+            {
+                System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+                bool invariant = string.IsNullOrEmpty(culture.Name);
+                if (methodName == "getLanguage") return (T)(object)(invariant ? "en" : culture.TwoLetterISOLanguageName);
+                if (methodName == "getCountry") return (T)(object)(invariant || !culture.Name.Contains("-") ? "US" : new System.Globalization.RegionInfo(culture.Name).TwoLetterISORegionName);
+            }
+            return Empty<T>();
+        }
         public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) => Empty<T>();
+        public T CallStatic<T>(string methodName, params object[] args)
+        {
+            if (ClassName == "java.util.Locale" && methodName == "getDefault" && typeof(T) == typeof(AndroidJavaObject))
+                return (T)(object)new AndroidJavaObject("java.util.Locale");
+            return Empty<T>();
+        }
         public T Get<T>(string fieldName) => Empty<T>();
         public T GetStatic<T>(string fieldName) => Empty<T>();
         public void Set<T>(string fieldName, T val) { }

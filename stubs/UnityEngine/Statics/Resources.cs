@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: Resources. Text assets come from <data>/Resources/<path>.(txt|json|bytes|xml|tmx)
 // (EngineSettings.DataDir); art (Sprite, Texture2D, AudioClip, Font, Material, RuntimeAnimatorController) is a blank
 // placeholder named as asked; prefabs are not written, so a GameObject (or an untyped load of anything that is
-// not a text file) loads as null, as a missing asset does.
+// not a text file) loads as null, as a missing asset does. A test may hand in the objects a prefab would
+// hold through StandInPrefabs (path -> a template from EngineLoop.Prefab); nothing else sets it.
 using System;
 using System.IO;
 
@@ -14,10 +15,15 @@ namespace UnityEngine
         public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
+        public static readonly System.Collections.Generic.Dictionary<string, GameObject> StandInPrefabs = new System.Collections.Generic.Dictionary<string, GameObject>();
+
         public static Object Load(string path, Type systemTypeInstance)
         {
             if (path == null) throw new ArgumentNullException(nameof(path));
             if (systemTypeInstance == null) throw new NullReferenceException("The type is null");
+            GameObject prefab;
+            if (StandInPrefabs.TryGetValue(path, out prefab) && systemTypeInstance.IsAssignableFrom(typeof(GameObject)))
+                return prefab;
             string name = Path.GetFileName(path.TrimEnd('/'));
             if (systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
             {
