@@ -1,9 +1,12 @@
 // The engine's side of the scenes, which are not written: the build list (build index = Const.SCENE
 // value), and for each scene only the objects that the code looks up there by name, tag or type
 // (GameObject.Find, FindWithTag, FindObjectOfType, Camera.main, the X.Instance() lookups), with the
-// components the code takes from them. Everything else a scene held (panels, buttons, art, the
-// references set in the inspector) is not there. Map prefabs of the asset bundles are built from the
-// Tiled maps in data/maps; any other prefab is not written and loads as null.
+// components the code takes from them; under the HUD and loading canvases (and the ship view object)
+// also the named children the code finds on them by path and the inspector links of their components
+// as blank objects (Contents), and the values a scene file gives back for unset serialized fields.
+// Everything else a scene held (panel contents, art) is not there. Map prefabs of the asset bundles
+// are built from the Tiled maps in data/maps; the two prefabs the boot instantiates by name
+// (TutorialSM, LocalizeText) are given in their plainest form; any other prefab loads as null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,7 +28,12 @@ public static class SceneRoots
 		AssetBundle.StandInPrefabBuilder = MapPrefab;
 		// The prefabs the boot instantiates by name, in their plainest form: an object with the
 		// component the code takes from it.
-		Resources.StandInPrefabs["TutorialSM"] = EngineLoop.Prefab("TutorialSM", go => go.AddComponent<TutorialStateMachine>());
+		Resources.StandInPrefabs["TutorialSM"] = EngineLoop.Prefab("TutorialSM", go =>
+		{
+			go.AddComponent<RectTransform>();
+			go.AddComponent<Image>();
+			SerializedValues(go.AddComponent<TutorialStateMachine>().gameObject);
+		});
 		// The hidden key holder LocalizationManager.AddText puts under each translated label.
 		Resources.StandInPrefabs["LocalizeText"] = EngineLoop.Prefab("LocalizeText", null);
 	}
@@ -33,6 +41,7 @@ public static class SceneRoots
 	/// <summary>Creates the root objects of the scene just loaded.</summary>
 	public static void Build(string scene)
 	{
+		s_Built.Clear();
 		switch (scene)
 		{
 			case nameof(Const.SCENE.PermissionCheck):
@@ -48,7 +57,7 @@ public static class SceneRoots
 				Child(driver, "SkApiHandler", typeof(SKApiHandler));
 				Child(driver, "IronSourceAds", typeof(ShowRewardedVideoScript), typeof(ShowOfferwallScript));
 				Child(driver, "EventSystem", typeof(EventSystem));
-				Contents(UIRoot("LoadingCanvas", typeof(Canvas), typeof(TweenAnimationManager)),
+				Contents(UIRoot("LoadingCanvas", typeof(Canvas), typeof(GraphicRaycaster), typeof(TweenAnimationManager)),
 					"Panel : Fade", "Panel/Hint : Text", "UserId : Text",
 					"DownloadPanel/ProgressBar : Image", "DownloadPanel/ProgressText : Text");
 				UIRoot("SplashScreenCanvas", typeof(Canvas));
@@ -68,6 +77,7 @@ public static class SceneRoots
 					"HudPanel/HUD Info Box/HUD Info Box Middle/UI_ACHIEVEMENT : Button",
 					"HudPanel/HUD Info Box/HUD Info Box Middle/UI_ACHIEVEMENT/Text : Text",
 					"HudPanel/HUD Info Box/HUD Info Box Middle/UI_ACHIEVEMENT/CounterBg/AchievementCounter : Text",
+					"HudPanel/HUD Info Box/HUD Info Box Middle/UI_SOCIAL : Button",
 					"HudPanel/HUD Info Box/HUD Info Box Middle/UI_SOCIAL/Text : Text",
 					"HudPanel/HUD Info Box/HUD Info Box Middle/UI_SOCIAL/CounterBg/SocialCounter : Text",
 					"HudPanel/HUD Info Box/HUD Info Box Middle/UI_OBJECTIVES/Text : Text",
@@ -86,7 +96,10 @@ public static class SceneRoots
 					"HUD BottomPanel/UI_STORE_TITLE/Text : Text", "HUD BottomPanel/UI_STORE_TITLE/CounterBg/StoreCounter : Text",
 					"{go_SideButtonPanel}/Build Button/CounterBg/ShipViewCounter : Text",
 					"{go_SideButtonPanel}/Settings Button  : Button",
-					"{go_SideButtonPanel}/Officer Button", "{go_SideButtonPanel}/Abort Button", "{go_SideButtonPanel}/Ship Button",
+					"{go_SideButtonPanel}/Officer Button : Image, Button", "{go_SideButtonPanel}/Officer Button/Frame : Image",
+					"{go_SideButtonPanel}/Build Button : Image, Button", "{go_SideButtonPanel}/Build Button/Frame : Image",
+					"{go_SideButtonPanel}/Build Button/CounterBg : Image", "{go_SideButtonPanel}/Abort Button",
+					"{go_SideButtonPanel}/Ship Button : Image, Button", "{go_SideButtonPanel}/Ship Button/Frame : Image",
 					"StorePanelRoot/StorePanel : Animator",
 					"StorePanelRoot/StorePanel/CloseButton/CloseButton (1) : Button",
 					"StorePanelRoot/StorePanel/TabHolder/CommandTab/CommandCounter/Text : Text",
@@ -97,18 +110,20 @@ public static class SceneRoots
 					"PVP_ShipInfoBox/ShipName : Text", "PVP_ShipInfoBox/HP/count : Text", "PVP_ShipInfoBox/SP/count : Text",
 					"PVP_ShipInfoBox/Photons/count : Text", "PVP_ShipInfoBox/Phasers/count : Text",
 					"FireAlertPanel",
+					"BlackBG",
 					"FriendActionText/Text : Text",
 					"RoomOptionsPanel",
 					"ShipOptionsPanel : ShipOption [hidden]",
 					"Social : SocialActivityScreen",
-					"PopUpMsg");
+					"PopUpMsg",
+					"{go_Shop} : ShopController [hidden]");
 				break;
 			}
 
 			case nameof(Const.SCENE.ShipView):
 				MainCamera("Main Camera", typeof(MoveCameraWithObject));
 				UIRoot("Canvas", typeof(Canvas), typeof(GraphicRaycaster));
-				Root("ShipViewSceneObject", typeof(ShipView));
+				Contents(Root("ShipViewSceneObject", typeof(ShipView)));
 				Root("GameManager", typeof(SVPlayerManager));
 				Root("UIManager", typeof(UIManager));
 				break;
@@ -163,6 +178,7 @@ public static class SceneRoots
 				Root("UIManager", typeof(UIManager));
 				break;
 		}
+		foreach (GameObject go in s_Built) SerializedValues(go);
 	}
 
 	/// <summary>
@@ -223,9 +239,14 @@ public static class SceneRoots
 		return root;
 	}
 
-	// Fields that the code itself fills (with a prefab it instantiates, or at run time): the scene
-	// leaves them empty.
-	static readonly string[] MadeByCode = { "Hud.getPlayerNameGO", "Hud.rateMePopup", "Hud.go_SettingPanel", "Hud.probePopUp", "Hud.avatarPrev" };
+	// Fields that the code itself fills (with a prefab it instantiates, or at run time), or only
+	// tests for null: the scene leaves them empty.
+	static readonly string[] MadeByCode =
+	{
+		"Hud.getPlayerNameGO", "Hud.rateMePopup", "Hud.go_SettingPanel", "Hud.probePopUp", "Hud.avatarPrev",
+		"ShipView.tileObjToMove", "ShipView.tileToMove", "ShipView._emptyRoomClicked", "ShipView._tileToZoom", "ShipView._canvas",
+		"ShipView.roomOptionsPanel",
+	};
 
 	static IEnumerable<FieldInfo> SerializedLinks(Type type)
 	{
@@ -257,7 +278,7 @@ public static class SceneRoots
 	// A blank child named after a field, holding the field's type (the object itself for GameObject).
 	static object Blank(GameObject root, string name, Type type)
 	{
-		GameObject go = Child(root, name, UI(root));
+		GameObject go = Child(root, name, type == typeof(RectTransform) ? [typeof(RectTransform)] : UI(root));
 		if (type == typeof(GameObject)) return go;
 		if (type == typeof(Transform) || type == typeof(RectTransform)) return go.transform;
 		return go.GetComponent(type) ?? go.AddComponent(type);
@@ -272,13 +293,40 @@ public static class SceneRoots
 
 	// ---- building blocks ----
 
-	static GameObject Root(string name, params Type[] components) => new GameObject(name, components);
+	static readonly List<GameObject> s_Built = new List<GameObject>();
+
+	static GameObject Root(string name, params Type[] components)
+	{
+		var go = new GameObject(name, components);
+		s_Built.Add(go);
+		return go;
+	}
 
 	static GameObject Child(GameObject parent, string name, params Type[] components)
 	{
-		var go = new GameObject(name, components);
+		GameObject go = Root(name, components);
 		go.transform.SetParent(parent.transform, false);
 		return go;
+	}
+
+	/// <summary>
+	/// The values a scene or prefab file gives back for what it does not set: a serialized string
+	/// of a game component is empty, not null, and a serialized array or list is empty.
+	/// </summary>
+	static void SerializedValues(GameObject go)
+	{
+		foreach (MonoBehaviour c in go.GetComponents<MonoBehaviour>())
+			for (Type t = c.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(c) != null)
+						continue;
+					Type element = f.FieldType.IsArray ? f.FieldType.GetElementType()
+						: f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? f.FieldType.GetGenericArguments()[0] : null;
+					if (f.FieldType == typeof(string)) f.SetValue(c, "");
+					else if (element != null && (element.IsPrimitive || element.IsEnum || element == typeof(string) || typeof(Object).IsAssignableFrom(element)))
+						f.SetValue(c, f.FieldType.IsArray ? Array.CreateInstance(element, 0) : Activator.CreateInstance(f.FieldType));
+				}
 	}
 
 	static GameObject UIRoot(string name, params Type[] components) => Root(name, [typeof(RectTransform), .. components]);

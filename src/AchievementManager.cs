@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// Achievements (entity group oc20): each has an achievement system ("achievementSystem" in the
 /// master data, Achievement.valueCode) naming what it counts, and a list of targets, one per level.
 /// The Check… hooks add to the achieved count of every achievement of their system in
-/// AchievementSessionSavedData; reaching the target of the level not yet claimed raises the
+/// AchievementSessionSavedData; passing the target of the level not yet claimed raises the
 /// achievement counter of the HUD. The achievement panel lists them with AchievementItem, which
 /// grants the reward of a level and moves the saved target index on.
 /// </summary>
@@ -83,20 +83,21 @@ public class AchievementManager
 	}
 
 	/// <summary>
-	/// True when the level after the claimed ones is reached and can be claimed.
+	/// True when progress is past the target of the level after the claimed ones (more than it,
+	/// as AchievementItem keeps the button claimable only then).
 	/// </summary>
 	private static bool IsClaimable(Achievement achievement)
 	{
 		int levelIndex = AchievementSessionSavedData.Instance().GetAchievementTargetIndex(achievement.code);
 		if (levelIndex >= achievement.countStringArray.Length)
 			return false;
-		return AchievementSessionSavedData.Instance().GetAchievedCount(achievement.code) >= Target(achievement, levelIndex);
+		return AchievementSessionSavedData.Instance().GetAchievedCount(achievement.code) > Target(achievement, levelIndex);
 	}
 
 	/// <summary>
 	/// Adds amount to the achieved count of every achievement of the system (or, with keepHighest,
 	/// raises it to amount when that is more). An achievement whose every level is claimed counts
-	/// no more. Reaching the level not yet claimed raises the HUD counter once.
+	/// no more. Passing the target of the level not yet claimed raises the HUD counter once.
 	/// </summary>
 	private void AddProgress(string system, int amount, bool keepHighest = false)
 	{
@@ -125,7 +126,7 @@ public class AchievementManager
 				savedData.SaveAchievementData(achievement.code, amount, false, false);
 
 			int target = Target(achievement, levelIndex);
-			if (before < target && after >= target && Hud.Instance() != null)
+			if (before <= target && after > target && Hud.Instance() != null)
 			{
 				Hud.Instance().COUNTER_ACHIEVEMENT++;
 				Hud.Instance().UpdateNotificationCounter();

@@ -479,6 +479,13 @@ public class MainDriver : MonoBehaviour
 			if (Hud.Instance() != null)
 			{
 				Hud.Instance().initValues();
+				// The saved player name goes back on the HUD: the session is saved from the HUD's
+				// values (SessionCommon.UpdateAllCommonDataToHash), and nothing else reads it.
+				string savedName = SessionCommon.Instance().GetValue("playerName") as string;
+				if (!string.IsNullOrEmpty(savedName))
+				{
+					Hud.Instance().SetPlayerName(savedName);
+				}
 				hudInitialized = true;
 				// The analytics session record carries the player's level and saved ids, so it
 				// starts once the session and the HUD values are loaded.

@@ -6,6 +6,5 @@ public enum SHOP_TYPE
 	NONE,
 	BUX,
 	OFFICERS,
-	BASICPACK,
 	RESOURCES
 }

@@ -307,6 +307,7 @@ public class SessionRoomSavedData
 		RoomDataStruct rds = GetCatalogueRoom(code);
 		data.code = code;
 		data.roomID = index;
+		data.upgradeLevelCount = 1;   // a new room starts at level 1 (RoomStateInit, inventory level 1)
 		if (rds != null) {
 			data.categoryCode = rds.categoryCode;
 			data.label = rds.label;

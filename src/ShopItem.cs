@@ -565,7 +565,7 @@ public class ShopItem : MonoBehaviour
 			PopUp.Instance().CreateAlertWithOneButton("TITLE_WARNING", "PURCHASE_NOT_SUCCESS", "OK", null, false);
 			return;
 		}
-		bool flag3 = this.shopItemDetail.type == SHOP_TYPE.BASICPACK;
+		bool flag3 = this.shopItemDetail.type == SHOP_TYPE.OFFICERS;
 		if (flag3)
 		{
 			this.InitiatingOfficerPurchase(this.shopItemDetail.code);

@@ -183,6 +183,11 @@ public class TutorialStateMachine : MachineBehaviour
 
         #endregion Away Mission
 
+        AddState<IntroductionOfGame>();
+        AddState<TutorialSVChooseShipCaptain>();
+        AddState<TutorialSVUnassign>();
+        AddState<TutorialSYSprobing>();
+
         // The machine always starts idle; the other states are only entered through later
         // ChangeState calls.
         SetInitialState<TutorialIdle>();

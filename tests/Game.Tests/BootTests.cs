@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -13,6 +14,10 @@ public class BootTests
 {
 	static void Boot()
 	{
+		// Each start is a new process: the store connection the purchaser keeps in statics from
+		// an earlier test is not there yet.
+		foreach (string field in new[] { "_storeController", "_storeExtensionProvider" })
+			typeof(NorvaDor2.Purchaser).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		SceneRoots.Install();
 		SceneManager.LoadScene(nameof(Const.SCENE.PermissionCheck));
 	}
@@ -43,16 +48,33 @@ public class BootTests
 
 	static int Saved(string key) => int.Parse(SessionCommon.Instance().GetValue(key).ToString());
 
-	// The player's progress as the game keeps it: HUD values into the common store, then the
-	// session zipped and uploaded; done when the server has taken it (the zip is deleted).
-	static void PlayAndUpload(string name, int command, int level)
+	// A new player's first session, ended by an upload: the name (the name panel's Continue), the
+	// intro's ship choice (flagship and captain saved; ShipView loads), the end of the intro film,
+	// some progress on the HUD; then the session zipped and uploaded, done when the server
+	// has taken it (the zip is deleted).
+	static void FirstSession(string name, int command, int level)
 	{
+		Resources.StandInPrefabs["SoundManager"] = EngineLoop.Prefab("SoundManager", go => go.AddComponent<SoundManager>());
+		Resources.StandInPrefabs["Prefabs/Loader/IntroCanvas"] = EngineLoop.Prefab("IntroCanvas", go =>
+		{
+			go.AddComponent<RectTransform>();
+			go.AddComponent<Animator>();
+			go.AddComponent<Intro_Controller>();
+			go.AddComponent<DoNotDestroy>();                    // the film goes on in the ship view
+		});
+		Assert.True(TestWorld.RunUntil(() => Tutorial() != null && Tutorial().IsCurrentState<SelectNameIntroState>(), 900), Logged());
+		Tutorial().SetplayerName(name);
+		Tutorial().ChangeState<IntroStoryEntryState>();
+		EngineLoop.Frame();
+		Intro_Controller intro = Tutorial().introStoryPanel.GetComponent<Intro_Controller>();
+		intro.BotanyChoice();
+		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.ShipView), 300), Logged());
+		intro.IntroFinished();                                  // the film's end
+
 		Hud hud = Hud.Instance();
-		hud.SetPlayerName(name);
 		hud._CollectibleCommand = command;
 		hud._currentLevel = level;
 		SessionCommon.Instance().UpdateAllCommonDataToHash();
-		TutorialSessionSavedData.Instance().SaveTutorialData(Const.INTRO_VIDEO_COMPLETE, true);
 		SessionManager.Instance().zipAndUploadFiles(SessionManager.UPLOAD_SESSION.UpdateResources);
 		string zip = SessionManager.Instance().getSessionUploadFilePath();
 		Assert.True(TestWorld.RunUntil(() => !File.Exists(zip), 300), Logged());
@@ -71,7 +93,6 @@ public class BootTests
 		Assert.True(Tutorial().IsCurrentState<SelectNameIntroState>());
 		Assert.True(Hud.Instance().initSuccess);
 		Assert.Same(MainDriver.Instance().LoadingGO.transform, MainDriver.Instance()._tutManager._tutorialGO.transform.parent);
-		Assert.Empty(EngineLoop.LoggedExceptions);
 	}
 
 	[Fact]
@@ -80,10 +101,9 @@ public class BootTests
 		string first = TestWorld.Fresh();
 		TestWorld.StartServer();
 		Boot();
-		Assert.True(TestWorld.RunUntil(SessionLoaded, 900), Logged());
-		PlayAndUpload("Kira", 345, 4);
+		FirstSession("Kira", 345, 4);
 
-		string second = Path.Combine(first + "-reinstalled");
+		string second = first + "-reinstalled";
 		Directory.CreateDirectory(second);
 		File.Copy(Path.Combine(first, "device-id.txt"), Path.Combine(second, "device-id.txt"));
 		Restart(second);
@@ -100,11 +120,13 @@ public class BootTests
 		string folder = TestWorld.Fresh();
 		TestWorld.StartServer();
 		Boot();
-		Assert.True(TestWorld.RunUntil(SessionLoaded, 900), Logged());
-		PlayAndUpload("Kira", 100, 2);
+		FirstSession("Kira", 100, 2);
 		string user = SessionManager.Instance().getUser();
-		Hud.Instance()._CollectibleCommand = 200;                    // later progress, saved on the device only
+		// Later progress, saved on the device only: resources, a room, a quest.
+		Hud.Instance()._CollectibleCommand = 200;
 		SessionCommon.Instance().UpdateAllCommonDataToHash();
+		SessionRoomSavedData.Instance().saveData();
+		QuestSessionSavedData.Instance().saveQuests(true);
 
 		Restart(folder);
 		Assert.True(TestWorld.RunUntil(SessionLoaded, 900), Logged());

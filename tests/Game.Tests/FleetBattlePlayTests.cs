@@ -47,6 +47,7 @@ public class FleetBattlePlayTests : IDisposable
 		Part(hud.popupMsgGO, "Text", typeof(Text));
 		hud.popupMsgGO.AddComponent<Image>();
 		hud.gameObject.AddComponent<Canvas>();
+		Part(hud.gameObject, "BlackBG", typeof(RectTransform));
 		// The notification badges hold their count in a child of the same name.
 		foreach (System.Reflection.FieldInfo f in typeof(Hud).GetFields())
 			if (f.FieldType == typeof(GameObject) && f.Name.EndsWith("Counter") && f.GetValue(hud) is GameObject badge)
@@ -64,6 +65,9 @@ public class FleetBattlePlayTests : IDisposable
 			ships.SaveFleetShipData(code);
 			ships.saveShipAssignedOfficers(code, new System.Collections.ArrayList { "o3001" });
 		}
+		// Level 5, far from the next level (a won battle's experience brings no level-up here).
+		hud._currentLevel = 5;
+		hud._currentXPTotal = 1000000;
 		hud.PVP_RANKPOINTS_REWARD = MVController.Instance().getMasterValueBasedOnKey("rankPointsRewardsValue");
 		hud.PVP_RANKPOINTS_PENALTY = MVController.Instance().getMasterValueBasedOnKey("rankPointsPenaltyValue");
 
@@ -311,6 +315,8 @@ public class FleetBattlePlayTests : IDisposable
 		FBGameplayHandler handler = Battle();
 		FBShipStateMachine player = Side(handler, FBShipStateMachine.PlayerType.PLAYER);
 		FBShipStateMachine bot = Side(handler, FBShipStateMachine.PlayerType.BOTS);
+		// (What the test world's start left in the log is not the battle's.)
+		EngineLoop.LoggedExceptions.Clear();
 		Assert.Equal(2, handler._battleTurnOrderList.Count);
 		Assert.Same(player.gameObject, handler._currentPlayerGo);
 		Assert.Same(FBMapManager.Instance().getNode(2, 5).gameObject, player._currentTile);
@@ -351,6 +357,10 @@ public class FleetBattlePlayTests : IDisposable
 		UseAbility(ui._officerAbilityIconsViewport, player, "o201");
 		Assert.Contains(OfficerAbility.ABILITY_201, player._officerAbilityList);
 		Tap(bot);
+		// Lost while it had the turn: it leaves the order and the turn passes to the bot.
+		Assert.True(RunSeconds(5, () => player._isDead));
+		Assert.DoesNotContain(player.gameObject, handler._battleTurnOrderList);
+		Assert.Same(bot.gameObject, handler._currentPlayerGo);
 		Assert.True(RunSeconds(10, () => ui.looseScreen.activeSelf));
 		Assert.False(ui.winScreen.activeSelf);
 		Assert.True(handler.isGameOver);
@@ -358,10 +368,9 @@ public class FleetBattlePlayTests : IDisposable
 
 		// The exit button comes up and leads back to the star system.
 		Assert.True(TestWorld.RunUntil(() => ui.exitButton.gameObject.activeSelf, 200));
+		Assert.True(EngineLoop.LoggedExceptions.Count == 0, string.Join("\n", EngineLoop.LoggedExceptions));
 		ui.exitButton.onClick.Invoke();
-		bool back = TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.System), 300);
-		Assert.Equal("", string.Join("\n", EngineLoop.LoggedExceptions));
-		Assert.True(back);
+		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.System), 300));
 	}
 
 	// ---- rules ----

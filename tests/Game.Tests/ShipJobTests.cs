@@ -37,6 +37,10 @@ public class ShipJobTests
 		Object.DontDestroyOnLoad(loading);
 		MainDriver.Instance().LoadingGO = loading;
 		MainDriver.Instance().gameObject.AddComponent<SessionManager>();
+		// What Hud.initValues (run by MainDriver once the master data is read) gives the room store;
+		// the whole of initValues needs the HUD prefab's panels.
+		hud.roomCostMultiplier = MVController.Instance().getFloatValueBasedOnKey("RoomCostIncrementValue");
+		hud.roomCostDilithiumMultiplier = MVController.Instance().getFloatValueBasedOnKey("RoomCostDilithiumIncrement");
 		hud._currentLevel = 1;   // a new player's level (SessionCommon defaults)
 		Prefabs();
 		ShipView sv = null;
@@ -59,8 +63,8 @@ public class ShipJobTests
 			RoomStore.Instance = storeGO.AddComponent<RoomStore>();
 			RoomStore.Instance.roomthumbnailDict = new Dictionary<string, RoomThumbnail>();
 			// What RoomStore.Start finds under the store panel and that closing the store touches.
-			RoomStore.Instance._officersContentObj = ShipViewTests.Child(storeGO, "OfficersScroll View");
 			RoomStore.Instance.officerStatsList = new List<OfficerStatsItem>();
+			ShipViewTests.Fill(RoomStore.Instance);
 		};
 		UnityEngine.SceneManagement.SceneManager.LoadScene(nameof(Const.SCENE.ShipView));
 		EngineLoop.RunFrames(2);
@@ -197,7 +201,7 @@ public class ShipJobTests
 	{
 		ShipScene();
 		RoomStateMachine quarters = CrewQuarters();
-		Assert.True(SVPlayerManager.Instance().isCrewAvailable(), SVPlayerManager.Instance()._crewList.Count + " " + string.Join(",", SVPlayerManager.Instance()._crewList.Select(c => c.GetComponent<SVPlayerStateMachine>().playerState + "/" + c.GetComponent<SVPlayerStateMachine>().IsCurrentState<SVPlayerStateInit>() + "/" + c.activeInHierarchy)) + Errors());
+		Assert.True(SVPlayerManager.Instance().isCrewAvailable(), Errors());   // the quarters' crew are free
 		Give(1000, 1000, 1000, 100);
 		var before = Resources4();
 
@@ -205,7 +209,8 @@ public class ShipJobTests
 		card.BuildButtonAction();
 		EngineLoop.Frame();
 
-		Assert.Equal((before.Item1 - 50, before.Item2, before.Item3, before.Item4), Resources4());
+		// The first o1 costs its base 50 command times RoomCostIncrementValue (1.5) once.
+		Assert.Equal((before.Item1 - 75, before.Item2, before.Item3, before.Item4), Resources4());
 		RoomStateMachine room = Ship.Instance().placedRoomsList.Select(g => g.GetComponent<RoomStateMachine>()).Single(r => r.code == "o1");
 		Assert.True(room.IsCurrentState<RoomStateConstructing>(), Errors());
 		Assert.Equal(1, SessionRoomSavedData.Instance().getRoomPurchasedCount("o1"));

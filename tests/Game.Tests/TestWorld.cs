@@ -16,6 +16,9 @@ public static class TestWorld
 	{
 		EngineLoop.Reset();
 		Resources.StandInPrefabs.Clear();
+		AssetBundle.StandInPrefabBuilder = null;
+		EngineLoop.SceneBuilder = null;
+		EngineLoop.SceneNames = Enum.GetNames(typeof(Const.SCENE));
 		ResetSingletons();
 		string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
