@@ -3,7 +3,13 @@
 // loads the first scene and runs frames at about real time, printing the log and each scene as it
 // loads, until Application.Quit or the given number of frames or seconds.
 //
-//   dotnet run --project host -- [--frames N] [--seconds S] [--scene NAME] [--port P] [--persistent DIR]
+//   dotnet run --project host -- [--frames N] [--seconds S] [--scene NAME] [--bare] [--port P] [--persistent DIR]
+//
+// --scene NAME (a scene after the Loader): the player's start from PermissionCheck as always, and
+// once the game has its master data and session loaded (in the ship view, or in the Loader where a
+// new player's tutorial waits), the scene NAME opened by the game's own scene switch
+// (MainDriver.LoadSceneByName), as the ship view's buttons do. The frames count from the start.
+// With --bare the scene is loaded alone, without the Loader's objects (MainDriver, HUD).
 //
 // Without --frames or --seconds it runs until the game quits. The server keeps its users and
 // sessions in "<persistent folder>-server".
@@ -25,6 +31,7 @@ public static class Program
 		int frames = 0, port = 0;
 		double seconds = 0;
 		string scene = nameof(Const.SCENE.PermissionCheck), persistent = null;
+		bool bare = false;
 		for (int i = 0; i < args.Length; i++)
 		{
 			string value = i + 1 < args.Length ? args[i + 1] : null;
@@ -35,8 +42,9 @@ public static class Program
 				case "--scene": scene = value; i++; break;
 				case "--port": port = int.Parse(value); i++; break;
 				case "--persistent": persistent = value; i++; break;
+				case "--bare": bare = true; break;
 				default:
-					Console.Error.WriteLine("usage: host [--frames N] [--seconds S] [--scene NAME] [--port P] [--persistent DIR]");
+					Console.Error.WriteLine("usage: host [--frames N] [--seconds S] [--scene NAME] [--bare] [--port P] [--persistent DIR]");
 					return 2;
 			}
 		}
@@ -58,7 +66,10 @@ public static class Program
 			GameServer.Stop();
 			return 2;
 		}
-		SceneManager.LoadScene(scene);
+		// A scene after the Loader is opened from the running game unless --bare.
+		string later = bare || scene == nameof(Const.SCENE.PermissionCheck) || scene == nameof(Const.SCENE.Loader) ? null : scene;
+		SceneManager.LoadScene(later == null ? scene : nameof(Const.SCENE.PermissionCheck));
+		int loadedAt = -1;
 
 		// ---- frames ----
 		var clock = Stopwatch.StartNew();
@@ -68,6 +79,15 @@ public static class Program
 		{
 			EngineLoop.Frame();
 			frame++;
+			if (later != null && GameLoaded(ref loadedAt, frame))
+			{
+				if (SceneManager.GetActiveScene().name != later)
+				{
+					Say("frame " + Time.frameCount + ": the game loaded; opening " + later);
+					MainDriver.Instance().LoadSceneByName(later);
+				}
+				later = null;
+			}
 			if (EngineLoop.QuitRequested)
 			{
 				Say("frame " + frame + ": Application.Quit");
@@ -87,6 +107,22 @@ public static class Program
 		Say("stopped after " + frame + " frames (" + clock.Elapsed.TotalSeconds.ToString("0.0") + " s), scene " + SceneManager.GetActiveScene().name);
 		Summary();
 		return 0;
+	}
+
+	// The master data and the session are loaded, and the game stands in the ship view or (a new
+	// player) has stood a second in the Loader with its tutorial started.
+	static bool GameLoaded(ref int loadedAt, int frame)
+	{
+		MainDriver md = MainDriver.Instance();
+		if (md == null || !md.bGameInfoLoaded || !md.bSessionInitialized || Hud.Instance() == null)
+			return false;
+		string active = SceneManager.GetActiveScene().name;
+		if (active == nameof(Const.SCENE.ShipView) && md.sceneLoading == active)
+			return true;
+		if (active != nameof(Const.SCENE.Loader))
+			return false;
+		if (loadedAt < 0) loadedAt = frame;
+		return frame - loadedAt >= 30;
 	}
 
 	static void Say(string text)

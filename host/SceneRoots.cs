@@ -5,8 +5,11 @@
 // also the named children the code finds on them by path and the inspector links of their components
 // as blank objects (Contents), and the values a scene file gives back for unset serialized fields.
 // Everything else a scene held (panel contents, art) is not there. Map prefabs of the asset bundles
-// are built from the Tiled maps in data/maps; the two prefabs the boot instantiates by name
-// (TutorialSM, LocalizeText) are given in their plainest form; any other prefab loads as null.
+// are built from the Tiled maps in data/maps. Resources.StandInPrefabs holds only what the boot
+// cannot go without: the two prefabs it instantiates by name before any scene of play (TutorialSM,
+// LocalizeText), each in its plainest form (the component the code takes from it); every other
+// prefab (SoundManager, the shop's OfferWallItem, Quark's window with QuarkManager, the ships'
+// parts...) loads as null, and what needs it stops there.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -55,14 +58,18 @@ public static class SceneRoots
 				GameObject driver = Root("MainDriver", typeof(MainDriver), typeof(SessionManager), typeof(FriendSessionManager), typeof(OfficerHealingManager));
 				Child(driver, "Facebook", typeof(FacebookManager));
 				Child(driver, "SkApiHandler", typeof(SKApiHandler));
-				Child(driver, "IronSourceAds", typeof(ShowRewardedVideoScript), typeof(ShowOfferwallScript));
+				// The ads object: its scripts are found on it by name; IronSourceHandler starts the SDK.
+				Child(driver, "IronSourceAds", typeof(ShowRewardedVideoScript), typeof(ShowOfferwallScript), typeof(ShowInterstitialScript), typeof(IronSourceHandler));
 				Child(driver, "EventSystem", typeof(EventSystem));
 				Contents(UIRoot("LoadingCanvas", typeof(Canvas), typeof(GraphicRaycaster), typeof(TweenAnimationManager)),
 					"Panel : Fade", "Panel/Hint : Text", "UserId : Text",
 					"DownloadPanel/ProgressBar : Image", "DownloadPanel/ProgressText : Text");
 				UIRoot("SplashScreenCanvas", typeof(Canvas));
-				// The HUD canvas is kept across scenes by its DoNotDestroy component.
-				Contents(UIRoot("CommonHUDCanvas", typeof(Canvas), typeof(CanvasScaler), typeof(GraphicRaycaster), typeof(Hud), typeof(DoNotDestroy)),
+				// The HUD canvas is kept across scenes by its DoNotDestroy component; the level-up
+				// window is taken from Hud's own object, and the screen watcher whose static events Hud
+				// listens to is kept with it.
+				GameObject hudCanvas = UIRoot("CommonHUDCanvas", typeof(Canvas), typeof(CanvasScaler), typeof(GraphicRaycaster), typeof(Hud), typeof(DoNotDestroy), typeof(LevelUpUI), typeof(DeviceChange));
+				Contents(hudCanvas,
 					"InGameAlerts : PopUp, StorePopUp",
 					"FocusUI : Animator",
 					"FlyResourceIconCamera : Camera",
@@ -87,7 +94,9 @@ public static class SceneRoots
 					"HudPanel/ResourcePanel/ResearchBtn/Fill : Image",
 					"HudPanel/ResourcePanel/DilithiumBtn : Button",
 					"HudPanel/SideButtonPanel/XPcheatButton",
-					"HUD BottomPanel : HUDBottomPanel",
+					"HUD BottomPanel : Animator, HUDBottomPanel",
+					"HUD BottomPanel/UI_SYSTEM : Button", "HUD BottomPanel/UI_FLEET : Button", "HUD BottomPanel/UI_SHIP : Button",
+					"HUD BottomPanel/UI_QUARK : Button", "HUD BottomPanel/UI_STORE_TITLE : Button",
 					"HUD BottomPanel/UI_SYSTEM/Text : Text", "HUD BottomPanel/UI_SYSTEM/CounterBg/SystemCounter : Text",
 					"HUD BottomPanel/UI_FLEET/Text : Text", "HUD BottomPanel/UI_FLEET/CounterBg/FleetCounter : Text",
 					"HUD BottomPanel/UI_FLEET/FleetLock", "HUD BottomPanel/UI_FLEET/DamagedShipIndicator",
@@ -100,6 +109,9 @@ public static class SceneRoots
 					"{go_SideButtonPanel}/Build Button : Image, Button", "{go_SideButtonPanel}/Build Button/Frame : Image",
 					"{go_SideButtonPanel}/Build Button/CounterBg : Image", "{go_SideButtonPanel}/Abort Button",
 					"{go_SideButtonPanel}/Ship Button : Image, Button", "{go_SideButtonPanel}/Ship Button/Frame : Image",
+					"{go_SideButtonPanel}/Settings Button  : Animator", "{go_SideButtonPanel}/Officer Button : Animator",
+					"{go_SideButtonPanel}/Build Button : Animator", "{go_SideButtonPanel}/Abort Button : Animator, Button",
+					"{go_SideButtonPanel}/Ship Button : Animator",
 					"StorePanelRoot/StorePanel : Animator",
 					"StorePanelRoot/StorePanel/CloseButton/CloseButton (1) : Button",
 					"StorePanelRoot/StorePanel/TabHolder/CommandTab/CommandCounter/Text : Text",
@@ -116,7 +128,16 @@ public static class SceneRoots
 					"ShipOptionsPanel : ShipOption [hidden]",
 					"Social : SocialActivityScreen",
 					"PopUpMsg",
-					"{go_Shop} : ShopController [hidden]");
+					// The store's waiting text (its dots added by AddEllipsesScript), closed until a purchase waits.
+					"{connectingToStoreTextPanel}/Text : Text, AddEllipsesScript", "{connectingToStoreTextPanel} [hidden]",
+					// The officer-pack opening: ShopPurchaseController on the panel Hud opens.
+					"{purchaseContent} : ShopPurchaseController [hidden]",
+					// Found with GetComponentInChildren(true) by Hud.
+					"TrainingOfficerPanel : TrainingOfficerUI [hidden]", "TrainingOfficerPanel/Panel",
+					"SpecialOffer : SpecialOfferManager",
+					"{go_Shop} : ShopController [hidden]",
+					"{go_Shop}/Parent/Panel/TitleTab/CloseButton : Button");
+				HudContents(hudCanvas.GetComponent<Hud>());
 				break;
 			}
 
@@ -130,16 +151,23 @@ public static class SceneRoots
 
 			case nameof(Const.SCENE.FleetSetup):
 			{
-				MainCamera("MainCamera");
+				// The station moves the main camera (and pauses its drift, PingPongObjectPosition).
+				GameObject camera = MainCamera("MainCamera", typeof(PingPongObjectPosition));
 				Root("Main CameraFG", typeof(Camera));
 				GameObject canvas = UIRoot("Canvas", typeof(Canvas), typeof(GraphicRaycaster));
-				UIChild(canvas, "SpaceStation", typeof(SpaceStation));
+				UIChild(canvas, "SpaceStation", typeof(SpaceStation)).GetComponent<SpaceStation>()._camera = camera.GetComponent<Camera>();
 				Root("FleetSetUp", typeof(FleetBattleSetup));
 				break;
 			}
 
 			case nameof(Const.SCENE.System):
 			{
+				// The fleet battle's network manager: the lobby (PSectorManager, FleetBattleUIManager)
+				// takes FBNetworkManager.Instance in Start and the battle scene reads it again, so it is
+				// kept across scenes as its dontDestroyOnLoad setting says (a second one, when the
+				// scene loads again, removes itself).
+				GameObject network = Root("NetworkManager", typeof(FBNetworkManager));
+				if (network.GetComponent<FBNetworkManager>().dontDestroyOnLoad) Object.DontDestroyOnLoad(network);
 				MainCamera("Main Camera");
 				Root("Main CameraFG", typeof(Camera));
 				GameObject canvas = UIRoot("Canvas", typeof(Canvas), typeof(GraphicRaycaster), typeof(PSectorManager), typeof(FleetBattleUIManager));
@@ -147,6 +175,10 @@ public static class SceneRoots
 				GameObject panel = UIChild(canvas, "AwayMissionPanel", typeof(AwayMissionInfoManager));
 				panel.SetActive(false);
 				canvas.GetComponent<PSectorManager>().AwayMissionSelectionPanel = panel;
+				// The sector map and the fleet battle lobby, with the children found on them.
+				Contents(canvas, "{SectorMap}/RiftButton", "{awayMissionCheatButton} : Button",
+					"{lobbyPanel}/PlayerGrid", "{lobbyPanel}/OpponentGrid", "{lobbyPanel}/Fight/Text : Text", "{lobbyPanel}/NewOpponent/Text : Text",
+					"{searchingPanel}/CancelButton/Text : Text");
 				break;
 			}
 
@@ -155,18 +187,39 @@ public static class SceneRoots
 				MainCamera("Main Camera", typeof(CameraFollowPlayer));
 				GameObject canvas = UIRoot("CombatCanvas", typeof(Canvas), typeof(GraphicRaycaster), typeof(HUDUI));
 				DirectionButtons(canvas);
+				// The turn banner, the attack controls and the message line AMManager finds by path.
+				Contents(canvas, "Banner/Text : Text", "Banner/Image : Image",
+					"AttackHUD/Attack : Button", "AttackHUD/EndTurnButton : Button", "PopUpMsg");
 				UIChild(canvas, "PlayerInfoHudPanel", typeof(AwayMissionPlayerInfoHud));
-				Root("GameplayManager", typeof(AMManager));
+				// The phaser beam's animation, linked to AMManager (its speed: the value its comment gives).
+				GameObject gameplay = Root("GameplayManager", typeof(AMManager), typeof(AMPhaserAnimationHandler));
+				AMPhaserAnimationHandler phaser = gameplay.GetComponent<AMPhaserAnimationHandler>();
+				phaser.phaserBeamSpeed = 20;
+				gameplay.GetComponent<AMManager>().amPhaserAnimHandler = phaser;
 				Root("ScreenFade").tag = "Fade";
 				break;
 			}
 
 			case nameof(Const.SCENE.PvP):
 			{
-				MainCamera("Main Camera");
+				GameObject camera = MainCamera("Main Camera");
 				GameObject canvas = UIRoot("FleetBattleCanvas", typeof(Canvas), typeof(GraphicRaycaster), typeof(FleetBattleHudUI));
 				DirectionButtons(canvas);
-				Root("GameplayManager", typeof(FBMapManager));
+				// The battle's UI, found by path by FBMapManager and FBUIManager (which finds the canvas
+				// by name); the ability preview is placed through the canvas' camera.
+				Contents(canvas,
+					"Banner/Text : Text", "Banner/Image : Image",
+					"EndTurnButton : Button", "AbortButton : Button", "ExitButton : Button",
+					"ShipAbilityPanel/Viewport", "OfficerAbilityPanel/Viewport", "AbilityPreviewHolder",
+					"PlayerProfile/ProfileName : Text", "PlayerProfile/ProfileImage : Image",
+					"OpponentProfile/ProfileName : Text", "OpponentProfile/ProfileImage : Image",
+					"WinScreen", "LooseScreen");
+				canvas.GetComponent<Canvas>().worldCamera = camera.GetComponent<Camera>();
+				canvas.AddComponent<FBUIManager>();
+				// FBMapManager is found on "GameplayManager" by name, the turn handler by type.
+				Root("GameplayManager", typeof(FBMapManager), typeof(FBGameplayHandler));
+				// The skip button's click, set in the scene: the turn ends.
+				canvas.transform.Find("EndTurnButton").GetComponent<Button>().onClick.AddListener(() => FBGameplayHandler.Instance().EndTurn());
 				Root("ScreenFade").tag = "Fade";
 				break;
 			}
@@ -175,7 +228,8 @@ public static class SceneRoots
 				MainCamera("Main Camera", typeof(MoveCameraWithObject));
 				UIRoot("Canvas", typeof(Canvas), typeof(GraphicRaycaster));
 				Root("FriendShipViewSceneObject", typeof(FriendShipView));
-				Root("UIManager", typeof(UIManager));
+				// The friend ship's taps (FriendShipUIManager) are read next to the UI manager.
+				Root("UIManager", typeof(UIManager), typeof(FriendShipUIManager));
 				break;
 		}
 		foreach (GameObject go in s_Built) SerializedValues(go);
@@ -239,6 +293,56 @@ public static class SceneRoots
 		return root;
 	}
 
+	// What the HUD canvas' panels hold, with the links of their components: the officer training
+	// window, the special offer, the room store, the shop's item templates (inactive objects the shop
+	// copies) and the officer-pack opening their purchases go to.
+	static void HudContents(Hud hud)
+	{
+		ShopPurchaseController purchase = Contents(hud.purchaseContent, "Next : Button", "Share").GetComponent<ShopPurchaseController>();
+
+		TrainingOfficerUI training = hud.GetComponentInChildren<TrainingOfficerUI>(true);
+		Contents(training.gameObject, "{CloseButton} : Button");
+		training.trainingButtons = new Button[5];
+		training.trainingCostTexts = new Text[5];
+		for (int i = 0; i < 5; i++)
+		{
+			training.trainingButtons[i] = Child(training.gameObject, "TrainingButton" + i, typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
+			training.trainingCostTexts[i] = Child(training.trainingButtons[i].gameObject, "Cost", typeof(RectTransform), typeof(Text)).GetComponent<Text>();
+		}
+
+		SpecialOfferManager offer = hud.GetComponentInChildren<SpecialOfferManager>(true);
+		Contents(offer.gameObject, "{specialOfferPanel}/Panel/OfferPack : ComboPackItem", "{specialOfferPanel} [hidden]");
+		offer.offerPackItem = offer.specialOfferPanel.GetComponentInChildren<ComboPackItem>(true);
+		ShopItemContents(offer.offerPackItem, purchase);
+
+		Contents(hud.transform.Find("StorePanelRoot/StorePanel").gameObject.AddComponent<RoomStore>().gameObject,
+			"RoomsScroll View/Viewport/Content", "ShipsScroll View/Viewport/Content", "ShipsUpgradeScroll View/Viewport/Content",
+			"InventoryRoomsScroll View/Viewport/Content", "InventoryShipsScroll View/Viewport/Content",
+			"OfficersScroll View/Viewport/Content",
+			"OfficersScroll View/Sort Panel/NameSort : Image, Button", "OfficersScroll View/Sort Panel/JobSort  : Image, Button",
+			"OfficersScroll View/Sort Panel/SkillSort : Image, Button",
+			"OfficersScroll View/Sort Panel/NameSort/up arrow", "OfficersScroll View/Sort Panel/NameSort/Down arrow",
+			"TabHolder/ShipTab", "TabHolder/ShipInventoryTab");
+
+		ShopController shop = hud.go_Shop.GetComponent<ShopController>();
+		Contents(shop.gameObject,
+			"{officerItem} : ShopItem [hidden]", "{freeOfficerItem} : ShopItem [hidden]", "{dilithiumItem} : ShopItem [hidden]",
+			"{commandItem} : ShopItem [hidden]", "{researchItem} : ShopItem [hidden]", "{powerItem} : ShopItem [hidden]",
+			"{comboPackItem} : ComboPackItem [hidden]", "{multiplierPackItem} : ResourceMultiplierPackItem [hidden]");
+		foreach (GameObject item in new[] { shop.officerItem, shop.freeOfficerItem, shop.dilithiumItem, shop.commandItem, shop.researchItem, shop.powerItem })
+			ShopItemContents(item.GetComponent<ShopItem>(), purchase, "{dilithiumButton}/Amount : Text", "{packcostButton}/Amount : Text", "{claimButton}/Cost : Text");
+		ShopItemContents(shop.comboPackItem.GetComponent<ComboPackItem>(), purchase);
+		ShopItemContents(shop.multiplierPackItem.GetComponent<ResourceMultiplierPackItem>(), purchase);
+	}
+
+	// A shop row: its own links, and the purchase controller its officer packs go to.
+	static void ShopItemContents(MonoBehaviour item, ShopPurchaseController purchase, params string[] paths)
+	{
+		Contents(item.gameObject, paths);
+		FieldInfo link = item.GetType().GetField("shopPurchaseController");
+		if (link != null) link.SetValue(item, purchase);
+	}
+
 	// Fields that the code itself fills (with a prefab it instantiates, or at run time), or only
 	// tests for null: the scene leaves them empty.
 	static readonly string[] MadeByCode =
@@ -246,6 +350,12 @@ public static class SceneRoots
 		"Hud.getPlayerNameGO", "Hud.rateMePopup", "Hud.go_SettingPanel", "Hud.probePopUp", "Hud.avatarPrev",
 		"ShipView.tileObjToMove", "ShipView.tileToMove", "ShipView._emptyRoomClicked", "ShipView._tileToZoom", "ShipView._canvas",
 		"ShipView.roomOptionsPanel",
+		"LevelUpUI.levelUpPopup", "ShopPurchaseController.okButton", "ShopPurchaseController.fShareButton",
+		"RoomStore._currentDragableRoom", "RoomStore._roomsScrollPanel", "RoomStore._roomsContentObj",
+		"RoomStore._officersScrollPanel", "RoomStore._officersContentObj", "RoomStore._shipScrollPanel", "RoomStore._shipContentObj",
+		"RoomStore._shipUpgradeScrollPanel", "RoomStore._shipUpgradeContentObj", "RoomStore._inventoryRoomsScrollPanel",
+		"RoomStore._inventoryRoomsContentObj", "RoomStore._inventoryShipsScrollPanel", "RoomStore._inventoryShipsConentObj",
+		"RoomStore._tabHolderObj", "RoomStore.nameSortButton", "RoomStore.jobSortButton", "RoomStore.skillSortButton",
 	};
 
 	static IEnumerable<FieldInfo> SerializedLinks(Type type)

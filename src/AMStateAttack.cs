@@ -19,7 +19,7 @@ public class AMStateAttack : State
 
 		AMManager am = AMManager.Instance();
 		am.AttackModeColorChange(am.colorRed);
-		if (am.isplayerChance && PlayerManager.Instance().currentPlayerGO != null)
+		if (_instance.IsOfficersTurn() && PlayerManager.Instance().currentPlayerGO != null)
 		{
 			am.enableDirectionalArrowObj(false);
 			am.SetDirectionalButtonInteractivity(false);
@@ -45,7 +45,7 @@ public class AMStateAttack : State
 		base.Exit();
 
 		AMManager am = AMManager.Instance();
-		if (am.isplayerChance && PlayerManager.Instance().currentPlayerGO != null)
+		if (_instance.IsOfficersTurn() && PlayerManager.Instance().currentPlayerGO != null)
 		{
 			PlayerStateMachine psm = PlayerManager.Instance().currentPlayerGO.GetComponent<PlayerStateMachine>();
 			for (int i = 0; i < psm.inRangeEnemies.Count; i++)

@@ -17,7 +17,7 @@ public class AMStateIdle : State
 
 		AMManager am = AMManager.Instance();
 		am.AttackModeColorChange(am.colorBlue);
-		if (am.isplayerChance)
+		if (_instance.IsOfficersTurn())
 		{
 			am.SetDirectionalButtonInteractivity(true);
 		}

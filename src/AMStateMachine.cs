@@ -81,6 +81,17 @@ public class AMStateMachine : MachineBehaviour
 	}
 
 	/// <summary>
+	/// True while the turn order (AMManager._combatCharsList, filled by AMManager.InIt) is at an
+	/// officer, the first officer's turn included (AMManager.isplayerChance is set only from the
+	/// second turn on, by SwitchChars).
+	/// </summary>
+	public bool IsOfficersTurn()
+	{
+		AMManager am = AMManager.Instance();
+		return am._combatCharsList != null && am.getCurrentCharIndex() < am._combatCharsList.Count && am.isPlayerChance();
+	}
+
+	/// <summary>
 	/// True on an officer's turn when the officer has the steps for an attack and a living enemy
 	/// that is neither allied nor neutralised is in range.
 	/// </summary>
@@ -88,7 +99,7 @@ public class AMStateMachine : MachineBehaviour
 	{
 		AMManager am = AMManager.Instance();
 		PlayerManager pm = PlayerManager.Instance();
-		if (!am.isplayerChance || pm.currentPlayerGO == null)
+		if (!IsOfficersTurn() || pm.currentPlayerGO == null)
 			return false;
 		PlayerStateMachine psm = pm.currentPlayerGO.GetComponent<PlayerStateMachine>();
 		if (!psm.IsPlayerAlive() || psm.GetMaxStepCount() - psm.GetPlayerStepCount() < pm.COST_FOR_COMBAT)

@@ -81,6 +81,9 @@ public class IOManager
 			io.name = category + "#" + info._entityCode + "#" + i;
 			io.transform.SetParent(listOfEntities.parent, true);
 			io.transform.position = tile.transform.position + Const.AM_ENEMY_OFFSET;
+			// The object stands on its tile until it is cleared (a blockage, outcrop or cloak freed
+			// by its interaction makes the tile walkable again).
+			tile.tag = Const.NONWALKABLE;
 
 			switch (category)
 			{

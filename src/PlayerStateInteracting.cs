@@ -118,7 +118,7 @@ public class PlayerStateInteracting : State {
 					// stand; the other types always face right.
 					_instance.playerFlip(_instance.transform.position.x > _bl.transform.position.x);
 					_bl.ChangeState<BlockageStateInteracting>();
-				}else if (_bl.actionType == ActionType.Science) {
+				}else if (_bl.actionType == ActionType.Combat) {
 					_instance.playAnimation((int)Const.PLAYER_CHARACTER_ANIMATION.SCIENCE);
 					_instance.playerFlip(_instance.transform.position.x > _bl.transform.position.x);
 					_bl.ChangeState<BlockageStateInteracting>();

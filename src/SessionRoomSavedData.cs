@@ -234,7 +234,9 @@ public class SessionRoomSavedData
 			rsm.multiParentRowCol = data.multiParentRowCol;
 		rsm.parentCrew = data.parentCrew;
 		rsm.assignedCrew = data.assignedCrew;
-		rsm.assignedCharCodes = ToStringList(data.assignedCrewCodes);
+		// Only crew saved to restore are loaded; with none the list stays null, so later saves keep
+		// the codes the assignments store (UpdateAssignedCharacterData).
+		rsm.assignedCharCodes = data.assignedCrewCodes != null && data.assignedCrewCodes.Count > 0 ? ToStringList(data.assignedCrewCodes) : null;
 		rsm.isInShip = data.isInShip;
 		rsm.officerUnderTraining = data.officerUnderTraining;
 		rsm.roomState = (ShipView.RoomState)data.roomState;

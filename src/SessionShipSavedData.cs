@@ -154,17 +154,17 @@ public class SessionShipSavedData
 	}
 
 	/// <summary>
-	/// Records a bought ship: purchased, unlocked, and in the hangar when isInInventory is set
-	/// (it leaves the hangar when it is placed in the fleet).
+	/// Records a bought ship: purchased, unlocked, and out of the hangar when toFleet is set (every
+	/// caller puts it in the fleet: the first flagship, or a station platform after a purchase).
 	/// </summary>
-	public void SaveShipPurchased(string code, bool isInInventory)
+	public void SaveShipPurchased(string code, bool toFleet)
 	{
 		ShipSessionData data = getShipData(code);
 		if (data == null)
 			return;
 		data.isShipPurchased = true;
 		data.isShipUnlocked = true;
-		data.isInInventory = isInInventory && !fleetShipsSelected.Contains(code) && code != currentFlagShipCode;
+		data.isInInventory = !toFleet;
 		if (code == currentFlagShipCode) {
 			data.isFlagShip = true;
 			if (!fleetShipsSelected.Contains(code))

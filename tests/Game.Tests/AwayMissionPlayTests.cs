@@ -107,6 +107,8 @@ public class AwayMissionPlayTests
 		public override void LoadAssetBundle(Dictionary<int, object> paramDict, Action callback = null)
 		{
 			ResourceDatabase.Instance().UpdatePrefabDatabase("AwayMissionElementsPrefab", Elements);
+			// The officers' packs, which the real loader has the officer loader fetch (nothing in them is used).
+			Set(MainDriver.Instance().officerAssetDownloader, "officerBundleList", new List<AssetBundle>());
 			AMManager.Instance().currentAMMapObject = (GameObject)Instantiate(SceneRoots.MapPrefab(paramDict[0].ToString(), paramDict[1].ToString()));
 			callback?.Invoke();
 			AMManager.Instance().startAMGame();
@@ -124,16 +126,27 @@ public class AwayMissionPlayTests
 		Hud hud = ShipViewTests.Game();
 		UnityEngine.Object.DontDestroyOnLoad(hud.gameObject);
 		At(hud.gameObject, "InGameAlerts", typeof(Image), typeof(PopUp));
-		ResourceDatabase.Instance().UpdatePrefabDatabase("GameCommon", new[] { EngineLoop.Prefab("LocalizeText", null) });
+		ResourceDatabase.Instance().UpdatePrefabDatabase("GameCommon", new[] { EngineLoop.Prefab("LocalizeText", null), Template("SoundManager", new[] { typeof(SoundManager) }) });
 		// The fog sheet: a sprite per boundary shape, named by number.
 		var fog = new Sprite[32];
 		for (int i = 0; i < fog.Length; i++) fog[i] = Sprite.Placeholder(i.ToString());
 		ResourceDatabase.Instance().UpdateSpriteArrayDatabase("FoWTiles", fog);
 
+		// The session keeper that the Loader scene puts on MainDriver, uploading to the server;
+		// the boot of the Loader scene is over.
+		EngineLoop.Frame();
+		MainDriver.Instance().StopAllCoroutines();
+		TestWorld.StartServer();
+		MainDriver.Instance().gameObject.AddComponent<SessionManager>();
+		// The asset list the boot fetched (the way back to the System scene loads its packs).
+		MainDriver.Instance()._downloadManager.UpdateAssetbundleLinks();
+		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance()._downloadManager.BundleLinkListCount > 0, 100));
+		At(MainDriver.Instance().gameObject, "Facebook", typeof(FacebookManager));
 		// The loading screen of the Loader scene, kept across scenes.
 		GameObject loading = new GameObject("LoadingCanvas");
 		UnityEngine.Object.DontDestroyOnLoad(loading);
 		At(loading, "Panel", typeof(Fade));
+		loading.AddComponent<TweenAnimationManager>();
 		At(loading, "Panel/Hint", typeof(Text));
 		MainDriver.Instance().LoadingGO = loading;
 		foreach (string button in new[] { "CommandBtn", "PowerBtn", "ResearchBtn", "DilithiumBtn" })
@@ -142,6 +155,17 @@ public class AwayMissionPlayTests
 			At(hud.gameObject, "HudPanel/ResourcePanel/" + button + "/Fill");
 			At(hud.gameObject, "HudPanel/ResourcePanel/" + button + "/Fill ");
 		}
+		// Where the flying resource icons land, beside each resource bar.
+		foreach (Component bar in new Component[] { hud._commandBar, hud._researchBar, hud._powerBar })
+			At(bar.transform.parent.gameObject, "flysourcedestinationObj");
+		At(hud._commandBar.transform.parent.gameObject, "cmd", typeof(Animator));
+		At(hud._researchBar.transform.parent.gameObject, "rsh", typeof(Animator));
+		At(hud._powerBar.transform.parent.gameObject, "pwr", typeof(Animator));
+		hud.gameObject.AddComponent<Canvas>();
+		// The HUD's objective counter and message strip.
+		At(hud.objectiveCounter, "QuestCounter", typeof(Text));
+		At(hud.popupMsgGO, "Text", typeof(Text));
+		if (hud.popupMsgGO.GetComponent<Image>() == null) hud.popupMsgGO.AddComponent<Image>();
 		TutorialSessionSavedData.Instance().SaveTutorialData(Const.TUTORIAL_AM_COMPLETED, true);
 		TutorialSessionSavedData.Instance().SaveTutorialData("AMINTRODONE", true);
 		TutorialSessionSavedData.Instance().SaveTutorialData("NOOFTUTMAPFINISHED", 2);
@@ -162,7 +186,7 @@ public class AwayMissionPlayTests
 		EngineLoop.SceneNames = Enum.GetNames(typeof(Const.SCENE));
 		UnityEngine.SceneManagement.SceneManager.LoadScene(nameof(Const.SCENE.AwayMission));
 		EngineLoop.Frame();
-		new GameObject("SoundManager", typeof(SoundManager));
+		SoundManager.Instance();
 		EngineLoop.LoggedExceptions.Clear();
 		GameObject camera = new GameObject("Main Camera", typeof(Camera), typeof(CameraFollowPlayer));
 		camera.tag = "MainCamera";
@@ -176,6 +200,8 @@ public class AwayMissionPlayTests
 		At(canvas, "AttackHUD/Attack", typeof(Image), typeof(Button), typeof(Animator));
 		At(canvas, "AttackHUD/EndTurnButton", typeof(Image), typeof(Button));
 		At(canvas, "Banner/Text", typeof(Text));
+		At(canvas, "PopUpMsg", typeof(Image));
+		At(canvas, "PopUpMsg/Text", typeof(Text));
 		At(canvas, "Banner/Image", typeof(Image));
 		ShipViewTests.Fill(canvas.AddComponent<HUDUI>());
 		GameObject info = At(canvas, "PlayerInfoHudPanel");
@@ -269,6 +295,42 @@ public class AwayMissionPlayTests
 		Resource("Prefabs/AwayMission/AMRange", new[] { typeof(SpriteRenderer) });
 		Resource("Prefabs/AwayMission/tile_platform", new[] { typeof(SpriteRenderer) });
 		Resource("Prefabs/AwayMission/BattleParticleSystem", Plain);
+		// The alert with continue and close (the beam-out question): a shade, then the panel.
+		foreach (string alert in new[] { "AlertWithOneButton_New", "AlertWithThreeButtons_New" })
+			Resource("Prefabs/Common/" + alert, new[] { typeof(RectTransform) }, "Shade", "Panel/titleText : Text", "Panel/descText : Text",
+				"Panel/Button1 : Image, Button, Animator", "Panel/Button1/Text : Text", "Panel/Button2 : Image, Button, Animator", "Panel/Button2/Text : Text",
+				"Panel/Button3 : Image, Button, Animator", "Panel/Button3/Text : Text");
+		// The result screen: title, the rewards, the double-reward video and the exit.
+		Resources.StandInPrefabs["Prefabs/AwayMission/WinLoosePopUp"] = EngineLoop.Prefab("WinLoosePopUp", go =>
+		{
+			go.AddComponent<RectTransform>();
+			At(go, "Shade");
+			foreach (string path in new[] { "PopUpBG/DoubleFrame/videoButton/Text", "PopUpBG/DoubleFrame/DoubleRewardsText", "PopUpBG/DoubleFrame/Title",
+				"PopUpBG/DoubleFrame/Continue/Text", "PopUpBG/DoubleFrame/BeamOut/Text", "PopUpBG/DoubleFrame/Scroll View/Viewport/Content/MissionCompletionText" })
+				At(go, path, typeof(Text));
+			At(go, "PopUpBG/DoubleFrame/videoButton", typeof(Image), typeof(Button));
+			WinLoosePopUp result = go.AddComponent<WinLoosePopUp>();
+			ShipViewTests.Fill(result);
+			At(result.healButton, "Image/Cost", typeof(Text));
+			result.healButton.AddComponent<Button>();
+			At(result.officerGO, "OfficerImage", typeof(Image));
+			At(result.injuredOfficerGO, "OfficerImage", typeof(Image));
+		});
+		// The choice of action on an interactable: two panels with their chance, cost and button.
+		var panels = new List<string> { "Shade", "Panel/InteractiveItem/Title : Text", "Panel/InteractiveItem/TopDesc : Text", "Panel/InteractiveItem/Image : Image", "Panel/Close : Button" };
+		foreach (string side in new[] { "Panel/SubPanel_1/", "Panel/SubPanel_2/" })
+			panels.AddRange(new[] { side + "SuccessChance : Text", side + "InitiateButton : Image, Button", side + "InitiateButton/text : Text", side + "Desc : Text",
+				side + "SubPanelTitle : Image", side + "SubPanelTitle/Heading : Text", side + "Cost/Scroll View/Viewport/Content" });
+		foreach (string choice in new[] { "InitiatePanel Single", "InitiatePanel New" })
+			Resource("Prefabs/Loader/" + choice, new[] { typeof(RectTransform) }, panels.ToArray());
+		Resource("Prefabs/Common/ActionPointUI", new[] { typeof(Image) });
+		// The offer to revive a fallen officer (dilithium, video) or let it go.
+		Resource("Prefabs/AwayMission/RevivePopUp", new[] { typeof(RectTransform) }, "Panel/Timer : Text", "Panel/OfficerName : Text", "Panel/VideoAdDescription : Text",
+			"Panel/OfficerImage/body : Image", "Panel/OfficerImage/head : Image", "Panel/Button1 : Button", "Panel/Button1/Cost/Text : Text",
+			"Panel/Button2 : Button", "Panel/Button3 : Button");
+		// The resource icon that flies to the HUD when a pick-up is collected.
+		foreach (string icon in new[] { "ResourceFlyCommand", "ResourceFlyResearch", "ResourceFlyPower", "ResourceFlyDilithium" })
+			Resource("Prefabs/Common/" + icon, new[] { typeof(SpriteRenderer) });
 		Resource("Prefabs/AwayMission/BattleParticleSystem_Enemy", new[] { typeof(ParticleSystem) });
 		// The officer's phaser beam: the line, its start and end sparks, and the clip's event receiver.
 		Resources.StandInPrefabs["Prefabs/AwayMission/PhaserBeam"] = EngineLoop.Prefab("PhaserBeam", go =>
@@ -316,6 +378,8 @@ public class AwayMissionPlayTests
 			psm._amManagerInstance = null;
 			go.tag = "Player";
 			go.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
+			go.AddComponent<CircleCollider2D>().radius = 0.1f;
+			At(go, "PlayerTileRange_2", typeof(PolygonCollider2D));
 			go.AddComponent<Rigidbody2D>();
 			// What the officer sees: enemies and interactables within its sight range (3 tiles).
 			GameObject sight = At(go, "SightRange", typeof(PlayerSightRange));
@@ -347,15 +411,20 @@ public class AwayMissionPlayTests
 			esm._healthBar = null;
 			esm._actionPtBarGO = esm.tileRangeObj = esm.sightRangeObj = esm.popupAction = esm.enemyCurrentTile = esm._battleEffectPS = null;
 		}));
-		// The alien device of the map (o1002).
-		elements.Add(EngineLoop.Prefab("IO_o1002", go =>
-		{
-			go.AddComponent<AlienDeviceStateMachine>().anim = go.AddComponent<Animator>();
-			At(go, "renderImage", typeof(SpriteRenderer));
-			At(go, "orderNumber/Canvas/orderText", typeof(Text));
-			At(go, "orderNumber/Canvas", typeof(Canvas));
-			At(go, "orderNumber", typeof(SpriteRenderer));
-		}));
+		// The interactables of the map: alien device (o1002), blockage (o1003), transponder
+		// (o1004), cloaked stranger (o1005), dilithium outcrop (o1006): the machine with its
+		// animator, the picture and the order badge.
+		var machines = new Dictionary<string, Type> { { "o1002", typeof(AlienDeviceStateMachine) }, { "o1003", typeof(BlockageStateMachine) },
+			{ "o1004", typeof(AlienTransponderStateMachine) }, { "o1005", typeof(CloakedStateMachine) }, { "o1006", typeof(DilithiumOutcropStateMachine) } };
+		foreach (var io in machines)
+			elements.Add(EngineLoop.Prefab("IO_" + io.Key, go =>
+			{
+				Set(go.AddComponent(io.Value), "anim", go.AddComponent<Animator>());
+				At(go, "renderImage", typeof(SpriteRenderer));
+				At(go, "orderNumber/Canvas/orderText", typeof(Text));
+				At(go, "orderNumber/Canvas", typeof(Canvas));
+				At(go, "orderNumber", typeof(SpriteRenderer));
+			}));
 		// The command pick-up: its sprite, and the trigger that collects it.
 		elements.Add(EngineLoop.Prefab("CollectibleCommand", go =>
 		{
@@ -370,8 +439,13 @@ public class AwayMissionPlayTests
 		elements.Add(Template("o961", new[] { typeof(SpriteRenderer), typeof(Animator), typeof(FloorHazardStateMachine) }));
 		// An alien's shot: the clip that flies to the target fires EnemyPhaserAttackAnim.
 		elements.Add(Template("BulletAnimation", new[] { typeof(SpriteRenderer), typeof(Animator), typeof(AnimationEvent) }));
-		// The bulb over an interactable or alien that opens its action popup.
-		elements.Add(Template("popupAction", new[] { typeof(BoxCollider2D) }));
+		// The bulb over an interactable or alien that opens its action popup when tapped.
+		elements.Add(EngineLoop.Prefab("popupAction", go =>
+		{
+			go.layer = LayerMask.NameToLayer("Player");
+			go.AddComponent<SpriteRenderer>();
+			go.AddComponent<BoxCollider2D>().size = new Vector2(0.3f, 0.3f);
+		}));
 		MapBundles.Elements = elements.ToArray();
 	}
 
@@ -472,6 +546,28 @@ public class AwayMissionPlayTests
 		}, 20), Logged());
 	}
 
+	/// <summary>
+	/// The fight of the map: the first officer closes in and shoots, the Klingon shoots back on
+	/// its turn, the second officer shoots it dead. Returns the Klingon.
+	/// </summary>
+	static EnemyStateMachine DefeatKlingon()
+	{
+		EnemyStateMachine klingon = EnemyManager.Instance()._enemyList[0].GetComponent<EnemyStateMachine>();
+		PlayerStateMachine first = Current();
+		PlayerStateMachine second = PlayerManager.Instance()._playerList[1].GetComponent<PlayerStateMachine>();
+		Press(HUDUI.Instance().SouthWest);
+		Press(HUDUI.Instance().SouthEast);
+		HUDUI.Instance().playerAttack();
+		Tap(klingon.gameObject);
+		Shoot(first);
+		EnemyTurn();
+		HUDUI.Instance().playerAttack();
+		Tap(klingon.gameObject);
+		Shoot(second);
+		Assert.True(Run(() => !klingon.gameObject.activeSelf && AMManager.Instance().amsm.IsCurrentState<AMStateIdle>(), 15), Logged());
+		return klingon;
+	}
+
 	[Fact]
 	public void Officers_shoot_the_klingon_in_attack_mode_until_it_dies()
 	{
@@ -490,6 +586,9 @@ public class AwayMissionPlayTests
 		Assert.True(am.attackBtn.interactable);
 		HUDUI.Instance().playerAttack();
 		Assert.True(am.amsm.IsCurrentState<AMStateAttack>());
+		// Attack mode: the Klingon is marked as a target and the officer cannot walk.
+		Assert.True(klingon.transform.Find("targetIcon").gameObject.activeSelf);
+		Assert.False(GameObject.Find("CombatCanvas/DirectionButtonPanel/NE").GetComponent<Button>().interactable);
 		Tap(klingon.gameObject);
 		Shoot(first);
 		// 12 phaser points (5 + combat 10, at 80 %), give or take one.
@@ -512,6 +611,126 @@ public class AwayMissionPlayTests
 		Assert.True(Run(() => klingon.IsCurrentState<EnemyStateDie>()), Logged());
 		Assert.False(klingon.IsEnemyAlive());
 		Assert.Equal(Const.WALKABLE, klingon.enemyCurrentTile.tag);
+		// Once the close-up is over the body is taken away and the defeat counted.
+		Assert.True(Run(() => !klingon.gameObject.activeSelf, 15), Logged());
+		Assert.Equal(1, EnemyManager.Instance().klingonDefeatCount);
 		Assert.True(AMObjective.Instance().IsObjectiveCompleted(AMObjective.OBJECTIVES.DEFEATALIENS, EnemyStateMachine.RaceType.Klingon));
+	}
+
+	// ---- the end of the mission ----
+
+	[Fact]
+	public void Defeating_the_klingon_and_collecting_the_command_wins_rewards_and_beams_back_to_the_system()
+	{
+		AMManager am = Mission();
+		DefeatKlingon();
+		PlayerStateMachine second = Current();
+		Assert.Equal(2, second.GetPlayerStepCount());
+		Assert.False(AMObjective.Instance().isAllObjectivesComplete());
+
+		// Two tiles south-east lies the command pick-up: collected, the last objective is done.
+		Press(HUDUI.Instance().SouthEast);
+		Press(HUDUI.Instance().SouthEast);
+		Assert.Equal(20, am.commandColletedInAMBattle);
+		Assert.True(Run(() => AMObjective.Instance().isAllObjectivesComplete()), Logged());
+
+		// The beam-out question comes up; continuing shows the result screen with the rewards.
+		Assert.True(Run(() => PopUp.IsPopupExists()), Logged());
+		PopUp.Instance()._popupObject.transform.Find("Panel/Button2").GetComponent<Button>().onClick.Invoke();
+		Assert.True(am.amsm.IsCurrentState<AMStateMissionSuccess>(), PopUp.Instance()._popupObject?.name + " " + am.showWinLoosePopup + am.isRewardsPopupShown + StateOf(am.amsm) + Logged());
+		WinLoosePopUp result = UnityEngine.Object.FindObjectOfType<WinLoosePopUp>();
+		Assert.Equal("+20", result.commandTxt.text);
+		int points = int.Parse(result.pointsTxt.text.Substring(1));
+		Assert.True(points > 0);
+		int xp = Hud.Instance()._currentXP;
+
+		// Beaming out: the XP is granted, the officers beam out and the System scene loads.
+		result.OnClickExit();
+		Assert.True(Run(() => am == null, 10), Logged());
+		Assert.Equal(xp + points, Hud.Instance()._currentXP);
+		Assert.True(Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == nameof(Const.SCENE.System), 10), Logged());
+	}
+
+	[Fact]
+	public void Losing_every_officer_fails_the_mission_and_beams_back_to_the_system()
+	{
+		AMManager am = Mission();
+		foreach (GameObject officer in PlayerManager.Instance()._playerList.ToArray())
+		{
+			// Shot down (the enemy's shot takes the health the same way).
+			PlayerStateMachine psm = officer.GetComponent<PlayerStateMachine>();
+			psm.reduceHealth(psm.GetHealthPoints());
+			Assert.True(Run(() => psm.IsCurrentState<PlayerStateRevive>()), Logged());
+			// Not revived: the offer is closed.
+			GameObject offer = PopUp.Instance().transform.Find("RevivePopUp(Clone)").gameObject;
+			offer.transform.Find("Panel/Button2").GetComponent<Button>().onClick.Invoke();
+			Assert.True(Run(() => !psm.IsPlayerAlive() && !psm.IsCurrentState<PlayerStateRevive>()), Logged());
+		}
+
+		Assert.True(Run(() => am.amsm.IsCurrentState<AMStateMissionFailed>()), Logged());
+		Assert.Equal(0, PlayerManager.Instance()._alivePlayersCount);
+		Assert.True(am.isMissionFailed);
+		WinLoosePopUp result = UnityEngine.Object.FindObjectOfType<WinLoosePopUp>();
+		Assert.Equal(LocalizationManager.Instance.GetText("MISSION_FAILED").ToUpper(), result.titleTxt.text);
+		int xp = Hud.Instance()._currentXP;
+
+		// Beaming out with nothing won.
+		result.OnClickExit();
+		Assert.True(Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == nameof(Const.SCENE.System), 10), Logged());
+		Assert.Equal(xp, Hud.Instance()._currentXP);
+	}
+
+	// ---- interactables ----
+
+	/// <summary>Taps the bulb over an interactable and presses the action's button in the popup.</summary>
+	static void Choose(GameObject bulb, string panel)
+	{
+		Assert.True(bulb.activeSelf);
+		Tap(bulb);
+		Assert.True(PopUp.IsPopupExists());
+		PopUp.Instance()._popupObject.transform.Find("Panel/" + panel + "/InitiateButton").GetComponent<Button>().onClick.Invoke();
+	}
+
+	[Fact]
+	public void Engineering_on_the_alien_device_switches_it_on_for_its_steps()
+	{
+		AMManager am = Mission();
+		AlienDeviceStateMachine device = AlienDeviceManager.Instance()._alienDeviceList[0].GetComponent<AlienDeviceStateMachine>();
+		PlayerStateMachine psm = Current();
+		// One step to the tile beside it; its bulb comes on.
+		Press(HUDUI.Instance().SouthWest);
+		Assert.Contains(device.gameObject, psm.inRangeInteractables);
+		// The device stands on its tile: no walking onto it.
+		Press(HUDUI.Instance().NorthWest);
+		Assert.Equal("2,3", TileOf(psm));
+		Assert.Equal(1, psm.GetPlayerStepCount());
+
+		Choose(device.getPopupActionObject(), "SubPanel_2");
+		Assert.Equal(1 + device.action2Points, psm.GetPlayerStepCount());
+		Assert.True(Run(() => device.IsCurrentState<AlienDeviceStateIdle>() && device.isEngineeringDone, 15), Logged());
+		// Seen and switched on; the only device of the map, so the order is complete.
+		Assert.Equal(AlienDeviceStateMachine.DEVICE_STATE.ACTIVE_REVEALED, device.alienDeviceState);
+		Assert.True(AlienDeviceManager.Instance().isAllAlienDevicesCompleted());
+		Assert.True(psm.IsCurrentState<PlayerStateIdle>());
+	}
+
+	[Fact]
+	public void Blowing_up_the_blockage_frees_its_tile()
+	{
+		Mission();
+		BlockageStateMachine blockage = BlockageManager.Instance()._blockageList[0].GetComponent<BlockageStateMachine>();
+		PlayerStateMachine psm = Current();
+		// Beside the first officer, on [2, 1]: in the way.
+		Assert.Equal(Const.NONWALKABLE, blockage.currentTile.tag);
+		Press(HUDUI.Instance().NorthEast);
+		Assert.Equal("2,2", TileOf(psm));
+
+		Choose(blockage.getPopupActionObject(), "SubPanel_1");
+		Assert.True(Run(() => blockage.isCombatDone && blockage.IsCurrentState<BlockageStateIdle>() && psm.IsCurrentState<PlayerStateIdle>(), 15),
+			StateOf(blockage) + " " + StateOf(psm) + " " + blockage.isCombatDone + " " + blockage.actionType + Logged());
+		Assert.Equal(Const.WALKABLE, blockage.currentTile.tag);
+		Assert.Equal(blockage.action1Points, psm.GetPlayerStepCount());
+		Press(HUDUI.Instance().NorthEast);
+		Assert.Equal("2,1", TileOf(psm));
 	}
 }

@@ -59,19 +59,31 @@ public class ShipRoomJobTests
 	{
 		Ship ship = ShipJobTests.ShipScene();
 		STGameManager.Instance().InitSpeedupCostOffsetFromMasterValues();   // the first step of Hud.initValues
-		GameObject alerts = At(Hud.gameObject, "InGameAlerts", typeof(Image), typeof(PopUp));
+		SessionShipSavedData.Instance().SaveShipPurchased("o116", false);   // the player's first ship, the flagship
+		At(Hud.gameObject, "InGameAlerts", typeof(Image), typeof(PopUp));
 		Prefab("Prefabs/Common/AlertwithResource",
 			new[] { "Panel/titleText", "Panel/descText", "Panel/CostPanel/Text", "Panel/StoreButton/Text", "Panel/StoreButton/Cost/Text" }
 				.Concat(new[] { "command", "research", "power", "dilithium", "xp", "probe" }.Select(r => "Panel/CostPanel/Scroll View/Viewport/Content/" + r + "/" + r + "Text")).ToArray(),
 			new[] { "Panel/StoreButton", "Panel/Button1", "Panel/Button2" });
-		foreach (string name in new[] { "AlertWithOneButton_New", "AlertWithTwoButton_New", "AlertWithThreeButton_New", "AlertWithOneButton", "AlertWithTwoButton" })
-			Prefab("Prefabs/Common/" + name, new[] { "Panel/titleText", "Panel/descText", "Panel/Button1/Text", "Panel/Button2/Text", "Panel/Button3/Text" },
-				new[] { "Panel/Button1", "Panel/Button2", "Panel/Button3" });
+		Prefab("Prefabs/Common/AlertWithOneButton_New", new[] { "Panel/titleText", "Panel/descText", "Panel/Button1/Text", "Panel/Button2/Text", "Panel/Button3/Text" },
+			new[] { "Panel/Button1", "Panel/Button2", "Panel/Button3" });
 		Prefab("Prefabs/ShipView/RushAlertPopUp",
 			new[] { "Panel/titleText", "Panel/descText", "Panel/Success", "Panel/Failure", "Panel/#sucessValue", "Panel/#redAlertStatus", "Panel/#sucessRateValue", "Panel/Button2/Text" },
 			new[] { "Panel/Button1", "Panel/Button2", "Panel/Button3" },
 			"Panel/Resource/#resourceResearchImage", "Panel/Resource/#resourceCommandImage", "Panel/Resource/#resourcePowerImage", "Panel/Resource/#resourceProbeImage");
 		Prefab("Prefabs/ShipView/RoomFireAlert", new string[0], new string[0], "Canvas/Frame");
+		Prefab("Prefabs/ShipView/ResourceCollectionFX_Anim", new string[0], new string[0], "Canvas/Frame");
+		At(Resources.StandInPrefabs["Prefabs/ShipView/ResourceCollectionFX_Anim"], "Canvas/Frame/ResourceCollection", typeof(Image));
+		foreach (string fly in new[] { "ResourceFlyCommand", "ResourceFlyResearch", "ResourceFlyPower", "ResourceFlyDilithium", "Probe" })
+			Prefab("Prefabs/Common/" + fly, new string[0], new string[0]);
+		foreach (Component bar in new Component[] { Hud._commandBar, Hud._researchBar, Hud._powerBar, Hud.DilithiumCountText })
+			At(bar.transform.parent.gameObject, "flysourcedestinationObj");
+		foreach (string landing in new[] { "cmd", "rsh", "pwr", "dil" })
+			At(Hud._commandBar.transform.parent.gameObject, landing);
+		// A level-2 player has been through the ship-view and fleet tutorials.
+		TutorialSessionSavedData.Instance().SaveTutorialData(Const.TUTORIAL_SHIPVIEW_COMPLETED, true);
+		TutorialSessionSavedData.Instance().SaveTutorialData(Const.TUTORIAL_FLEETSETUP_COMPLETED, true);
+		Resources.StandInPrefabs["Prefabs/ShipView/LevelTextPrefab"] = EngineLoop.Prefab("LevelTextPrefab", go => go.AddComponent<TextMesh>());
 		Resources.StandInPrefabs["Prefabs/ShipView/collectibleIcons"] = EngineLoop.Prefab("collectibleIcons", go =>
 		{
 			go.AddComponent<BoxCollider2D>();
@@ -109,6 +121,14 @@ public class ShipRoomJobTests
 		At(GameObject.Find("MainDriver"), "Facebook", typeof(FacebookManager));
 		MainDriver.Instance().LoadingGO.AddComponent<GraphicRaycaster>();
 		SessionManager.Instance().setUser("player1");
+		new GameObject("Sounds").AddComponent<DontDestroyOnLoad>();   // the clip root SoundManager.Instance makes at the first start
+
+		// What ShipView.Start (left out: it fetches the bundles) takes from the HUD: the fire alert panel.
+		typeof(ShipView).GetField("fireAlertPanelGO", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.SetValue(ShipView.Instance(), Hud.transform.Find("FireAlertPanel").gameObject);
+		Prefab("Prefabs/ShipView/FireFX", new string[0], new string[0]);
+		STGameManager.Instance().damagedRoomCodes = Ship.Instance().GetRoomObjectWithState(ShipView.RoomState.Damaged, ShipView.RoomState.Repair);   // as ShipView.PlaceRoom
+		At(Hud.gameObject, "HUD BottomPanel", typeof(Animator));
 
 		Hud._commandTotal = Hud._researchTotal = Hud._powerTotal = 5000;
 		// A level-2 player (rooms unlock their first upgrade at level 2), XP towards level 3.
@@ -228,7 +248,117 @@ public class ShipRoomJobTests
 		NoErrors();
 	}
 
+	/// <summary>A tap (press and release) at a point of the world, as the player's finger.</summary>
+	static void TapAt(Vector3 world)
+	{
+		Input.SetMousePosition(Camera.main.WorldToScreenPoint(world));
+		Input.SetMouseButton(0, true);
+		EngineLoop.Frame();
+		Input.SetMouseButton(0, false);
+		EngineLoop.Frame();
+	}
+
+	// ---- J9 generate and collect ----
+
+	[Fact]
+	public void A_staffed_command_center_fills_its_collectible_and_a_tap_on_it_collects_the_command()
+	{
+		Scene();
+		RoomStateMachine room = CommandCenter();
+		Assign(room);
+		int before = Hud._CollectibleCommand;
+
+		Pass(room, 3600);
+		Transform icon = room.transform.Find("collectibleIcons");
+		Assert.True(icon.gameObject.activeInHierarchy, Errors());
+		Assert.True(icon.Find("Command").gameObject.activeSelf);
+
+		TapAt(icon.position);
+		EngineLoop.RunFrames(60);   // the icon flies to the HUD bar
+		NoErrors();
+		Assert.Equal(before + 10, Hud._CollectibleCommand);   // o1: 10 command an hour at level 1
+		Assert.True(room.IsCurrentState<RoomStateAssisgned>(), Errors());   // the crew starts the next round
+		Assert.False(room._timer.isTimerCompleted);
+		NoErrors();
+	}
+
 	// ---- J7 room actions ----
+
+	[Fact]
+	public void Selling_a_room_refunds_a_quarter_of_its_base_cost_and_frees_the_tile()
+	{
+		Scene();
+		RoomStateMachine room = CommandCenter();
+		int row = room._row, col = room._col, id = room.roomID;
+		int before = Hud._CollectibleCommand;
+
+		Tap(room).DeconstructionButtonAction();
+		PopupButton("Button1").onClick.Invoke();
+		EngineLoop.RunFrames(3);
+
+		// o1 costs 50 command; RoomsResaleCost 4 gives back 12 (whole units).
+		Assert.Equal(before + 12, Hud._CollectibleCommand);
+		RoomStateMachine tile = Ship.Instance().getNode(row, col).GetComponent<RoomStateMachine>();
+		Assert.True(tile.IsCurrentState<RoomStateEmpty>(), Errors());
+		Assert.DoesNotContain(tile.gameObject, Ship.Instance().placedRoomsList);
+		Assert.Null(SessionRoomSavedData.Instance().getRoomSavedData("o1_" + id));
+		NoErrors();
+	}
+
+	/// <summary>The rush popup's RUSH button on a working room, once its hurry has recharged; the outcome shows after the rush time.</summary>
+	static void Rush(RoomStateMachine room)
+	{
+		if (room._hurryTimer != null) room._hurryTimer.updateTimer(3600);
+		RoomOptions_v3 options = Tap(room);
+		EngineLoop.Frame();   // the options panel sees the recharge
+		Assert.True(room._hurryActive, Errors());
+		options.RushButtonAction();
+		Transform popup = Hud.transform.Find("RushAlertPopUp");
+		popup.transform.Find("Panel/Button2").GetComponent<Button>().onClick.Invoke();
+		EngineLoop.RunFrames(5 * 30);
+	}
+
+	[Fact]
+	public void A_rush_at_full_chance_finishes_the_work_and_a_rush_at_no_chance_sets_the_room_on_fire()
+	{
+		Scene();
+		RoomStateMachine room = CommandCenter();
+		Assign(room);
+
+		Rush(room);   // first rush: 100% chance
+		Assert.True(room.transform.Find("collectibleIcons").gameObject.activeInHierarchy, Errors());
+		Assert.Equal(1, room._iRushCounter);
+		TapAt(room.transform.Find("collectibleIcons").position);
+		EngineLoop.RunFrames(3);
+		Assert.True(room.IsCurrentState<RoomStateAssisgned>(), Errors());
+
+		room._iRushCounter = 5;   // five rushes in a row: no chance left
+		room.lastTimeHurry = room.GetCurrentTime();
+		Rush(room);
+		Assert.Equal(RoomStateMachine.RoomSelectionType.Fire, room._roomSelectionType);
+		Assert.True(room.IsCurrentState<RoomStateDecay>(), Errors());
+		Assert.Equal(0, room._iRushCounter);
+		Assert.NotNull(room.transform.Find("RoomFireAlert"));
+		Pass(room, 10);
+		Assert.True(room.GetHealth() < room.MAX_HEALTH_POINTS);   // the fire eats the room's health
+
+		// The fire burns out (FireAlertMagicNumber seconds shared by the crew) and leaves the room damaged.
+		Pass(room, 60);
+		Assert.True(room.IsCurrentState<RoomStateDamaged>(), Errors());
+		Assert.True(EngineLoop.RunUntil(() => room.assignedCharacters.Count == 0, 300), Errors());   // the crew leaves the wreck
+
+		// Repair: the relabelled upgrade button, paid on confirm, done by a crew member.
+		var before = Stock();
+		Tap(room).UpgradeAndSpeedUpButtonAction();
+		PopupButton("Button1").onClick.Invoke();
+		Assert.True(EngineLoop.RunUntil(() => room.IsCurrentState<RoomStateRepair>(), 3000), Errors());
+		Assert.Equal(before.Item1 - 10, Stock().Item1);   // o1 repair cost at level 1
+		Pass(room, 3600);
+		Assert.True(EngineLoop.RunUntil(() => room.IsCurrentState<RoomStateIdle>(), 300), Errors());
+		Assert.Null(room._timer);
+		NoErrors();
+	}
+
 
 	[Fact]
 	public void Finish_pays_dilithium_for_the_build_and_upgrade_takes_its_cost_and_raises_the_level()

@@ -32,7 +32,7 @@ public static class TestWorld
 		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "..", "data"));
 	}
 
-	/// <summary>Nulls every static field of a game class that holds an instance of that class.</summary>
+	/// <summary>Nulls every static field of a game class that holds an instance of that class or an interface.</summary>
 	public static void ResetSingletons()
 	{
 		foreach (Type type in typeof(MainDriver).Assembly.GetTypes())
@@ -40,7 +40,8 @@ public static class TestWorld
 			if (type.IsGenericTypeDefinition) continue;
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 			{
-				if (!field.IsLiteral && !field.IsInitOnly && field.FieldType == type && !type.IsValueType)
+				// The singleton itself, and the store handles that the purchaser keeps in statics.
+				if (!field.IsLiteral && !field.IsInitOnly && !type.IsValueType && (field.FieldType == type || field.FieldType.IsInterface))
 					field.SetValue(null, null);
 			}
 		}
