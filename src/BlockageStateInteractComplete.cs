@@ -51,9 +51,9 @@ public class BlockageStateInteractComplete : State
                     if (timer.isTimerCompleted)
                     {
                         SoundManager.Instance().playSound(SoundManager.SOUND_ID.STING_AWAYMISSION_SUCCESS);
-                        instance.ChangeState<BlockageStateIdle>();
                         timer.Destroy();
                         timer = null;
+                        instance.ChangeState<BlockageStateIdle>();
                         instance.playerInterected.ChangeState<PlayerStateIdle>();
                         Utility.CreateFlyingText(instance.playerInterected.transform, LocalizationManager.Instance.GetText("AM_INTERACTION_SUCCESS"), Color.green, new Vector3(Const.FLOAT_TEXTSCALE_PVP, Const.FLOAT_TEXTSCALE_PVP, Const.FLOAT_TEXTSCALE_PVP), new Vector3(0, 0.5f, 0), 0.75f);
                         AMManager.Instance().ShowPopUpMsg("POPUP_OBSTACLE_COMBAT_SUCCESS");
@@ -115,10 +115,10 @@ public class BlockageStateInteractComplete : State
                     }
                     if (timer.isTimerCompleted)
                     {
-                        instance.ChangeState<BlockageStateIdle>();
-                        instance.playerInterected.ChangeState<PlayerStateIdle>();
                         timer.Destroy();
                         timer = null;
+                        instance.ChangeState<BlockageStateIdle>();
+                        instance.playerInterected.ChangeState<PlayerStateIdle>();
                         Utility.CreateFlyingText(instance.playerInterected.transform, LocalizationManager.Instance.GetText("AM_INTERACTION_SUCCESS"), Color.green, new Vector3(Const.FLOAT_TEXTSCALE_PVP, Const.FLOAT_TEXTSCALE_PVP, Const.FLOAT_TEXTSCALE_PVP), new Vector3(0, 0.5f, 0), 0.75f);
                         AMManager.Instance().ShowPopUpMsg("POPUP_BLOCKAGE_ENGG_SUCCESS");
                         AMObjective.Instance().UpdateBarrierObjective(1);

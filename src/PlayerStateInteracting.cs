@@ -197,7 +197,7 @@ public class PlayerStateInteracting : State {
 					pathNode = _bl.currentTile.GetComponent<PathNode>();
 					if (_bl.actionType == ActionType.Engineering) {
 						_instance.playerPathFinder.SetEndTarget(_instance.playerCurrentTile, false);
-					}else if (_bl.actionType == ActionType.Science) {
+					}else if (_bl.actionType == ActionType.Combat) {
 						_instance.playerPathFinder.SetEndTarget(_instance.playerCurrentTile, false);
 					}
 					break;

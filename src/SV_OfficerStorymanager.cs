@@ -198,6 +198,8 @@ public class SV_OfficerStorymanager : MonoBehaviour
 	/// </summary>
 	public bool CheckIfStoryIsAvailable()
 	{
+		// The ship view's load reads storyIcon right after this check.
+		FindSceneObjects();
 		if (GetStory(currentStoryCode) != null)
 		{
 			return true;

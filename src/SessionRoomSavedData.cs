@@ -110,7 +110,14 @@ public class SessionRoomSavedData
 	/// </summary>
 	public void saveRoomData(RoomSessionData data)
 	{
-		roomHashSavedDataCurrentShip[data.code + "_" + data.roomID] = ToHash(data);
+		// A saved record is updated in place: rooms save themselves while ShipView.PlaceRoom walks
+		// the saved rooms, and replacing an entry would break that walk.
+		Hashtable saved = roomHashSavedDataCurrentShip[data.code + "_" + data.roomID] as Hashtable;
+		if (saved == null)
+			roomHashSavedDataCurrentShip[data.code + "_" + data.roomID] = ToHash(data);
+		else
+			foreach (DictionaryEntry field in ToHash(data))
+				saved[field.Key] = field.Value;
 		saveData();
 	}
 

@@ -424,6 +424,10 @@ public class AwayMissionPlayTests
 				At(go, "orderNumber/Canvas/orderText", typeof(Text));
 				At(go, "orderNumber/Canvas", typeof(Canvas));
 				At(go, "orderNumber", typeof(SpriteRenderer));
+				// The stranger's reveal clip tells of its end (CloakedOfficerActiveAnimationEnded).
+				if (io.Key == "o1005") At(go, "body", typeof(SpriteRenderer), typeof(AnimationEvent));
+				// The rubble an outcrop leaves when mined.
+				if (io.Key == "o1006") At(go, "renderImage/pile-of-rubble", typeof(SpriteRenderer));
 			}));
 		// The command pick-up: its sprite, and the trigger that collects it.
 		elements.Add(EngineLoop.Prefab("CollectibleCommand", go =>
@@ -431,12 +435,24 @@ public class AwayMissionPlayTests
 			go.AddComponent<SpriteRenderer>();
 			go.AddComponent<CollectibleStateMachine>();
 			GameObject trigger = At(go, "trigger", typeof(TriggerCollectible));
+			// Where an officer standing on the tile stands.
+			trigger.transform.localPosition = new Vector3(0, 0.25f, 0);
 			BoxCollider2D box = trigger.AddComponent<BoxCollider2D>();
 			box.size = new Vector2(0.2f, 0.2f);
 			box.isTrigger = true;
 		}));
-		// The spike floor hazard (o961).
-		elements.Add(Template("o961", new[] { typeof(SpriteRenderer), typeof(Animator), typeof(FloorHazardStateMachine) }));
+		// The spike floor hazard (o961): the trigger on its tile tells the machine who steps on it.
+		elements.Add(EngineLoop.Prefab("o961", go =>
+		{
+			go.AddComponent<SpriteRenderer>();
+			go.AddComponent<Animator>();
+			FloorHazardStateMachine hazard = go.AddComponent<FloorHazardStateMachine>();
+			GameObject trigger = At(go, "trigger", typeof(FloorHazardTriggerScript));
+			trigger.GetComponent<FloorHazardTriggerScript>().fHStateMachine = hazard;
+			BoxCollider2D box = trigger.AddComponent<BoxCollider2D>();
+			box.size = new Vector2(0.2f, 0.2f);
+			box.isTrigger = true;
+		}));
 		// An alien's shot: the clip that flies to the target fires EnemyPhaserAttackAnim.
 		elements.Add(Template("BulletAnimation", new[] { typeof(SpriteRenderer), typeof(Animator), typeof(AnimationEvent) }));
 		// The bulb over an interactable or alien that opens its action popup when tapped.
@@ -629,7 +645,12 @@ public class AwayMissionPlayTests
 		Assert.False(AMObjective.Instance().isAllObjectivesComplete());
 
 		// Two tiles south-east lies the command pick-up: collected, the last objective is done.
+		GameObject pickup = CollectibleManager.Instance().collectibleList[0];
+		Assert.True(0 == am.commandColletedInAMBattle, TileOf(second) + " " + pickup.transform.position + " " + second.transform.position + " " + AMManager.Instance().getNode(4, 2).transform.position + AMManager.Instance().getNode(5, 2).transform.position);
+		string info = " trig " + pickup.GetComponentInChildren<BoxCollider2D>().size + pickup.GetComponentInChildren<BoxCollider2D>().transform.position;
 		Press(HUDUI.Instance().SouthEast);
+		Assert.True(0 == am.commandColletedInAMBattle, TileOf(second) + " " + second.transform.position + " box " + second.GetComponent<BoxCollider2D>().size + " circle " + second.GetComponent<CircleCollider2D>().radius + info);
+		Assert.Equal(0, am.commandColletedInAMBattle);
 		Press(HUDUI.Instance().SouthEast);
 		Assert.Equal(20, am.commandColletedInAMBattle);
 		Assert.True(Run(() => AMObjective.Instance().isAllObjectivesComplete()), Logged());
@@ -732,5 +753,80 @@ public class AwayMissionPlayTests
 		Assert.Equal(blockage.action1Points, psm.GetPlayerStepCount());
 		Press(HUDUI.Instance().NorthEast);
 		Assert.Equal("2,1", TileOf(psm));
+	}
+
+	[Fact]
+	public void Hacking_the_transponder_rolls_the_engineering_skill_and_reveals_it()
+	{
+		Mission();
+		AlienTransponderStateMachine transponder = AlienTransponderManager.Instance()._alienTransponderList[0].GetComponent<AlienTransponderStateMachine>();
+		PlayerStateMachine psm = Current();
+		// North-west of the first officer, on [1, 2]. The roll: engineering 7 against 5 always
+		// succeeds; against far more it has no chance.
+		Assert.Equal(ActionType.Engineering, transponder.action2);
+		Assert.Equal(100, AMManager.Instance().skillCheck(psm.engineeringSkills, transponder.action2SkillPoints));
+		Assert.Equal(1, IOManager.Instance().calculateResult(transponder, psm, (int)ActionType.Engineering));
+		Assert.Equal(0, IOManager.Instance().calculateResult(transponder, psm, (int)ActionType.Science));
+
+		Choose(transponder.getPopupActionObject(), "SubPanel_2");
+		Assert.True(Run(() => transponder.isEngineeringDone && transponder.IsCurrentState<AlienTransponderStateIdle>() && psm.IsCurrentState<PlayerStateIdle>(), 15),
+			StateOf(transponder) + " " + StateOf(psm) + Logged());
+		Assert.True(transponder.isRevealed);
+		Assert.Equal(transponder.action2Points, psm.GetPlayerStepCount());
+	}
+
+	[Fact]
+	public void Mining_the_dilithium_outcrop_pays_dilithium_and_clears_the_tile()
+	{
+		Mission();
+		DilithiumOutcropStateMachine outcrop = DilithiumOutcropManager.Instance()._dilOutList[0].GetComponent<DilithiumOutcropStateMachine>();
+		// Two steps south-west and the outcrop on [2, 5] is beside the first officer.
+		PlayerStateMachine psm = Current();
+		Press(HUDUI.Instance().SouthWest);
+		Press(HUDUI.Instance().SouthWest);
+		Assert.Equal(Const.NONWALKABLE, outcrop.currentTile.tag);
+		int dilithium = Hud.Instance()._CollectibleDilithium;
+
+		Choose(outcrop.getPopupActionObject(), "SubPanel_1");
+		Assert.True(Run(() => outcrop.currentTile.tag == Const.WALKABLE && psm.IsCurrentState<PlayerStateIdle>(), 15), StateOf(outcrop) + " " + StateOf(psm) + Logged());
+		Assert.Equal(dilithium + 2, Hud.Instance()._CollectibleDilithium);
+		Assert.Equal(2 + outcrop.action2Points, psm.GetPlayerStepCount());
+	}
+
+	[Fact]
+	public void Talking_to_the_cloaked_stranger_finds_the_officer_it_hides()
+	{
+		Mission();
+		CloakedStateMachine stranger = CloakedManager.Instance().cloakedObjects[0].GetComponent<CloakedStateMachine>();
+		// Two steps south-west and the stranger on [1, 4] is beside the first officer.
+		PlayerStateMachine psm = Current();
+		Press(HUDUI.Instance().SouthWest);
+		Press(HUDUI.Instance().SouthWest);
+
+		Choose(stranger.getPopupActionObject(), "SubPanel_1");
+		Assert.True(Run(() => stranger.IsCurrentState<CloakedStateActive>(), 15), StateOf(stranger) + " " + StateOf(psm) + Logged());
+		// The officer behind the cloak (the map entity's group data) is found.
+		Assert.Equal("o3003", CloakedManager.Instance().officerCloaked);
+		Assert.True(stranger.isDiplomacyDone);
+		Assert.Equal(2 + stranger.action1Points, psm.GetPlayerStepCount());
+	}
+
+	[Fact]
+	public void The_spike_floor_hurts_an_officer_standing_on_it_once_it_strikes()
+	{
+		Mission();
+		FloorHazardStateMachine spikes = FloorHazardManager.Instance().floorHazardList[0];
+		PlayerStateMachine psm = Current();
+		// On [3, 4]: walkable on an officer's turn.
+		Press(HUDUI.Instance().SouthWest);
+		Press(HUDUI.Instance().SouthWest);
+		int health = psm.GetHealthPoints();
+		Press(HUDUI.Instance().SouthEast);
+		Assert.Equal("3,4", TileOf(psm));
+		Assert.True(spikes.IsCurrentState<FloorHazardActiveState>());
+
+		// The spikes come up after their interval (5 to 10 s): 2 to 4 damage.
+		Assert.True(Run(() => psm.GetHealthPoints() < health, 15), StateOf(spikes) + " " + spikes.state + Logged());
+		Assert.InRange(health - psm.GetHealthPoints(), 2, 4);
 	}
 }

@@ -8,8 +8,8 @@ using Object = UnityEngine.Object;
 using Xunit;
 
 /// <summary>
-/// The ship-view jobs around the crew and the fleet: moving a room, training and healing
-/// officers, the fleet setup (buying ships, the flagship) and an officer story, on the ship view
+/// The ship-view jobs around the crew and the fleet: moving a room, training an officer, the
+/// fleet setup (buying a ship, the flagship), on the ship view
 /// ShipRoomJobTests.Scene sets up. Prefabs that are not written are handed in with only the
 /// children the code looks up.
 /// </summary>
@@ -252,6 +252,7 @@ public class ShipCrewJobTests
 		Assert.True(Hud.flyingShipPanel.activeSelf, Errors());   // the bought ship flies in
 		Assert.True(landed.GetComponent<FSShipStateMachine>().IsCurrentState<FSShipStateConstruct>(), Errors());
 		NoErrors();
+		GameServer.Stop();
 	}
 
 	[Fact]

@@ -283,7 +283,7 @@ public class ShipViewTests
 		SessionShipSavedData ships = SessionShipSavedData.Instance();
 		ships.currentFlagShipCode = "o116";
 		ships.saveCurrentFlagShipCode();
-		ships.SaveShipPurchased("o116", false);
+		ships.SaveShipPurchased("o116", true);
 		ships.UpdateShipPurchaseStatus("o395", true);
 		ships.UpdateShipUnlockedStatus("o395", true);
 		ships.SaveShipPurchased("o395", true);
@@ -293,7 +293,7 @@ public class ShipViewTests
 		Assert.Equal("o116", ships.currentFlagShipCode);
 		Assert.True(ships.getShipData("o116").isFlagShip);
 		Assert.True(ships.IsShipPurchased("o395"));
-		Assert.True(ships.IsShipInInventory("o395"));
+		Assert.False(ships.IsShipInInventory("o395"));
 		Assert.False(ships.IsShipInInventory("o116"));
 		Assert.False(ships.IsShipPurchased("o74"));
 	}

@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -14,11 +16,14 @@ public static class TestWorld
 {
 	public static string Fresh()
 	{
+		GameServer.Stop();
 		EngineLoop.Reset();
 		Resources.StandInPrefabs.Clear();
 		AssetBundle.StandInPrefabBuilder = null;
 		EngineLoop.SceneBuilder = null;
 		EngineLoop.SceneNames = Enum.GetNames(typeof(Const.SCENE));
+		UnityEngine.Random.InitState(20240601);                // the same numbers whatever ran before
+		RestoreStatics();
 		ResetSingletons();
 		string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
@@ -44,6 +49,44 @@ public static class TestWorld
 				if (!field.IsLiteral && !field.IsInitOnly && !type.IsValueType && (field.FieldType == type || field.FieldType.IsInterface))
 					field.SetValue(null, null);
 			}
+		}
+	}
+
+	static List<(FieldInfo field, object value)> s_Statics;
+
+	/// <summary>
+	/// A new process for the game: every static of a game class as it was at the first Fresh (values,
+	/// strings, arrays, nulls; collections that were empty emptied again), e.g. a popup flag, the
+	/// master values the game copies into Const/Hud/Zoom statics; and the stand-in libraries' static
+	/// events without the handlers of objects from an earlier test.
+	/// </summary>
+	static void RestoreStatics()
+	{
+		if (s_Statics == null)
+		{
+			s_Statics = new List<(FieldInfo, object)>();
+			foreach (Assembly assembly in new[] { typeof(MainDriver).Assembly, typeof(EngineLoop).Assembly })
+				foreach (Type type in assembly.GetTypes())
+				{
+					if (type.IsGenericTypeDefinition || type.FullName.Contains("<")) continue;
+					foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+					{
+						if (field.IsLiteral || field.FullName().Contains("<")) continue;
+						object value = field.GetValue(null);
+						bool game = assembly == typeof(MainDriver).Assembly;
+						if (value is IList || value is IDictionary) { if (game && ((ICollection)value).Count == 0) s_Statics.Add((field, value)); }
+						else if (field.IsInitOnly) continue;
+						else if (typeof(Delegate).IsAssignableFrom(field.FieldType)) s_Statics.Add((field, value));
+						else if (game && (value == null || value is string || value.GetType().IsValueType)) s_Statics.Add((field, value));
+						else if (game && value is Array array) s_Statics.Add((field, array.Clone()));
+					}
+				}
+		}
+		foreach ((FieldInfo field, object value) in s_Statics)
+		{
+			if (value is IList list && !(value is Array)) list.Clear();
+			else if (value is IDictionary dictionary) dictionary.Clear();
+			else field.SetValue(null, value is Array array ? array.Clone() : value);
 		}
 	}
 
