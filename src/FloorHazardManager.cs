@@ -65,7 +65,8 @@ public class FloorHazardManager
 			fhsm.SetSEquenceDelay(info._entityGroupData);
 			fhsm.StartMotionSequence();
 
-			tile.tag = Const.FLOOR_HAZARD;
+			// The first turn is an officer's, on which hazards are walkable (SetAllFloorHazardTileTag).
+			tile.tag = Const.WALKABLE;
 			floorHazardList.Add(fhsm);
 		}
 	}

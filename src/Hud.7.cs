@@ -26,10 +26,9 @@ public partial class Hud : MonoBehaviour
 		int baseResource_research = m_Officer.healingCost.research;
 		int baseResource_power = m_Officer.healingCost.power;
 
-		// Integer division here would make the ratio 0 or 1, so health and maxHealth are taken to
-		// be floats; a maxHealth of zero gives NaN or infinity and the costs below come out
-		// undefined.
-		float currentHealthPercent = OfficerData.health / OfficerData.maxHealth;
+		// Integer division here would make the ratio 0 or 1, so the division is done in floats; a
+		// maxHealth of zero gives NaN or infinity and the costs below come out undefined.
+		float currentHealthPercent = (float)OfficerData.health / OfficerData.maxHealth;
 
 		// The cost scales with missing health. A base cost of 100 at 30% health gives 100 -
 		// (int)30 = 70; the cast truncates the healed share, so any rounding favours a higher

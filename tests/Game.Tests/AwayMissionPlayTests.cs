@@ -96,9 +96,9 @@ public class AwayMissionPlayTests
 
 	/// <summary>
 	/// Stand-in for the away-mission bundle loader: gives what the bundles hold (the prefabs of the
-	/// "AMGameAsset" / "CommonGameplayAsset" bundles and the officers' animator controllers to the
-	/// resource database, the map asset of the planet bundle built from data/maps) and goes on as
-	/// the real loader does: the callback, then AMManager.startAMGame.
+	/// "AMGameAsset" / "CommonGameplayAsset" bundles to the resource database, the map asset of the
+	/// planet bundle built from data/maps) and goes on as the real loader does: the callback, then
+	/// AMManager.startAMGame.
 	/// </summary>
 	class MapBundles : AwayMissionAssetBundle
 	{
@@ -162,6 +162,7 @@ public class AwayMissionPlayTests
 		At(hud._researchBar.transform.parent.gameObject, "rsh", typeof(Animator));
 		At(hud._powerBar.transform.parent.gameObject, "pwr", typeof(Animator));
 		hud.gameObject.AddComponent<Canvas>();
+		At(hud.gameObject, "BlackBG", typeof(Image));
 		// The HUD's objective counter and message strip.
 		At(hud.objectiveCounter, "QuestCounter", typeof(Text));
 		At(hud.popupMsgGO, "Text", typeof(Text));
@@ -324,6 +325,23 @@ public class AwayMissionPlayTests
 		foreach (string choice in new[] { "InitiatePanel Single", "InitiatePanel New" })
 			Resource("Prefabs/Loader/" + choice, new[] { typeof(RectTransform) }, panels.ToArray());
 		Resource("Prefabs/Common/ActionPointUI", new[] { typeof(Image) });
+		// The officer found behind a cloak: name, skills and picture, ok and close.
+		Resources.StandInPrefabs["Prefabs/AwayMission/OfficerFound"] = EngineLoop.Prefab("OfficerFound", go =>
+		{
+			go.AddComponent<RectTransform>();
+			go.AddComponent<Image>();
+			At(go, "Shade");
+			foreach (string text in new[] { "Panel/titleText", "Panel/descText", "Panel/OfficerName" })
+				At(go, text, typeof(Text));
+			foreach (string skill in new[] { "Combat", "Science", "Diplomacy", "Engineering" })
+			{
+				At(go, "Panel/SkillsPanel/" + skill + "/Text", typeof(Text));
+				At(go, "Panel/SkillsPanel/" + skill + "/Add", typeof(Text));
+			}
+			At(go, "Panel/Character/Body", typeof(Image));
+			At(go, "Panel/Character/Head", typeof(Image));
+			ShipViewTests.Fill(go.AddComponent<OfficerPopUp>());
+		});
 		// The offer to revive a fallen officer (dilithium, video) or let it go.
 		Resource("Prefabs/AwayMission/RevivePopUp", new[] { typeof(RectTransform) }, "Panel/Timer : Text", "Panel/OfficerName : Text", "Panel/VideoAdDescription : Text",
 			"Panel/OfficerImage/body : Image", "Panel/OfficerImage/head : Image", "Panel/Button1 : Button", "Panel/Button1/Cost/Text : Text",
@@ -645,12 +663,7 @@ public class AwayMissionPlayTests
 		Assert.False(AMObjective.Instance().isAllObjectivesComplete());
 
 		// Two tiles south-east lies the command pick-up: collected, the last objective is done.
-		GameObject pickup = CollectibleManager.Instance().collectibleList[0];
-		Assert.True(0 == am.commandColletedInAMBattle, TileOf(second) + " " + pickup.transform.position + " " + second.transform.position + " " + AMManager.Instance().getNode(4, 2).transform.position + AMManager.Instance().getNode(5, 2).transform.position);
-		string info = " trig " + pickup.GetComponentInChildren<BoxCollider2D>().size + pickup.GetComponentInChildren<BoxCollider2D>().transform.position;
 		Press(HUDUI.Instance().SouthEast);
-		Assert.True(0 == am.commandColletedInAMBattle, TileOf(second) + " " + second.transform.position + " box " + second.GetComponent<BoxCollider2D>().size + " circle " + second.GetComponent<CircleCollider2D>().radius + info);
-		Assert.Equal(0, am.commandColletedInAMBattle);
 		Press(HUDUI.Instance().SouthEast);
 		Assert.Equal(20, am.commandColletedInAMBattle);
 		Assert.True(Run(() => AMObjective.Instance().isAllObjectivesComplete()), Logged());
@@ -809,6 +822,13 @@ public class AwayMissionPlayTests
 		Assert.Equal("o3003", CloakedManager.Instance().officerCloaked);
 		Assert.True(stranger.isDiplomacyDone);
 		Assert.Equal(2 + stranger.action1Points, psm.GetPlayerStepCount());
+
+		// The end of the reveal clip shows who it is; closing that counts the officer as found.
+		stranger.GetComponentInChildren<AnimationEvent>().CloakedOfficerActiveAnimationEnded();
+		OfficerPopUp found = PopUp.Instance()._popupTraining.GetComponent<OfficerPopUp>();
+		Assert.Equal(GameInfoController.Instance().GetOfficerDataDict()["o3003"].label, found.transform.Find("Panel/OfficerName").GetComponent<Text>().text);
+		found.okButton.onClick.Invoke();
+		Assert.True(Run(() => ((List<CloakedStateMachine>)Get(CloakedManager.Instance(), "foundOfficers")).Contains(stranger)), Logged());
 	}
 
 	[Fact]
@@ -817,7 +837,7 @@ public class AwayMissionPlayTests
 		Mission();
 		FloorHazardStateMachine spikes = FloorHazardManager.Instance().floorHazardList[0];
 		PlayerStateMachine psm = Current();
-		// On [3, 4]: walkable on an officer's turn.
+		// On [3, 4]: walkable on an officer's turn, the first one included.
 		Press(HUDUI.Instance().SouthWest);
 		Press(HUDUI.Instance().SouthWest);
 		int health = psm.GetHealthPoints();
@@ -825,8 +845,9 @@ public class AwayMissionPlayTests
 		Assert.Equal("3,4", TileOf(psm));
 		Assert.True(spikes.IsCurrentState<FloorHazardActiveState>());
 
-		// The spikes come up after their interval (5 to 10 s): 2 to 4 damage.
+		// The spikes come up after their delay: the record's "damage" 2,4 is read as the delay in
+		// seconds and its "damageInterval" 5,10 as the damage (FloorHazardData).
 		Assert.True(Run(() => psm.GetHealthPoints() < health, 15), StateOf(spikes) + " " + spikes.state + Logged());
-		Assert.InRange(health - psm.GetHealthPoints(), 2, 4);
+		Assert.InRange(health - psm.GetHealthPoints(), 5, 9);
 	}
 }

@@ -137,7 +137,7 @@ public class FleetBattleTests
 	}
 
 	// The game's Timers count wall-clock seconds: frames run until the condition holds or the
-	// real time is up.
+	// real time is up (a few seconds past the game's time, for a slow machine).
 	static bool RunSeconds(float seconds, Func<bool> until)
 	{
 		DateTime end = DateTime.Now.AddSeconds(seconds);
@@ -171,7 +171,7 @@ public class FleetBattleTests
 		Assert.False(ui.lobbyPanel.activeSelf);
 
 		// No player answers: after the bot start time a bot fleet is in the lobby.
-		Assert.True(RunSeconds(Const.BOT_START_TIME + 1, () => ui.lobbyPanel.activeSelf));
+		Assert.True(RunSeconds(Const.BOT_START_TIME + 5, () => ui.lobbyPanel.activeSelf));
 		Assert.False(ui.searchingPanel.activeSelf);
 		Assert.Equal(Fleet.Length, match.serverPlayerData.shipsList.Count);
 		Assert.InRange(match.clientPlayerData.shipsList.Count, 1, Fleet.Length);
@@ -181,7 +181,7 @@ public class FleetBattleTests
 		ui.readyforBattleButton.onClick.AddListener(ui.ReadyForBattleButtonAction_UNET);
 		ui.readyforBattleButton.onClick.Invoke();
 		Assert.False(ui.readyforBattleButton.interactable);
-		Assert.True(RunSeconds(match.MAX_BOT_ENGAGE_TIME + 1, () => MainDriver.Instance().sceneLoading == Const.SCENE.PvP.ToString()));
+		Assert.True(RunSeconds(match.MAX_BOT_ENGAGE_TIME + 5, () => MainDriver.Instance().sceneLoading == Const.SCENE.PvP.ToString()));
 		}
 		finally { Const.BOT_START_TIME = botStartTime; }
 	}

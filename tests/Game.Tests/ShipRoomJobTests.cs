@@ -59,6 +59,7 @@ public class ShipRoomJobTests
 	{
 		Ship ship = ShipJobTests.ShipScene();
 		STGameManager.Instance().InitSpeedupCostOffsetFromMasterValues();   // the first step of Hud.initValues
+		Hud.hurryResetTime = MVController.Instance().getMasterValueBasedOnKey("hurryresettime");   // as Hud.initValues: rushes within it count as in a row
 		SessionShipSavedData.Instance().SaveShipPurchased("o116", false);   // the player's first ship, the flagship
 		At(Hud.gameObject, "InGameAlerts", typeof(Image), typeof(PopUp));
 		Prefab("Prefabs/Common/AlertwithResource",

@@ -47,38 +47,94 @@ public class ShipStoryTests
 
 	// ---- J11 heal an officer in the sick bay ----
 
+	/// <summary>Kira (o3001) back from a mission with the given health, placed in the ship; the healing timers set up as every ship view load does.</summary>
+	static SVPlayerStateMachine Wounded(int health)
+	{
+		SessionOfficerSavedData.Instance().SaveOfficerPurchased("o3001");
+		SessionOfficerSavedData.Instance().saveOfficerHealth("o3001", health);
+		SVPlayerStateMachine kira = Officer("o3001");
+		OfficerHealingManager.Instance().Init();
+		return kira;
+	}
+
+	/// <summary>The officer card's heal button (to the sick bay), and yes on the healing-cost popup.</summary>
+	static void Heal(SVPlayerStateMachine officer)
+	{
+		SVPlayerManager.Instance().AssignOfficerToSickBayRoom(officer.code);
+		PopupButton("Button1").onClick.Invoke();
+		EngineLoop.RunFrames(60);
+		Assert.True(officer.IsCurrentState<SVPlayerStateHealing>(), Errors());
+	}
+
 	[Fact]
 	public void A_wounded_officer_pays_the_healing_cost_lies_in_a_sick_bed_and_is_saved_healthy_when_the_time_is_up()
 	{
 		Scene();
-		SessionOfficerSavedData officers = SessionOfficerSavedData.Instance();
-		officers.SaveOfficerPurchased("o3001");
-		officers.saveOfficerHealth("o3001", 0);   // back from an away mission, wounded
-		SVPlayerStateMachine kira = Officer("o3001");
-		OfficerHealingManager.Instance().Init();   // as every ship view load does
-		GameObject sickBay = ShipView.Instance().GetStaticRoomWithType(ShipView.RoomType.SickBayRoom);
-		Assert.NotNull(sickBay);
+		SVPlayerStateMachine kira = Wounded(0);
+		GameObject sickBay = ShipView.Instance().GetStaticRoomWithType(ShipView.RoomType.SickBayRoom);   // map tiles 3 and 4
 		Assert.Equal(Const.SICKBAY_MAX_CAP, sickBay.GetComponentsInChildren<SickBed>().Length);
 		int command = Hud._CollectibleCommand;
 
-		SVPlayerManager.Instance().AssignOfficerToSickBayRoom("o3001");   // the officer card's heal button
-		PopupButton("Button1").onClick.Invoke();
-		EngineLoop.RunFrames(60);
-
-		Assert.True(kira.IsCurrentState<SVPlayerStateHealing>(), Errors());
+		Heal(kira);
 		Assert.Equal(command - 20, Hud._CollectibleCommand);   // o3001 repaircost: 20 command, 30 minutes
 		Assert.InRange(OfficerHealingManager.Instance().GetRemainingHealingTimer("o3001"), 1790, 1800);
 		SickBed bed = kira.allotedSickBed;
 		Assert.False(bed.isEmpty);
-		Assert.True(officers.getOfficerData("o3001").isInSickBay);
+		Assert.True(SessionOfficerSavedData.Instance().getOfficerData("o3001").isInSickBay);
 
 		Pass(1800, 60);
 		NoErrors();
-		SessionOfficerData saved = officers.getOfficerData("o3001");
+		SessionOfficerData saved = SessionOfficerSavedData.Instance().getOfficerData("o3001");
 		Assert.Equal((100, false, false), (saved.health, saved.isInSickBay, saved.isHealing));
 		Assert.Equal(100, kira.health);
 		Assert.True(bed.isEmpty);
 		Assert.False(kira.IsCurrentState<SVPlayerStateHealing>());
+	}
+
+	[Fact]
+	public void The_sick_beds_finish_button_takes_a_dilithium_a_minute_left_and_heals_at_once_but_not_without_the_dilithium()
+	{
+		Scene();
+		SVPlayerStateMachine kira = Wounded(0);
+		Heal(kira);
+		Button finish = kira.allotedSickBed._ptrSpeedUpButton;
+		Assert.Equal("30", kira.allotedSickBed._ptrSpeedUpCostText.text);   // 1800 s left
+
+		Hud._CollectibleDilithium = 29;
+		finish.onClick.Invoke();
+		EngineLoop.RunFrames(30);
+		Assert.True(kira.IsCurrentState<SVPlayerStateHealing>(), Errors());
+		Assert.Equal(29, Hud._CollectibleDilithium);
+
+		Hud._CollectibleDilithium = 100;
+		finish.onClick.Invoke();
+		EngineLoop.RunFrames(30);
+		NoErrors();
+		Assert.Equal(70, Hud._CollectibleDilithium);
+		Assert.Equal(100, SessionOfficerSavedData.Instance().getOfficerData("o3001").health);
+		Assert.False(kira.IsCurrentState<SVPlayerStateHealing>());
+	}
+
+	[Fact]
+	public void A_slightly_wounded_officer_heals_by_itself_in_time_for_the_missing_health_and_the_sick_bay_turns_it_away()
+	{
+		Scene();
+		SVPlayerStateMachine kira = Wounded(40);
+		// 60 of 100 health missing: 60% of the 30 minutes.
+		Assert.InRange(OfficerHealingManager.Instance().GetRemainingHealingTimer("o3001"), 1075, 1080);
+		int command = Hud._CollectibleCommand;
+
+		SVPlayerManager.Instance().AssignOfficerToSickBayRoom("o3001");
+		EngineLoop.RunFrames(30);
+		Assert.Null(PopUp.Instance()._popupObject);   // no healing-cost popup
+		Assert.Equal("SV_SICKBAY_HEALING", Hud.popupMsgGO.GetComponentInChildren<Text>().text);
+		Assert.False(kira.isInSickBay);
+
+		Pass(1080, 30);
+		NoErrors();
+		Assert.Equal(100, SessionOfficerSavedData.Instance().getOfficerData("o3001").health);
+		Assert.Equal(100, kira.health);
+		Assert.Equal(command, Hud._CollectibleCommand);
 	}
 
 	// ---- J31 an officer story ----
@@ -112,10 +168,12 @@ public class ShipStoryTests
 		RoomStore store = RoomStore.Instance;   // the room lists RoomStore.Start begins with (the store panel is not opened)
 		(store.listOfCommandRoom, store.listOfResearchRoom, store.listOfPowerRoom, store.listOfOtherRoom) = (new ArrayList(), new ArrayList(), new ArrayList(), new ArrayList());
 		store.gameObject.AddComponent<Image>();
+		Hud.UpdateResourceStorageBaseValues();   // the flagship's storage, as the HUD sets it up
 		ShipView.Instance().PlaceRoom();   // the ship view's load picks the story of the moment
 		EngineLoop.RunFrames(3);
 		Assert.True(icon.activeSelf, Errors());
 		Assert.Equal(("o1201", "o3001", 0), (story.currentStoryCode, story.selectedOfficerCode, story.currentStoryStep));
+		Hud._CollectibleCommand = 300;   // under the o116 storage of 500 (a full store takes nothing)
 		var before = (Hud._CollectibleCommand, Hud._CollectibleDilithium);
 
 		icon.GetComponent<Button>().onClick.Invoke();
@@ -131,7 +189,7 @@ public class ShipStoryTests
 		Assert.NotNull(reward);
 		Assert.Equal(("+100", "+5"), (reward.commandTxt.text, reward.dilithiumTxt.text));
 		Assert.Contains("o1201", story.completedStories);
-		Assert.Contains("o1201", ((System.Collections.ArrayList)SessionCommon.Instance().GetOfficerStorySessionData()[SessionCommon.KEY_OFFICER_STORY_COMPLETED_STORY]).Cast<string>());
+		Assert.Contains("o1201", ((ArrayList)SessionCommon.Instance().GetOfficerStorySessionData()[SessionCommon.KEY_OFFICER_STORY_COMPLETED_STORY]).Cast<string>());
 		Assert.Equal(string.Empty, story.currentStoryCode);
 
 		reward.OnClickOkButton();

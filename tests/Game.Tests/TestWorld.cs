@@ -53,12 +53,13 @@ public static class TestWorld
 	}
 
 	static List<(FieldInfo field, object value)> s_Statics;
+	static readonly object s_EmptyCollection = new object();
 
 	/// <summary>
 	/// A new process for the game: every static of a game class as it was at the first Fresh (values,
-	/// strings, arrays, nulls; collections that were empty emptied again), e.g. a popup flag, the
-	/// master values the game copies into Const/Hud/Zoom statics; and the stand-in libraries' static
-	/// events without the handlers of objects from an earlier test.
+	/// strings, arrays, nulls; collections that were empty emptied again), e.g. the popup flag, the
+	/// master values the game copies into Const/Hud/Zoom statics; and the stand-ins' static events
+	/// without the handlers of objects from an earlier test.
 	/// </summary>
 	static void RestoreStatics()
 	{
@@ -68,24 +69,28 @@ public static class TestWorld
 			foreach (Assembly assembly in new[] { typeof(MainDriver).Assembly, typeof(EngineLoop).Assembly })
 				foreach (Type type in assembly.GetTypes())
 				{
-					if (type.IsGenericTypeDefinition || type.FullName.Contains("<")) continue;
+					if (type.IsGenericTypeDefinition || type.FullName.Contains("<")) continue;   // no lambda caches
+					bool game = assembly == typeof(MainDriver).Assembly;
 					foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 					{
-						if (field.IsLiteral || field.FullName().Contains("<")) continue;
+						if (field.IsLiteral) continue;
 						object value = field.GetValue(null);
-						bool game = assembly == typeof(MainDriver).Assembly;
-						if (value is IList || value is IDictionary) { if (game && ((ICollection)value).Count == 0) s_Statics.Add((field, value)); }
-						else if (field.IsInitOnly) continue;
-						else if (typeof(Delegate).IsAssignableFrom(field.FieldType)) s_Statics.Add((field, value));
-						else if (game && (value == null || value is string || value.GetType().IsValueType)) s_Statics.Add((field, value));
-						else if (game && value is Array array) s_Statics.Add((field, array.Clone()));
+						if (typeof(Delegate).IsAssignableFrom(field.FieldType)) { if (!field.IsInitOnly) s_Statics.Add((field, value)); }
+						else if (!game) continue;
+						else if (value is Array array) { if (!field.IsInitOnly) s_Statics.Add((field, array.Clone())); }
+						else if (value is ICollection collection && (value is IList || value is IDictionary)) { if (collection.Count == 0) s_Statics.Add((field, s_EmptyCollection)); }
+						else if (!field.IsInitOnly && (value == null || value is string || value.GetType().IsValueType)) s_Statics.Add((field, value));
 					}
 				}
 		}
 		foreach ((FieldInfo field, object value) in s_Statics)
 		{
-			if (value is IList list && !(value is Array)) list.Clear();
-			else if (value is IDictionary dictionary) dictionary.Clear();
+			if (value == s_EmptyCollection)
+			{
+				object now = field.GetValue(null);
+				if (now is IList list) list.Clear();
+				else if (now is IDictionary dictionary) dictionary.Clear();
+			}
 			else field.SetValue(null, value is Array array ? array.Clone() : value);
 		}
 	}
