@@ -71,7 +71,9 @@ public class FleetBattlePlayTests : IDisposable
 		hud.PVP_RANKPOINTS_REWARD = MVController.Instance().getMasterValueBasedOnKey("rankPointsRewardsValue");
 		hud.PVP_RANKPOINTS_PENALTY = MVController.Instance().getMasterValueBasedOnKey("rankPointsPenaltyValue");
 
-		// The packs' links (the Loader scene asks for them at start).
+		// The packs' links (the Loader scene asks for them at start, once the driver's loaders have started:
+		// an answer that is in before the first frame would meet a download manager without its list).
+		EngineLoop.Frame();
 		bool linked = false;
 		MainDriver.Instance()._downloadManager.UpdateAssetbundleLinks(() => linked = true);
 		Assert.True(TestWorld.RunUntil(() => linked, 100));

@@ -98,19 +98,20 @@ public class ShipStoryTests
 		SVPlayerStateMachine kira = Wounded(0);
 		Heal(kira);
 		Button finish = kira.allotedSickBed._ptrSpeedUpButton;
-		Assert.Equal("30", kira.allotedSickBed._ptrSpeedUpCostText.text);   // 1800 s left
+		// A dilithium a minute left: 30 for the 1800 s, 29 once a wall-clock second has passed.
+		Assert.InRange(int.Parse(kira.allotedSickBed._ptrSpeedUpCostText.text), 29, 30);
 
-		Hud._CollectibleDilithium = 29;
+		Hud._CollectibleDilithium = 28;
 		finish.onClick.Invoke();
 		EngineLoop.RunFrames(30);
 		Assert.True(kira.IsCurrentState<SVPlayerStateHealing>(), Errors());
-		Assert.Equal(29, Hud._CollectibleDilithium);
+		Assert.Equal(28, Hud._CollectibleDilithium);
 
 		Hud._CollectibleDilithium = 100;
 		finish.onClick.Invoke();
 		EngineLoop.RunFrames(30);
 		NoErrors();
-		Assert.Equal(70, Hud._CollectibleDilithium);
+		Assert.InRange(Hud._CollectibleDilithium, 70, 71);
 		Assert.Equal(100, SessionOfficerSavedData.Instance().getOfficerData("o3001").health);
 		Assert.False(kira.IsCurrentState<SVPlayerStateHealing>());
 	}
