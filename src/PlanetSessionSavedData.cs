@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -62,13 +60,13 @@ public class PlanetSessionSavedData
 	public PlanetSessionData getPlanetData(string code)
 	{
 		if (planetsData[code] is Hashtable)
-			return FromHash(planetsData[code] as Hashtable);
+			return PListManager.FromHash<PlanetSessionData>(planetsData[code] as Hashtable);
 		return GetDefaultData(code);
 	}
 
 	public void UpdatePlanetData(PlanetSessionData data)
 	{
-		planetsData[data.code] = ToHash(data);
+		planetsData[data.code] = PListManager.ToHash(data);
 		saveData();
 	}
 
@@ -78,7 +76,7 @@ public class PlanetSessionSavedData
 	public void SavePlanetData(string code)
 	{
 		if (!planetsData.ContainsKey(code))
-			planetsData[code] = ToHash(GetDefaultData(code));
+			planetsData[code] = PListManager.ToHash(GetDefaultData(code));
 		saveData();
 	}
 
@@ -129,34 +127,4 @@ public class PlanetSessionSavedData
 		return data;
 	}
 
-	private static Hashtable ToHash(PlanetSessionData data)
-	{
-		Hashtable hash = new Hashtable();
-		foreach (FieldInfo field in typeof(PlanetSessionData).GetFields(BindingFlags.Public | BindingFlags.Instance)) {
-			object value = field.GetValue(data);
-			if (value is ArrayList)
-				value = new ArrayList((ArrayList)value);
-			hash[field.Name] = value ?? string.Empty;
-		}
-		return hash;
-	}
-
-	private static PlanetSessionData FromHash(Hashtable hash)
-	{
-		PlanetSessionData data = new PlanetSessionData();
-		foreach (FieldInfo field in typeof(PlanetSessionData).GetFields(BindingFlags.Public | BindingFlags.Instance)) {
-			if (!hash.ContainsKey(field.Name) || hash[field.Name] == null)
-				continue;
-			object value = hash[field.Name];
-			if (field.FieldType == typeof(int))
-				field.SetValue(data, (int)double.Parse(value.ToString(), CultureInfo.InvariantCulture));
-			else if (field.FieldType == typeof(bool))
-				field.SetValue(data, bool.Parse(value.ToString()));
-			else if (field.FieldType == typeof(string))
-				field.SetValue(data, value.ToString());
-			else if (field.FieldType == typeof(ArrayList))
-				field.SetValue(data, value is ArrayList ? new ArrayList((ArrayList)value) : new ArrayList());
-		}
-		return data;
-	}
 }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -102,7 +101,7 @@ public class SessionRoomSavedData
 		Hashtable hash = roomHashSavedDataCurrentShip[key] as Hashtable;
 		if (hash == null)
 			return null;
-		return FromHash(hash);
+		return PListManager.FromHash<RoomSessionData>(hash);
 	}
 
 	/// <summary>
@@ -114,9 +113,9 @@ public class SessionRoomSavedData
 		// the saved rooms, and replacing an entry would break that walk.
 		Hashtable saved = roomHashSavedDataCurrentShip[data.code + "_" + data.roomID] as Hashtable;
 		if (saved == null)
-			roomHashSavedDataCurrentShip[data.code + "_" + data.roomID] = ToHash(data);
+			roomHashSavedDataCurrentShip[data.code + "_" + data.roomID] = PListManager.ToHash(data);
 		else
-			foreach (DictionaryEntry field in ToHash(data))
+			foreach (DictionaryEntry field in PListManager.ToHash(data))
 				saved[field.Key] = field.Value;
 		saveData();
 	}
@@ -331,7 +330,7 @@ public class SessionRoomSavedData
 		data.isInShip = true;
 		if (indexCount <= index)
 			indexCount = index + 1;
-		roomHashSavedDataCurrentShip[code + "_" + index] = ToHash(data);
+		roomHashSavedDataCurrentShip[code + "_" + index] = PListManager.ToHash(data);
 		saveData();
 		return data;
 	}
@@ -364,7 +363,7 @@ public class SessionRoomSavedData
 			roomIDs.Add(data.roomID);
 		entry["count"] = roomIDs.Count;
 		data.isInShip = false;
-		roomHashSavedDataCurrentShip[data.code + "_" + data.roomID] = ToHash(data);
+		roomHashSavedDataCurrentShip[data.code + "_" + data.roomID] = PListManager.ToHash(data);
 		saveData();
 	}
 
@@ -388,7 +387,7 @@ public class SessionRoomSavedData
 				inventoryRoomsSaveData.Remove(key);
 		}
 		data.isInShip = true;
-		roomHashSavedDataCurrentShip[data.code + "_" + data.roomID] = ToHash(data);
+		roomHashSavedDataCurrentShip[data.code + "_" + data.roomID] = PListManager.ToHash(data);
 		saveData();
 	}
 
@@ -536,36 +535,4 @@ public class SessionRoomSavedData
 		return (int)double.Parse(value.ToString(), CultureInfo.InvariantCulture);
 	}
 
-	private static Hashtable ToHash(RoomSessionData data)
-	{
-		Hashtable hash = new Hashtable();
-		foreach (FieldInfo field in typeof(RoomSessionData).GetFields(BindingFlags.Public | BindingFlags.Instance)) {
-			object value = field.GetValue(data);
-			if (value is ArrayList)
-				value = new ArrayList((ArrayList)value);
-			hash[field.Name] = value ?? string.Empty;
-		}
-		return hash;
-	}
-
-	private static RoomSessionData FromHash(Hashtable hash)
-	{
-		RoomSessionData data = new RoomSessionData();
-		foreach (FieldInfo field in typeof(RoomSessionData).GetFields(BindingFlags.Public | BindingFlags.Instance)) {
-			if (!hash.ContainsKey(field.Name) || hash[field.Name] == null)
-				continue;
-			object value = hash[field.Name];
-			if (field.FieldType == typeof(int))
-				field.SetValue(data, ParseInt(value));
-			else if (field.FieldType == typeof(float))
-				field.SetValue(data, float.Parse(value.ToString(), CultureInfo.InvariantCulture));
-			else if (field.FieldType == typeof(bool))
-				field.SetValue(data, bool.Parse(value.ToString()));
-			else if (field.FieldType == typeof(string))
-				field.SetValue(data, value.ToString());
-			else if (field.FieldType == typeof(ArrayList))
-				field.SetValue(data, value is ArrayList ? new ArrayList((ArrayList)value) : new ArrayList());
-		}
-		return data;
-	}
 }

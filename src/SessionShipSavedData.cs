@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -44,7 +42,7 @@ public class SessionShipSavedData
 	{
 		foreach (KeyValuePair<string, ShipSessionData> pair in shipObjects) {
 			if (shipsData.ContainsKey(pair.Key))
-				shipsData[pair.Key] = ToHash(pair.Value);
+				shipsData[pair.Key] = PListManager.ToHash(pair.Value);
 		}
 		shipHashSavedData["ships"] = shipsData;
 		shipHashSavedData["currentFlagShipCode"] = currentFlagShipCode;
@@ -99,7 +97,7 @@ public class SessionShipSavedData
 		if (shipObjects.TryGetValue(code, out data))
 			return data;
 		if (shipsData.ContainsKey(code)) {
-			data = FromHash(shipsData[code] as Hashtable);
+			data = PListManager.FromHash<ShipSessionData>(shipsData[code] as Hashtable);
 		} else {
 			data = GetDefaultData(code);
 			if (data == null)
@@ -125,7 +123,7 @@ public class SessionShipSavedData
 	public void UpdateShipData(string code, ShipSessionData data, bool saveToFile = true)
 	{
 		shipObjects[code] = data;
-		shipsData[code] = ToHash(data);
+		shipsData[code] = PListManager.ToHash(data);
 		if (saveToFile)
 			saveData();
 	}
@@ -233,7 +231,7 @@ public class SessionShipSavedData
 			data.isInInventory = false;
 			if (!data.isFlagShip)
 				data.isFleetShip = true;
-			shipsData[code] = ToHash(data);
+			shipsData[code] = PListManager.ToHash(data);
 		}
 		saveData();
 	}
@@ -294,7 +292,7 @@ public class SessionShipSavedData
 			ShipSessionData data = getShipData(code);
 			if (data != null && data.officersAssigned != null && data.officersAssigned.Contains(officerCode)) {
 				data.officersAssigned.Remove(officerCode);
-				shipsData[code] = ToHash(data);
+				shipsData[code] = PListManager.ToHash(data);
 			}
 		}
 		saveData();
@@ -354,36 +352,4 @@ public class SessionShipSavedData
 		return data;
 	}
 
-	private static Hashtable ToHash(ShipSessionData data)
-	{
-		Hashtable hash = new Hashtable();
-		foreach (FieldInfo field in typeof(ShipSessionData).GetFields(BindingFlags.Public | BindingFlags.Instance)) {
-			object value = field.GetValue(data);
-			if (value is ArrayList)
-				value = new ArrayList((ArrayList)value);
-			hash[field.Name] = value ?? string.Empty;
-		}
-		return hash;
-	}
-
-	private static ShipSessionData FromHash(Hashtable hash)
-	{
-		ShipSessionData data = new ShipSessionData();
-		if (hash == null)
-			return data;
-		foreach (FieldInfo field in typeof(ShipSessionData).GetFields(BindingFlags.Public | BindingFlags.Instance)) {
-			if (!hash.ContainsKey(field.Name) || hash[field.Name] == null)
-				continue;
-			object value = hash[field.Name];
-			if (field.FieldType == typeof(int))
-				field.SetValue(data, (int)double.Parse(value.ToString(), CultureInfo.InvariantCulture));
-			else if (field.FieldType == typeof(bool))
-				field.SetValue(data, bool.Parse(value.ToString()));
-			else if (field.FieldType == typeof(string))
-				field.SetValue(data, value.ToString());
-			else if (field.FieldType == typeof(ArrayList))
-				field.SetValue(data, value is ArrayList ? new ArrayList((ArrayList)value) : new ArrayList());
-		}
-		return data;
-	}
 }
