@@ -18,25 +18,6 @@ public class AwayMissionPlayTests
 {
 	// ---- world ----
 
-	/// <summary>The object at path under root, made with the components asked for when missing.</summary>
-	static GameObject At(GameObject root, string path, params Type[] components)
-	{
-		Transform t = root.transform;
-		foreach (string name in path.Split('/'))
-		{
-			Transform child = t.Find(name);
-			if (child == null)
-			{
-				child = new GameObject(name).transform;
-				child.SetParent(t, false);
-			}
-			t = child;
-		}
-		foreach (Type type in components)
-			if (t.gameObject.GetComponent(type) == null) t.gameObject.AddComponent(type);
-		return t.gameObject;
-	}
-
 	static object Get(object target, string field)
 	{
 		for (Type t = target.GetType(); t != null; t = t.BaseType)
@@ -73,7 +54,7 @@ public class AwayMissionPlayTests
 				if (parts.Length > 1)
 					foreach (string typeName in parts[1].Split(','))
 						types.Add(TypeNamed(typeName.Trim()));
-				At(go, parts[0], types.ToArray());
+				TestWorld.At(go, parts[0], types.ToArray());
 			}
 		});
 	}
@@ -125,7 +106,7 @@ public class AwayMissionPlayTests
 	{
 		Hud hud = ShipViewTests.Game();
 		UnityEngine.Object.DontDestroyOnLoad(hud.gameObject);
-		At(hud.gameObject, "InGameAlerts", typeof(Image), typeof(PopUp));
+		TestWorld.At(hud.gameObject, "InGameAlerts", typeof(Image), typeof(PopUp));
 		ResourceDatabase.Instance().UpdatePrefabDatabase("GameCommon", new[] { EngineLoop.Prefab("LocalizeText", null), Template("SoundManager", new[] { typeof(SoundManager) }) });
 		// The fog sheet: a sprite per boundary shape, named by number.
 		var fog = new Sprite[32];
@@ -141,31 +122,31 @@ public class AwayMissionPlayTests
 		// The asset list the boot fetched (the way back to the System scene loads its packs).
 		MainDriver.Instance()._downloadManager.UpdateAssetbundleLinks();
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance()._downloadManager.BundleLinkListCount > 0, 100));
-		At(MainDriver.Instance().gameObject, "Facebook", typeof(FacebookManager));
+		TestWorld.At(MainDriver.Instance().gameObject, "Facebook", typeof(FacebookManager));
 		// The loading screen of the Loader scene, kept across scenes.
 		GameObject loading = new GameObject("LoadingCanvas");
 		UnityEngine.Object.DontDestroyOnLoad(loading);
-		At(loading, "Panel", typeof(Fade));
+		TestWorld.At(loading, "Panel", typeof(Fade));
 		loading.AddComponent<TweenAnimationManager>();
-		At(loading, "Panel/Hint", typeof(Text));
+		TestWorld.At(loading, "Panel/Hint", typeof(Text));
 		MainDriver.Instance().LoadingGO = loading;
 		foreach (string button in new[] { "CommandBtn", "PowerBtn", "ResearchBtn", "DilithiumBtn" })
 		{
-			At(hud.gameObject, "HudPanel/ResourcePanel/" + button, typeof(Animator));
-			At(hud.gameObject, "HudPanel/ResourcePanel/" + button + "/Fill");
-			At(hud.gameObject, "HudPanel/ResourcePanel/" + button + "/Fill ");
+			TestWorld.At(hud.gameObject, "HudPanel/ResourcePanel/" + button, typeof(Animator));
+			TestWorld.At(hud.gameObject, "HudPanel/ResourcePanel/" + button + "/Fill");
+			TestWorld.At(hud.gameObject, "HudPanel/ResourcePanel/" + button + "/Fill ");
 		}
 		// Where the flying resource icons land, beside each resource bar.
 		foreach (Component bar in new Component[] { hud._commandBar, hud._researchBar, hud._powerBar })
-			At(bar.transform.parent.gameObject, "flysourcedestinationObj");
-		At(hud._commandBar.transform.parent.gameObject, "cmd", typeof(Animator));
-		At(hud._researchBar.transform.parent.gameObject, "rsh", typeof(Animator));
-		At(hud._powerBar.transform.parent.gameObject, "pwr", typeof(Animator));
+			TestWorld.At(bar.transform.parent.gameObject, "flysourcedestinationObj");
+		TestWorld.At(hud._commandBar.transform.parent.gameObject, "cmd", typeof(Animator));
+		TestWorld.At(hud._researchBar.transform.parent.gameObject, "rsh", typeof(Animator));
+		TestWorld.At(hud._powerBar.transform.parent.gameObject, "pwr", typeof(Animator));
 		hud.gameObject.AddComponent<Canvas>();
-		At(hud.gameObject, "BlackBG", typeof(Image));
+		TestWorld.At(hud.gameObject, "BlackBG", typeof(Image));
 		// The HUD's objective counter and message strip.
-		At(hud.objectiveCounter, "QuestCounter", typeof(Text));
-		At(hud.popupMsgGO, "Text", typeof(Text));
+		TestWorld.At(hud.objectiveCounter, "QuestCounter", typeof(Text));
+		TestWorld.At(hud.popupMsgGO, "Text", typeof(Text));
 		if (hud.popupMsgGO.GetComponent<Image>() == null) hud.popupMsgGO.AddComponent<Image>();
 		TutorialSessionSavedData.Instance().SaveTutorialData(Const.TUTORIAL_AM_COMPLETED, true);
 		TutorialSessionSavedData.Instance().SaveTutorialData("AMINTRODONE", true);
@@ -197,29 +178,29 @@ public class AwayMissionPlayTests
 		GameObject canvas = new GameObject("CombatCanvas");
 		canvas.SetActive(false);
 		foreach (string dir in new[] { "SE", "SW", "NE", "NW" })
-			At(canvas, "DirectionButtonPanel/" + dir, typeof(Image), typeof(Button));
-		At(canvas, "AttackHUD/Attack", typeof(Image), typeof(Button), typeof(Animator));
-		At(canvas, "AttackHUD/EndTurnButton", typeof(Image), typeof(Button));
-		At(canvas, "Banner/Text", typeof(Text));
-		At(canvas, "PopUpMsg", typeof(Image));
-		At(canvas, "PopUpMsg/Text", typeof(Text));
-		At(canvas, "Banner/Image", typeof(Image));
+			TestWorld.At(canvas, "DirectionButtonPanel/" + dir, typeof(Image), typeof(Button));
+		TestWorld.At(canvas, "AttackHUD/Attack", typeof(Image), typeof(Button), typeof(Animator));
+		TestWorld.At(canvas, "AttackHUD/EndTurnButton", typeof(Image), typeof(Button));
+		TestWorld.At(canvas, "Banner/Text", typeof(Text));
+		TestWorld.At(canvas, "PopUpMsg", typeof(Image));
+		TestWorld.At(canvas, "PopUpMsg/Text", typeof(Text));
+		TestWorld.At(canvas, "Banner/Image", typeof(Image));
 		ShipViewTests.Fill(canvas.AddComponent<HUDUI>());
-		GameObject info = At(canvas, "PlayerInfoHudPanel");
+		GameObject info = TestWorld.At(canvas, "PlayerInfoHudPanel");
 		info.SetActive(false);
 		AwayMissionPlayerInfoHud playerHud = info.AddComponent<AwayMissionPlayerInfoHud>();
-		playerHud.playerInfoHolder = At(info, "PlayerInfoHolder", typeof(Animator)).transform;
+		playerHud.playerInfoHolder = TestWorld.At(info, "PlayerInfoHolder", typeof(Animator)).transform;
 		playerHud.player = new GameObject[4];
 		for (int i = 0; i < 4; i++)
 		{
-			GameObject p = playerHud.player[i] = At(info, "P" + i, typeof(Image), typeof(Button));
-			At(p, "StepCount/maxCount", typeof(Text));
-			At(p, "StepCount/stepCount", typeof(Text));
+			GameObject p = playerHud.player[i] = TestWorld.At(info, "P" + i, typeof(Image), typeof(Button));
+			TestWorld.At(p, "StepCount/maxCount", typeof(Text));
+			TestWorld.At(p, "StepCount/stepCount", typeof(Text));
 			foreach (string value in new[] { "HP", "AP", "Combat", "Science", "Diplomacy", "Engineering" })
-				At(p, "PlayerInfo/" + value + "/value", typeof(Text));
-			At(p, "name", typeof(Text));
-			At(p, "Face", typeof(Image));
-			At(p, "DisabledLayer");
+				TestWorld.At(p, "PlayerInfo/" + value + "/value", typeof(Text));
+			TestWorld.At(p, "name", typeof(Text));
+			TestWorld.At(p, "Face", typeof(Image));
+			TestWorld.At(p, "DisabledLayer");
 		}
 
 		GameObject gm = new GameObject("GameplayManager");
@@ -236,10 +217,10 @@ public class AwayMissionPlayTests
 		Set(am, "banner", null);
 		am.objectiveIcon.sprites = new Sprite[] { Sprite.Placeholder("objective") };
 		// The four move arrows and the selection ring around the officer whose turn it is.
-		At(am.directionArrowObj, "Selection/S1", typeof(SpriteRenderer));
+		TestWorld.At(am.directionArrowObj, "Selection/S1", typeof(SpriteRenderer));
 		for (int i = 0; i < 4; i++)
 		{
-			am.playerDirectionalArrows[i] = At(am.directionArrowObj, "Arrow" + i, typeof(SpriteRenderer), typeof(Animator));
+			am.playerDirectionalArrows[i] = TestWorld.At(am.directionArrowObj, "Arrow" + i, typeof(SpriteRenderer), typeof(Animator));
 			am.directionAnimator[i] = am.playerDirectionalArrows[i].GetComponent<Animator>();
 		}
 
@@ -305,17 +286,17 @@ public class AwayMissionPlayTests
 		Resources.StandInPrefabs["Prefabs/AwayMission/WinLoosePopUp"] = EngineLoop.Prefab("WinLoosePopUp", go =>
 		{
 			go.AddComponent<RectTransform>();
-			At(go, "Shade");
+			TestWorld.At(go, "Shade");
 			foreach (string path in new[] { "PopUpBG/DoubleFrame/videoButton/Text", "PopUpBG/DoubleFrame/DoubleRewardsText", "PopUpBG/DoubleFrame/Title",
 				"PopUpBG/DoubleFrame/Continue/Text", "PopUpBG/DoubleFrame/BeamOut/Text", "PopUpBG/DoubleFrame/Scroll View/Viewport/Content/MissionCompletionText" })
-				At(go, path, typeof(Text));
-			At(go, "PopUpBG/DoubleFrame/videoButton", typeof(Image), typeof(Button));
+				TestWorld.At(go, path, typeof(Text));
+			TestWorld.At(go, "PopUpBG/DoubleFrame/videoButton", typeof(Image), typeof(Button));
 			WinLoosePopUp result = go.AddComponent<WinLoosePopUp>();
 			ShipViewTests.Fill(result);
-			At(result.healButton, "Image/Cost", typeof(Text));
+			TestWorld.At(result.healButton, "Image/Cost", typeof(Text));
 			result.healButton.AddComponent<Button>();
-			At(result.officerGO, "OfficerImage", typeof(Image));
-			At(result.injuredOfficerGO, "OfficerImage", typeof(Image));
+			TestWorld.At(result.officerGO, "OfficerImage", typeof(Image));
+			TestWorld.At(result.injuredOfficerGO, "OfficerImage", typeof(Image));
 		});
 		// The choice of action on an interactable: two panels with their chance, cost and button.
 		var panels = new List<string> { "Shade", "Panel/InteractiveItem/Title : Text", "Panel/InteractiveItem/TopDesc : Text", "Panel/InteractiveItem/Image : Image", "Panel/Close : Button" };
@@ -330,16 +311,16 @@ public class AwayMissionPlayTests
 		{
 			go.AddComponent<RectTransform>();
 			go.AddComponent<Image>();
-			At(go, "Shade");
+			TestWorld.At(go, "Shade");
 			foreach (string text in new[] { "Panel/titleText", "Panel/descText", "Panel/OfficerName" })
-				At(go, text, typeof(Text));
+				TestWorld.At(go, text, typeof(Text));
 			foreach (string skill in new[] { "Combat", "Science", "Diplomacy", "Engineering" })
 			{
-				At(go, "Panel/SkillsPanel/" + skill + "/Text", typeof(Text));
-				At(go, "Panel/SkillsPanel/" + skill + "/Add", typeof(Text));
+				TestWorld.At(go, "Panel/SkillsPanel/" + skill + "/Text", typeof(Text));
+				TestWorld.At(go, "Panel/SkillsPanel/" + skill + "/Add", typeof(Text));
 			}
-			At(go, "Panel/Character/Body", typeof(Image));
-			At(go, "Panel/Character/Head", typeof(Image));
+			TestWorld.At(go, "Panel/Character/Body", typeof(Image));
+			TestWorld.At(go, "Panel/Character/Head", typeof(Image));
 			ShipViewTests.Fill(go.AddComponent<OfficerPopUp>());
 		});
 		// The offer to revive a fallen officer (dilithium, video) or let it go.
@@ -354,13 +335,13 @@ public class AwayMissionPlayTests
 		Resources.StandInPrefabs["Prefabs/AwayMission/PhaserBeam"] = EngineLoop.Prefab("PhaserBeam", go =>
 		{
 			go.AddComponent<AnimationEvent>();
-			At(go, "LaserBeam", typeof(LineRenderer));
+			TestWorld.At(go, "LaserBeam", typeof(LineRenderer));
 			PhaserProperty beam = go.AddComponent<PhaserProperty>();
 			beam.playerSidePhaserPositions = new[] { Vector3.zero, new Vector3(2, 0, 0) };
 			beam.enemySidePhaserPositions = new[] { new Vector3(2, 0, 0), Vector3.zero };
 			beam.phaserSpeed = 10;
-			beam.phaserStartParticle = new ParticleEffectsData { particleEffect = At(go, "Start", typeof(ParticleSystemRenderer)) };
-			beam.phaserEndParticle = new ParticleEffectsData { particleEffect = At(go, "End", typeof(ParticleSystemRenderer)) };
+			beam.phaserStartParticle = new ParticleEffectsData { particleEffect = TestWorld.At(go, "Start", typeof(ParticleSystemRenderer)) };
+			beam.phaserEndParticle = new ParticleEffectsData { particleEffect = TestWorld.At(go, "End", typeof(ParticleSystemRenderer)) };
 		});
 		// The tile ranges around an interactable: a trigger over the tiles within range, one tile
 		// sprite a child.
@@ -372,7 +353,7 @@ public class AwayMissionPlayTests
 				PolygonCollider2D area = go.AddComponent<PolygonCollider2D>();
 				area.points = new[] { new Vector2(0, -r / 2), new Vector2(-r, 0), new Vector2(0, r / 2), new Vector2(r, 0) };
 				area.isTrigger = true;
-				At(go, "tile", typeof(SpriteRenderer));
+				TestWorld.At(go, "tile", typeof(SpriteRenderer));
 			});
 		}
 
@@ -381,15 +362,15 @@ public class AwayMissionPlayTests
 		elements.Add(EngineLoop.Prefab("SVPlayer_officer_multi", go =>
 		{
 			foreach (string part in new[] { "MaleOfficer_Body", "MaleOfficer_Head" })
-				At(go, part, typeof(SpriteRenderer), typeof(Animator), typeof(SkinController), typeof(SortingOrderAutoCalculator));
-			At(go, "MaleOfficer_Body/firePoint");
-			At(go, "healthbarbg/healthbarfg", typeof(SpriteRenderer));
-			At(go, "healthbarbg", typeof(SpriteRenderer));
+				TestWorld.At(go, part, typeof(SpriteRenderer), typeof(Animator), typeof(SkinController), typeof(SortingOrderAutoCalculator));
+			TestWorld.At(go, "MaleOfficer_Body/firePoint");
+			TestWorld.At(go, "healthbarbg/healthbarfg", typeof(SpriteRenderer));
+			TestWorld.At(go, "healthbarbg", typeof(SpriteRenderer));
 			PlayerStateMachine psm = go.AddComponent<PlayerStateMachine>();
 			psm.anim_body = go.transform.Find("MaleOfficer_Body").GetComponent<Animator>();
 			psm.anim_head = go.transform.Find("MaleOfficer_Head").GetComponent<Animator>();
 			foreach (string effect in new[] { "hitEffect", "beamOutEffect", "speechBubbleEffect", "bodyOutline", "headOutline" })
-				Set(psm, effect, At(go, effect, typeof(SpriteRenderer), typeof(Animator)));
+				Set(psm, effect, TestWorld.At(go, effect, typeof(SpriteRenderer), typeof(Animator)));
 			ShipViewTests.Fill(psm);
 			psm.playerCurrentTile = psm.healthBarGO = null;
 			psm._healthBar = null;
@@ -397,10 +378,10 @@ public class AwayMissionPlayTests
 			go.tag = "Player";
 			go.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
 			go.AddComponent<CircleCollider2D>().radius = 0.1f;
-			At(go, "PlayerTileRange_2", typeof(PolygonCollider2D));
+			TestWorld.At(go, "PlayerTileRange_2", typeof(PolygonCollider2D));
 			go.AddComponent<Rigidbody2D>();
 			// What the officer sees: enemies and interactables within its sight range (3 tiles).
-			GameObject sight = At(go, "SightRange", typeof(PlayerSightRange));
+			GameObject sight = TestWorld.At(go, "SightRange", typeof(PlayerSightRange));
 			PolygonCollider2D area = sight.AddComponent<PolygonCollider2D>();
 			area.points = new[] { new Vector2(0, -1.75f), new Vector2(-3.5f, 0), new Vector2(0, 1.75f), new Vector2(3.5f, 0) };
 			area.isTrigger = true;
@@ -415,16 +396,16 @@ public class AwayMissionPlayTests
 			go.layer = LayerMask.NameToLayer("Enemy");
 			go.AddComponent<SpriteRenderer>();
 			go.AddComponent<SortingOrderAutoCalculator>();
-			At(go, "healthbarfg", typeof(SpriteRenderer));
-			At(go, "healthbarbg", typeof(SpriteRenderer));
-			At(go, "ProgressBar/ActionPtsBar");
-			At(go, "ProgressBar/ActionPtsBarBg", typeof(SpriteRenderer));
-			At(go, "Collision", typeof(CircleCollider2D));
+			TestWorld.At(go, "healthbarfg", typeof(SpriteRenderer));
+			TestWorld.At(go, "healthbarbg", typeof(SpriteRenderer));
+			TestWorld.At(go, "ProgressBar/ActionPtsBar");
+			TestWorld.At(go, "ProgressBar/ActionPtsBarBg", typeof(SpriteRenderer));
+			TestWorld.At(go, "Collision", typeof(CircleCollider2D));
 			go.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
 			EnemyStateMachine esm = go.AddComponent<EnemyStateMachine>();
-			esm.anim = At(go, "body", typeof(SpriteRenderer), typeof(Animator)).GetComponent<Animator>();
-			esm.tilesAnimator = At(go, "tile", typeof(SpriteRenderer), typeof(Animator)).GetComponent<Animator>();
-			esm.enemySelection = At(go, "selection", typeof(SpriteRenderer));
+			esm.anim = TestWorld.At(go, "body", typeof(SpriteRenderer), typeof(Animator)).GetComponent<Animator>();
+			esm.tilesAnimator = TestWorld.At(go, "tile", typeof(SpriteRenderer), typeof(Animator)).GetComponent<Animator>();
+			esm.enemySelection = TestWorld.At(go, "selection", typeof(SpriteRenderer));
 			ShipViewTests.Fill(esm);
 			esm._healthBar = null;
 			esm._actionPtBarGO = esm.tileRangeObj = esm.sightRangeObj = esm.popupAction = esm.enemyCurrentTile = esm._battleEffectPS = null;
@@ -438,21 +419,21 @@ public class AwayMissionPlayTests
 			elements.Add(EngineLoop.Prefab("IO_" + io.Key, go =>
 			{
 				Set(go.AddComponent(io.Value), "anim", go.AddComponent<Animator>());
-				At(go, "renderImage", typeof(SpriteRenderer));
-				At(go, "orderNumber/Canvas/orderText", typeof(Text));
-				At(go, "orderNumber/Canvas", typeof(Canvas));
-				At(go, "orderNumber", typeof(SpriteRenderer));
+				TestWorld.At(go, "renderImage", typeof(SpriteRenderer));
+				TestWorld.At(go, "orderNumber/Canvas/orderText", typeof(Text));
+				TestWorld.At(go, "orderNumber/Canvas", typeof(Canvas));
+				TestWorld.At(go, "orderNumber", typeof(SpriteRenderer));
 				// The stranger's reveal clip tells of its end (CloakedOfficerActiveAnimationEnded).
-				if (io.Key == "o1005") At(go, "body", typeof(SpriteRenderer), typeof(AnimationEvent));
+				if (io.Key == "o1005") TestWorld.At(go, "body", typeof(SpriteRenderer), typeof(AnimationEvent));
 				// The rubble an outcrop leaves when mined.
-				if (io.Key == "o1006") At(go, "renderImage/pile-of-rubble", typeof(SpriteRenderer));
+				if (io.Key == "o1006") TestWorld.At(go, "renderImage/pile-of-rubble", typeof(SpriteRenderer));
 			}));
 		// The command pick-up: its sprite, and the trigger that collects it.
 		elements.Add(EngineLoop.Prefab("CollectibleCommand", go =>
 		{
 			go.AddComponent<SpriteRenderer>();
 			go.AddComponent<CollectibleStateMachine>();
-			GameObject trigger = At(go, "trigger", typeof(TriggerCollectible));
+			GameObject trigger = TestWorld.At(go, "trigger", typeof(TriggerCollectible));
 			// Where an officer standing on the tile stands.
 			trigger.transform.localPosition = new Vector3(0, 0.25f, 0);
 			BoxCollider2D box = trigger.AddComponent<BoxCollider2D>();
@@ -465,7 +446,7 @@ public class AwayMissionPlayTests
 			go.AddComponent<SpriteRenderer>();
 			go.AddComponent<Animator>();
 			FloorHazardStateMachine hazard = go.AddComponent<FloorHazardStateMachine>();
-			GameObject trigger = At(go, "trigger", typeof(FloorHazardTriggerScript));
+			GameObject trigger = TestWorld.At(go, "trigger", typeof(FloorHazardTriggerScript));
 			trigger.GetComponent<FloorHazardTriggerScript>().fHStateMachine = hazard;
 			BoxCollider2D box = trigger.AddComponent<BoxCollider2D>();
 			box.size = new Vector2(0.2f, 0.2f);

@@ -25,7 +25,7 @@ public class AwayMissionTests
 		Hud hud = ShipViewTests.Game();
 		// The HUD canvas outlives scene loads (its DoNotDestroy component in the game).
 		UnityEngine.Object.DontDestroyOnLoad(hud.gameObject);
-		At(hud.gameObject, "InGameAlerts", typeof(Image), typeof(PopUp));
+		TestWorld.At(hud.gameObject, "InGameAlerts", typeof(Image), typeof(PopUp));
 		// The plain prefab the common bundle gives for every localised label.
 		ResourceDatabase.Instance().UpdatePrefabDatabase("GameCommon", new[] { EngineLoop.Prefab("LocalizeText", null) });
 		EngineLoop.SceneNames = Enum.GetNames(typeof(Const.SCENE));
@@ -33,25 +33,6 @@ public class AwayMissionTests
 		EngineLoop.Frame();
 		new GameObject("SoundManager", typeof(SoundManager));
 		return hud;
-	}
-
-	/// <summary>The object at path under root, made with the components asked for when missing.</summary>
-	static GameObject At(GameObject root, string path, params Type[] components)
-	{
-		Transform t = root.transform;
-		foreach (string name in path.Split('/'))
-		{
-			Transform child = t.Find(name);
-			if (child == null)
-			{
-				child = new GameObject(name).transform;
-				child.SetParent(t, false);
-			}
-			t = child;
-		}
-		foreach (Type type in components)
-			if (t.gameObject.GetComponent(type) == null) t.gameObject.AddComponent(type);
-		return t.gameObject;
 	}
 
 	/// <summary>
@@ -91,7 +72,7 @@ public class AwayMissionTests
 		Set(am, "enemymanagerInstance", EnemyManager.Instance());
 		am._combatCharsList = new List<GameObject>();
 		PlayerManager.Instance()._playerList = new List<GameObject>();
-		GameObject hud = At(new GameObject("PlayerInfoHudPanel"), "P0");
+		GameObject hud = TestWorld.At(new GameObject("PlayerInfoHudPanel"), "P0");
 		hud.transform.parent.gameObject.AddComponent<AwayMissionPlayerInfoHud>();
 		GameObject canvas = new GameObject("CombatCanvas");
 		canvas.SetActive(false);
@@ -119,10 +100,10 @@ public class AwayMissionTests
 	static EnemyStateMachine Enemy(string name, EnemyStateMachine.RaceType race, int health)
 	{
 		GameObject go = new GameObject(name);
-		At(go, "healthbarfg", typeof(SpriteRenderer));
-		At(go, "ProgressBar/ActionPtsBar");
-		At(go, "Collision", typeof(CircleCollider2D));
-		At(go, "healthbarbg");
+		TestWorld.At(go, "healthbarfg", typeof(SpriteRenderer));
+		TestWorld.At(go, "ProgressBar/ActionPtsBar");
+		TestWorld.At(go, "Collision", typeof(CircleCollider2D));
+		TestWorld.At(go, "healthbarbg");
 		go.AddComponent<BoxCollider2D>();
 		EnemyStateMachine esm = go.AddComponent<EnemyStateMachine>();
 		esm.anim = go.AddComponent<Animator>();
@@ -188,7 +169,7 @@ public class AwayMissionTests
 	static AMObjective Objectives(params string[] list)
 	{
 		AMObjective obj = AMObjective.Instance();
-		At(Hud.Instance().objectiveCounter, "QuestCounter", typeof(Text));
+		TestWorld.At(Hud.Instance().objectiveCounter, "QuestCounter", typeof(Text));
 		obj.completedObjectivesList = new List<string>();
 		obj.missionObjectives = new Dictionary<string, ObjectiveData>();
 		var entries = new Dictionary<string, GameObject>();
@@ -199,9 +180,9 @@ public class AwayMissionTests
 			obj.missionObjectives.Add(key, d);
 			// The "ObjectivesContent" prefab's children that SetObjectiveIsDone writes to.
 			GameObject entry = new GameObject(key);
-			At(entry, "DescFrame/ProgressInfotxt", typeof(Text));
-			At(entry, "DescFrame/Desctxt", typeof(Text));
-			At(entry, "select/done", typeof(Image));
+			TestWorld.At(entry, "DescFrame/ProgressInfotxt", typeof(Text));
+			TestWorld.At(entry, "DescFrame/Desctxt", typeof(Text));
+			TestWorld.At(entry, "select/done", typeof(Image));
 			entries.Add(key, entry);
 		}
 		Set(obj, "currentObjGOElementList", entries);
@@ -279,11 +260,11 @@ public class AwayMissionTests
 
 		GameObject panel = new GameObject("AwayMissionPanel");
 		panel.SetActive(false);
-		Button engage = At(panel, "AwayMission/NextButton", typeof(Button)).GetComponent<Button>();
-		At(panel, "AwayMission/BackButton", typeof(Button));
+		Button engage = TestWorld.At(panel, "AwayMission/NextButton", typeof(Button)).GetComponent<Button>();
+		TestWorld.At(panel, "AwayMission/BackButton", typeof(Button));
 		AwayMissionInfoManager info = panel.AddComponent<AwayMissionInfoManager>();
 		info.officerSlots = new GameObject[4];
-		for (int i = 0; i < 4; i++) info.officerSlots[i] = At(panel, "Slot" + i);
+		for (int i = 0; i < 4; i++) info.officerSlots[i] = TestWorld.At(panel, "Slot" + i);
 		TutorialSessionSavedData tut = TutorialSessionSavedData.Instance();
 
 		// Tutorial: two slots, two officers needed.
@@ -344,20 +325,20 @@ public class AwayMissionTests
 		// The planet icon prefab's children that the planet machine looks up.
 		PlanetDataStruct data = GameInfoController.Instance().GetPlanetDataDict()["o401"];
 		GameObject planet = new GameObject("o401");
-		At(planet, "Progress", typeof(Animator));
-		At(planet, "ProgressRewardsButton");
+		TestWorld.At(planet, "Progress", typeof(Animator));
+		TestWorld.At(planet, "ProgressRewardsButton");
 		for (int i = 1; i <= 3; i++)
 		{
-			At(planet, "Progress/Level" + i + "/Fill", typeof(Image));
-			At(planet, "Progress/Level" + i + "/Badge", typeof(Image));
+			TestWorld.At(planet, "Progress/Level" + i + "/Fill", typeof(Image));
+			TestWorld.At(planet, "Progress/Level" + i + "/Badge", typeof(Image));
 		}
-		At(planet, "StatusText", typeof(Text));
+		TestWorld.At(planet, "StatusText", typeof(Text));
 		PSectorStateMachine machine = planet.AddComponent<PSectorStateMachine>();
 		machine.planetCode = data.code;
 		machine.planetDataStruct = data;
 		machine.progressColorList = new Color[3];
-		machine.lockedPanelObj = At(planet, "Locked Panel");
-		machine.occupiedPanelObj = At(planet, "Occupied Panel");
+		machine.lockedPanelObj = TestWorld.At(planet, "Locked Panel");
+		machine.occupiedPanelObj = TestWorld.At(planet, "Occupied Panel");
 		PlanetSessionSavedData.Instance().SetPlanetDataToStateMachine(machine);
 		EngineLoop.Frame();
 		Assert.True(machine.IsCurrentState<PSectorIdleState>());

@@ -11,33 +11,14 @@ using Xunit;
 /// </summary>
 public class EngageTests
 {
-	/// <summary>The object at path under root, made with the components asked for when missing.</summary>
-	static GameObject At(GameObject root, string path, params Type[] components)
-	{
-		Transform t = root.transform;
-		foreach (string name in path.Split('/'))
-		{
-			Transform child = t.Find(name);
-			if (child == null)
-			{
-				child = new GameObject(name).transform;
-				child.SetParent(t, false);
-			}
-			t = child;
-		}
-		foreach (Type type in components)
-			if (t.gameObject.GetComponent(type) == null) t.gameObject.AddComponent(type);
-		return t.gameObject;
-	}
-
 	[Fact]
 	public void Officers_dropped_into_slots_are_saved_and_engage_warps_to_the_away_mission()
 	{
 		// The game as the Loader scene leaves it: master data, HUD, session keeper, asset list.
 		Hud hud = ShipViewTests.Game();
 		UnityEngine.Object.DontDestroyOnLoad(hud.gameObject);
-		At(hud.gameObject, "InGameAlerts", typeof(Image), typeof(PopUp));
-		At(hud.gameObject, "BlackBG", typeof(Image));
+		TestWorld.At(hud.gameObject, "InGameAlerts", typeof(Image), typeof(PopUp));
+		TestWorld.At(hud.gameObject, "BlackBG", typeof(Image));
 		hud.gameObject.AddComponent<Canvas>();
 		// The store of the HUD's store panel, whose officer list the officers are dragged from
 		// (its rows are prefabs, not written).
@@ -54,9 +35,9 @@ public class EngageTests
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance()._downloadManager.BundleLinkListCount > 0, 100));
 		GameObject loading = new GameObject("LoadingCanvas");
 		UnityEngine.Object.DontDestroyOnLoad(loading);
-		At(loading, "Panel", typeof(Fade));
+		TestWorld.At(loading, "Panel", typeof(Fade));
 		loading.AddComponent<TweenAnimationManager>();
-		At(loading, "Panel/Hint", typeof(Text));
+		TestWorld.At(loading, "Panel/Hint", typeof(Text));
 		MainDriver.Instance().LoadingGO = loading;
 		// A player past the intro has a name; a session without one is never written.
 		hud._playerName = "Kira";
@@ -93,18 +74,18 @@ public class EngageTests
 		sectors.AwayMissionSelectionPanel = panel;
 		ShipViewTests.Fill(sectors);
 		sectors.minMaptoPlayForAllSLot = 3;
-		At(sectors.SectorMap, "RiftButton", typeof(Animator));
-		At(sectors.go_PlanetObjective, "Text", typeof(Text));
-		At(panel, "AwayMission/Story/Scroll View/Viewport/Content", typeof(RectTransform));
-		Button engage = At(panel, "AwayMission/NextButton", typeof(Button)).GetComponent<Button>();
-		At(panel, "AwayMission/BackButton", typeof(Button));
+		TestWorld.At(sectors.SectorMap, "RiftButton", typeof(Animator));
+		TestWorld.At(sectors.go_PlanetObjective, "Text", typeof(Text));
+		TestWorld.At(panel, "AwayMission/Story/Scroll View/Viewport/Content", typeof(RectTransform));
+		Button engage = TestWorld.At(panel, "AwayMission/NextButton", typeof(Button)).GetComponent<Button>();
+		TestWorld.At(panel, "AwayMission/BackButton", typeof(Button));
 		AwayMissionInfoManager info = panel.AddComponent<AwayMissionInfoManager>();
 		info.officerSlots = new GameObject[4];
 		for (int i = 0; i < 4; i++)
 		{
-			info.officerSlots[i] = At(panel, "Slot" + i, typeof(Button));
-			At(info.officerSlots[i], "Image", typeof(Image));
-			At(info.officerSlots[i], "SlotGlowImage", typeof(Image));
+			info.officerSlots[i] = TestWorld.At(panel, "Slot" + i, typeof(Button));
+			TestWorld.At(info.officerSlots[i], "Image", typeof(Image));
+			TestWorld.At(info.officerSlots[i], "SlotGlowImage", typeof(Image));
 			info.officerSlots[i].AddComponent<OfficerSlot>();
 		}
 		// The star map's own start (every planet icon from its prefab) is left out: the component
@@ -113,26 +94,26 @@ public class EngageTests
 		canvas.SetActive(true);
 		PlanetDataStruct data = GameInfoController.Instance().GetPlanetDataDict()["o401"];
 		GameObject planet = new GameObject("o401");
-		At(planet, "planetAnim", typeof(Image));
-		At(planet, "Progress", typeof(Animator));
-		At(planet, "ProgressRewardsButton");
+		TestWorld.At(planet, "planetAnim", typeof(Image));
+		TestWorld.At(planet, "Progress", typeof(Animator));
+		TestWorld.At(planet, "ProgressRewardsButton");
 		for (int i = 1; i <= 3; i++)
 		{
-			At(planet, "Progress/Level" + i + "/Fill", typeof(Image));
-			At(planet, "Progress/Level" + i + "/Badge", typeof(Image));
+			TestWorld.At(planet, "Progress/Level" + i + "/Fill", typeof(Image));
+			TestWorld.At(planet, "Progress/Level" + i + "/Badge", typeof(Image));
 		}
-		At(planet, "StatusText", typeof(Text));
+		TestWorld.At(planet, "StatusText", typeof(Text));
 		PSectorStateMachine machine = planet.AddComponent<PSectorStateMachine>();
 		machine.planetCode = data.code;
 		machine.planetDataStruct = data;
 		machine.progressColorList = new Color[3];
-		machine.lockedPanelObj = At(planet, "Locked Panel");
-		machine.occupiedPanelObj = At(planet, "Occupied Panel");
+		machine.lockedPanelObj = TestWorld.At(planet, "Locked Panel");
+		machine.occupiedPanelObj = TestWorld.At(planet, "Occupied Panel");
 		planets.SetPlanetDataToStateMachine(machine);
 		// The warp cut scene, whose planet-zoom animation tells the sector manager it is over.
 		Resources.StandInPrefabs["Prefabs/AwayMission/AwayMissionCutScenePrefab"] = EngineLoop.Prefab("AwayMissionCutScenePrefab", go =>
 		{
-			At(go, "WarpCanvas/Panel/Warp/Planet", typeof(Image), typeof(AnimationEvent));
+			TestWorld.At(go, "WarpCanvas/Panel/Warp/Planet", typeof(Image), typeof(AnimationEvent));
 		});
 
 		// The click on the planet: it is selected, its mission packs fetched, the panel opened.
