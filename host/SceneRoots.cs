@@ -1,15 +1,15 @@
-// The engine's side of the scenes, which are not written: the build list (build index = Const.SCENE
-// value), and for each scene only the objects that the code looks up there by name, tag or type
-// (GameObject.Find, FindWithTag, FindObjectOfType, Camera.main, the X.Instance() lookups), with the
+// The engine's side of the scenes and prefabs, which are not written: the build list (build index =
+// Const.SCENE value), and for each scene only the objects that the code looks up there by name, tag or
+// type (GameObject.Find, FindWithTag, FindObjectOfType, Camera.main, the X.Instance() lookups), with the
 // components the code takes from them; under the HUD and loading canvases (and the ship view object)
 // also the named children the code finds on them by path and the inspector links of their components
 // as blank objects (Contents), and the values a scene file gives back for unset serialized fields.
-// Everything else a scene held (panel contents, art) is not there. Map prefabs of the asset bundles
-// are built from the Tiled maps in data/maps. Resources.StandInPrefabs holds only what the boot
-// cannot go without: the two prefabs it instantiates by name before any scene of play (TutorialSM,
-// LocalizeText), each in its plainest form (the component the code takes from it); every other
-// prefab (SoundManager, the shop's OfferWallItem, Quark's window with QuarkManager, the ships'
-// parts...) loads as null, and what needs it stops there.
+// The prefabs that the code instantiates are held beside this file (the *Prefabs.cs files, partial
+// parts of this class) in the same notation: Resources paths answer from Resources.StandInPrefabs,
+// bundle prefabs from BundlePrefabs through the bundle that the code loads them from (map prefabs are
+// built from the Tiled maps in data/maps). The editor's wiring comes with them: buttons and toggles
+// set to their handlers, and the animator states whose animation events the Animator stand-in sends.
+// Art is not there; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,24 +21,16 @@ using UnityEngine.UI;
 using X_UniTMX;
 using Object = UnityEngine.Object;
 
-public static class SceneRoots
+public static partial class SceneRoots
 {
 	/// <summary>Sets the build list, the scene builder and the bundles' prefab builder.</summary>
 	public static void Install()
 	{
 		EngineLoop.SceneNames = Enum.GetNames(typeof(Const.SCENE));
 		EngineLoop.SceneBuilder = Build;
-		AssetBundle.StandInPrefabBuilder = MapPrefab;
-		// The prefabs the boot instantiates by name, in their plainest form: an object with the
-		// component the code takes from it.
-		Resources.StandInPrefabs["TutorialSM"] = EngineLoop.Prefab("TutorialSM", go =>
-		{
-			go.AddComponent<RectTransform>();
-			go.AddComponent<Image>();
-			SerializedValues(go.AddComponent<TutorialStateMachine>().gameObject);
-		});
-		// The hidden key holder LocalizationManager.AddText puts under each translated label.
-		Resources.StandInPrefabs["LocalizeText"] = EngineLoop.Prefab("LocalizeText", null);
+		AssetBundle.StandInPrefabBuilder = (bundle, asset) => MapPrefab(bundle, asset) ?? BundlePrefab(asset);
+		s_BundlePrefabs.Clear();
+		BootPrefabs();
 	}
 
 	/// <summary>Creates the root objects of the scene just loaded.</summary>
@@ -236,6 +228,41 @@ public static class SceneRoots
 	}
 
 	/// <summary>
+	/// Registers the prefab that Resources.Load(path) gives: an object named after the path's last
+	/// part, holding what the entries say (the notation of Contents), with the values a prefab file
+	/// gives back for unset serialized fields; then is handed to then for what the notation does
+	/// not say.
+	/// </summary>
+	static GameObject Prefab(string path, params string[] entries) => Prefab(path, null, entries);
+
+	static GameObject Prefab(string path, Action<GameObject> then, params string[] entries)
+	{
+		GameObject prefab = MakePrefab(path.Substring(path.LastIndexOf('/') + 1), then, entries);
+		Resources.StandInPrefabs[path] = prefab;
+		return prefab;
+	}
+
+	/// <summary>Registers a prefab of the asset bundles by its asset name (the bundle's folder lists it as name.prefab).</summary>
+	static void BundlePrefab(string name, Action<GameObject> then, params string[] entries) =>
+		s_BundlePrefabs[name] = () => MakePrefab(name, then, entries);
+
+	static readonly Dictionary<string, Func<GameObject>> s_BundlePrefabs = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
+
+	static GameObject BundlePrefab(string asset) => s_BundlePrefabs.TryGetValue(asset, out Func<GameObject> make) ? make() : null;
+
+	static GameObject MakePrefab(string name, Action<GameObject> then, string[] entries) => EngineLoop.Prefab(name, go =>
+	{
+		var outer = new List<GameObject>(s_Built);
+		s_Built.Clear();
+		s_Built.Add(go);
+		Contents(go, entries);
+		then?.Invoke(go);
+		foreach (GameObject built in s_Built) SerializedValues(built);
+		s_Built.Clear();
+		s_Built.AddRange(outer);
+	});
+
+	/// <summary>
 	/// A GameObject asset of a bundle: the Tiled map data/maps/**/&lt;asset&gt;.tmx (name compared
 	/// without case) as a map prefab; null for any other prefab.
 	/// </summary>
@@ -252,26 +279,35 @@ public static class SceneRoots
 	// ---- what the scene editor set on a root: named children and object links ----
 
 	/// <summary>
-	/// Gives a root object what the scene held under it and the code takes from it: first every null
-	/// serialized link of the game components on the root (a public or [SerializeField] field of type
-	/// GameObject or an engine component) is set to a blank child named after the field, with a
-	/// component of that type; then each path is created under the root as named children, each entry
-	/// "a/b/c" or "a/b/c : Type, Type" (the components the code takes from the last object), ending in
-	/// " [hidden]" for a panel the scene keeps inactive until it is opened. A path
-	/// starting "{field}/" is under the object that serialized field links to (made blank, with the
-	/// field's type, when unset). Links to prefabs and the fields listed in MadeByCode stay null.
+	/// Gives a root object what the scene or prefab held under it and the code takes from it. Each entry
+	/// is a path of named children created under the root ("a/b/c"; "." or "" is the root itself),
+	/// then, each optional, in this order:
+	///   " : Type, Type"        the components the code takes from the last object;
+	///   " -> Comp.field"       the object (its component of the field's type) set in that field of the
+	///                          first Comp under the root, or added to it when the field is an array or list;
+	///   " => Comp.Method(arg)" the editor's wiring: the object's button (onClick) or other control
+	///                          (onValueChanged) calls Method of the first Comp under the root (or, for
+	///                          a scene object, in the scene), with the fixed argument when one is given;
+	///   " @ State[ entry][ on Param][ after Seconds][ then Next]: Event, Event"  a state of the object's
+	///                          animator controller: it plays on enable (entry), when the trigger or bool
+	///                          Param is set, or when asked for; its events are sent when it has played
+	///                          (Seconds, else Animator.DefaultStateLength), then Next plays;
+	///   " [hidden]"            a panel kept inactive until it is opened.
+	/// A path starting "{field}/" is under the object that serialized field of a root component links
+	/// to (made blank, with the field's type, when unset). Afterwards every serialized link of the root's
+	/// components that is still null (a public or [SerializeField] field of type GameObject or an engine
+	/// component) is set to the child named after the field, made blank with a component of that type
+	/// where missing. Links to prefabs and the fields listed in MadeByCode stay null.
 	/// </summary>
 	static GameObject Contents(GameObject root, params string[] paths)
 	{
-		foreach (MonoBehaviour c in root.GetComponents<MonoBehaviour>())
-			foreach (FieldInfo f in SerializedLinks(c.GetType()))
-				if (f.GetValue(c) as Object == null && IsEngineType(f.FieldType))
-					f.SetValue(c, Blank(root, f.Name, f.FieldType));
 		foreach (string entry in paths)
 		{
 			bool hidden = entry.EndsWith(" [hidden]");
-			string[] parts = (hidden ? entry.Substring(0, entry.Length - " [hidden]".Length) : entry).Split(" : ");
-			string path = parts[0];
+			string rest = hidden ? entry.Substring(0, entry.Length - " [hidden]".Length) : entry;
+			string state = Clause(ref rest, " @ "), handler = Clause(ref rest, " => "), link = Clause(ref rest, " -> ");
+			string[] parts = rest.Split(" : ");
+			string path = parts[0].Trim() == "." ? "" : parts[0];
 			Transform at = root.transform;
 			if (path.StartsWith("{"))
 			{
@@ -288,9 +324,113 @@ public static class SceneRoots
 					Type type = TypeNamed(typeName.Trim());
 					if (at.GetComponent(type) == null) at.gameObject.AddComponent(type);
 				}
+			if (link != null) Link(root, at.gameObject, link);
+			if (handler != null) Wire(root, at.gameObject, handler);
+			if (state != null) AnimatorState(at.gameObject, state);
 			if (hidden) at.gameObject.SetActive(false);
 		}
+		foreach (MonoBehaviour c in root.GetComponents<MonoBehaviour>())
+			foreach (FieldInfo f in SerializedLinks(c.GetType()))
+				if (f.GetValue(c) as Object == null && IsEngineType(f.FieldType))
+					f.SetValue(c, Blank(root, f.Name, f.FieldType));
 		return root;
+	}
+
+	// Takes " marker rest" off the end of an entry: the clause after the marker, or null.
+	static string Clause(ref string entry, string marker)
+	{
+		int at = entry.IndexOf(marker, StringComparison.Ordinal);
+		if (at < 0) return null;
+		string clause = entry.Substring(at + marker.Length).Trim();
+		entry = entry.Substring(0, at);
+		return clause;
+	}
+
+	// "Comp.member" -> the first component of type Comp under the root (inactive ones too), else in the
+	// object's parents, else (a scene object) in the scene; and the member's name.
+	static Component Target(GameObject root, GameObject at, string reference, out string member)
+	{
+		int dot = reference.IndexOf('.');
+		member = reference.Substring(dot + 1);
+		Type type = TypeNamed(reference.Substring(0, dot));
+		Component c = root.GetComponentsInChildren<Component>(true).FirstOrDefault(type.IsInstanceOfType)
+			?? Parents(at).SelectMany(p => p.GetComponents<Component>()).FirstOrDefault(type.IsInstanceOfType);
+		if (c == null && !EngineLoop.BuildingAsset) c = Object.FindObjectOfType(type) as Component;
+		return c ?? throw new ArgumentException("no " + type.Name + " for " + reference + " under " + root.name);
+	}
+
+	static IEnumerable<GameObject> Parents(GameObject go)
+	{
+		for (Transform t = go.transform.parent; t != null; t = t.parent) yield return t.gameObject;
+	}
+
+	static void Link(GameObject root, GameObject at, string reference)
+	{
+		Component target = Target(root, at, reference, out string fieldName);
+		FieldInfo f = target.GetType().GetField(fieldName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+			?? throw new ArgumentException("no field " + reference);
+		Type ft = f.FieldType;
+		Type element = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+		object value = Part(at, element ?? ft);
+		if (ft.IsArray)
+		{
+			Array old = f.GetValue(target) as Array ?? Array.CreateInstance(element, 0);
+			Array grown = Array.CreateInstance(element, old.Length + 1);
+			old.CopyTo(grown, 0);
+			grown.SetValue(value, old.Length);
+			f.SetValue(target, grown);
+		}
+		else if (element != null)
+		{
+			if (f.GetValue(target) == null) f.SetValue(target, Activator.CreateInstance(ft));
+			((System.Collections.IList)f.GetValue(target)).Add(value);
+		}
+		else f.SetValue(target, value);
+	}
+
+	// The object itself, its transform, or its component of that type (added where missing).
+	static object Part(GameObject go, Type type)
+	{
+		if (type == typeof(GameObject)) return go;
+		if (type == typeof(Transform) || type == typeof(RectTransform) && go.transform is RectTransform) return go.transform;
+		return go.GetComponent(type) ?? go.AddComponent(type);
+	}
+
+	static void Wire(GameObject root, GameObject at, string handler)
+	{
+		object argument = null;
+		bool hasArgument = handler.EndsWith(")");
+		if (hasArgument)
+		{
+			int open = handler.IndexOf('(');
+			string text = handler.Substring(open + 1, handler.Length - open - 2);
+			handler = handler.Substring(0, open);
+			argument = int.TryParse(text, out int n) ? n : bool.TryParse(text, out bool b) ? b : (object)text;
+		}
+		Component target = Target(root, at, handler, out string method);
+		foreach (Component c in at.GetComponents<Component>())
+		{
+			PropertyInfo p = c.GetType().GetProperty("onClick") ?? c.GetType().GetProperty("onValueChanged");
+			FieldInfo f = p == null ? c.GetType().GetField("onValueChanged") : null;
+			if ((p?.GetValue(c) ?? f?.GetValue(c)) is UnityEngine.Events.UnityEventBase e)
+			{
+				e.AddPersistentListener(target, method, argument, hasArgument);
+				return;
+			}
+		}
+		throw new ArgumentException("no button or control at " + at.name + " for " + handler);
+	}
+
+	// "State[ entry][ on Param][ after Seconds][ then Next]: Event, Event"
+	static void AnimatorState(GameObject at, string clause)
+	{
+		string[] halves = clause.Split(':');
+		string[] words = halves[0].Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		string Word(string key) { int i = Array.IndexOf(words, key); return i < 0 ? null : words[i + 1]; }
+		string[] events = halves.Length > 1 ? halves[1].Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries) : new string[0];
+		Animator animator = at.GetComponent<Animator>() ?? at.AddComponent<Animator>();
+		animator.AddStandInState(words[0], Array.IndexOf(words, "entry") > 0, Word("on"),
+			Word("after") == null ? 0f : float.Parse(Word("after"), System.Globalization.CultureInfo.InvariantCulture), Word("then"), events);
 	}
 
 	// What the HUD canvas' panels hold, with the links of their components: the officer training
@@ -388,7 +528,7 @@ public static class SceneRoots
 	// A blank child named after a field, holding the field's type (the object itself for GameObject).
 	static object Blank(GameObject root, string name, Type type)
 	{
-		GameObject go = Child(root, name, type == typeof(RectTransform) ? [typeof(RectTransform)] : UI(root));
+		GameObject go = root.transform.Find(name)?.gameObject ?? Child(root, name, type == typeof(RectTransform) ? [typeof(RectTransform)] : UI(root));
 		if (type == typeof(GameObject)) return go;
 		if (type == typeof(Transform) || type == typeof(RectTransform)) return go.transform;
 		return go.GetComponent(type) ?? go.AddComponent(type);

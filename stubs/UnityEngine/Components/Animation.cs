@@ -1,5 +1,9 @@
 // Stand-in for the Unity engine: Animator (no clips are played: it remembers the state last asked for, when,
-// and the parameters), AnimatorStateInfo and RuntimeAnimatorController.
+// and the parameters), AnimatorStateInfo and RuntimeAnimatorController. The states that the host gives an
+// animator with its object (AddStandInState: what its controller held) play as the engine plays them: the
+// entry state when the animator is enabled, a state when its trigger or bool parameter is set, the next
+// state when one ends; when a state has played for its length its animation events are sent, by the
+// engine's rule, to the methods of that name on the object's scripts.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -81,13 +85,16 @@ namespace UnityEngine
         {
             int l = layer < 0 ? 0 : layer;
             float t = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+            StandInState state = l == 0 ? standInStates.Find(s => s.name == stateName) : null;
+            if (l == 0) { m_Playing = state; m_EventsSent = false; }
+            float length = state != null && state.length > 0f ? state.length : DefaultStateLength;
             layers[l] = new AnimatorStateInfo
             {
                 stateName = stateName,
                 layerIndex = l,
-                stateLength = DefaultStateLength,
+                stateLength = length,
                 playSpeed = speed,
-                startTime = Time.time - t * DefaultStateLength,
+                startTime = Time.time - t * length,
             };
         }
         public void Play(int stateNameHash) => Play(stateNameHash, -1, float.NegativeInfinity);
@@ -97,6 +104,61 @@ namespace UnityEngine
             string name;
             lock (hashNames) hashNames.TryGetValue(stateNameHash, out name);
             Play(name ?? stateNameHash.ToString(), layer, normalizedTime);
+        }
+
+        // ---- the controller's states, as the host gives them (stand-in only) ----
+
+        [Serializable]
+        internal class StandInState
+        {
+            public string name, parameter, next;
+            public bool entry;
+            public float length;
+            public string[] events;
+        }
+
+        internal List<StandInState> standInStates = new List<StandInState>();
+        [NonSerialized] StandInState m_Playing;
+        [NonSerialized] bool m_EventsSent;
+
+        /// <summary>
+        /// Stand-in only: a state of this animator's controller. The entry state plays when the animator
+        /// is enabled; a state with a parameter plays when that trigger or bool is set; after length
+        /// seconds (DefaultStateLength when 0) its events ("Method" or "Method(argument)") are sent to
+        /// the object's scripts and the next state, if any, plays.
+        /// </summary>
+        public void AddStandInState(string name, bool entry, string parameter, float length, string next, params string[] events)
+        {
+            standInStates.Add(new StandInState { name = name, entry = entry, parameter = parameter, length = length, next = next, events = events });
+        }
+
+        void OnEnable()
+        {
+            StandInState entry = standInStates.Find(s => s.entry);
+            if (entry != null) Play(entry.name);
+        }
+
+        void Update()
+        {
+            StandInState state = m_Playing;
+            if (state == null || m_EventsSent) return;
+            AnimatorStateInfo info = GetCurrentAnimatorStateInfo(0);
+            if (info.stateName != state.name || info.normalizedTime < 1f) return;
+            m_EventsSent = true;
+            foreach (string e in state.events)
+            {
+                int open = e.IndexOf('(');
+                if (open < 0) { gameObject.SendMessage(e, null, SendMessageOptions.DontRequireReceiver); continue; }
+                string arg = e.Substring(open + 1, e.Length - open - 2);
+                gameObject.SendMessage(e.Substring(0, open), int.TryParse(arg, out int n) ? (object)n : arg, SendMessageOptions.DontRequireReceiver);
+            }
+            if (state.next != null && m_Playing == state) Play(state.next);
+        }
+
+        void PlayOn(string parameter)
+        {
+            StandInState state = standInStates.Find(s => s.parameter == parameter);
+            if (state != null) Play(state.name);
         }
 
         public void StopPlayback() { }
@@ -109,11 +171,11 @@ namespace UnityEngine
 
         T Get<T>(string name) => name != null && parameters.TryGetValue(name, out object v) && v is T t ? t : default(T);
 
-        public void SetTrigger(string name) { parameters[name] = true; }
+        public void SetTrigger(string name) { parameters[name] = true; PlayOn(name); }
         public void SetTrigger(int id) => SetTrigger(Name(id));
         public void ResetTrigger(string name) { parameters[name] = false; }
         public void ResetTrigger(int id) => ResetTrigger(Name(id));
-        public void SetBool(string name, bool value) { parameters[name] = value; }
+        public void SetBool(string name, bool value) { parameters[name] = value; if (value) PlayOn(name); }
         public void SetBool(int id, bool value) => SetBool(Name(id), value);
         public bool GetBool(string name) => Get<bool>(name);
         public bool GetBool(int id) => GetBool(Name(id));

@@ -107,7 +107,8 @@ namespace UnityEngine
 			finally { s_BuildingAsset = was; }
 		}
 
-		internal static bool BuildingAsset => s_BuildingAsset;
+		/// <summary>True while a prefab is being built (EngineLoop.Prefab): it is in no scene.</summary>
+		public static bool BuildingAsset => s_BuildingAsset;
 
 		public static void Pause(bool paused)
 		{
