@@ -31,6 +31,7 @@ public static partial class SceneRoots
 		AssetBundle.StandInPrefabBuilder = (bundle, asset) => MapPrefab(bundle, asset) ?? BundlePrefab(asset);
 		s_BundlePrefabs.Clear();
 		BootPrefabs();
+		AwayPrefabs();
 	}
 
 	/// <summary>Creates the root objects of the scene just loaded.</summary>
