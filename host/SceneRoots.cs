@@ -32,6 +32,7 @@ public static partial class SceneRoots
 		s_BundlePrefabs.Clear();
 		BootPrefabs();
 		AwayPrefabs();
+		FleetPrefabs();
 	}
 
 	/// <summary>Creates the root objects of the scene just loaded.</summary>
@@ -161,6 +162,7 @@ public static partial class SceneRoots
 				// scene loads again, removes itself).
 				GameObject network = Root("NetworkManager", typeof(FBNetworkManager));
 				if (network.GetComponent<FBNetworkManager>().dontDestroyOnLoad) Object.DontDestroyOnLoad(network);
+				FleetLobbyLinks(network.GetComponent<FBNetworkManager>());
 				MainCamera("Main Camera");
 				Root("Main CameraFG", typeof(Camera));
 				GameObject canvas = UIRoot("Canvas", typeof(Canvas), typeof(GraphicRaycaster), typeof(PSectorManager), typeof(FleetBattleUIManager));
@@ -169,9 +171,26 @@ public static partial class SceneRoots
 				panel.SetActive(false);
 				canvas.GetComponent<PSectorManager>().AwayMissionSelectionPanel = panel;
 				// The sector map and the fleet battle lobby, with the children found on them.
-				Contents(canvas, "{SectorMap}/RiftButton", "{awayMissionCheatButton} : Button",
-					"{lobbyPanel}/PlayerGrid", "{lobbyPanel}/OpponentGrid", "{lobbyPanel}/Fight/Text : Text", "{lobbyPanel}/NewOpponent/Text : Text",
-					"{searchingPanel}/CancelButton/Text : Text");
+				Contents(canvas, "{SectorMap}/RiftButton", "{awayMissionCheatButton} : Button");
+				// The rift starts the search: the lobby's (a bot when no player answers in time) and
+				// the online one. The lobby: both fleets (a ship's info on a long press), both
+				// profiles, engage and new opponent, the wait for the other side; the search's panel.
+				Contents(canvas,
+					"{SectorMap}/RiftButton : Button => FleetBattleUIManager.FindMatch(false)", "{SectorMap}/RiftButton => PSectorManager.OnRiftButtonClickUNET",
+					"LobbyPanel : LobbyPanelUnet -> FleetBattleUIManager.lobbyPanel",
+					"LobbyPanel/PlayerGrid/0 : Image, PVPShipInLobby", "LobbyPanel/PlayerGrid/1 : Image, PVPShipInLobby", "LobbyPanel/PlayerGrid/2 : Image, PVPShipInLobby",
+					"LobbyPanel/PlayerGrid/3 : Image, PVPShipInLobby", "LobbyPanel/PlayerGrid/4 : Image, PVPShipInLobby",
+					"LobbyPanel/OpponentGrid/0 : Image, PVPShipInLobby", "LobbyPanel/OpponentGrid/1 : Image, PVPShipInLobby", "LobbyPanel/OpponentGrid/2 : Image, PVPShipInLobby",
+					"LobbyPanel/OpponentGrid/3 : Image, PVPShipInLobby", "LobbyPanel/OpponentGrid/4 : Image, PVPShipInLobby",
+					"LobbyPanel/PlayerProfile/ProfileName : Text", "LobbyPanel/PlayerProfile/ProfileImage : Image", "LobbyPanel/PlayerProfile/Rank : Text",
+					"LobbyPanel/OpponentProfile : Image", "LobbyPanel/OpponentProfile/ProfileName : Text", "LobbyPanel/OpponentProfile/ProfileImage : Image", "LobbyPanel/OpponentProfile/Rank : Text",
+					"LobbyPanel/Fight : Image, Button -> FleetBattleUIManager.readyforBattleButton => FleetBattleUIManager.ReadyForBattleButtonAction_UNET", "LobbyPanel/Fight/Text : Text",
+					"LobbyPanel/NewOpponent : Image, Button -> FleetBattleUIManager.newOpponentButton => FleetBattleUIManager.NewOpponentButtonAction_UNET", "LobbyPanel/NewOpponent/Text : Text",
+					"LobbyPanel/WaitingPanel -> FleetBattleUIManager.waitingPanelUNET", "LobbyPanel/WaitingPanel/Text : Text", "LobbyPanel/WaitingPanel/Timer : Text", "LobbyPanel/WaitingPanel [hidden]",
+					"LobbyPanel [hidden]",
+					"SearchingPanel  -> FleetBattleUIManager.searchingPanel", "SearchingPanel /Text : Text",
+					"SearchingPanel /CancelButton : Image, Button -> FleetBattleUIManager.searchingCancelButton", "SearchingPanel /CancelButton/Text : Text",
+					"SearchingPanel /Close : Image, Button -> FleetBattleUIManager.searchCloseButton", "SearchingPanel  [hidden]");
 				break;
 			}
 
@@ -196,23 +215,27 @@ public static partial class SceneRoots
 			case nameof(Const.SCENE.PvP):
 			{
 				GameObject camera = MainCamera("Main Camera");
-				GameObject canvas = UIRoot("FleetBattleCanvas", typeof(Canvas), typeof(GraphicRaycaster), typeof(FleetBattleHudUI));
+				GameObject canvas = UIRoot("FleetBattleCanvas", typeof(Canvas), typeof(GraphicRaycaster), typeof(FleetBattleHudUI), typeof(FBUIManager));
+				// FBMapManager is found on "GameplayManager" by name, the turn handler by type; the
+				// handler links to its shot and beam prefabs.
+				GameObject gameplay = Root("GameplayManager", typeof(FBMapManager), typeof(FBGameplayHandler));
+				FleetBattleLinks(gameplay.GetComponent<FBGameplayHandler>());
 				DirectionButtons(canvas);
-				// The battle's UI, found by path by FBMapManager and FBUIManager (which finds the canvas
-				// by name); the ability preview is placed through the canvas' camera.
+				// The battle's UI, found by path by FBMapManager, FBUIManager (which finds the canvas
+				// by name) and FleetBattleHudUI; the ability preview is placed through the canvas'
+				// camera. The arrows move the active ship, skip ends its turn, the input switch
+				// gives the arrows to the ship's own panel.
 				Contents(canvas,
+					"DirectionButtonPanel/NE => FBGameplayHandler.NorthEast", "DirectionButtonPanel/SE => FBGameplayHandler.SouthEast",
+					"DirectionButtonPanel/SW => FBGameplayHandler.SouthWest", "DirectionButtonPanel/NW => FBGameplayHandler.NorthWest",
 					"Banner/Text : Text", "Banner/Image : Image",
-					"EndTurnButton : Button", "AbortButton : Button", "ExitButton : Button",
+					"EndTurnButton : Button => FBGameplayHandler.EndTurn", "AbortButton : Button", "ExitButton : Button",
+					"ChangeInputButton : Button => FleetBattleHudUI.ChangeInputMode", "ChangeInputButton/Text : Text", "inputModeText : Text",
 					"ShipAbilityPanel/Viewport", "OfficerAbilityPanel/Viewport", "AbilityPreviewHolder",
 					"PlayerProfile/ProfileName : Text", "PlayerProfile/ProfileImage : Image",
 					"OpponentProfile/ProfileName : Text", "OpponentProfile/ProfileImage : Image",
 					"WinScreen", "LooseScreen");
 				canvas.GetComponent<Canvas>().worldCamera = camera.GetComponent<Camera>();
-				canvas.AddComponent<FBUIManager>();
-				// FBMapManager is found on "GameplayManager" by name, the turn handler by type.
-				Root("GameplayManager", typeof(FBMapManager), typeof(FBGameplayHandler));
-				// The skip button's click, set in the scene: the turn ends.
-				canvas.transform.Find("EndTurnButton").GetComponent<Button>().onClick.AddListener(() => FBGameplayHandler.Instance().EndTurn());
 				Root("ScreenFade").tag = "Fade";
 				break;
 			}
@@ -497,6 +520,9 @@ public static partial class SceneRoots
 		"RoomStore._shipUpgradeScrollPanel", "RoomStore._shipUpgradeContentObj", "RoomStore._inventoryRoomsScrollPanel",
 		"RoomStore._inventoryRoomsContentObj", "RoomStore._inventoryShipsScrollPanel", "RoomStore._inventoryShipsConentObj",
 		"RoomStore._tabHolderObj", "RoomStore.nameSortButton", "RoomStore.jobSortButton", "RoomStore.skillSortButton",
+		"FBShipStateMachine._sprite", "FBShipStateMachine._currentTile", "FBShipStateMachine._healthBar", "FBShipStateMachine._shieldBar",
+		"FBShipStateMachine._actionPtBarGO", "FBShipStateMachine._rangeGo", "FBShipStateMachine._directionalBtnsObj",
+		"FBShipStateMachine.repairAnimObj", "FBShipStateMachine.selectionRoot1", "FBShipStateMachine.selectionRoot2",
 	};
 
 	static IEnumerable<FieldInfo> SerializedLinks(Type type)
