@@ -1013,8 +1013,8 @@ public class MainDriver : MonoBehaviour
 
 	/// <summary>
 	/// Frees what an object shows before it goes: the sprites of its images and sprite renderers
-	/// are let go, the object itself is destroyed when destroyObject is set, and unused assets are
-	/// unloaded after the delay (seconds) when unloadAssets is set.
+	/// are let go, and after the delay (seconds) the object itself is destroyed when destroyObject is
+	/// set and unused assets are unloaded when unloadAssets is set.
 	/// </summary>
 	public void Unload(GameObject target, bool destroyObject, bool unloadAssets, float delay)
 	{
@@ -1034,7 +1034,7 @@ public class MainDriver : MonoBehaviour
 		}
 		if (destroyObject)
 		{
-			Destroy(target);
+			Destroy(target, delay);
 		}
 		if (unloadAssets)
 		{

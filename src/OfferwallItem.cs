@@ -25,8 +25,8 @@ public class OfferWallItem : MonoBehaviour {
         buyButton.onClick.RemoveAllListeners();
         buyButton.onClick.AddListener(ShowOfferWallButtonAction);
 
-        buyButton.GetComponentInChildren<Text>().text = LocalizationManager.Instance.GetText("UI_FREE");
-        LocalizationManager.Instance.AddText(buyButton.GetComponentInChildren<Text>(), "UI_FREE");
+        buyButton.GetComponentInChildren<Text>(true).text = LocalizationManager.Instance.GetText("UI_FREE");
+        LocalizationManager.Instance.AddText(buyButton.GetComponentInChildren<Text>(true), "UI_FREE");
     }
 
     private void ShowOfferWallButtonAction()

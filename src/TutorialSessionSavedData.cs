@@ -154,6 +154,9 @@ public class TutorialSessionSavedData
 			if (key == Const.TUTORIAL_SYS_COMPLETED || !IsDone(Const.TUTORIAL_SYS_COMPLETED))
 				tutorialHashSavedData[Const.TUTORIAL_LAST_STEP_SY] = key;
 		}
+		// The tutorial manager's last steps, which the tutorial's states read, follow what is saved.
+		if (MainDriver.Instance() != null && MainDriver.Instance()._tutManager != null)
+			MainDriver.Instance()._tutManager.LoadTutorialLastSavedPoint();
 	}
 
 	private bool IsDone(string key)

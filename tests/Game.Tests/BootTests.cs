@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -12,15 +13,7 @@ using Xunit;
 /// </summary>
 public class BootTests
 {
-	static void Boot()
-	{
-		// Each start is a new process: the store connection the purchaser keeps in statics from
-		// an earlier test is not there yet.
-		foreach (string field in new[] { "_storeController", "_storeExtensionProvider" })
-			typeof(NorvaDor2.Purchaser).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		SceneRoots.Install();
-		SceneManager.LoadScene(nameof(Const.SCENE.PermissionCheck));
-	}
+	static void Boot() => TestWorld.Boot();
 
 	// The same device, the game started again (restart: same folder; reinstall: a new empty one
 	// that keeps only the device id).
@@ -36,45 +29,21 @@ public class BootTests
 		Boot();
 	}
 
-	static TutorialStateMachine Tutorial()
-	{
-		MainDriver md = MainDriver.Instance();
-		if (md == null || md._tutManager == null || md._tutManager._tutorialGO == null) return null;
-		return md._tutManager._tutorialGO.GetComponent<TutorialStateMachine>();
-	}
+	static TutorialStateMachine Tutorial() => TestWorld.Tutorial();
 
 	static bool SessionLoaded() => MainDriver.Instance() != null && MainDriver.Instance().bSessionInitialized && Tutorial() != null;
 
-	// What went wrong on the way, for a failed wait.
-	static string Logged()
-	{
-		lock (EngineLoop.LoggedExceptions) return string.Join("\n", EngineLoop.LoggedExceptions) + "\nscene " + SceneManager.GetActiveScene().name;
-	}
+	static string Logged() => TestWorld.Logged();
 
 	static int Saved(string key) => int.Parse(SessionCommon.Instance().GetValue(key).ToString());
 
-	// A new player's first session, ended by an upload: the name (the name panel's Continue), the
-	// intro's ship choice (flagship and captain saved; ShipView loads), the end of the intro film,
-	// some progress on the HUD; then the session zipped and uploaded, done when the server
-	// has taken it (the zip is deleted).
+	// A new player's first session, ended by an upload: the first minutes as the player plays them
+	// (name, the intro's ship choice, the film's end in the ship view), some progress on the HUD;
+	// then the session zipped and uploaded, done when the server has taken it (the zip is deleted).
 	static void FirstSession(string name, int command, int level)
 	{
-		Resources.StandInPrefabs["SoundManager"] = EngineLoop.Prefab("SoundManager", go => go.AddComponent<SoundManager>());
-		Resources.StandInPrefabs["Prefabs/Loader/IntroCanvas"] = EngineLoop.Prefab("IntroCanvas", go =>
-		{
-			go.AddComponent<RectTransform>();
-			go.AddComponent<Animator>();
-			go.AddComponent<Intro_Controller>();
-			go.AddComponent<DoNotDestroy>();                    // the film goes on in the ship view
-		});
-		Assert.True(TestWorld.RunUntil(() => Tutorial() != null && Tutorial().IsCurrentState<SelectNameIntroState>(), 900), Logged());
-		Tutorial().SetplayerName(name);
-		Tutorial().ChangeState<IntroStoryEntryState>();
-		EngineLoop.Frame();
-		Intro_Controller intro = Tutorial().introStoryPanel.GetComponent<Intro_Controller>();
-		intro.BotanyChoice();
-		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.ShipView), 300), Logged());
-		intro.IntroFinished();                                  // the film's end
+		Assert.True(TestWorld.RunUntil(() => TestWorld.NamePanel() != null, 900), Logged());
+		TestWorld.FirstMinutes(name);
 
 		Hud hud = Hud.Instance();
 		hud._CollectibleCommand = command;
@@ -86,18 +55,27 @@ public class BootTests
 	}
 
 	[Fact]
-	public void A_new_player_boots_from_the_permission_check_into_the_loader_and_the_tutorial_starts()
+	public void A_new_player_names_the_captain_chooses_a_ship_in_the_intro_and_reaches_the_ship_view_tutorial()
 	{
-		TestWorld.Fresh();
-		TestWorld.StartServer();
-		Boot();
-
-		Assert.True(TestWorld.RunUntil(() => Tutorial() != null && !Tutorial().IsCurrentState<TutorialIdle>(), 900), Logged());
+		TestWorld.NewPlayer();
 		Assert.Equal(nameof(Const.SCENE.Loader), SceneManager.GetActiveScene().name);
-		// No language chosen yet: the language step hands over to the name entry.
-		Assert.True(Tutorial().IsCurrentState<SelectNameIntroState>());
-		Assert.True(Hud.Instance().initSuccess);
-		Assert.Same(MainDriver.Instance().LoadingGO.transform, MainDriver.Instance()._tutManager._tutorialGO.transform.parent);
+		// An empty name is refused: Continue stays hidden.
+		Transform panel = TestWorld.NamePanel();
+		panel.Find("InputField").GetComponent<InputField>().text = "";
+		EngineLoop.Frame();
+		Assert.False(panel.Find("Continue").gameObject.activeSelf);
+
+		TestWorld.FirstMinutes("Kira");
+
+		Assert.Equal(nameof(Const.SCENE.ShipView), SceneManager.GetActiveScene().name);
+		Assert.Equal("Kira", SessionCommon.Instance().GetValue("playerName"));
+		// IntroShipAndCaptains "o116,o3001:o395,o3002": the Botany Bay and its captain.
+		Assert.Equal("o395", SessionShipSavedData.Instance().currentFlagShipCode);
+		Assert.Contains("o3002", SessionShipSavedData.Instance().getShipData("o395").officersAssigned.ToArray());
+		Assert.Equal(SessionShipSavedData.Instance().getShipData("o395").label, SessionOfficerSavedData.Instance().getOfficerData("o3002").shipAssigned);
+		Assert.True((bool)TutorialSessionSavedData.Instance().GetTutorialData("INTROVIDEOCOMPLETE"));
+		Assert.True(Tutorial().IsCurrentState<TutorialSVPrebuildInstructions>());
+		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().intro_Controller == null, 150));   // the film goes
 	}
 
 	[Fact]

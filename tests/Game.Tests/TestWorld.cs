@@ -7,6 +7,9 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
 
 /// <summary>
 /// A clean world for each test: the engine stand-in reset, the game's lazy singletons dropped,
@@ -123,6 +126,107 @@ public static class TestWorld
 		foreach (Type type in components)
 			if (t.gameObject.GetComponent(type) == null) t.gameObject.AddComponent(type);
 		return t.gameObject;
+	}
+
+	// ---- the game started as the player starts it ----
+
+	/// <summary>
+	/// Starts the game as the engine's player does: the scene roots and prefabs of host/SceneRoots,
+	/// then PermissionCheck. Each start is a new process: the store connection that the purchaser
+	/// keeps in statics from an earlier start is not there yet.
+	/// </summary>
+	public static void Boot()
+	{
+		foreach (string field in new[] { "_storeController", "_storeExtensionProvider" })
+			typeof(NorvaDor2.Purchaser).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		SceneRoots.Install();
+		SceneManager.LoadScene(nameof(Const.SCENE.PermissionCheck));
+	}
+
+	/// <summary>The tutorial's state machine, once the tutorial manager has made it.</summary>
+	public static TutorialStateMachine Tutorial()
+	{
+		MainDriver md = MainDriver.Instance();
+		if (md == null || md._tutManager == null || md._tutManager._tutorialGO == null) return null;
+		return md._tutManager._tutorialGO.GetComponent<TutorialStateMachine>();
+	}
+
+	/// <summary>What went wrong on the way, for a failed wait.</summary>
+	public static string Logged()
+	{
+		lock (EngineLoop.LoggedExceptions) return string.Join("\n", EngineLoop.LoggedExceptions) + "\nscene " + SceneManager.GetActiveScene().name;
+	}
+
+	/// <summary>A new player on a new device: booted until the tutorial asks a name.</summary>
+	public static void NewPlayer()
+	{
+		Fresh();
+		StartServer();
+		Boot();
+		Assert.True(RunUntil(() => Tutorial() != null && Tutorial().IsCurrentState<SelectNameIntroState>() && NamePanel() != null, 900), Logged());
+	}
+
+	/// <summary>The name entry the tutorial shows (its input field's panel), or null.</summary>
+	public static Transform NamePanel() => Tutorial()?.GetComponentInChildren<InputField>()?.transform.parent;
+
+	/// <summary>
+	/// A new player's first minutes, as the player plays them: the name typed and Continue, the intro
+	/// film's ship choice (the Botany Bay), the film's end in the ship view where its tutorial starts.
+	/// </summary>
+	public static void FirstMinutes(string name)
+	{
+		Transform panel = NamePanel();
+		panel.Find("InputField").GetComponent<InputField>().text = name;
+		EngineLoop.Frame();
+		panel.Find("Continue").GetComponent<Button>().onClick.Invoke();
+		Assert.True(RunUntil(() => MainDriver.Instance().intro_Controller != null, 60), Logged());
+		EngineLoop.RunFrames(150);                              // the film's opening, up to the choice
+		MainDriver.Instance().intro_Controller.transform.Find("ShipChoice/Botany").GetComponent<Button>().onClick.Invoke();
+		Assert.True(RunUntil(() => Tutorial().IsCurrentState<TutorialSVPrebuildInstructions>(), 900), Logged());
+	}
+
+	static string s_PlayerTemplate;
+
+	/// <summary>
+	/// A returning player: "Kira", flagship o395 with its captain, every tutorial finished, booted
+	/// from PermissionCheck on the same device until the ship view stands loaded. The first call
+	/// plays the first minutes and keeps the device folder (saves, PlayerPrefs, the server's users)
+	/// as a template; later calls start from a copy of it.
+	/// </summary>
+	public static void Player()
+	{
+		if (s_PlayerTemplate == null)
+		{
+			NewPlayer();
+			FirstMinutes("Kira");
+			foreach (string done in new[] { Const.TUTORIAL_SHIPVIEW_COMPLETED, "SVENDED", Const.TUTORIAL_FLEETSETUP_COMPLETED,
+				Const.TUTORIAL_SYS_COMPLETED, Const.TUTORIAL_PVP_COMPLETED, Const.TUTORIAL_AM_COMPLETED, Const.TUTORIAL_AM_INTRO_DONE })
+				TutorialSessionSavedData.Instance().SaveTutorialData(done, true);
+			TutorialSessionSavedData.Instance().SaveTutorialData("NOOFTUTMAPFINISHED", 3);
+			SessionCommon.Instance().UpdateAllCommonDataToHash();    // the name and resources saved, as progress saves them
+			string folder = EngineSettings.PersistentDataPath;
+			GameServer.Stop();
+			EngineLoop.Reset();
+			s_PlayerTemplate = folder + "-player";
+			CopyFolder(folder, s_PlayerTemplate);
+		}
+		string dir = Fresh();
+		CopyFolder(s_PlayerTemplate, dir);
+		StartServer();
+		Boot();
+		Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.ShipView)
+			&& MainDriver.Instance().sceneLoading == nameof(Const.SCENE.ShipView) && Ship.Instance() != null, 900), Logged());
+	}
+
+	static void CopyFolder(string from, string to)
+	{
+		Directory.CreateDirectory(to);
+		foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+		{
+			string target = Path.Combine(to, Path.GetRelativePath(from, file));
+			Directory.CreateDirectory(Path.GetDirectoryName(target));
+			File.Copy(file, target, true);
+		}
 	}
 
 	/// <summary>Runs frames until cond holds, letting web requests finish between frames.</summary>
