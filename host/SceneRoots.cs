@@ -132,7 +132,7 @@ public static partial class SceneRoots
 					"RoomOptionsPanel",
 					"ShipOptionsPanel : ShipOption [hidden]",
 					"Social : SocialActivityScreen",
-					"PopUpMsg",
+					"PopUpMsg : Image", "PopUpMsg/Text : Text",
 					// The store's waiting text (its dots added by AddEllipsesScript), closed until a purchase waits.
 					"{connectingToStoreTextPanel}/Text : Text, AddEllipsesScript", "{connectingToStoreTextPanel} [hidden]",
 					// The officer-pack opening: ShopPurchaseController on the panel Hud opens.
@@ -232,20 +232,22 @@ public static partial class SceneRoots
 				GameObject gameplay = Root("GameplayManager", typeof(FBMapManager), typeof(FBGameplayHandler));
 				FleetBattleLinks(gameplay.GetComponent<FBGameplayHandler>());
 				DirectionButtons(canvas);
-				// The battle's UI, found by path by FBMapManager, FBUIManager (which finds the canvas
-				// by name) and FleetBattleHudUI; the ability preview is placed through the canvas'
-				// camera. The arrows move the active ship, skip ends its turn, the input switch
-				// gives the arrows to the ship's own panel.
+				// The battle's UI, found by path by FBMapManager and FleetBattleHudUI and linked to
+				// FBUIManager; the ability preview is placed through the canvas' camera. The arrows
+				// move the active ship, skip ends its turn, the input switch gives the arrows to the
+				// ship's own panel.
 				Contents(canvas,
+					"DirectionButtonPanel -> FleetBattleHudUI.moveDirectionPanel",
 					"DirectionButtonPanel/NE => FBGameplayHandler.NorthEast", "DirectionButtonPanel/SE => FBGameplayHandler.SouthEast",
 					"DirectionButtonPanel/SW => FBGameplayHandler.SouthWest", "DirectionButtonPanel/NW => FBGameplayHandler.NorthWest",
 					"Banner/Text : Text", "Banner/Image : Image",
-					"EndTurnButton : Button => FBGameplayHandler.EndTurn", "AbortButton : Button", "ExitButton : Button",
+					"EndTurnButton : Button => FBGameplayHandler.EndTurn", "AbortButton : Button", "ExitButton : Button -> FBUIManager.exitButton",
 					"ChangeInputButton : Button => FleetBattleHudUI.ChangeInputMode", "ChangeInputButton/Text : Text", "inputModeText : Text",
-					"ShipAbilityPanel/Viewport", "OfficerAbilityPanel/Viewport", "AbilityPreviewHolder",
-					"PlayerProfile/ProfileName : Text", "PlayerProfile/ProfileImage : Image",
-					"OpponentProfile/ProfileName : Text", "OpponentProfile/ProfileImage : Image",
-					"WinScreen", "LooseScreen");
+					". -> FBUIManager._canvasObj", "ShipAbilityPanel/Viewport -> FBUIManager._shipAbilityIconsViewport",
+					"OfficerAbilityPanel/Viewport -> FBUIManager._officerAbilityIconsViewport", "AbilityPreviewHolder -> FBUIManager.abilityPreviewHolder",
+					"PlayerProfile/ProfileName : Text -> FBUIManager.playerNameText", "PlayerProfile/ProfileImage : Image -> FBUIManager.playerProfileImage",
+					"OpponentProfile/ProfileName : Text -> FBUIManager.opponentNameText", "OpponentProfile/ProfileImage : Image -> FBUIManager.opponentProfileImage",
+					"WinScreen -> FBUIManager.winScreen", "LooseScreen -> FBUIManager.looseScreen");
 				canvas.GetComponent<Canvas>().worldCamera = camera.GetComponent<Camera>();
 				Root("ScreenFade").tag = "Fade";
 				break;

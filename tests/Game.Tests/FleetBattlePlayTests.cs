@@ -1,286 +1,50 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using X_UniTMX;
-using X_UniTMX.Utils;
 using Xunit;
 
 /// <summary>
-/// The fleet battle against bots (job J17) played in the PvP scene through the game's own classes:
-/// the map of the pvpMap pack, the ships spawned from the match data, moves, attacks, a ship and an
-/// officer ability, the end of the battle and the way back to the star system; and the rules of the
-/// turn order and of the end of the game.
-/// The scene's objects and the packs' prefabs are not written: the test builds the objects the code
-/// looks up (the PvP scene roots as host/SceneRoots.cs makes them, with what the scene holds besides)
-/// and hands in the prefab templates (ResourceDatabase for the packs, Resources.StandInPrefabs).
+/// The fleet battle against a bot (job J17) as the player plays it: from the star system's lobby
+/// into the PvP scene that the game loads, a move, an attack, a ship and an officer ability, the
+/// end of the battle and the way back to the star system; and the rules of the turn order and of
+/// the end of the game. Everything comes from SceneRoots (the scenes and the prefabs of the
+/// battle's bundle and Resources); the test presses what the player presses.
 /// </summary>
 [Collection("Game")]
-public class FleetBattlePlayTests : IDisposable
+public class FleetBattlePlayTests
 {
-	public void Dispose()
+	// ---- the world: a returning player in the lobby, then the battle ----
+
+	/// <summary>
+	/// The player's fleet in the star system, the rift pressed, a bot in the lobby, engage pressed;
+	/// the battle scene runs up to the first turn.
+	/// </summary>
+	static FBGameplayHandler Battle(Action<Hud> before, params string[] fleet)
 	{
-		AssetBundle.StandInPrefabBuilder = null;
-		EngineLoop.SceneBuilder = null;
-	}
-
-	// ---- the world: a player past the tutorials, the packs' links, the HUD ----
-
-	static Hud Game(params string[] fleet)
-	{
-		TestWorld.Fresh();
-		TestWorld.StartServer();
-		EngineLoop.SceneNames = Enum.GetNames(typeof(Const.SCENE));
-		EngineLoop.SceneBuilder = BuildScene;
-		// The pvpMap pack's map asset, built from its Tiled map as the pack would hold it.
-		AssetBundle.StandInPrefabBuilder = (bundle, asset) =>
-		{
-			string file = Path.Combine(EngineSettings.DataDir, "maps", "pvp", asset + ".tmx");
-			return File.Exists(file) ? EngineLoop.Prefab(asset, go => go.AddComponent<TiledMapComponent>().Initialize(File.ReadAllText(file), asset, Path.GetDirectoryName(file))) : null;
-		};
-		GameObject driver = new GameObject("MainDriver", typeof(MainDriver), typeof(SessionManager));
-		Part(driver, "SkApiHandler", typeof(SKApiHandler));
-		Part(driver, "Facebook", typeof(FacebookManager));
-		Hud hud = ShipViewTests.NewHud();
-		Part(hud.popupMsgGO, "Text", typeof(Text));
-		hud.popupMsgGO.AddComponent<Image>();
-		hud.gameObject.AddComponent<Canvas>();
-		Part(hud.gameObject, "BlackBG", typeof(RectTransform));
-		// The notification badges hold their count in a child of the same name.
-		foreach (System.Reflection.FieldInfo f in typeof(Hud).GetFields())
-			if (f.FieldType == typeof(GameObject) && f.Name.EndsWith("Counter") && f.GetValue(hud) is GameObject badge)
-				Part(badge, f.Name, typeof(Text));
-		UnityEngine.Object.DontDestroyOnLoad(new GameObject("SoundManager", typeof(SoundManager)));
-		GameInfoController.Instance().ReadGameInfo(Path.Combine(EngineSettings.DataDir, "gameinfo.json"));
-		SessionManager.Instance().LoadUserSessionFile();
-		foreach (string key in new[] { "SHIPVIEWCOMPLETED", "FLEETSETUPCOMPLETED", "SYSCOMPLETED", "AMCOMPLETED", "PVPCOMPLETED" })
-			TutorialSessionSavedData.Instance().SaveTutorialData(key, true);
-		SessionShipSavedData ships = SessionShipSavedData.Instance();
-		ships.currentFlagShipCode = fleet[0];
-		foreach (string code in fleet)
-		{
-			ships.SaveShipPurchased(code, false);
-			ships.SaveFleetShipData(code);
-			ships.saveShipAssignedOfficers(code, new System.Collections.ArrayList { "o3001" });
-		}
-		// Level 5, far from the next level (a won battle's experience brings no level-up here).
-		hud._currentLevel = 5;
-		hud._currentXPTotal = 1000000;
-		hud.PVP_RANKPOINTS_REWARD = MVController.Instance().getMasterValueBasedOnKey("rankPointsRewardsValue");
-		hud.PVP_RANKPOINTS_PENALTY = MVController.Instance().getMasterValueBasedOnKey("rankPointsPenaltyValue");
-
-		// The packs' links (the Loader scene asks for them at start, once the driver's loaders have started:
-		// an answer that is in before the first frame would meet a download manager without its list).
-		EngineLoop.Frame();
-		bool linked = false;
-		MainDriver.Instance()._downloadManager.UpdateAssetbundleLinks(() => linked = true);
-		Assert.True(TestWorld.RunUntil(() => linked, 100));
-		RegisterPrefabs();
-		return hud;
-	}
-
-	/// <summary>The match against bots as the rift's lobby leaves it, then the PvP scene up to the first turn.</summary>
-	static FBGameplayHandler Battle()
-	{
-		// The star system's canvas (its sector map's manager is only looked up here).
-		new GameObject("Canvas", typeof(RectTransform), typeof(Canvas)).AddComponent<PSectorManager>().enabled = false;
-		FBOnlineGameplayHandler.Instance().StartBot();
-		SceneManager.LoadScene(nameof(Const.SCENE.PvP));
+		FleetBattleUIManager lobby = FleetBattleTests.InTheSystem(fleet);
+		before?.Invoke(Hud.Instance());
+		FBOnlineGameplayHandler match = FBOnlineGameplayHandler.Instance();
+		// Shorter waits than the game's (10 s for a player to answer, 3-10 s for the bot to engage).
+		Const.BOT_START_TIME = 1;
+		match.MIN_BOT_ENGAGE_TIME = 1;
+		match.MAX_BOT_ENGAGE_TIME = 2;
+		FleetBattleTests.Rift().onClick.Invoke();
+		Assert.True(FleetBattleTests.RunSeconds(10, () => lobby.lobbyPanel.activeSelf), TestWorld.Logged());
+		lobby.readyforBattleButton.onClick.Invoke();
 		// The map pack loads, 3.2 s later the ships are spawned and 3 s after that the turns start.
-		Assert.True(TestWorld.RunUntil(() => FBGameplayHandler.Instance() != null && FBGameplayHandler.Instance()._currentPlayerGo != null, 600));
+		Assert.True(FleetBattleTests.RunSeconds(30, () => SceneManager.GetActiveScene().name == nameof(Const.SCENE.PvP)
+			&& FBGameplayHandler.Instance() != null && FBGameplayHandler.Instance()._currentPlayerGo != null), TestWorld.Logged());
 		return FBGameplayHandler.Instance();
-	}
-
-	static void BuildScene(string scene)
-	{
-		if (scene != nameof(Const.SCENE.PvP))
-			return;
-		EngineLoop.Batch(() =>
-		{
-			// The PvP scene's roots (host/SceneRoots.cs) ...
-			GameObject camera = new GameObject("Main Camera", typeof(Camera));
-			camera.tag = "MainCamera";
-			camera.transform.position = new Vector3(0.5f, -1f, -10f);
-			GameObject canvas = new GameObject("FleetBattleCanvas", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster), typeof(FleetBattleHudUI));
-			foreach (string d in new[] { "SE", "SW", "NE", "NW" })
-				Part(canvas, "DirectionButtonPanel/" + d, typeof(RectTransform), typeof(Button));
-			GameObject manager = new GameObject("GameplayManager", typeof(FBMapManager));
-			new GameObject("ScreenFade").tag = "Fade";
-
-			// ... and what the scene holds besides: the battle's UI and its handler.
-			canvas.GetComponent<Canvas>().worldCamera = camera.GetComponent<Camera>();
-			Part(canvas, "Banner/Text", typeof(RectTransform), typeof(Text));
-			Part(canvas, "Banner/Image", typeof(RectTransform), typeof(Image));
-			foreach (string b in new[] { "EndTurnButton", "AbortButton", "ExitButton" })
-				Part(canvas, b, typeof(RectTransform), typeof(Button));
-			foreach (string p in new[] { "ShipAbilityPanel/Viewport", "OfficerAbilityPanel/Viewport", "AbilityPreviewHolder", "WinScreen", "LooseScreen" })
-				Part(canvas, p, typeof(RectTransform));
-			foreach (string side in new[] { "PlayerProfile", "OpponentProfile" })
-			{
-				Part(canvas, side + "/ProfileName", typeof(RectTransform), typeof(Text));
-				Part(canvas, side + "/ProfileImage", typeof(RectTransform), typeof(Image));
-			}
-			canvas.AddComponent<FBUIManager>();
-			FBGameplayHandler handler = manager.AddComponent<FBGameplayHandler>();
-			handler.shortRangePrefab = new[] { Shot("ShortRangeShot") };
-			handler.beamStartPrefab = new[] { EngineLoop.Prefab("BeamStart", null) };
-			handler.beamEndPrefab = new[] { EngineLoop.Prefab("BeamEnd", null) };
-			handler.beamLineRendererPrefab = new[] { EngineLoop.Prefab("Beam", go => go.AddComponent<LineRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"))) };
-			// The skip button ends the turn (its click is set in the scene).
-			canvas.transform.Find("EndTurnButton").GetComponent<Button>().onClick.AddListener(() => FBGameplayHandler.Instance().EndTurn());
-		});
-	}
-
-	// ---- the prefabs the packs and Resources hold ----
-
-	static void RegisterPrefabs()
-	{
-		ResourceDatabase.Instance().UpdatePrefabDatabase("GameCommon", new[] { EngineLoop.Prefab("LocalizeText", null) });
-		ResourceDatabase.Instance().UpdatePrefabDatabase("PVPTemplates", new[]
-		{
-			Ship(),
-			Shot("FBBullet"),
-			EngineLoop.Prefab("ActionPoint", go =>
-			{
-				go.AddComponent<SpriteRenderer>();
-				go.AddComponent<Animator>();
-				Part(go, "Color", typeof(SpriteRenderer));
-			}),
-		});
-		// A range of one tile around the ship (createRange scales it for longer ranges).
-		Resources.StandInPrefabs["Prefabs/PvP/PlayerTileRange_1"] = EngineLoop.Prefab("PlayerTileRange_1", go =>
-		{
-			PolygonCollider2D range = go.AddComponent<PolygonCollider2D>();
-			range.SetPath(0, new[] { new Vector2(-1.5f, 0f), new Vector2(0f, 0.75f), new Vector2(1.5f, 0f), new Vector2(0f, -0.75f) });
-			range.isTrigger = true;
-		});
-		Resources.StandInPrefabs["Prefabs/PvP/ShipAbilityContentElement"] = EngineLoop.Prefab("ShipAbilityContentElement", go => go.AddComponent<RectTransform>());
-		Resources.StandInPrefabs["Prefabs/PvP/OfficerAbilityContentElement"] = EngineLoop.Prefab("OfficerAbilityContentElement", go => go.AddComponent<RectTransform>());
-		Resources.StandInPrefabs["Prefabs/PvP/ShipAbilityButtonElement"] = AbilityButton("ShipAbilityButtonElement", "AbilityImage");
-		Resources.StandInPrefabs["Prefabs/PvP/OfficerAbilityButtonElement"] = AbilityButton("OfficerAbilityButtonElement", "OfficerImage");
-		Resources.StandInPrefabs["Prefabs/PvP/AbilitiesPopup"] = EngineLoop.Prefab("AbilitiesPopup", go =>
-		{
-			go.AddComponent<RectTransform>();
-			Part(go, "AbilityText", typeof(RectTransform), typeof(Text));
-			Part(go, "AbilityInfo", typeof(RectTransform), typeof(Text));
-			Part(go, "EngageButton", typeof(RectTransform), typeof(Image), typeof(Button));
-			Part(go, "CancelButton", typeof(RectTransform), typeof(Image), typeof(Button));
-		});
-	}
-
-	/// <summary>The fleet-battle ship: its state machine, body, bars, selection, effects.</summary>
-	static GameObject Ship()
-	{
-		return EngineLoop.Prefab("FBPlayerShip", go =>
-		{
-			Part(go, "Anim", typeof(SpriteRenderer), typeof(SortingOrderAutoCalculator));
-			Part(go, "Canvas", typeof(RectTransform), typeof(Canvas));
-			foreach (string bar in new[] { "Panel", "HP", "SP" })
-				Part(go, "Canvas/StatsBg/" + bar, typeof(RectTransform), typeof(Image));
-			Part(go, "Canvas/ShipStats", typeof(RectTransform));
-			Part(go, "Canvas/DirectionButtonPanel", typeof(RectTransform));
-			Part(go, "SelectionSprite1/Selection/Tile", typeof(SpriteRenderer));
-			Part(go, "SelectionSprite2/Selection/Tile", typeof(SpriteRenderer));
-			GameObject repair = Part(go, "Repair", typeof(Animator));
-			Part(repair, "SheildRepair ");
-			Part(repair, "HullRepair");
-			repair.SetActive(false);
-			foreach (string effect in new[] { "Explosion Multiple", "Explosion Die", "Explosion New" })
-			{
-				GameObject fx = Part(go, effect, typeof(ParticleSystem), typeof(ParticleSystemRenderer));
-				fx.GetComponent<ParticleSystemRenderer>().sharedMaterial = new Material(Shader.Find("Mobile/Particles/Additive"));
-			}
-			go.transform.Find("Explosion Die").gameObject.AddComponent<DestroyByTime>();
-			go.AddComponent<BoxCollider2D>().size = new Vector2(0.3f, 0.15f);
-			go.AddComponent<Rigidbody2D>().isKinematic = true;
-			go.AddComponent<PVPShip>();
-			FBShipStateMachine ship = go.AddComponent<FBShipStateMachine>();
-			ship.selectionTileRenderer = Part(go, "SelectionTile", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
-			// The lists Unity's serializer gives a prefab's public list fields.
-			ship._shipAbilityList = new List<ShipAbility>();
-			ship._officerAbilityList = new List<OfficerAbility>();
-			ship._botShipAbilityList = new List<ShipAbility>();
-			ship._botOfficerAbilityList = new List<OfficerAbility>();
-			ship._appliedShipAbilityList = new List<ShipAbility>();
-			ship._appliedOfficerAbilityList = new List<OfficerAbility>();
-			ship._opponentOfficerAbilityList = new List<OfficerAbility>();
-			ship.inLR_Players = new List<GameObject>();
-			ship.inLR_Enemies = new List<GameObject>();
-			ship.inSR_Enemies = new List<GameObject>();
-		});
-	}
-
-	/// <summary>A shot of a volley: it flies to the target and its trigger tells the hit.</summary>
-	static GameObject Shot(string name)
-	{
-		return EngineLoop.Prefab(name, go =>
-		{
-			FBBullet bullet = go.AddComponent<FBBullet>();
-			bullet.bullet = go.transform;
-			CircleCollider2D body = go.AddComponent<CircleCollider2D>();
-			body.radius = 0.05f;
-			body.isTrigger = true;
-			Part(go, "RocketBlue", typeof(SpriteRenderer));
-		});
-	}
-
-	static GameObject AbilityButton(string name, string image)
-	{
-		return EngineLoop.Prefab(name, go =>
-		{
-			go.AddComponent<RectTransform>();
-			go.AddComponent<Image>();
-			go.AddComponent<Button>();
-			Part(go, "Text", typeof(RectTransform), typeof(Text));
-			Part(go, "AP", typeof(RectTransform), typeof(Text));
-			Part(go, image, typeof(RectTransform), typeof(Image));
-			Part(go, "SelectedState", typeof(RectTransform)).SetActive(false);
-			Part(go, "CoolDownImage", typeof(RectTransform), typeof(Image));
-		});
-	}
-
-	static GameObject Part(GameObject root, string path, params Type[] components)
-	{
-		Transform parent = root.transform;
-		foreach (string name in path.Split('/'))
-		{
-			Transform found = parent.Find(name);
-			if (found == null)
-			{
-				GameObject go = new GameObject(name);
-				go.transform.SetParent(parent, false);
-				found = go.transform;
-			}
-			parent = found;
-		}
-		foreach (Type c in components)
-			if (parent.GetComponent(c) == null) parent.gameObject.AddComponent(c);
-		return parent.gameObject;
-	}
-
-	// ---- playing ----
-
-	// The game's Timers (attack, explosion, turn) count wall-clock seconds: frames run until the
-	// condition holds or the real time is up.
-	static bool RunSeconds(float seconds, Func<bool> until)
-	{
-		DateTime end = DateTime.Now.AddSeconds(seconds);
-		while (DateTime.Now < end)
-		{
-			if (until()) return true;
-			StandInWeb.WaitIdle(20);
-			EngineLoop.Frame();
-			System.Threading.Thread.Sleep(5);
-		}
-		return until();
 	}
 
 	static FBShipStateMachine Side(FBGameplayHandler handler, FBShipStateMachine.PlayerType type, int n = 0)
 	{
 		return handler._battleTurnOrderList.FindAll(s => s.GetComponent<FBShipStateMachine>()._type == type)[n].GetComponent<FBShipStateMachine>();
 	}
+
+	static Button CanvasButton(string path) => FBUIManager.Instance()._canvasObj.transform.Find(path).GetComponent<Button>();
 
 	/// <summary>A tap on the screen where the ship is.</summary>
 	static void Tap(FBShipStateMachine ship)
@@ -310,23 +74,25 @@ public class FleetBattlePlayTests : IDisposable
 	[Fact]
 	public void Battle_against_a_bot_with_move_attack_and_abilities_ends_in_a_loss_and_returns_to_the_system()
 	{
-		Hud hud = Game("o116");
-		ShipSessionData saved = SessionShipSavedData.Instance().getShipData("o116");
-		saved.usedUpgrades = new System.Collections.ArrayList { "o188" };
-		hud._rankPoints = 20;
-		FBGameplayHandler handler = Battle();
+		Hud hud = null;
+		FBGameplayHandler handler = Battle(h =>
+		{
+			hud = h;
+			// The flag ship carries the upgrade whose ability halves the damage it takes.
+			SessionShipSavedData.Instance().getShipData("o395").usedUpgrades = new System.Collections.ArrayList { "o188" };
+			h._rankPoints = 20;
+		}, "o395");
 		FBShipStateMachine player = Side(handler, FBShipStateMachine.PlayerType.PLAYER);
 		FBShipStateMachine bot = Side(handler, FBShipStateMachine.PlayerType.BOTS);
-		// (What the test world's start left in the log is not the battle's.)
-		EngineLoop.LoggedExceptions.Clear();
+		Assert.True(EngineLoop.LoggedExceptions.Count == 0, TestWorld.Logged());
 		Assert.Equal(2, handler._battleTurnOrderList.Count);
 		Assert.Same(player.gameObject, handler._currentPlayerGo);
 		Assert.Same(FBMapManager.Instance().getNode(2, 5).gameObject, player._currentTile);
 		Assert.True(TestWorld.RunUntil(() => Active(player), 10));
 
-		// A move one tile north: one action point.
+		// A move one tile north (the north-east arrow): one action point.
 		GameObject northTile = FBMapManager.Instance().getNode(2, 4).gameObject;
-		handler.NorthEast();
+		CanvasButton("DirectionButtonPanel/NE").onClick.Invoke();
 		Assert.True(TestWorld.RunUntil(() => player._currentTile == northTile && Active(player), 200));
 		Assert.Equal(1, player.GetPlayerStepCount());
 
@@ -342,14 +108,14 @@ public class FleetBattlePlayTests : IDisposable
 		Tap(bot);
 		Assert.True(player.IsCurrentState<FBShipStateAttack>());
 		Assert.Equal(3, player.GetPlayerStepCount());
-		Assert.True(RunSeconds(5, () => Active(player)));
+		Assert.True(FleetBattleTests.RunSeconds(5, () => Active(player)));
 		Assert.Equal(botShield - player._shieldDamageLongRange, bot.GetShieldPoints());
 
 		// Skip: the bot's turn. It fires at the player, whose ability halves the damage.
 		int playerShield = player.GetShieldPoints();
-		ui._canvasObj.transform.Find("EndTurnButton").GetComponent<Button>().onClick.Invoke();
+		CanvasButton("EndTurnButton").onClick.Invoke();
 		Assert.Same(bot.gameObject, handler._currentPlayerGo);
-		Assert.True(RunSeconds(15, () => handler._currentPlayerGo == player.gameObject && Active(player)));
+		Assert.True(FleetBattleTests.RunSeconds(15, () => handler._currentPlayerGo == player.gameObject && Active(player)));
 		Assert.True(player.GetShieldPoints() < playerShield);
 		Assert.Equal(0, (playerShield - player.GetShieldPoints()) % (bot._shieldDamageLongRange - bot._shieldDamageLongRange * 50 / 100));
 		// The ability lasted one turn; its cooldown runs.
@@ -360,19 +126,20 @@ public class FleetBattlePlayTests : IDisposable
 		Assert.Contains(OfficerAbility.ABILITY_201, player._officerAbilityList);
 		Tap(bot);
 		// Lost while it had the turn: it leaves the order and the turn passes to the bot.
-		Assert.True(RunSeconds(5, () => player._isDead));
+		Assert.True(FleetBattleTests.RunSeconds(5, () => player._isDead));
 		Assert.DoesNotContain(player.gameObject, handler._battleTurnOrderList);
 		Assert.Same(bot.gameObject, handler._currentPlayerGo);
-		Assert.True(RunSeconds(10, () => ui.looseScreen.activeSelf));
+		Assert.True(FleetBattleTests.RunSeconds(10, () => ui.looseScreen.activeSelf));
 		Assert.False(ui.winScreen.activeSelf);
 		Assert.True(handler.isGameOver);
 		Assert.Equal(20 - hud.PVP_RANKPOINTS_PENALTY, hud._rankPoints);
 
 		// The exit button comes up and leads back to the star system.
 		Assert.True(TestWorld.RunUntil(() => ui.exitButton.gameObject.activeSelf, 200));
-		Assert.True(EngineLoop.LoggedExceptions.Count == 0, string.Join("\n", EngineLoop.LoggedExceptions));
 		ui.exitButton.onClick.Invoke();
-		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.System), 300));
+		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.System)
+			&& PSectorManager.Instance().SectorMap.activeInHierarchy, 600), TestWorld.Logged());
+		Assert.True(EngineLoop.LoggedExceptions.Count == 0, TestWorld.Logged());
 	}
 
 	// ---- rules ----
@@ -380,10 +147,8 @@ public class FleetBattlePlayTests : IDisposable
 	[Fact]
 	public void Turns_alternate_between_the_sides_and_a_destroyed_ship_leaves_the_order()
 	{
-		Game("o116", "o395");
 		// A player with a won battle meets bots of medium strength: as many ships as the player.
-		SessionCommon.Instance().UpdatePvPBattleData(true);
-		FBGameplayHandler handler = Battle();
+		FBGameplayHandler handler = Battle(h => SessionCommon.Instance().UpdatePvPBattleData(true), "o395", "o116");
 		List<GameObject> order = handler._battleTurnOrderList;
 		Assert.Equal(4, order.Count);
 		for (int i = 0; i < order.Count; i++)
@@ -397,11 +162,11 @@ public class FleetBattlePlayTests : IDisposable
 		Assert.Equal(3, order.Count);
 		Assert.Same(order[0], handler._currentPlayerGo);
 
-		// The turns go round without it.
+		// The turns go round without it (the skip button).
 		var seen = new List<GameObject>();
 		for (int i = 0; i < 3; i++)
 		{
-			handler.EndTurn();
+			CanvasButton("EndTurnButton").onClick.Invoke();
 			seen.Add(handler._currentPlayerGo);
 			EngineLoop.Frame();
 		}
@@ -411,11 +176,9 @@ public class FleetBattlePlayTests : IDisposable
 	[Fact]
 	public void Destroying_the_last_bot_wins_stops_the_turns_and_frees_its_tile()
 	{
-		Hud hud = Game("o116");
-		FBGameplayHandler handler = Battle();
+		Hud hud = null;
+		FBGameplayHandler handler = Battle(h => { hud = h; h._rankPoints = 0; }, "o395");
 		FBShipStateMachine bot = Side(handler, FBShipStateMachine.PlayerType.BOTS);
-		hud._rankPoints = 0;
-
 		FBGameplayHandler.Instance().DestroyShipFromBattel(bot.gameObject);
 
 		FBUIManager ui = FBUIManager.Instance();
@@ -425,7 +188,7 @@ public class FleetBattlePlayTests : IDisposable
 		Assert.Equal(hud.PVP_RANKPOINTS_REWARD, hud._rankPoints);
 		Assert.Equal(Const.WALKABLE, bot._currentTile.tag);
 		Assert.False(bot.gameObject.activeSelf);
-		handler.EndTurn();
+		CanvasButton("EndTurnButton").onClick.Invoke();
 		Assert.Null(handler._currentPlayerGo);
 	}
 }
