@@ -10,6 +10,7 @@ public class FBPlayerData
 {
     //Player Data
     public string playerName;
+    public string userName;
     public int playerRank;
     public string playerProfileImgCode;
     public List<FBShipInfo> shipsList;

@@ -188,6 +188,7 @@ public class FBOnlineGameplayHandler : MonoBehaviour
 		isLocalPlayerServer = true;
 		clientPlayerData = JsonUtility.FromJson<FBPlayerData>(payload);
 		serverPlayerData = BuildLocalPlayerData();
+		opponentSKUserName = clientPlayerData.userName;
 		StopBotTime();
 		ShowLobby();
 	}
@@ -200,6 +201,7 @@ public class FBOnlineGameplayHandler : MonoBehaviour
 		isLocalPlayerServer = false;
 		serverPlayerData = JsonUtility.FromJson<FBPlayerData>(payload);
 		clientPlayerData = BuildLocalPlayerData();
+		opponentSKUserName = serverPlayerData.userName;
 		StopBotTime();
 		ShowLobby();
 	}
@@ -292,6 +294,7 @@ public class FBOnlineGameplayHandler : MonoBehaviour
 	{
 		FBPlayerData data = new FBPlayerData();
 		data.playerName = !string.IsNullOrEmpty(localPlayerName) ? localPlayerName : MainDriver.Instance().playerName;
+		data.userName = SessionManager.Instance().getUser();
 		data.playerRank = Hud.Instance()._publicRank;
 		data.playerProfileImgCode = Hud.Instance()._playerProfileImgCode;
 		data.shipsList = new List<FBShipInfo>();
