@@ -235,7 +235,7 @@ public static partial class SceneRoots
 				// The battle's UI, found by path by FBMapManager and FleetBattleHudUI and linked to
 				// FBUIManager; the ability preview is placed through the canvas' camera. The arrows
 				// move the active ship, skip ends its turn, the input switch gives the arrows to the
-				// ship's own panel.
+				// ship's own panel; the win screen's animation brings the exit button at its end.
 				Contents(canvas,
 					"DirectionButtonPanel -> FleetBattleHudUI.moveDirectionPanel",
 					"DirectionButtonPanel/NE => FBGameplayHandler.NorthEast", "DirectionButtonPanel/SE => FBGameplayHandler.SouthEast",
@@ -247,7 +247,8 @@ public static partial class SceneRoots
 					"OfficerAbilityPanel/Viewport -> FBUIManager._officerAbilityIconsViewport", "AbilityPreviewHolder -> FBUIManager.abilityPreviewHolder",
 					"PlayerProfile/ProfileName : Text -> FBUIManager.playerNameText", "PlayerProfile/ProfileImage : Image -> FBUIManager.playerProfileImage",
 					"OpponentProfile/ProfileName : Text -> FBUIManager.opponentNameText", "OpponentProfile/ProfileImage : Image -> FBUIManager.opponentProfileImage",
-					"WinScreen -> FBUIManager.winScreen", "LooseScreen -> FBUIManager.looseScreen");
+					"WinScreen : AnimationEvent -> FBUIManager.winScreen @ Show entry: OnPvPWinScreenAnimationComplete [hidden]",
+					"LooseScreen -> FBUIManager.looseScreen");
 				canvas.GetComponent<Canvas>().worldCamera = camera.GetComponent<Camera>();
 				Root("ScreenFade").tag = "Fade";
 				break;

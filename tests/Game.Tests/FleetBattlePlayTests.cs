@@ -174,21 +174,36 @@ public class FleetBattlePlayTests
 	}
 
 	[Fact]
-	public void Destroying_the_last_bot_wins_stops_the_turns_and_frees_its_tile()
+	public void Destroying_the_last_bot_wins_stops_the_turns_frees_its_tile_and_the_win_screen_leads_back()
 	{
 		Hud hud = null;
 		FBGameplayHandler handler = Battle(h => { hud = h; h._rankPoints = 0; }, "o395");
+		FBShipStateMachine player = Side(handler, FBShipStateMachine.PlayerType.PLAYER);
 		FBShipStateMachine bot = Side(handler, FBShipStateMachine.PlayerType.BOTS);
-		FBGameplayHandler.Instance().DestroyShipFromBattel(bot.gameObject);
+		Assert.True(TestWorld.RunUntil(() => Active(player), 10));
+
+		// The bot, worn down to its last hull point, is shot at long range (a tile north of the
+		// start).
+		CanvasButton("DirectionButtonPanel/NE").onClick.Invoke();
+		Assert.True(TestWorld.RunUntil(() => player.inLR_Enemies.Contains(bot.gameObject) && Active(player), 200));
+		bot.setShield(0);
+		bot.SetHealthPoints(1);
+		Tap(bot);
+		Assert.True(FleetBattleTests.RunSeconds(10, () => FBUIManager.Instance().winScreen.activeSelf), TestWorld.Logged());
 
 		FBUIManager ui = FBUIManager.Instance();
-		Assert.True(ui.winScreen.activeSelf);
 		Assert.False(ui.looseScreen.activeSelf);
 		Assert.True(handler.isGameOver);
+		Assert.Null(handler._currentPlayerGo);
 		Assert.Equal(hud.PVP_RANKPOINTS_REWARD, hud._rankPoints);
 		Assert.Equal(Const.WALKABLE, bot._currentTile.tag);
 		Assert.False(bot.gameObject.activeSelf);
 		CanvasButton("EndTurnButton").onClick.Invoke();
 		Assert.Null(handler._currentPlayerGo);
+
+		// The win screen's animation brings the exit button, which leads back to the star system.
+		Assert.True(TestWorld.RunUntil(() => ui.exitButton.gameObject.activeSelf, 60));
+		ui.exitButton.onClick.Invoke();
+		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.System), 600), TestWorld.Logged());
 	}
 }
