@@ -28,7 +28,7 @@ public static partial class SceneRoots
 	{
 		EngineLoop.SceneNames = Enum.GetNames(typeof(Const.SCENE));
 		EngineLoop.SceneBuilder = Build;
-		AssetBundle.StandInPrefabBuilder = (bundle, asset) => MapPrefab(bundle, asset) ?? BundlePrefab(asset);
+		AssetBundle.StandInPrefabBuilder = (bundle, asset) => MapPrefab(bundle, asset) ?? BundlePrefab(bundle + "/" + asset) ?? BundlePrefab(asset);
 		s_BundlePrefabs.Clear();
 		BootPrefabs();
 		AwayPrefabs();
@@ -180,15 +180,33 @@ public static partial class SceneRoots
 				MainCamera("Main Camera", typeof(CameraFollowPlayer));
 				GameObject canvas = UIRoot("CombatCanvas", typeof(Canvas), typeof(GraphicRaycaster), typeof(HUDUI));
 				DirectionButtons(canvas);
-				// The turn banner, the attack controls and the message line AMManager finds by path.
-				Contents(canvas, "Banner/Text : Text", "Banner/Image : Image",
-					"AttackHUD/Attack : Button", "AttackHUD/EndTurnButton : Button", "PopUpMsg");
-				UIChild(canvas, "PlayerInfoHudPanel", typeof(AwayMissionPlayerInfoHud));
-				// The phaser beam's animation, linked to AMManager (its speed: the value its comment gives).
+				// The move arrows, attack, end of turn and objectives buttons set to HUDUI's handlers; the
+				// turn banner, the message line AMManager finds by path, the re-attack countdown (hidden
+				// until an attack can be repeated), and the officers' panel: a button per officer that
+				// widens into the list (its clip's end tells PlayerHUDAnimationEvent).
+				Contents(canvas, "DirectionButtonPanel -> HUDUI.moveDirectionPanel",
+					"DirectionButtonPanel/NE : Image => HUDUI.NorthEast", "DirectionButtonPanel/NW : Image => HUDUI.NorthWest",
+					"DirectionButtonPanel/SE : Image => HUDUI.SouthEast", "DirectionButtonPanel/SW : Image => HUDUI.SouthWest",
+					"AttackHUD/Attack : Image, Button, Animator -> HUDUI.playerAttackButton => HUDUI.playerAttack",
+					"AttackHUD/EndTurnButton : Image, Button => HUDUI.EndTurn",
+					"ObjectiveButton : Image, Button => HUDUI.OnObjectiveButtonClick",
+					"Banner/Text : Text", "Banner/Image : Image", "Banner [hidden]", "PopUpMsg : Image", "PopUpMsg/Text : Text", "PopUpMsg [hidden]",
+					"{autoFadeoutTimerText} [hidden]", "{attackAgainInstructionText} [hidden]",
+					"PlayerInfoHudPanel : AwayMissionPlayerInfoHud",
+					"PlayerInfoHudPanel/PlayerInfoHolder : Animator, PlayerHUDAnimationEvent -> AwayMissionPlayerInfoHud.playerInfoHolder @ Show on ShowPlayerHUD after 3 then Hide",
+					"PlayerInfoHudPanel/PlayerInfoHolder @ Hide after 0.3: OnPlayerHUDHideAnimationComplete");
+				for (int i = 0; i < 4; i++)
+					Contents(canvas, OfficerButton("PlayerInfoHudPanel/PlayerInfoHolder/P" + i));
+				// The gameplay: the phaser beam's animation (its speed: the value its comment gives), the
+				// arrows around the officer whose turn it is and the ring under it, the objectives'
+				// icons (none set).
 				GameObject gameplay = Root("GameplayManager", typeof(AMManager), typeof(AMPhaserAnimationHandler));
-				AMPhaserAnimationHandler phaser = gameplay.GetComponent<AMPhaserAnimationHandler>();
-				phaser.phaserBeamSpeed = 20;
-				gameplay.GetComponent<AMManager>().amPhaserAnimHandler = phaser;
+				AMManager am = Contents(gameplay, ". -> AMManager.amPhaserAnimHandler", "{directionArrowObj}/Selection : Animator -> AMManager.selectionAnimation",
+					"{directionArrowObj}/Selection/S1 : SpriteRenderer").GetComponent<AMManager>();
+				gameplay.GetComponent<AMPhaserAnimationHandler>().phaserBeamSpeed = 20;
+				am.playerDirectionalArrows = Enumerable.Range(0, 4).Select(i => Child(am.directionArrowObj, "Arrow" + i, typeof(SpriteRenderer), typeof(Animator))).ToArray();
+				am.directionAnimator = am.playerDirectionalArrows.Select(a => a.GetComponent<Animator>()).ToArray();
+				am.objectiveIcon.sprites = new Sprite[0];
 				Root("ScreenFade").tag = "Fade";
 				break;
 			}
@@ -243,9 +261,12 @@ public static partial class SceneRoots
 		return prefab;
 	}
 
-	/// <summary>Registers a prefab of the asset bundles by its asset name (the bundle's folder lists it as name.prefab).</summary>
+	/// <summary>
+	/// Registers a prefab of the asset bundles by its asset name (the bundle's folder lists it as
+	/// name.prefab), or by "bundle/name" where two bundles hold different prefabs of one name.
+	/// </summary>
 	static void BundlePrefab(string name, Action<GameObject> then, params string[] entries) =>
-		s_BundlePrefabs[name] = () => MakePrefab(name, then, entries);
+		s_BundlePrefabs[name] = () => MakePrefab(name.Substring(name.LastIndexOf('/') + 1), then, entries);
 
 	static readonly Dictionary<string, Func<GameObject>> s_BundlePrefabs = new Dictionary<string, Func<GameObject>>(StringComparer.OrdinalIgnoreCase);
 
@@ -497,6 +518,16 @@ public static partial class SceneRoots
 		"RoomStore._shipUpgradeScrollPanel", "RoomStore._shipUpgradeContentObj", "RoomStore._inventoryRoomsScrollPanel",
 		"RoomStore._inventoryRoomsContentObj", "RoomStore._inventoryShipsScrollPanel", "RoomStore._inventoryShipsConentObj",
 		"RoomStore._tabHolderObj", "RoomStore.nameSortButton", "RoomStore.jobSortButton", "RoomStore.skillSortButton",
+		"AMManager.currentAMMapObject", "AMManager._combatCanvasGO", "AMManager.fowLayerRootObject", "AMManager.objectiveContent",
+		"PlayerStateMachine.playerCurrentTile", "PlayerStateMachine.healthBarGO", "PlayerStateMachine._healthBar", "PlayerStateMachine._battleEffectPS",
+		"EnemyStateMachine._healthBar", "EnemyStateMachine._actionPtBarGO", "EnemyStateMachine.tileRangeObj", "EnemyStateMachine.sightRangeObj",
+		"EnemyStateMachine.popupAction", "EnemyStateMachine.enemyCurrentTile", "EnemyStateMachine._battleEffectPS",
+		"AlienDeviceStateMachine.popupAction", "AlienDeviceStateMachine.tileRangeObj", "AlienDeviceStateMachine.currentTile",
+		"AlienTransponderStateMachine.popupAction", "AlienTransponderStateMachine.tileRangeObj", "AlienTransponderStateMachine.currentTile",
+		"BlockageStateMachine.popupAction", "BlockageStateMachine.tileRangeObj", "BlockageStateMachine.currentTile",
+		"CloakedStateMachine.popupAction", "CloakedStateMachine.tileRangeObj", "CloakedStateMachine.currentTile",
+		"DilithiumOutcropStateMachine.tileRangeObj", "DilithiumOutcropStateMachine.currentTile",
+		"CollectibleStateMachine.collectiblePopUp", "CollectibleStateMachine.currentTile", "FloorHazardStateMachine.currentTile",
 	};
 
 	static IEnumerable<FieldInfo> SerializedLinks(Type type)

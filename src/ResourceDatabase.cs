@@ -174,8 +174,8 @@ public class ResourceDatabase
 	}
 
 	/// <summary>
-	/// A sheet by its key or by the sheet name it was loaded from; an empty array when none was
-	/// registered.
+	/// A sheet by its key or by the sheet name it was loaded from, otherwise the sprites of the
+	/// sheet of that name in Resources (empty when there is none).
 	/// </summary>
 	public Sprite[] GetSpriteArray(string key)
 	{
@@ -196,7 +196,7 @@ public class ResourceDatabase
 				return entry.Value;
 			}
 		}
-		return new Sprite[0];
+		return Resources.LoadAll<Sprite>(key);
 	}
 
 	/// <summary>

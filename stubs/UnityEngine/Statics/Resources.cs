@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: Resources. Text assets come from <data>/Resources/<path>.(txt|json|bytes|xml|tmx)
 // (EngineSettings.DataDir); art (Sprite, Texture2D, AudioClip, Font, Material, RuntimeAnimatorController) is a blank
-// placeholder named as asked; prefabs are not written, so a GameObject (or an untyped load of anything that is
+// placeholder named as asked; LoadAll<Sprite> of a sliced sheet gives its sprites, named by the lines of
+// <data>/Resources/<path>.sprites; prefabs are not written, so a GameObject (or an untyped load of anything that is
 // not a text file) loads as null, as a missing asset does. A test may hand in the objects a prefab would
 // hold through StandInPrefabs (path -> a template from EngineLoop.Prefab); nothing else sets it.
 using System;
@@ -44,6 +45,16 @@ namespace UnityEngine
                 if (File.Exists(file)) return new TextAsset(name, File.ReadAllBytes(file));
             }
             return null;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object => Array.ConvertAll(LoadAll(path, typeof(T)), o => (T)o);
+
+        /// <summary>The sprites of the sliced sheet at path (blank, named by the lines of path.sprites); nothing else.</summary>
+        public static Object[] LoadAll(string path, Type systemTypeInstance)
+        {
+            string file = Path.Combine(EngineSettings.DataDir, "Resources", path + ".sprites");
+            if (!systemTypeInstance.IsAssignableFrom(typeof(Sprite)) || !File.Exists(file)) return new Object[0];
+            return Array.ConvertAll(Array.FindAll(File.ReadAllLines(file), l => l.Trim().Length > 0), l => (Object)Sprite.Placeholder(l.Trim()));
         }
 
         /// <summary>A blank asset of an art type, named as given (also for asset bundles); null for other types.</summary>
