@@ -19,8 +19,11 @@ public static partial class SceneRoots
 				if (id >= 0) clips[(int)id] = (AudioClip)Resources.CreatePlaceholder(typeof(AudioClip), id.ToString());
 			go.GetComponent<SoundManager>().musicClips = clips;
 		}, ". : SoundManager, DontDestroyOnLoad");
-		// The tutorial's root (TutorialManager): its background and the state machine.
-		Prefab("TutorialSM", ". : RectTransform, Image, TutorialStateMachine");
+		// The tutorial's root (TutorialManager): its background and the state machine, with the intro
+		// screens' backgrounds.
+		Prefab("TutorialSM", go => go.GetComponent<TutorialStateMachine>().introBackgrounds =
+			Enumerable.Range(1, 3).Select(i => Sprite.Placeholder("IntroBackground" + i)).ToArray(),
+			". : RectTransform, Image, TutorialStateMachine");
 		// The hidden key holder LocalizationManager.AddText puts under each translated label.
 		Prefab("LocalizeText");
 
@@ -46,9 +49,34 @@ public static partial class SceneRoots
 			"ShipChoice/Botany/Text : Text",
 			"ShipChoice/Dominion : Image, Button -> Intro_Controller.selectionButtons => Intro_Controller.DominionChoice",
 			"ShipChoice/Dominion/Text : Text");
-		// The tutorial's speech panel and its pointing hand.
+		// The language list (SelectLanguageIntroState, Settings): a hidden toggle the list is made of.
+		Prefab("LanguagePanel", ". : RectTransform, LanguageSelection", "PopUpBG : Image",
+			"PopUpBG/Header : Text -> LanguageSelection.header",
+			"PopUpBG/Scroll View/Content : ToggleGroup -> LanguageSelection.content",
+			"PopUpBG/Scroll View/Content -> LanguageSelection.t_group",
+			"PopUpBG/Scroll View/Content/Item : Toggle -> LanguageSelection.languageItem", "PopUpBG/Scroll View/Content/Item/Label : Text",
+			"PopUpBG/Scroll View/Content/Item [hidden]", "PopUpBG/Continue : Image, Button");
+		// The intro screens (IntroductionOfGame): the background, the texts shown one by one, skip.
+		Prefab("Prefabs/Common/IntroPanel", new[] { ". : RectTransform", "Bg_Image : Image",
+			"ButtonPanel/SkipButton : Image, Button", "ButtonPanel/SKIPALL : Image, Button" }
+			.Concat(Enumerable.Range(1, 12).SelectMany(i => new[] { "AllTextGO/Text" + i + "/Text : Text", "AllTextGO/Text" + i + " [hidden]" })).ToArray());
+		// The ship and captain choice (TutorialSVChooseShipCaptain): the name, the cards, Continue.
+		Prefab("TutorialStepOne", ". : RectTransform",
+			"PopUpBG/Scroll View/Viewport/Content", "PopUpBG/Scroll View/InputField : Image, InputField",
+			"PopUpBG/Scroll View/InputField/Placeholder : Text",
+			"PopUpBG/Scroll View/ContinueButton : Image", "PopUpBG/Scroll View/Continue : Image, Button");
+		Prefab("CapAndShip", ". : RectTransform, Image, Button, Animator", "ShipImage : Image",
+			"OfficerImage/HeadImage : Image", "OfficerImage/BodyImage : Image", "ShipName : Text", "OfficerName : Text");
+		// The profile: name and avatar (Hud.GetPlayerName, PopUp.CreateInputPlayerName).
+		Prefab("Prefabs/Common/GetPlayerName", ". : RectTransform", "BG : Image", "PopUpBG : Image",
+			"PopUpBG/Avatar : Text", "PopUpBG/InputField : Image, InputField", "PopUpBG/InputField/Text : Text",
+			"PopUpBG/Scroll View/Viewport/Content", "PopUpBG/Continue : Image, Button", "PopUpBG/Close Button : Image, Button",
+			"extraSlot : Image", "Continue : Image, Button", "Text : Text [hidden]");
+		Prefab("Prefabs/Common/AvatarImage", ". : RectTransform, Image, Button", "Image : Image [hidden]");
+		// The tutorial's speech panel, its frame around a room and its pointing hand.
 		Prefab("TutorialStepTwo", ". : RectTransform, Image",
 			"PopUpBG/Speech/Title : Text", "PopUpBG/Speech/Continue : Image, Button", "PopUpBG/Speech/Continue/Image : Image");
+		Prefab("TutorialStepThree", "Canvas : RectTransform, Canvas", "Canvas/Frame : Image");
 		Prefab("HandGestures", ". : RectTransform, Image");
 		// The ship's room place frame and transparent layer (Ship.LoadShip), which the new player's
 		// first ship view needs.

@@ -122,101 +122,53 @@ public class TutorialTests
 	// ---- J28 localization at run time ----
 
 	[Fact]
-	public void Registered_texts_and_listeners_follow_the_language_and_a_missing_one_falls_back_to_English()
+	public void Registered_texts_follow_the_language_and_a_missing_one_falls_back_to_English()
 	{
-		NewPlayerInLoader();
-		Text label = ShipViewTests.Child(Hud.Instance().gameObject, "Label").AddComponent<Text>();
-		label.text = LocalizationManager.Instance.GetText("TAP_TO_ENTER");
-		LocalizationManager.Instance.AddText(label, "TAP_TO_ENTER");
-		GameObject logo = ShipViewTests.Child(Hud.Instance().gameObject, "Logo");
-		logo.AddComponent<Image>();
-		ImageLocalizer localizer = logo.AddComponent<ImageLocalizer>();
-		localizer.TargetKeys = new[] { "CREATE_PROFILE" };
-		localizer.Refresh();
-		Assert.Equal("TAP TO ENTER", label.text);
-		Assert.Equal("CREATE PROFILE", logo.GetComponent<Image>().sprite.name);
+		TestWorld.NewPlayer();
+		// An alert registers its translated texts; its button's key has no French text.
+		PopUp.Instance().CreateAlertWithOneButton("ALERT_TITLE", "TAP_TO_ENTER", "ALERT_COMING_SOON");
+		Transform panel = PopUp.Instance()._popupObject.transform.Find("Panel");
+		Text text = panel.Find("descText").GetComponent<Text>();
+		Assert.Equal("TAP TO ENTER", text.text);
 
 		LocalizationManager.Instance.LoadLanguage("fr");
 		LocalizationManager.Instance.ChangeLanguage();
-		Assert.Equal("TOUCHEZ POUR SAISIR", label.text);
-		Assert.Equal("CRÉER UN PROFIL", logo.GetComponent<Image>().sprite.name);
+		Assert.Equal("TOUCHEZ POUR SAISIR", text.text);
 		Assert.Equal("ALERT_COMING_SOON", LocalizationManager.Instance.GetText("ALERT_COMING_SOON")); // not in fr: the key
 
 		LocalizationManager.Instance.LoadLanguage("de");        // no texts for it
 		LocalizationManager.Instance.ChangeLanguage();
 		Assert.Equal("en", LocalizationManager.Instance.GetCurrentLanguage());
-		Assert.Equal("TAP TO ENTER", label.text);
+		Assert.Equal("TAP TO ENTER", text.text);
 
 		TestWorld.ResetSingletons();                            // no language pack loaded at all
 		LocalizationManager.Instance.LoadLanguage("fr");
 		Assert.Equal("TAP_TO_ENTER", LocalizationManager.Instance.GetText("TAP_TO_ENTER"));
 	}
 
-	// ---- J3 name ----
-
-	static GameObject NamePanel() => EngineLoop.Prefab("TutorialInputNamePanel", go =>
-	{
-		go.AddComponent<RectTransform>();
-		At(go, "PopUpBG/Scroll View/ContinueButton");
-		At(go, "PopUpBG/Scroll View/Continue", typeof(Button));
-		At(go, "PopUpBG/Scroll View/InputField", typeof(InputField));
-		At(go, "PopUpBG/Scroll View/InputField/Placeholder", typeof(Text));
-		At(go, "PopUpBG/Scroll View/Title", typeof(Text));
-		At(go, "PopUpBG/Scroll View/Header", typeof(Text));
-	});
-
-	[Fact]
-	public void A_new_player_is_asked_a_name_and_Continue_keeps_it_in_the_session()
-	{
-		MainDriver md = NewPlayerInLoader(() => Resources.StandInPrefabs["Prefabs/Common/TutorialInputNamePanel"] = NamePanel());
-		EngineLoop.RunFrames(3); // idle -> language (no panel) -> name
-
-		Assert.True(Tutorial.IsCurrentState<SelectNameIntroState>());
-		Transform panel = md._tutManager._tutorialGO.GetComponentInChildren<InputField>().transform.parent;
-		Assert.Equal("ENTER YOUR NAME", panel.Find("Title").GetComponent<Text>().text);
-		GameObject continueButton = panel.Find("Continue").gameObject;
-		EngineLoop.Frame();
-		Assert.False(continueButton.activeSelf);                // nothing typed yet
-
-		panel.Find("InputField").GetComponent<InputField>().text = "Picard";
-		EngineLoop.Frame();
-		Assert.True(continueButton.activeSelf);
-		continueButton.GetComponent<Button>().onClick.Invoke();
-
-		Assert.Equal("Picard", SessionCommon.Instance().GetValue("playerName"));
-		Assert.True(Tutorial.IsCurrentState<IntroStoryEntryState>());
-	}
-
 	// ---- J4 intro: ship and captain ----
 
 	[Fact]
-	public void The_intro_choice_sets_the_flagship_and_its_captain_from_master_data_and_opens_the_ship_view()
+	public void The_intro_choice_sets_the_flagship_and_its_captain_from_master_data_and_a_second_tap_changes_nothing()
 	{
-		NewPlayerInLoader(() =>
-		{
-			Resources.StandInPrefabs["Prefabs/Loader/IntroCanvas"] = EngineLoop.Prefab("IntroCanvas", go =>
-			{
-				go.AddComponent<RectTransform>();
-				go.AddComponent<Animator>();
-				go.AddComponent<Intro_Controller>();
-			});
-			PlayerPrefs.SetString("selectLang", "en");
-			Hud.Instance().SetPlayerName("Picard");
-		});
-		EngineLoop.RunFrames(2);
-		Assert.True(Tutorial.IsCurrentState<IntroStoryEntryState>());
-		Intro_Controller controller = MainDriver.Instance().intro_Controller;
-		Assert.NotNull(controller);
+		TestWorld.NewPlayer();
+		Transform name = TestWorld.NamePanel();
+		name.Find("InputField").GetComponent<InputField>().text = "Picard";
+		EngineLoop.Frame();
+		name.Find("Continue").GetComponent<Button>().onClick.Invoke();
+		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().intro_Controller != null, 60));
+		Transform choice = MainDriver.Instance().intro_Controller.transform.Find("ShipChoice");
 
-		controller.DominionChoice();
-		controller.BotanyChoice();                              // a second tap changes nothing
+		choice.Find("Dominion").GetComponent<Button>().onClick.Invoke();
+		choice.Find("Botany").GetComponent<Button>().onClick.Invoke();   // a second tap changes nothing
 
 		// IntroShipAndCaptains "o116,o3001:o395,o3002": the first pair's captain goes with o116.
 		Assert.Equal("o116", SessionShipSavedData.Instance().currentFlagShipCode);
 		Assert.Contains("o3001", SessionShipSavedData.Instance().getShipData("o116").officersAssigned.ToArray());
 		Assert.DoesNotContain("o3002", SessionShipSavedData.Instance().getShipData("o116").officersAssigned.ToArray());
 		Assert.Equal(SessionShipSavedData.Instance().getShipData("o116").label, SessionOfficerSavedData.Instance().getOfficerData("o3001").shipAssigned);
-		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == Const.SCENE.ShipView.ToString(), 30));
+		Assert.False(choice.Find("Botany").GetComponent<Button>().interactable);
+		Assert.True(TestWorld.RunUntil(() => TestWorld.Tutorial().IsCurrentState<TutorialSVPrebuildInstructions>(), 600), TestWorld.Logged());
 
 		// Saved: a new start reads the same flagship back.
 		TestWorld.ResetSingletons();

@@ -1,8 +1,8 @@
 // Stand-in for the Unity engine: Resources. Text assets come from <data>/Resources/<path>.(txt|json|bytes|xml|tmx)
 // (EngineSettings.DataDir); art (Sprite, Texture2D, AudioClip, Font, Material, RuntimeAnimatorController) is a blank
-// placeholder named as asked; prefabs are not written, so a GameObject (or an untyped load of anything that is
-// not a text file) loads as null, as a missing asset does. A test may hand in the objects a prefab would
-// hold through StandInPrefabs (path -> a template from EngineLoop.Prefab); nothing else sets it.
+// placeholder named as asked; a GameObject is the prefab that the host holds for that path (StandInPrefabs:
+// path -> a template from EngineLoop.Prefab, set by the host's SceneRoots.Install), and any other (or an
+// untyped load of anything that is not a text file) loads as null, as a missing asset does.
 using System;
 using System.IO;
 
