@@ -7,8 +7,8 @@ using Xunit;
 /// <summary>
 /// The game's timers (Timer, TimerManager: device clock in whole seconds) and the probe count
 /// that regenerates on one (Hud: OnGlobalTimerTickEvent, IncreaseProbeCount, the rewards and the
-/// speed-up cost). MainDriver.Update ticks TimerManager each frame and the HUD once a second; the
-/// tests tick the same two.
+/// speed-up cost), in a game booted as the player starts it. MainDriver.Update ticks TimerManager each
+/// frame and the HUD once a second; the tests tick the same two.
 /// </summary>
 public class TimerTests
 {
@@ -21,8 +21,7 @@ public class TimerTests
 	[Fact]
 	public void A_timer_counts_down_with_the_clock_stops_while_paused_and_completes()
 	{
-		TestWorld.Fresh();
-		new GameObject("MainDriver", typeof(MainDriver));
+		TestWorld.Player();
 		Timer timer = new Timer(2, 7);
 		Assert.Contains(timer, TimerManager.Instance().m_timerList);
 		Assert.InRange(timer.getRemainingTime(), 1, 2);
@@ -49,21 +48,11 @@ public class TimerTests
 		Assert.DoesNotContain(timer, TimerManager.Instance().m_timerList);
 	}
 
-	/// <summary>The HUD with the probe values initValues takes from master data (Probetimer minutes).</summary>
+	/// <summary>A returning player's HUD (its probe values from master data: Probetimer minutes) with that many probes.</summary>
 	static Hud ProbeHud(int probes)
 	{
-		TestWorld.Fresh();
-		EngineLoop.Batch(() =>
-		{
-			GameObject driver = new GameObject("MainDriver", typeof(MainDriver), typeof(SessionManager));
-			driver.GetComponent<MainDriver>().enabled = false; // no boot: the test loads what it would
-		});
-		Hud hud = ShipViewTests.NewHud();
-		GameInfoController.Instance().ReadGameInfo(System.IO.Path.Combine(EngineSettings.DataDir, "gameinfo.json"));
-		SessionManager.Instance().LoadUserSessionFile();
-		hud.ProbrGenerationTime = MVController.Instance().getMasterValueBasedOnKey("Probetimer");
-		hud.probeGenerationTimeInSeconds = hud.ProbrGenerationTime * 60;
-		STGameManager.Instance().InitSpeedupCostOffsetFromMasterValues();
+		TestWorld.Player();
+		Hud hud = Hud.Instance();
 		hud._probeCount = probes;
 		return hud;
 	}
@@ -77,12 +66,13 @@ public class TimerTests
 		Assert.NotNull(hud.probeTimer);
 		Assert.Equal(hud.probeGenerationTimeInSeconds, hud.probeTimer.getRemainingTime(), 1.0);
 		Assert.Equal(hud.probeTimer.getFinishTime(), SessionCommon.Instance().GetValue("probeEndTime"));
+		hud.probeButtonObject.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 
 		Tick();
 		Assert.Equal(4, hud._probeCount);                        // still counting
 		Assert.Equal(new Time_HHMMSS(hud.probeTimer.getRemainingTime(), true).formattedTime, hud.probeTimerText.text);
-		// The open purchase popup mirrors it with the speed-up price: TimeToDilithium "60,1,100" is
-		// one dilithium a started hour, so the full Probetimer period of 300 minutes costs 5.
+		// The purchase popup the probe button opened mirrors it with the speed-up price: TimeToDilithium
+		// "60,1,100" is one dilithium a started hour, so the full Probetimer period of 300 minutes costs 5.
 		Assert.Equal(hud.probeTimerText.text, hud.probePurchaseTimer.text);
 		Assert.Equal("5", hud.updatedProbePurchaseAmount.text);
 
