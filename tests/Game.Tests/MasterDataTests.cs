@@ -5,17 +5,12 @@ using Xunit;
 
 public class MasterDataTests
 {
-	// The boot's gameinfo step (MainDriver.Boot) in the Loader scene's objects: the shipped
-	// data/gameinfo.json read through GameInfoController, which also hands the master values to
-	// MVController (the shop's resource packs are sized from the HUD's storage).
+	// The boot's gameinfo step (MainDriver.Boot): the shipped data/gameinfo.json, served by the
+	// game-server stand-in and read through GameInfoController, which also hands the master values
+	// to MVController (the shop's resource packs are sized from the HUD's storage).
 	static GameInfoController ReadShippedGameInfo()
 	{
-		TestWorld.Fresh();
-		new GameObject("MainDriver", typeof(MainDriver), typeof(SessionManager));
-		new GameObject("CommonHUDCanvas", typeof(RectTransform), typeof(Hud));
-		bool read = false;
-		GameInfoController.Instance().ReadGameInfo(Path.Combine(EngineSettings.DataDir, "gameinfo.json"), () => { read = true; });
-		Assert.True(read);
+		TestWorld.NewPlayer();
 		Assert.True(MainDriver.Instance().bGameInfoLoaded);
 		return GameInfoController.Instance();
 	}

@@ -5,24 +5,25 @@ using Xunit;
 
 public class SaveTests
 {
-	// A start of the game on the device whose storage is `folder`: a new process (no singletons),
-	// the Loader scene's objects, then the boot's gameinfo and session-file steps (MainDriver.Boot).
-	static void StartGame(string folder)
+	// The game started again on the same device (its storage, and the server with its users): a new
+	// process, booted as the player starts it until the session files are read.
+	static void Restart(string folder)
 	{
-		EngineLoop.Reset();
-		TestWorld.ResetSingletons();
+		string server = Path.Combine(folder, "server");            // as TestWorld.StartServer
+		int port = new System.Uri(GameServer.BaseUrl).Port;
+		TestWorld.Fresh();
+		GameServer.Start(port, EngineSettings.DataDir, server);
+		EngineSettings.ServerUrl = GameServer.BaseUrl;
 		EngineSettings.PersistentDataPath = folder;
-		new GameObject("MainDriver", typeof(MainDriver), typeof(SessionManager));
-		new GameObject("CommonHUDCanvas", typeof(RectTransform), typeof(Hud));
-		GameInfoController.Instance().ReadGameInfo(Path.Combine(EngineSettings.DataDir, "gameinfo.json"));
-		SessionManager.Instance().LoadUserSessionFile();
+		TestWorld.Boot();
+		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance() != null && MainDriver.Instance().bSessionInitialized, 900), TestWorld.Logged());
 	}
 
 	[Fact]
 	public void Progress_saved_through_the_stores_reads_back_whole_for_a_returning_player()
 	{
-		string folder = TestWorld.Fresh();
-		StartGame(folder);
+		TestWorld.NewPlayer();
+		string folder = EngineSettings.PersistentDataPath;
 
 		Hud hud = Hud.Instance();
 		hud._playerName = "Sisko";
@@ -56,7 +57,7 @@ public class SaveTests
 		foreach (string file in new[] { "sessionCommonData", "shipHashSavedData", "shipViewData", "officerHashSavedData", "tutorialSessionSavedData", "planetHashSavedData" })
 			Assert.DoesNotContain("{", File.ReadAllText(folder + "/Session/ExtractedDownload/" + file + ".json"));
 
-		StartGame(folder);
+		Restart(folder);
 
 		SessionCommon common = SessionCommon.Instance();
 		Assert.Equal("Sisko", common.GetValue(SessionCommon.KEY_PLAYERNAME).ToString());
@@ -106,8 +107,8 @@ public class SaveTests
 	[Fact]
 	public void A_new_player_starts_from_the_stated_defaults_and_writes_no_common_file()
 	{
-		string folder = TestWorld.Fresh();
-		StartGame(folder);
+		TestWorld.NewPlayer();
+		string folder = EngineSettings.PersistentDataPath;
 
 		SessionCommon common = SessionCommon.Instance();
 		Assert.Equal(1, common.GetValue(SessionCommon.KEY_LEVEL));
