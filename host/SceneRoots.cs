@@ -124,6 +124,7 @@ public static partial class SceneRoots
 					"StorePanelRoot/StorePanel/TabHolder/InventoryTab/InventoryCounter/Text : Text",
 					"PVP_ShipInfoBox/ShipName : Text", "PVP_ShipInfoBox/HP/count : Text", "PVP_ShipInfoBox/SP/count : Text",
 					"PVP_ShipInfoBox/Photons/count : Text", "PVP_ShipInfoBox/Phasers/count : Text",
+					"{go_HUD_SupportButton} : Image, Button => Hud.SupportButtonAction",
 					"FireAlertPanel",
 					"BlackBG",
 					"FriendActionText/Text : Text",
