@@ -1,5 +1,6 @@
 // Stands in for the game's state-machine framework (namespace Framework.StateMachine: State and
-// MachineBehaviour), written from its callers in src (see notes/missing-types.md §a).
+// MachineBehaviour), written from its callers in src: the members they call, and the order that the
+// comments next to the calls ask for.
 //
 // Timing rules (taken from the comments next to the calls in src):
 // * ChangeState<T>() runs the current state's Exit() at once, makes T current and runs T's Enter()

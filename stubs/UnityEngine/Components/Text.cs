@@ -1,3 +1,5 @@
+// Stand-in for the Unity engine: TextAsset (the bytes of a text file, read as UTF-8), Font, TextAnchor,
+// TextMesh and GUIText. The components keep their state; nothing is drawn.
 using System;
 using System.Text;
 
