@@ -1,8 +1,8 @@
 // Stands in for the game's own server (the base address MainDriver.getSKURL() hands out): a plain
 // HTTP server on 127.0.0.1 (System.Net.HttpListener) answering the paths the game calls with the JSON
-// shapes its callers read. Users, their uploaded session zips, visits, scores and online flags are kept
-// in files under storageDir; the master data (gameinfo.json), the asset list, the latest-version answer
-// and the asset packs are served from dataDir (the project's data/ folder).
+// shapes its callers read. Users, their uploaded session zips, visits, scores, online flags and battles
+// are kept in files under storageDir; the master data (gameinfo.json), the asset list, the latest-version
+// answer and the asset packs are served from dataDir (the project's data/ folder).
 //
 // Paths (any number of leading or doubled slashes; query strings as the game builds them):
 //   game-info/latest-version.json  user info: isLogin, isUserSessionExists, manuallyModified, skUDID ...
@@ -23,9 +23,14 @@
 //   users/checkuserstatus.json, users/globalleaderboard.json, users/savescore.json,
 //   users/getUserCountry.json, users/getUserGlobalRank.json, users/delete.json,
 //   users/findOpponent.json, support/send.json, analytics/events.json (POST)
+// setAdId answers the count kept as "ad_id" on the user's record (set there by hand, as manuallyModified;
+// "0" when none is kept), getUserCountry the country of this machine's region setting, findOpponent
+// records a battle of the two players it is sent (username, opUsername) under battles/ and answers its
+// number.
 // Anything else answers 404.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -42,7 +47,6 @@ public static class GameServer
 	static Task s_Loop;
 	static string s_DataDir;
 	static string s_StorageDir;
-	static int s_BattleId;
 
 	static readonly string[] s_TextExtensions = { ".txt", ".json", ".xml", ".tmx", ".tsx", ".csv", ".bytes" };
 
@@ -149,7 +153,7 @@ public static class GameServer
 			case "users/getfriendsvisitlist.json": return FriendVisitList(Q(query, "username"));
 			case "users/friendvisit.json": return FriendVisit(Q(query, "username"), Q(query, "friendName"));
 			case "users/activeFbFriendSessions.json": return ActiveFriendSessions(Q(query, "friends"));
-			case "users/setAdId.json": return Success(o => o["ad_id"] = "0");
+			case "users/setAdId.json": return AdId(Q(query, "username"));
 			case "users/getskid.json": return GetSkid(Q(query, "facebookId"));
 			case "users/storeIPAddress.json": return SetUserValue(Q(query, "username"), "ip", Q(query, "ip"));
 			case "users/fetchIPAddress.json": return FetchIp(Q(query, "username"));
@@ -158,9 +162,9 @@ public static class GameServer
 			case "users/globalleaderboard.json": return Leaderboard(Q(query, "username"), true);
 			case "users/getUserGlobalRank.json": return Leaderboard(Q(query, "username"), false);
 			case "users/savescore.json": return SaveScore(Q(query, "username"), Q(query, "points"), Q(query, "level"));
-			case "users/getUserCountry.json": return Success(o => o["country"] = "US");
+			case "users/getUserCountry.json": return Success(o => o["country"] = Country());
 			case "users/delete.json": return DeleteUser(Q(query, "username"));
-			case "users/findOpponent.json": return Success(o => o["battleId"] = (++s_BattleId).ToString());
+			case "users/findOpponent.json": return FindOpponent(Q(query, "username"), Q(query, "opUsername"));
 			case "support/send.json": return Keep("support", query, body);
 			case "analytics/events.json": return Keep("analytics", query, body);
 		}
@@ -313,6 +317,32 @@ public static class GameServer
 		record[key] = value ?? "";
 		WriteUser(user, record);
 		return Success(null);
+	}
+
+	static Answer AdId(string user)
+	{
+		JsonObject record = string.IsNullOrEmpty(user) ? null : ReadUser(user);
+		string count = record == null ? "0" : Str(record, "ad_id", "0");
+		return Success(o => o["ad_id"] = count);
+	}
+
+	// The region of the current culture; "US" when the culture names no region (as the Locale stand-in).
+	static string Country()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		return string.IsNullOrEmpty(culture.Name) || culture.IsNeutralCulture ? "US" : new RegionInfo(culture.Name).TwoLetterISORegionName;
+	}
+
+	// A battle is numbered by the battles kept so far (1 for the first).
+	static Answer FindOpponent(string user, string opponent)
+	{
+		if (string.IsNullOrEmpty(user) || string.IsNullOrEmpty(opponent)) return Failure("username missing");
+		string dir = Path.Combine(s_StorageDir, "battles");
+		Directory.CreateDirectory(dir);
+		string id = (Directory.GetFiles(dir, "*.json").Length + 1).ToString();
+		JsonObject battle = new JsonObject { ["battleId"] = id, ["username"] = user, ["opUsername"] = opponent };
+		File.WriteAllText(Path.Combine(dir, id + ".json"), battle.ToJsonString());
+		return Success(o => o["battleId"] = id);
 	}
 
 	static Answer FetchIp(string user)
