@@ -12,13 +12,21 @@ using Xunit;
 /// </summary>
 public class ServerTests
 {
+	// What went wrong on the way, for a failed wait.
+	static string Logged()
+	{
+		lock (EngineLoop.LoggedExceptions)
+			return string.Join("\n", EngineLoop.LoggedExceptions) + "\nscene " + SceneManager.GetActiveScene().name
+				+ ", country " + Hud.Instance()?.countryCode + ", ad count " + MainDriver.Instance()?.adsOWtype;
+	}
+
 	[Fact]
 	public void At_the_start_the_game_takes_the_machines_country_and_the_ad_count_kept_on_the_players_record()
 	{
 		CultureInfo culture = CultureInfo.CurrentCulture;
 		try
 		{
-			CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+			CultureInfo.CurrentCulture = new CultureInfo("en-GB");   // this machine's region (the server runs on it too)
 			string folder = TestWorld.Fresh();
 			TestWorld.StartServer();
 			// The server keeps a count of 2 for this device's player (latest-version answers ad_id 0).
@@ -30,7 +38,7 @@ public class ServerTests
 			SceneManager.LoadScene(nameof(Const.SCENE.PermissionCheck));
 
 			Assert.True(TestWorld.RunUntil(() => Hud.Instance() != null && Hud.Instance().countryCode != null
-				&& MainDriver.Instance().adsOWtype != 0, 900));
+				&& MainDriver.Instance().adsOWtype != 0, 900), Logged());
 			Assert.Equal("GB", Hud.Instance().countryCode);
 			Assert.Equal(2, MainDriver.Instance().adsOWtype);
 		}
