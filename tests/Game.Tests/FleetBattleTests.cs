@@ -21,7 +21,7 @@ public class FleetBattleTests
 
 	/// <summary>
 	/// The player with the fleet (the flag ship and two more, each with an officer on board) at
-	/// level 5, in the star system reached by the HUD's system button.
+	/// level 5, in the star system.
 	/// </summary>
 	public static FleetBattleUIManager InTheSystem(params string[] fleet)
 	{
@@ -34,10 +34,11 @@ public class FleetBattleTests
 			ships.saveShipAssignedOfficers(code, new ArrayList { "o3001" });
 		}
 		Hud.Instance()._currentLevel = 5;
+		// (The game's own scene switch: the ship view's system button has no listener until its
+		// load gets past the daily reward's popup, a prefab not held yet.)
 		MainDriver.Instance().LoadSceneByName(nameof(Const.SCENE.System));
-		bool ok = TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.System)
-			&& FleetBattleUIManager.Instance() != null && PSectorManager.Instance().SectorMap.activeInHierarchy, 900);
-		Assert.True(ok, "loading " + MainDriver.Instance().sceneLoading + " dl " + MainDriver.Instance().downloadStarted + " " + TestWorld.Logged());
+		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.System)
+			&& FleetBattleUIManager.Instance() != null && PSectorManager.Instance().SectorMap.activeInHierarchy, 900), TestWorld.Logged());
 		EngineLoop.RunFrames(10);
 		// (What the way here left in the log is not the fleet battle's.)
 		EngineLoop.LoggedExceptions.Clear();
