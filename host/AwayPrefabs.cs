@@ -29,6 +29,44 @@ public static partial class SceneRoots
 			go.GetComponent<BoxCollider2D>().size = new Vector2(0.3f, 0.3f);
 		}, ". : SpriteRenderer, BoxCollider2D");
 
+		// ---- the star system ----
+
+		// A planet of the sector map (PlanetAnimAsset): its button (PSectorManager adds the click) and
+		// the "Planet" tag the probe's drop looks for, its title and state, the locked and occupied
+		// badges, the fleets' row, the progress bar's three levels with the level colours (bronze,
+		// silver, gold) and the rewards button.
+		BundlePrefab("planetPrefab", go =>
+		{
+			go.tag = "Planet";
+			go.GetComponent<PSectorStateMachine>().progressColorList = new[] { new Color(0.8f, 0.5f, 0.2f), new Color(0.75f, 0.75f, 0.75f), new Color(1f, 0.84f, 0f) };
+		}, ". : RectTransform, Image, Button, PSectorStateMachine", "Title : Text", "StatusText : Text", "Locked Panel", "Occupied Panel",
+			"fleets/Scroll View/Viewport/Content", "Progress : Animator", "Progress/Level1/Fill : Image", "Progress/Level1/Badge : Image",
+			"Progress/Level2/Fill : Image", "Progress/Level2/Badge : Image", "Progress/Level3/Fill : Image", "Progress/Level3/Badge : Image",
+			"ProgressRewardsButton : Image, Button");
+		// Each planet's picture with its animator (PlanetAnimAsset, "<code>_Anim").
+		foreach (string planet in new[] { "o401", "o402" })
+			BundlePrefab(planet + "_Anim", null, ". : RectTransform, Image, Animator");
+		// The probing film over the HUD: the planet's picture and name, the "probing" line.
+		Prefab("Prefabs/System/ProbingPlanetAnimation", ". : RectTransform", "PlanetImage : Image", "PlanetName : Text", "ProbingText : Text");
+		// The offer to finish a probing at once for dilithium: probe, instant probe and close.
+		Prefab("Prefabs/System/InstantProbePopUp", ". : RectTransform, ProbingPopUp",
+			"Panel/ProbeButton : Image, Button -> ProbingPopUp.probeBtn => ProbingPopUp.OnClickProbeButton",
+			"Panel/InstantProbeButton : Image, Button -> ProbingPopUp.instantProbeBtn => ProbingPopUp.OnClickInstantProbeButton",
+			"Panel/InstantProbeButton/Text : Text -> ProbingPopUp.instantProbeBtnText", "Panel/Dilithium/Value : Text -> ProbingPopUp.requiredDilithiumValueText",
+			"Panel/CloseButton : Image, Button => ProbingPopUp.OnClickCloseButton");
+		// One fleet's slot on an occupied planet, its glow while the fleet is to fight.
+		Prefab("Prefabs/System/fleetsBattleSectorUI", ". : RectTransform, Image", "glow : Image [hidden]");
+		// The planet's progress rewards (ProgressRewardPopup adds the buttons' clicks).
+		Prefab("Prefabs/System/ProgressRewardsPopup", ". : RectTransform, ProgressRewardPopup");
+		// The probe and the officer dragged from the HUD onto a planet or a mission slot.
+		Prefab("Prefabs/Common/ProbeDragAnim", ". : SpriteRenderer, Animator");
+		Prefab("Prefabs/AwayMission/AM_OfficerDragAnim", ". : Animator, DraggedOfficerForSelection", "{officerImage} : SpriteRenderer");
+		// The warp to the planet before the mission: the planet's zoom clip tells the sector manager
+		// when it is over.
+		Prefab("Prefabs/AwayMission/AwayMissionCutScenePrefab", ". : RectTransform, Canvas", "WarpCanvas/Panel/Warp/Planet : Image, Animator, AnimationEvent @ Zoom entry after 2: OnPlanetZoomAnimationComplete");
+		// A map of the cheat list (PSectorManager.showCheatPanel): its name and objectives.
+		Prefab("Prefabs/AwayMission/MapCheatButton", ". : RectTransform, Image, Button", "Text : Text", "ObjectiveText : Text");
+
 		// ---- the away mission's Resources ----
 
 		// The objectives window under the HUD (AMManager.Start, Hud.ShowObjectivePanel) and one row of
@@ -161,6 +199,34 @@ public static partial class SceneRoots
 		BundlePrefab("CrossHair", null, ". : SpriteRenderer, Animator");
 		BundlePrefab("GrenadeBlink", null, ". : SpriteRenderer, Animator");
 		BundlePrefab("GrenadeExplosion", null, ". : SpriteRenderer, Animator");
+	}
+
+	// The System scene's canvas (PSectorManager): the sector map with the planets' panel, its pan
+	// boundary and the rift's labels; the message line; the PvP mode button; and the mission panel
+	// (AwayMissionInfoManager, closed) with the planet's briefing, the objective row PSectorManager
+	// copies (hidden), four officer slots (tagged for the officer drop, each pressed to take its
+	// officer off), engage and back.
+	static void SectorMapContents(GameObject canvas)
+	{
+		const string mission = "AwayMissionPanel/AwayMission/";
+		Contents(canvas, "{SectorMap}/Planets", "{SectorMap}/Boundary/TopLeft", "{SectorMap}/Boundary/TopRight",
+			"{SectorMap}/Boundary/BottomLeft", "{SectorMap}/Boundary/BottomRight",
+			"{SectorMap}/RiftButton/LockedText : Text", "{SectorMap}/RiftButton/StatusText : Text",
+			"PopUpMsg : Image", "PopUpMsg/Text : Text", "PopUpMsg [hidden]",
+			"PvPModeButton : Image, Button => PSectorManager.OnOnlineModeBalltButtonClicked", "PvPModeButton/Text : Text -> PSectorManager.pvpModeText",
+			mission + "Title : Text -> PSectorManager.planetTitleText", mission + "MissionCount : Text -> PSectorManager.missionCountText",
+			mission + "PlanetImage : Image -> PSectorManager.planetImage", mission + "Story/Mission Brief : Text -> PSectorManager.missionBrieftext",
+			mission + "Story/Scroll View/Viewport/Content/Text : Text -> PSectorManager.planetStoryText",
+			mission + "Objectives/Objective -> PSectorManager.go_PlanetObjective", mission + "Objectives/Objective/Text : Text",
+			mission + "Objectives/Objective [hidden]",
+			mission + "NextButton : Image, Button -> AwayMissionInfoManager.engageButton", mission + "BackButton : Image, Button");
+		for (int i = 0; i < 4; i++)
+		{
+			GameObject slot = Contents(canvas, mission + "Slots/Slot" + i + " : Image, Button, OfficerSlot -> AwayMissionInfoManager.officerSlots")
+				.transform.Find(mission + "Slots/Slot" + i).gameObject;
+			slot.tag = "officerselection";
+			Contents(slot, "Image : Image -> OfficerSlot.officerFace", "SlotGlowImage : Image -> OfficerSlot.slotGlowImage", ". => OfficerSlot.UnAssignOfficer");
+		}
 	}
 
 	// A trigger diamond collider over the tiles within half-width w of the centre.

@@ -84,7 +84,9 @@ public static class Program
 				if (SceneManager.GetActiveScene().name != later)
 				{
 					Say("frame " + Time.frameCount + ": the game loaded; opening " + later);
-					MainDriver.Instance().LoadSceneByName(later);
+					// The System opens as every way into it does: its planets' bundle loaded first.
+					if (later == nameof(Const.SCENE.System)) MainDriver.Instance().systemAssetDownloader.LoadAssetBundle(new Dictionary<int, object>());
+					else MainDriver.Instance().LoadSceneByName(later);
 				}
 				later = null;
 			}

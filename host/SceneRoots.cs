@@ -143,6 +143,9 @@ public static partial class SceneRoots
 					"{go_Shop} : ShopController [hidden]",
 					"{go_Shop}/Parent/Panel/TitleTab/CloseButton : Button");
 				HudContents(hudCanvas.GetComponent<Hud>());
+				// The probe button's count, which the system tutorial pulses, and the "-1 probe" line that
+				// rises from a probed planet (PSectorManager), hidden until then.
+				Contents(hudCanvas, "HudPanel/HUD Info Box/Probe Button/ProbeCount### : Animator", "ProbeUpdate/Text : Text", "ProbeUpdate [hidden]");
 				break;
 			}
 
@@ -180,6 +183,7 @@ public static partial class SceneRoots
 				GameObject panel = UIChild(canvas, "AwayMissionPanel", typeof(AwayMissionInfoManager));
 				panel.SetActive(false);
 				canvas.GetComponent<PSectorManager>().AwayMissionSelectionPanel = panel;
+				SectorMapContents(canvas);
 				// The sector map and the fleet battle lobby, with the children found on them.
 				Contents(canvas, "{SectorMap}/RiftButton", "{awayMissionCheatButton} : Button",
 					"{lobbyPanel}/PlayerGrid", "{lobbyPanel}/OpponentGrid", "{lobbyPanel}/Fight/Text : Text", "{lobbyPanel}/NewOpponent/Text : Text",
@@ -530,6 +534,7 @@ public static partial class SceneRoots
 		"RoomStore._shipUpgradeScrollPanel", "RoomStore._shipUpgradeContentObj", "RoomStore._inventoryRoomsScrollPanel",
 		"RoomStore._inventoryRoomsContentObj", "RoomStore._inventoryShipsScrollPanel", "RoomStore._inventoryShipsConentObj",
 		"RoomStore._tabHolderObj", "RoomStore.nameSortButton", "RoomStore.jobSortButton", "RoomStore.skillSortButton",
+		"TutorialStateMachine.tutorialpanel",
 		"AMManager.currentAMMapObject", "AMManager._combatCanvasGO", "AMManager.fowLayerRootObject", "AMManager.objectiveContent",
 		"PlayerStateMachine.playerCurrentTile", "PlayerStateMachine.healthBarGO", "PlayerStateMachine._healthBar", "PlayerStateMachine._battleEffectPS",
 		"EnemyStateMachine._healthBar", "EnemyStateMachine._actionPtBarGO", "EnemyStateMachine.tileRangeObj", "EnemyStateMachine.sightRangeObj",
