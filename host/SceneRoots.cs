@@ -31,6 +31,7 @@ public static partial class SceneRoots
 		AssetBundle.StandInPrefabBuilder = (bundle, asset) => MapPrefab(bundle, asset) ?? BundlePrefab(asset);
 		s_BundlePrefabs.Clear();
 		BootPrefabs();
+		ShipPrefabs();
 	}
 
 	/// <summary>Creates the root objects of the scene just loaded.</summary>
@@ -496,6 +497,8 @@ public static partial class SceneRoots
 		"RoomStore._shipUpgradeScrollPanel", "RoomStore._shipUpgradeContentObj", "RoomStore._inventoryRoomsScrollPanel",
 		"RoomStore._inventoryRoomsContentObj", "RoomStore._inventoryShipsScrollPanel", "RoomStore._inventoryShipsConentObj",
 		"RoomStore._tabHolderObj", "RoomStore.nameSortButton", "RoomStore.jobSortButton", "RoomStore.skillSortButton",
+		"SVPlayerStateMachine._crewRoomParent", "SVPlayerStateMachine.associatedRoom", "SVPlayerStateMachine.associatedRoomParent",
+		"SVPlayerStateMachine._canvas", "SVPlayerStateMachine.roomObj", "TutorialStateMachine.introStoryPanel",
 	};
 
 	static IEnumerable<FieldInfo> SerializedLinks(Type type)
