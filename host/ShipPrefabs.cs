@@ -10,12 +10,8 @@ public static partial class SceneRoots
 {
 	static void ShipPrefabs()
 	{
-		// ---- on each room tile (Ship.LoadShip, RoomStateMachine) ----
+		// ---- on each room tile (RoomStateMachine) ----
 
-		// The placing frame shown while a room is dragged over the tile; the code keeps its frame.
-		Prefab("Prefabs/ShipView/RoomPlaceIndicator", "Canvas/Frame : RectTransform, Image");
-		// The tile's shade, cleared when the ship view zooms out.
-		Prefab("Prefabs/ShipView/RoomTransparentImage", ". : SpriteRenderer");
 		// The task overlay (building, upgrading, training ...): the frame sized to the room, its
 		// colour, the task's label and the animated process bar.
 		Prefab("Prefabs/ShipView/SVRooms_Anim", ". : SpriteRenderer",
@@ -96,8 +92,6 @@ public static partial class SceneRoots
 			"Panel/Resource/#resourceResearchImage", "Panel/Resource/#resourceCommandImage",
 			"Panel/Resource/#resourcePowerImage", "Panel/Resource/#resourceProbeImage",
 			"Panel/Button1 : Image, Button", "Panel/Button2 : Image, Button", "Panel/Button2/Text : Text", "Panel/Button3 : Image, Button");
-		// The tutorial's skip button.
-		Prefab("Prefabs/ShipView/SkipButton", ". : RectTransform, Image, Button");
 		// A room's card in the room store: its name, counts, lock, size, costs, info and build.
 		Prefab("Prefabs/ShipView/RoomNew", ". : RectTransform, LayoutElement, RoomThumbnail",
 			"RoomName : Text", "countBg/totalCount : Text", "countBg/placedCount : Text", "Function txt : Text",
