@@ -161,8 +161,24 @@ public static partial class SceneRoots
 				GameObject camera = MainCamera("MainCamera", typeof(PingPongObjectPosition));
 				Root("Main CameraFG", typeof(Camera));
 				GameObject canvas = UIRoot("Canvas", typeof(Canvas), typeof(GraphicRaycaster));
-				UIChild(canvas, "SpaceStation", typeof(SpaceStation)).GetComponent<SpaceStation>()._camera = camera.GetComponent<Camera>();
-				Root("FleetSetUp", typeof(FleetBattleSetup));
+				SpaceStation station = UIChild(canvas, "SpaceStation", typeof(SpaceStation)).GetComponent<SpaceStation>();
+				station._camera = camera.GetComponent<Camera>();
+				// The platform's colour when chosen, when not, and the flagship's.
+				station.platformSelectionColorArray = new[] { Color.green, Color.white, Color.yellow };
+				// Five platforms (0 the flagship's), each a button with the ship's place on it: the
+				// ship's image, its timer, the empty mark and the work animations; all empty at first.
+				for (int i = 0; i < 5; i++)
+				{
+					string p = "PlatformHolder/Platform" + i;
+					Contents(station.gameObject, p + " : Image, Button -> SpaceStation.allPlatformButtonArray => SpaceStation.OnClickPlatform(" + i + ")",
+						p + "/FleetSetUpShip : Animator, PVPShipPlatform", p + "/FleetSetUpShip/ShipImage : Image",
+						p + "/FleetSetUpShip/StatusHUD/TimerText : Text", p + "/FleetSetUpShip/StatusHUD/TimerProgressBar/FG : Image",
+						p + "/FleetSetUpShip/StatusHUD/TimerProgressBar/BG : Image", p + "/FleetSetUpShip/AddShip",
+						p + "/FleetSetUpShip/Top : Image", p + "/FleetSetUpShip/Bottom : Image", p + "/FleetSetUpShip/Construct  : Image",
+						p + "/FleetSetUpShip/Repair  : Image", p + "/FleetSetUpShip/Upgrade : Image");
+				}
+				foreach (PVPShipPlatform platform in station.GetComponentsInChildren<PVPShipPlatform>()) platform.isEmpty = true;
+				Contents(Root("FleetSetUp", typeof(FleetBattleSetup)));
 				break;
 			}
 
