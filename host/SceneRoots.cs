@@ -88,7 +88,6 @@ public static partial class SceneRoots
 					"HudPanel/ResourcePanel/CommandBtn/Fill : Image",
 					"HudPanel/ResourcePanel/PowerBtn/Fill  : Image",
 					"HudPanel/ResourcePanel/ResearchBtn/Fill : Image",
-					"HudPanel/ResourcePanel/CommandBtn/MaxLimitText", "HudPanel/ResourcePanel/PowerBtn/MaxLimitText", "HudPanel/ResourcePanel/ResearchBtn/MaxLimitText",
 					"HudPanel/ResourcePanel/DilithiumBtn : Image, Button",
 					// The counts, and beside each bar the point its flying icons land on.
 					"HudPanel/ResourcePanel/CommandBtn/Count : Text -> Hud.CommandCountText", "HudPanel/ResourcePanel/CommandBtn/flysourcedestinationObj",
@@ -117,7 +116,7 @@ public static partial class SceneRoots
 					"{go_SideButtonPanel}/Settings Button  : Animator", "{go_SideButtonPanel}/Officer Button : Animator",
 					"{go_SideButtonPanel}/Build Button : Animator", "{go_SideButtonPanel}/Abort Button : Animator, Button",
 					"{go_SideButtonPanel}/Ship Button : Animator",
-					"StorePanelRoot/StorePanel : Animator, Image",
+					"StorePanelRoot/StorePanel : Animator",
 					"StorePanelRoot/StorePanel/CloseButton/CloseButton (1) : Button",
 					"StorePanelRoot/StorePanel/TabHolder/CommandTab/CommandCounter/Text : Text",
 					"StorePanelRoot/StorePanel/TabHolder/ResearchTab/ResearchCounter/Text : Text",
