@@ -502,6 +502,7 @@ public static partial class SceneRoots
 			ShopItemContents(item.GetComponent<ShopItem>(), purchase, "{dilithiumButton}/Amount : Text", "{packcostButton}/Amount : Text", "{claimButton}/Cost : Text");
 		ShopItemContents(shop.comboPackItem.GetComponent<ComboPackItem>(), purchase);
 		ShopItemContents(shop.multiplierPackItem.GetComponent<ResourceMultiplierPackItem>(), purchase);
+		ShipHudContents(hud);
 	}
 
 	// A shop row: its own links, and the purchase controller its officer packs go to.
@@ -526,7 +527,7 @@ public static partial class SceneRoots
 		"RoomStore._inventoryRoomsContentObj", "RoomStore._inventoryShipsScrollPanel", "RoomStore._inventoryShipsConentObj",
 		"RoomStore._tabHolderObj", "RoomStore.nameSortButton", "RoomStore.jobSortButton", "RoomStore.skillSortButton",
 		"SVPlayerStateMachine._crewRoomParent", "SVPlayerStateMachine.associatedRoom", "SVPlayerStateMachine.associatedRoomParent",
-		"SVPlayerStateMachine._canvas", "SVPlayerStateMachine.roomObj", "TutorialStateMachine.introStoryPanel",
+		"SVPlayerStateMachine._canvas", "SVPlayerStateMachine.roomObj", "TutorialStateMachine.introStoryPanel", "TutorialStateMachine.tutorialpanel",
 	};
 
 	static IEnumerable<FieldInfo> SerializedLinks(Type type)

@@ -126,4 +126,65 @@ public static partial class SceneRoots
 		Prefab("Prefabs/FleetSetUp/ConstructionCompletePopup", ". : RectTransform, ShipStatsUI", "Background",
 			"Panel/titleText : Text", "Panel/DescText : Text", "Panel/Button1 : Image, Button", "Panel/Button2 : Image, Button");
 	}
+
+	// The ship view's and the fleet's panels on the HUD canvas (HudContents): the room store with
+	// its tabs, the room options over a tapped room, the fleet ship's options, the bought ship's
+	// flight, the story icon; with the editor's wiring of their buttons.
+	static void ShipHudContents(Hud hud)
+	{
+		// The room store (its colour follows the tab): the lists scroll; the tabs choose what the
+		// list shows; the officer list's sort buttons.
+		Contents(hud.transform.Find("StorePanelRoot/StorePanel").gameObject, ". : Image",
+			"RoomsScroll View : ScrollRect", "ShipsScroll View : ScrollRect", "ShipsUpgradeScroll View : ScrollRect",
+			"InventoryRoomsScroll View : ScrollRect", "InventoryShipsScroll View : ScrollRect", "OfficersScroll View : ScrollRect",
+			"TabHolder/CommandTab : Image, Button -> RoomStore.commandTab => RoomStore.CommandButtonAction",
+			"TabHolder/ResearchTab : Image, Button -> RoomStore.reserachTab => RoomStore.ResearchButtonAction",
+			"TabHolder/PowerTab : Image, Button -> RoomStore.powerTab => RoomStore.PowerButtonAction",
+			"TabHolder/OtherTab : Image, Button -> RoomStore.otherTab => RoomStore.OtherButtonAction",
+			"TabHolder/InventoryTab : Image, Button -> RoomStore.inventoryTab => RoomStore.InventoryRoomsButtonAction",
+			"TabHolder/ShipTab : Image, Button -> RoomStore.shipTab => RoomStore.ShipButtonAction",
+			"TabHolder/ShipInventoryTab : Image, Button -> RoomStore.shipInventoryTab => RoomStore.InventoryShipsButtonAction",
+			"OfficersScroll View/Sort Panel/NameSort => Hud.sortByName", "OfficersScroll View/Sort Panel/JobSort  => Hud.sortByJob",
+			"OfficersScroll View/Sort Panel/SkillSort => Hud.sortBySkill");
+
+		// The options over a tapped room (Hud.ShowRoomOptions sizes its panel to the room): its name
+		// and crew, and one button a task.
+		Contents(hud.transform.Find("RoomOptionsPanel").gameObject,
+			"Panel : RoomOptions_v3", "Panel/Top : Image", "Panel/Top/RoomName : Text", "Panel/Top/Function txt : Text",
+			"Panel/#CrewCount : Text", "Panel/AssignedTxt : Text",
+			"Panel/UpgradeButton : Image, Button => RoomOptions_v3.UpgradeAndSpeedUpButtonAction", "Panel/UpgradeButton/Text : Text, Outline",
+			"Panel/UpgradeButton/FinishCost/CostText : Text",
+			"Panel/MoveButton : Image, Button => RoomOptions_v3.MoveButtonAction", "Panel/MoveButton/Text : Text, Outline",
+			"Panel/RushButton : Image, Button => RoomOptions_v3.RushButtonAction", "Panel/RushButton/Text : Text, Outline",
+			"Panel/RushButton/HurryFill : Image", "Panel/RushButton/HurryTimer : Text",
+			"Panel/DeconstructButton : Image, Button => RoomOptions_v3.DeconstructionButtonAction", "Panel/DeconstructButton/Text : Text, Outline",
+			"Panel/InventoryButton : Image, Button => RoomOptions_v3.InventoryButtonAction", "Panel/InventoryButton/Text : Text, Outline",
+			"Panel/AssignButton : Image, Button => RoomOptions_v3.AssignButtonAction", "Panel/AssignButton/Text : Text, Outline",
+			"Panel/UnAssignButton : Image, Button => RoomOptions_v3.UnAssignButtonAction", "Panel/UnAssignButton/Text : Text, Outline",
+			"Panel/HealAllButton : Image, Button => RoomOptions_v3.HealAllButtonAction", "Panel/HealAllButton/Text : Text, Outline",
+			". [hidden]");
+		// The room options' size over a room of several tiles, and over one tile (x and y crossed).
+		hud.roomSizeOffsetMultiplier = new[] { new Vector2(1f, 1f), new Vector2(1f, 1f) };
+
+		// A fleet ship's options: its stats, flagship, upgrade (or finish), hangar, scrap, and the
+		// officers on board (one FleetOfficerSlot each; a tap shows the officer's details).
+		GameObject shipOptions = hud.transform.Find("ShipOptionsPanel").gameObject;
+		Contents(shipOptions, "Top/Ship Name : Text", "Top/HP : Text", "Top/SP : Text",
+			"FlagShipButton : Image, Button", "FlagShipButton/Text : Text",
+			"UpgradeButton : Image, Button", "UpgradeButton/Text : Text", "UpgradeButton/cost/#Dilithium : Text",
+			"InventoryButton : Image, Button", "InventoryButton/Text : Text",
+			"ScrapShipButton : Image, Button", "ScrapShipButton/Text : Text",
+			"Assigned/Team Scroll/Viewport/Content", "Assigned/OfficerDetails : OfficerDetails");
+		Contents(shipOptions.transform.Find("Assigned/OfficerDetails").gameObject, ". [hidden]");
+
+		// A bought ship flying to the station: its picture and name; at the clip's end it lands.
+		Contents(hud.gameObject, "{flyingShipPanel}/ShipImage : Image", "{flyingShipPanel}/ShipName : Text",
+			"{flyingShipPanel} : Animator, AnimationEvent @ FlyingShip entry: OnPurchasedShipCutSceneOver", "{flyingShipPanel} [hidden]");
+
+		// The officer story's icon, shown while a story waits for its next step.
+		Contents(hud.gameObject, "StoryIcon : Image, Button [hidden]");
+		// The storage's full marks beside the resource bars (Hud.UpdateHUDData).
+		Contents(hud.gameObject, "HudPanel/ResourcePanel/CommandBtn/MaxLimitText", "HudPanel/ResourcePanel/PowerBtn/MaxLimitText",
+			"HudPanel/ResourcePanel/ResearchBtn/MaxLimitText");
+	}
 }
