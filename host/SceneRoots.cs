@@ -248,7 +248,9 @@ public static partial class SceneRoots
 			case nameof(Const.SCENE.FriendShipView):
 				MainCamera("Main Camera", typeof(MoveCameraWithObject));
 				UIRoot("Canvas", typeof(Canvas), typeof(GraphicRaycaster));
-				Root("FriendShipViewSceneObject", typeof(FriendShipView));
+				Contents(Root("FriendShipViewSceneObject", typeof(FriendShipView)));
+				// The characters on the friend's ship are the ship view's (SVPlayerManager, found by name).
+				Root("GameManager", typeof(SVPlayerManager));
 				// The friend ship's taps (FriendShipUIManager) are read next to the UI manager.
 				Root("UIManager", typeof(UIManager), typeof(FriendShipUIManager));
 				break;
@@ -519,7 +521,8 @@ public static partial class SceneRoots
 	{
 		"Hud.getPlayerNameGO", "Hud.rateMePopup", "Hud.go_SettingPanel", "Hud.probePopUp", "Hud.avatarPrev",
 		"ShipView.tileObjToMove", "ShipView.tileToMove", "ShipView._emptyRoomClicked", "ShipView._tileToZoom", "ShipView._canvas",
-		"ShipView.roomOptionsPanel",
+		"ShipView.roomOptionsPanel", "FriendShipView.tileToMove", "FriendShipView._emptyRoomClicked", "FriendShipView._tileToZoom",
+		"FriendShipView._canvas", "FriendShipView.roomOptionsPanel",
 		"LevelUpUI.levelUpPopup", "ShopPurchaseController.okButton", "ShopPurchaseController.fShareButton",
 		"RoomStore._currentDragableRoom", "RoomStore._roomsScrollPanel", "RoomStore._roomsContentObj",
 		"RoomStore._officersScrollPanel", "RoomStore._officersContentObj", "RoomStore._shipScrollPanel", "RoomStore._shipContentObj",
