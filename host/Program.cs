@@ -79,7 +79,17 @@ public static class Program
 		{
 			EngineLoop.Frame();
 			frame++;
-			if (later != null && GameLoaded(ref loadedAt, frame))
+			if (later == nameof(Const.SCENE.FriendShipView) && GameLoaded(ref loadedAt, frame) && Ship.Instance() == null)
+			{
+				// A friend's ship is visited from the ship view, once its ship stands (the room art
+				// the friend's ship view reads is the ship view's).
+				if (MainDriver.Instance().sceneLoading != nameof(Const.SCENE.ShipView))
+				{
+					Say("frame " + Time.frameCount + ": the game loaded; opening ShipView, to visit a friend from there");
+					MainDriver.Instance().LoadSceneByName(nameof(Const.SCENE.ShipView));
+				}
+			}
+			else if (later != null && GameLoaded(ref loadedAt, frame))
 			{
 				if (SceneManager.GetActiveScene().name != later)
 				{
