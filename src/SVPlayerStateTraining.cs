@@ -39,6 +39,10 @@ public class SVPlayerStateTraining : Framework.StateMachine.State
 
           _instance.isUnderTraining = false;
           _instance.jobAssigned = string.Empty;
+          // The story officer that Enter marked busy is free again for the story's steps.
+          if (SV_OfficerStorymanager.Instance().selectedOfficerCode.Equals(_instance.code)) {
+            SV_OfficerStorymanager.Instance().isOfficerFree = true;
+          }
 
           _instance.playerState = Const.CHARACTER_STATE.IDLE;
 
