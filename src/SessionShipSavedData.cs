@@ -349,6 +349,11 @@ public class SessionShipSavedData
 		data.shortRange = sds.shortRange;
 		data.longRange = sds.longRange;
 		data.isFlagShip = code == currentFlagShipCode;
+		// A ship comes with its two weapons fitted: the first two entries of its used upgrades,
+		// which the upgrade store counts before its own cards (card i is offered at i + 2 entries)
+		// and clearing the upgrades keeps.
+		data.usedUpgrades.Add(data.shortRangeWeapon);
+		data.usedUpgrades.Add(data.longRangeWeapon);
 		return data;
 	}
 
