@@ -32,6 +32,7 @@ public static partial class SceneRoots
 		s_BundlePrefabs.Clear();
 		BootPrefabs();
 		AwayPrefabs();
+		ShipPrefabs();
 	}
 
 	/// <summary>Creates the root objects of the scene just loaded.</summary>
@@ -163,8 +164,24 @@ public static partial class SceneRoots
 				GameObject camera = MainCamera("MainCamera", typeof(PingPongObjectPosition));
 				Root("Main CameraFG", typeof(Camera));
 				GameObject canvas = UIRoot("Canvas", typeof(Canvas), typeof(GraphicRaycaster));
-				UIChild(canvas, "SpaceStation", typeof(SpaceStation)).GetComponent<SpaceStation>()._camera = camera.GetComponent<Camera>();
-				Root("FleetSetUp", typeof(FleetBattleSetup));
+				SpaceStation station = UIChild(canvas, "SpaceStation", typeof(SpaceStation)).GetComponent<SpaceStation>();
+				station._camera = camera.GetComponent<Camera>();
+				// The platform's colour when chosen, when not, and the flagship's.
+				station.platformSelectionColorArray = new[] { Color.green, Color.white, Color.yellow };
+				// Five platforms (0 the flagship's), each a button with the ship's place on it: the
+				// ship's image, its timer, the empty mark and the work animations; all empty at first.
+				for (int i = 0; i < 5; i++)
+				{
+					string p = "PlatformHolder/Platform" + i;
+					Contents(station.gameObject, p + " : Image, Button -> SpaceStation.allPlatformButtonArray => SpaceStation.OnClickPlatform(" + i + ")",
+						p + "/FleetSetUpShip : Animator, PVPShipPlatform", p + "/FleetSetUpShip/ShipImage : Image",
+						p + "/FleetSetUpShip/StatusHUD/TimerText : Text", p + "/FleetSetUpShip/StatusHUD/TimerProgressBar/FG : Image",
+						p + "/FleetSetUpShip/StatusHUD/TimerProgressBar/BG : Image", p + "/FleetSetUpShip/AddShip",
+						p + "/FleetSetUpShip/Top : Image", p + "/FleetSetUpShip/Bottom : Image", p + "/FleetSetUpShip/Construct  : Image",
+						p + "/FleetSetUpShip/Repair  : Image", p + "/FleetSetUpShip/Upgrade : Image");
+				}
+				foreach (PVPShipPlatform platform in station.GetComponentsInChildren<PVPShipPlatform>()) platform.isEmpty = true;
+				Contents(Root("FleetSetUp", typeof(FleetBattleSetup)));
 				break;
 			}
 
@@ -254,7 +271,9 @@ public static partial class SceneRoots
 			case nameof(Const.SCENE.FriendShipView):
 				MainCamera("Main Camera", typeof(MoveCameraWithObject));
 				UIRoot("Canvas", typeof(Canvas), typeof(GraphicRaycaster));
-				Root("FriendShipViewSceneObject", typeof(FriendShipView));
+				Contents(Root("FriendShipViewSceneObject", typeof(FriendShipView)));
+				// The characters on the friend's ship are the ship view's (SVPlayerManager, found by name).
+				Root("GameManager", typeof(SVPlayerManager));
 				// The friend ship's taps (FriendShipUIManager) are read next to the UI manager.
 				Root("UIManager", typeof(UIManager), typeof(FriendShipUIManager));
 				break;
@@ -511,6 +530,7 @@ public static partial class SceneRoots
 			ShopItemContents(item.GetComponent<ShopItem>(), purchase, "{dilithiumButton}/Amount : Text", "{packcostButton}/Amount : Text", "{claimButton}/Cost : Text");
 		ShopItemContents(shop.comboPackItem.GetComponent<ComboPackItem>(), purchase);
 		ShopItemContents(shop.multiplierPackItem.GetComponent<ResourceMultiplierPackItem>(), purchase);
+		ShipHudContents(hud);
 	}
 
 	// A shop row: its own links, and the purchase controller its officer packs go to.
@@ -527,14 +547,16 @@ public static partial class SceneRoots
 	{
 		"Hud.getPlayerNameGO", "Hud.rateMePopup", "Hud.go_SettingPanel", "Hud.probePopUp", "Hud.avatarPrev",
 		"ShipView.tileObjToMove", "ShipView.tileToMove", "ShipView._emptyRoomClicked", "ShipView._tileToZoom", "ShipView._canvas",
-		"ShipView.roomOptionsPanel",
+		"ShipView.roomOptionsPanel", "FriendShipView.tileToMove", "FriendShipView._emptyRoomClicked", "FriendShipView._tileToZoom",
+		"FriendShipView._canvas", "FriendShipView.roomOptionsPanel",
 		"LevelUpUI.levelUpPopup", "ShopPurchaseController.okButton", "ShopPurchaseController.fShareButton",
 		"RoomStore._currentDragableRoom", "RoomStore._roomsScrollPanel", "RoomStore._roomsContentObj",
 		"RoomStore._officersScrollPanel", "RoomStore._officersContentObj", "RoomStore._shipScrollPanel", "RoomStore._shipContentObj",
 		"RoomStore._shipUpgradeScrollPanel", "RoomStore._shipUpgradeContentObj", "RoomStore._inventoryRoomsScrollPanel",
 		"RoomStore._inventoryRoomsContentObj", "RoomStore._inventoryShipsScrollPanel", "RoomStore._inventoryShipsConentObj",
 		"RoomStore._tabHolderObj", "RoomStore.nameSortButton", "RoomStore.jobSortButton", "RoomStore.skillSortButton",
-		"TutorialStateMachine.tutorialpanel",
+		"SVPlayerStateMachine._crewRoomParent", "SVPlayerStateMachine.associatedRoom", "SVPlayerStateMachine.associatedRoomParent",
+		"SVPlayerStateMachine._canvas", "SVPlayerStateMachine.roomObj", "TutorialStateMachine.introStoryPanel", "TutorialStateMachine.tutorialpanel",
 		"AMManager.currentAMMapObject", "AMManager._combatCanvasGO", "AMManager.fowLayerRootObject", "AMManager.objectiveContent",
 		"PlayerStateMachine.playerCurrentTile", "PlayerStateMachine.healthBarGO", "PlayerStateMachine._healthBar", "PlayerStateMachine._battleEffectPS",
 		"EnemyStateMachine._healthBar", "EnemyStateMachine._actionPtBarGO", "EnemyStateMachine.tileRangeObj", "EnemyStateMachine.sightRangeObj",
