@@ -79,12 +79,24 @@ public static class Program
 		{
 			EngineLoop.Frame();
 			frame++;
-			if (later != null && GameLoaded(ref loadedAt, frame))
+			if (later == nameof(Const.SCENE.FriendShipView) && GameLoaded(ref loadedAt, frame) && Ship.Instance() == null)
+			{
+				// A friend's ship is visited from the ship view, once its ship stands (the room art
+				// the friend's ship view reads is the ship view's).
+				if (MainDriver.Instance().sceneLoading != nameof(Const.SCENE.ShipView))
+				{
+					Say("frame " + Time.frameCount + ": the game loaded; opening ShipView, to visit a friend from there");
+					MainDriver.Instance().LoadSceneByName(nameof(Const.SCENE.ShipView));
+				}
+			}
+			else if (later != null && GameLoaded(ref loadedAt, frame))
 			{
 				if (SceneManager.GetActiveScene().name != later)
 				{
 					Say("frame " + Time.frameCount + ": the game loaded; opening " + later);
-					MainDriver.Instance().LoadSceneByName(later);
+					// The System opens as every way into it does: its planets' bundle loaded first.
+					if (later == nameof(Const.SCENE.System)) MainDriver.Instance().systemAssetDownloader.LoadAssetBundle(new Dictionary<int, object>());
+					else MainDriver.Instance().LoadSceneByName(later);
 				}
 				later = null;
 			}
