@@ -134,6 +134,13 @@ public class FleetBattleTests
 		Assert.InRange(match.clientPlayerData.shipsList.Count, 1, Fleet.Length);
 		Assert.All(match.clientPlayerData.shipsList, s => Assert.False(s.shipOwner));
 
+		// Another opponent: the search again, then the next bot.
+		FBPlayerData first = match.clientPlayerData;
+		ui.newOpponentButton.onClick.Invoke();
+		Assert.True(RunSeconds(5, () => ui.searchingPanel.activeSelf && !ui.lobbyPanel.activeSelf), TestWorld.Logged());
+		Assert.True(RunSeconds(Const.BOT_START_TIME + 5, () => ui.lobbyPanel.activeSelf), TestWorld.Logged());
+		Assert.NotSame(first, match.clientPlayerData);
+
 		// Engage: the battle scene loads once the bot has engaged too.
 		ui.readyforBattleButton.onClick.Invoke();
 		Assert.False(ui.readyforBattleButton.interactable);
