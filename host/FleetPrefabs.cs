@@ -6,7 +6,6 @@
 // unit high).
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.Networking;
 
 public static partial class SceneRoots
 {
@@ -24,7 +23,7 @@ public static partial class SceneRoots
 			foreach (ParticleSystemRenderer fx in go.GetComponentsInChildren<ParticleSystemRenderer>(true))
 				fx.sharedMaterial = new Material(Shader.Find("Mobile/Particles/Additive"));
 		},
-			". : BoxCollider2D, Rigidbody2D, PVPShip, FBShipStateMachine",
+			". : BoxCollider2D, Rigidbody2D, PVPShipInBattle, FBShipStateMachine",
 			"Anim : SpriteRenderer, SortingOrderAutoCalculator",
 			"Canvas : RectTransform, Canvas",
 			"Canvas/StatsBg/Panel : Image", "Canvas/StatsBg/HP : Image", "Canvas/StatsBg/SP : Image",
