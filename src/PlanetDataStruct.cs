@@ -3,8 +3,8 @@ using System.Collections;
 
 /// <summary>
 /// Catalogue entry of a planet (entity group oc4). missionMaps is a comma-separated list of
-/// away-mission map codes; the limits and rewards are '#'-separated; unlocktype 0 unlocks by
-/// level, 1 by rank points.
+/// away-mission maps, each "n-code" (the map's code after the dash, as its readers split it); the
+/// limits and rewards are '#'-separated; unlocktype 0 unlocks by level, 1 by rank points.
 /// </summary>
 public class PlanetDataStruct
 {

@@ -589,7 +589,7 @@ public class SV_OfficerStorymanager : MonoBehaviour
 			string[] maps = planetData.missionMaps.Split(',');
 			for (int i = 0; i < maps.Length; i++)
 			{
-				if (maps[i].Trim() == mapCode)
+				if (maps[i].Substring(maps[i].IndexOf('-') + 1).Trim() == mapCode)
 				{
 					return planetData.code;
 				}
