@@ -128,18 +128,20 @@ public static partial class SceneRoots
 
 		// ---- the away mission's bundles (AMGameAsset) ----
 
-		// The officer on the map (PlayerManager spawns it by the ship view character's name): body
-		// and head with their animators, the fire point, the health bar, the effects over it, its
-		// range of one tile and its sight (3 tiles: the enemies and interactables it sees). The body
-		// clips whose events the officer's own script receives (the phaser's fire frame, the end of
-		// kneeling at a device) play on the root's animator.
+		// The officer on the map (PlayerManager spawns it by the ship view character's name, which
+		// adds its body's box collider): body and head with their animators, the fire point, the
+		// health bar, the effects over it, the collider at its feet, its range of one tile and its
+		// sight (3 tiles: the enemies and interactables it sees). The body clips whose events the
+		// officer's own script receives (the phaser's fire frame, the end of kneeling at a device)
+		// play on the root's animator.
 		BundlePrefab("AMGameAsset/SVPlayer_officer_multi", go =>
 		{
 			go.tag = "Player";
-			go.GetComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
-			go.GetComponent<CircleCollider2D>().radius = 0.1f;
+			CircleCollider2D feet = go.GetComponent<CircleCollider2D>();
+			feet.radius = 0.1f;
+			feet.offset = new Vector2(0, -0.25f);
 			Diamond(go.transform.Find("SightRange").gameObject, 3.5f);
-		}, ". : SpriteRenderer, SortingOrderAutoCalculator, Animator, PlayerStateMachine, BoxCollider2D, CircleCollider2D, Rigidbody2D",
+		}, ". : SpriteRenderer, SortingOrderAutoCalculator, Animator, PlayerStateMachine, CircleCollider2D, Rigidbody2D",
 			". -> PlayerStateMachine.anim_body @ Body_Stand-Fire-Phaser after 0.5: AttackAnim",
 			". @ Body_Kneel-use-tool: PlayerKneelUseToolAnimationEnded",
 			"MaleOfficer_Body : SpriteRenderer, Animator, SkinController, SortingOrderAutoCalculator", "MaleOfficer_Body/firePoint",

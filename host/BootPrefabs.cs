@@ -136,7 +136,7 @@ public static partial class SceneRoots
 	// The task choice: the object and, per task, its title, text, chance, cost and Initiate button.
 	static string[] Initiate(params string[] tasks) => new[]
 	{
-		". : RectTransform, Image", "Panel : Image", "Panel/Close : Image, Button",
+		". : RectTransform, Image", "BG : Image", "Panel : Image", "Panel/Close : Image, Button",
 		"Panel/InteractiveItem/Title : Text", "Panel/InteractiveItem/TopDesc : Text", "Panel/InteractiveItem/Image : Image",
 	}.Concat(tasks.SelectMany(t => new[]
 	{

@@ -144,9 +144,17 @@ public static partial class SceneRoots
 					"{go_Shop} : ShopController [hidden]",
 					"{go_Shop}/Parent/Panel/TitleTab/CloseButton : Button");
 				HudContents(hudCanvas.GetComponent<Hud>());
-				// The probe button's count, which the system tutorial pulses, and the "-1 probe" line that
-				// rises from a probed planet (PSectorManager), hidden until then.
-				Contents(hudCanvas, "HudPanel/HUD Info Box/Probe Button/ProbeCount### : Animator", "ProbeUpdate/Text : Text", "ProbeUpdate [hidden]");
+				// What the star system and the away missions use on the HUD: the probe button's count,
+				// which the system tutorial pulses; the "-1 probe" line that rises from a probed planet
+				// (PSectorManager), hidden until then; the message line's text; the objectives' counter;
+				// the resource buttons that pulse ("scale") when a pick-up flies to them, and the marks
+				// beside their bars (TweenAnimationManager).
+				Contents(hudCanvas, "HudPanel/HUD Info Box/Probe Button/ProbeCount### : Animator", "ProbeUpdate/Text : Text", "ProbeUpdate [hidden]",
+					"PopUpMsg : Image", "PopUpMsg/Text : Text", "HudPanel/HUD Info Box/HUD Info Box Middle/UI_OBJECTIVES/CounterBg/QuestCounter : Text",
+					"HudPanel/ResourcePanel/CommandBtn : Animator", "HudPanel/ResourcePanel/PowerBtn : Animator",
+					"HudPanel/ResourcePanel/ResearchBtn : Animator", "HudPanel/ResourcePanel/DilithiumBtn : Animator",
+					"HudPanel/ResourcePanel/CommandBtn/cmd : Animator", "HudPanel/ResourcePanel/PowerBtn/pwr : Animator",
+					"HudPanel/ResourcePanel/ResearchBtn/rsh : Animator");
 				break;
 			}
 

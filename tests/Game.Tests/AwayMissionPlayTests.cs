@@ -3,16 +3,15 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
-using X_UniTMX.Utils;
 using Xunit;
 
 /// <summary>
-/// Away-mission play (J15) through the game's own start: AMManager.Start on the scene's
-/// GameplayManager, the map from the planet bundle, the officers, enemies and interactables of its
-/// "Entities" layer placed by PlayerManager / EnemyManager / IOManager, then moves, fights,
-/// interactions, the end of the mission and the way back to the System scene. Scenes and prefabs
-/// are not written: the test builds the scene's objects and hands in the prefabs the bundles and
-/// Resources would give (only the components and named children the code uses).
+/// Away-mission play (J15) on a mission engaged from the star system (EngageTests.Engage): the map
+/// from the planet's bundle, the officers, enemies and interactables of its "Entities" layer placed
+/// by PlayerManager / EnemyManager / IOManager, then moves by the direction buttons, fights in
+/// attack mode, the interactables' action popups, the end of the mission and the way back to the
+/// System scene. The clips' events (the officer's fire frame, the beam's and the shots' ends, the
+/// stranger's reveal) come from the animators as the frames run.
 /// </summary>
 public class AwayMissionPlayTests
 {
@@ -28,111 +27,11 @@ public class AwayMissionPlayTests
 		throw new MissingFieldException(target.GetType().Name, field);
 	}
 
-	static void Set(object target, string field, object value)
-	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(target, value); return; }
-		}
-		throw new MissingFieldException(target.GetType().Name, field);
-	}
-
 	/// <summary>
-	/// The game as the Loader scene leaves it, two officers assigned to the mission on planet o401
-	/// (map o501), then the AwayMission scene through SceneRoots: the mission loads its bundles from
-	/// the server stand-in. Runs the frames until the officers have beamed in and it is the first
-	/// officer's turn.
+	/// The mission o501 on planet o401, engaged by a returning player with two officers
+	/// (EngageTests.Engage): the officers have beamed in and it is the first officer's turn.
 	/// </summary>
-	static AMManager Mission()
-	{
-		Hud hud = ShipViewTests.Game();
-		SceneRoots.Install();
-		UnityEngine.Object.DontDestroyOnLoad(hud.gameObject);
-		TestWorld.At(hud.gameObject, "InGameAlerts", typeof(Image), typeof(PopUp));
-		EngineLoop.Frame();
-		MainDriver.Instance().StopAllCoroutines();
-		TestWorld.StartServer();
-		MainDriver.Instance().gameObject.AddComponent<SessionManager>();
-		MainDriver.Instance()._downloadManager.UpdateAssetbundleLinks();
-		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance()._downloadManager.BundleLinkListCount > 0, 100));
-		TestWorld.At(MainDriver.Instance().gameObject, "Facebook", typeof(FacebookManager));
-		GameObject loading = new GameObject("LoadingCanvas");
-		UnityEngine.Object.DontDestroyOnLoad(loading);
-		TestWorld.At(loading, "Panel", typeof(Fade));
-		loading.AddComponent<TweenAnimationManager>();
-		TestWorld.At(loading, "Panel/Hint", typeof(Text));
-		MainDriver.Instance().LoadingGO = loading;
-		foreach (string button in new[] { "CommandBtn", "PowerBtn", "ResearchBtn", "DilithiumBtn" })
-		{
-			TestWorld.At(hud.gameObject, "HudPanel/ResourcePanel/" + button, typeof(Animator));
-			TestWorld.At(hud.gameObject, "HudPanel/ResourcePanel/" + button + "/Fill");
-			TestWorld.At(hud.gameObject, "HudPanel/ResourcePanel/" + button + "/Fill ");
-		}
-		foreach (Component bar in new Component[] { hud._commandBar, hud._researchBar, hud._powerBar })
-			TestWorld.At(bar.transform.parent.gameObject, "flysourcedestinationObj");
-		TestWorld.At(hud._commandBar.transform.parent.gameObject, "cmd", typeof(Animator));
-		TestWorld.At(hud._researchBar.transform.parent.gameObject, "rsh", typeof(Animator));
-		TestWorld.At(hud._powerBar.transform.parent.gameObject, "pwr", typeof(Animator));
-		hud.gameObject.AddComponent<Canvas>();
-		TestWorld.At(hud.gameObject, "BlackBG", typeof(Image));
-		TestWorld.At(hud.objectiveCounter, "QuestCounter", typeof(Text));
-		TestWorld.At(hud.popupMsgGO, "Text", typeof(Text));
-		if (hud.popupMsgGO.GetComponent<Image>() == null) hud.popupMsgGO.AddComponent<Image>();
-		LeadPrefabs();
-		TutorialSessionSavedData.Instance().SaveTutorialData(Const.TUTORIAL_AM_COMPLETED, true);
-		TutorialSessionSavedData.Instance().SaveTutorialData("AMINTRODONE", true);
-		TutorialSessionSavedData.Instance().SaveTutorialData("NOOFTUTMAPFINISHED", 2);
-		foreach (string officer in new[] { "o3001", "o3002" })
-		{
-			SessionOfficerSavedData.Instance().SaveOfficerPurchased(officer);
-			SessionCommon.Instance().UpdateAMAssignedOfficer(officer, MISSION_OFFICER.ADD);
-		}
-		PlanetSessionSavedData planets = PlanetSessionSavedData.Instance();
-		planets.SavePlanetData("o401");
-		PlanetSessionData planet = planets.getPlanetData("o401");
-		planet.currentActiveMission = "o501";
-		planets.UpdatePlanetData(planet);
-		GlobalVariable.Instance.planetCodeSelected = "o401";
-
-		UnityEngine.SceneManagement.SceneManager.LoadScene(nameof(Const.SCENE.AwayMission));
-		if (!Run(() => PlayerManager.Instance().currentPlayerGO != null
-			&& PlayerManager.Instance().currentPlayerGO.GetComponent<PlayerStateMachine>().IsCurrentState<PlayerStateIdle>(), 12))
-			throw new Exception("the mission did not start: " + Logged());
-		return AMManager.Instance();
-	}
-
-	// TEMPORARY until main has the common popups (issue 14).
-	static void LeadPrefabs()
-	{
-		foreach (string alert in new[] { "AlertWithOneButton_New", "AlertWithThreeButtons_New" })
-			Resources.StandInPrefabs["Prefabs/Common/" + alert] = EngineLoop.Prefab(alert, go =>
-			{
-				go.AddComponent<RectTransform>();
-				foreach (string path in new[] { "Shade", "Panel/titleText", "Panel/descText", "Panel/Button1", "Panel/Button1/Text", "Panel/Button2", "Panel/Button2/Text", "Panel/Button3", "Panel/Button3/Text" })
-					TestWorld.At(go, path, path.EndsWith("Text") ? new[] { typeof(Text) } : path.StartsWith("Panel/Button") ? new[] { typeof(Image), typeof(Button), typeof(Animator) } : new Type[0]);
-			});
-		foreach (string choice in new[] { "InitiatePanel Single", "InitiatePanel New" })
-			Resources.StandInPrefabs["Prefabs/Loader/" + choice] = EngineLoop.Prefab(choice, go =>
-			{
-				go.AddComponent<RectTransform>();
-				foreach (string path in new[] { "Shade", "Panel/InteractiveItem/Title", "Panel/InteractiveItem/TopDesc", "Panel/InteractiveItem/Image", "Panel/Close" })
-					TestWorld.At(go, path, path.EndsWith("Image") ? typeof(Image) : path.EndsWith("Close") ? typeof(Button) : path.EndsWith("Shade") ? typeof(RectTransform) : typeof(Text));
-				foreach (string side in new[] { "Panel/SubPanel_1/", "Panel/SubPanel_2/" })
-				{
-					TestWorld.At(go, side + "SuccessChance", typeof(Text));
-					TestWorld.At(go, side + "InitiateButton", typeof(Image), typeof(Button));
-					TestWorld.At(go, side + "InitiateButton/text", typeof(Text));
-					TestWorld.At(go, side + "Desc", typeof(Text));
-					TestWorld.At(go, side + "SubPanelTitle", typeof(Image));
-					TestWorld.At(go, side + "SubPanelTitle/Heading", typeof(Text));
-					TestWorld.At(go, side + "Cost/Scroll View/Viewport/Content");
-				}
-			});
-		Resources.StandInPrefabs["Prefabs/Common/ActionPointUI"] = EngineLoop.Prefab("ActionPointUI", go => go.AddComponent<Image>());
-		foreach (string icon in new[] { "ResourceFlyCommand", "ResourceFlyResearch", "ResourceFlyPower", "ResourceFlyDilithium" })
-			Resources.StandInPrefabs["Prefabs/Common/" + icon] = EngineLoop.Prefab(icon, go => go.AddComponent<SpriteRenderer>());
-	}
+	static AMManager Mission() => EngageTests.Engage("o3001", "o3002");
 
 	/// <summary>
 	/// Runs frames until cond holds, at most seconds of the game's clock. The game's turn timers
@@ -188,6 +87,15 @@ public class AwayMissionPlayTests
 		Mission();
 		PlayerStateMachine psm = Current();
 		HUDUI hud = HUDUI.Instance();
+		// The map of the planet's bundle is the grid: 8 by 8 base tiles less the one under the
+		// untagged "Layer 0" tile, which blocks it; the tile tagged walkable there leaves its own.
+		AMManager am = AMManager.Instance();
+		Assert.Equal(8, am.GetMapMaxRow());
+		Assert.Equal(8, am.GetMapMaxCol());
+		Assert.Equal(63, am.mapTileObjs.Count);
+		Transform bg = am.currentAMMapObject.transform.GetChild(0).Find("BG");
+		Assert.Equal(Const.NONWALKABLE, bg.Find("BG[5, 5]").tag);
+		Assert.Equal(Const.WALKABLE, bg.Find("BG[6, 1]").tag);
 		// The first officer beams in on [2, 2], the second beside it on [3, 2].
 		Assert.Equal("2,2", TileOf(psm));
 		Assert.Equal(0, psm.GetPlayerStepCount());
