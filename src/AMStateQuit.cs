@@ -31,6 +31,10 @@ public class AMStateQuit : State
 		am.StopReattackTimer(true);
 		if (am._combatCharsList != null)
 		{
+			// The map (its aliens and their sight) goes first, so that no trigger of it reaches the
+			// torn-down managers while the System scene loads.
+			if (am.currentAMMapObject != null)
+				am.currentAMMapObject.SetActive(false);
 			am.Destroy();
 		}
 
