@@ -74,19 +74,21 @@ public class AwayMissionPlayTests
 		return node._row + "," + node._col;
 	}
 
-	/// <summary>Presses a direction button and lets the officer walk the tile.</summary>
-	static void Press(Action button)
+	/// <summary>Presses a direction button (NE, NW, SE, SW) and lets the officer walk the tile.</summary>
+	static void Press(string direction)
 	{
-		button();
+		GameObject.Find("CombatCanvas/DirectionButtonPanel/" + direction).GetComponent<Button>().onClick.Invoke();
 		Assert.True(Run(() => Current().IsCurrentState<PlayerStateIdle>()), Logged());
 	}
+
+	/// <summary>Presses the attack button (attack mode on, or off again).</summary>
+	static void Attack() => GameObject.Find("CombatCanvas/AttackHUD/Attack").GetComponent<Button>().onClick.Invoke();
 
 	[Fact]
 	public void Officer_walks_by_the_direction_buttons_and_spends_a_step_a_tile()
 	{
 		Mission();
 		PlayerStateMachine psm = Current();
-		HUDUI hud = HUDUI.Instance();
 		// The map of the planet's bundle is the grid: 8 by 8 base tiles less the one under the
 		// untagged "Layer 0" tile, which blocks it; the tile tagged walkable there leaves its own.
 		AMManager am = AMManager.Instance();
@@ -100,8 +102,8 @@ public class AwayMissionPlayTests
 		Assert.Equal("2,2", TileOf(psm));
 		Assert.Equal(0, psm.GetPlayerStepCount());
 
-		Press(hud.SouthWest);
-		Press(hud.SouthWest);
+		Press("SW");
+		Press("SW");
 		Assert.Equal("2,4", TileOf(psm));
 		Assert.Equal(2, psm.GetPlayerStepCount());
 		Text steps = AwayMissionPlayerInfoHud.Instance().player[0].transform.Find("StepCount/stepCount").GetComponent<Text>();
@@ -111,9 +113,9 @@ public class AwayMissionPlayTests
 		Assert.Equal(Const.NONWALKABLE, psm.playerCurrentTile.tag);
 
 		// Back north-east twice and into the other officer: that tile is taken, nothing moves.
-		Press(hud.NorthEast);
-		Press(hud.NorthEast);
-		Press(hud.SouthEast);
+		Press("NE");
+		Press("NE");
+		Press("SE");
 		Assert.Equal("2,2", TileOf(psm));
 		Assert.Equal(4, psm.GetPlayerStepCount());
 	}
@@ -164,13 +166,13 @@ public class AwayMissionPlayTests
 		EnemyStateMachine klingon = EnemyManager.Instance()._enemyList[0].GetComponent<EnemyStateMachine>();
 		PlayerStateMachine first = Current();
 		PlayerStateMachine second = PlayerManager.Instance()._playerList[1].GetComponent<PlayerStateMachine>();
-		Press(HUDUI.Instance().SouthWest);
-		Press(HUDUI.Instance().SouthEast);
-		HUDUI.Instance().playerAttack();
+		Press("SW");
+		Press("SE");
+		Attack();
 		Tap(klingon.gameObject);
 		Shoot(first, klingon);
 		EnemyTurn();
-		HUDUI.Instance().playerAttack();
+		Attack();
 		Tap(klingon.gameObject);
 		Shoot(second, klingon);
 		Assert.True(Run(() => !klingon.gameObject.activeSelf && AMManager.Instance().amsm.IsCurrentState<AMStateIdle>(), 15), Logged());
@@ -188,12 +190,12 @@ public class AwayMissionPlayTests
 
 		// Two tiles towards it: the officer stands within its sight (two tiles) and the Klingon
 		// joins the turns.
-		Press(HUDUI.Instance().SouthWest);
-		Press(HUDUI.Instance().SouthEast);
+		Press("SW");
+		Press("SE");
 		Assert.Contains(klingon, first.inRangeEnemies);
 		Assert.Contains(klingon.gameObject, am._combatCharsList);
 		Assert.True(am.attackBtn.interactable);
-		HUDUI.Instance().playerAttack();
+		Attack();
 		Assert.True(am.amsm.IsCurrentState<AMStateAttack>());
 		// Attack mode: the Klingon is marked as a target and the officer cannot walk.
 		Assert.True(klingon.transform.Find("targetIcon").gameObject.activeSelf);
@@ -213,7 +215,7 @@ public class AwayMissionPlayTests
 
 		// The second officer finishes it from where it stands.
 		Assert.Contains(klingon, second.inRangeEnemies);
-		HUDUI.Instance().playerAttack();
+		Attack();
 		Tap(klingon.gameObject);
 		Shoot(second, klingon);
 		Assert.Equal(0, klingon._health);
@@ -238,8 +240,8 @@ public class AwayMissionPlayTests
 		Assert.False(AMObjective.Instance().isAllObjectivesComplete());
 
 		// Two tiles south-east lies the command pick-up: collected, the last objective is done.
-		Press(HUDUI.Instance().SouthEast);
-		Press(HUDUI.Instance().SouthEast);
+		Press("SE");
+		Press("SE");
 		Assert.Equal(20, am.commandColletedInAMBattle);
 		Assert.True(Run(() => AMObjective.Instance().isAllObjectivesComplete()), Logged());
 
@@ -307,10 +309,10 @@ public class AwayMissionPlayTests
 		AlienDeviceStateMachine device = AlienDeviceManager.Instance()._alienDeviceList[0].GetComponent<AlienDeviceStateMachine>();
 		PlayerStateMachine psm = Current();
 		// One step to the tile beside it; its bulb comes on.
-		Press(HUDUI.Instance().SouthWest);
+		Press("SW");
 		Assert.Contains(device.gameObject, psm.inRangeInteractables);
 		// The device stands on its tile: no walking onto it.
-		Press(HUDUI.Instance().NorthWest);
+		Press("NW");
 		Assert.Equal("2,3", TileOf(psm));
 		Assert.Equal(1, psm.GetPlayerStepCount());
 
@@ -331,7 +333,7 @@ public class AwayMissionPlayTests
 		PlayerStateMachine psm = Current();
 		// Beside the first officer, on [2, 1]: in the way.
 		Assert.Equal(Const.NONWALKABLE, blockage.currentTile.tag);
-		Press(HUDUI.Instance().NorthEast);
+		Press("NE");
 		Assert.Equal("2,2", TileOf(psm));
 
 		Choose(blockage.getPopupActionObject(), "SubPanel_1");
@@ -339,7 +341,7 @@ public class AwayMissionPlayTests
 			StateOf(blockage) + " " + StateOf(psm) + " " + blockage.isCombatDone + " " + blockage.actionType + Logged());
 		Assert.Equal(Const.WALKABLE, blockage.currentTile.tag);
 		Assert.Equal(blockage.action1Points, psm.GetPlayerStepCount());
-		Press(HUDUI.Instance().NorthEast);
+		Press("NE");
 		Assert.Equal("2,1", TileOf(psm));
 	}
 
@@ -370,8 +372,8 @@ public class AwayMissionPlayTests
 		DilithiumOutcropStateMachine outcrop = DilithiumOutcropManager.Instance()._dilOutList[0].GetComponent<DilithiumOutcropStateMachine>();
 		// Two steps south-west and the outcrop on [2, 5] is beside the first officer.
 		PlayerStateMachine psm = Current();
-		Press(HUDUI.Instance().SouthWest);
-		Press(HUDUI.Instance().SouthWest);
+		Press("SW");
+		Press("SW");
 		Assert.Equal(Const.NONWALKABLE, outcrop.currentTile.tag);
 		int dilithium = Hud.Instance()._CollectibleDilithium;
 
@@ -388,8 +390,8 @@ public class AwayMissionPlayTests
 		CloakedStateMachine stranger = CloakedManager.Instance().cloakedObjects[0].GetComponent<CloakedStateMachine>();
 		// Two steps south-west and the stranger on [1, 4] is beside the first officer.
 		PlayerStateMachine psm = Current();
-		Press(HUDUI.Instance().SouthWest);
-		Press(HUDUI.Instance().SouthWest);
+		Press("SW");
+		Press("SW");
 
 		Choose(stranger.getPopupActionObject(), "SubPanel_1");
 		Assert.True(Run(() => stranger.IsCurrentState<CloakedStateActive>(), 15), StateOf(stranger) + " " + StateOf(psm) + Logged());
@@ -413,10 +415,10 @@ public class AwayMissionPlayTests
 		FloorHazardStateMachine spikes = FloorHazardManager.Instance().floorHazardList[0];
 		PlayerStateMachine psm = Current();
 		// On [3, 4]: walkable on an officer's turn, the first one included.
-		Press(HUDUI.Instance().SouthWest);
-		Press(HUDUI.Instance().SouthWest);
+		Press("SW");
+		Press("SW");
 		int health = psm.GetHealthPoints();
-		Press(HUDUI.Instance().SouthEast);
+		Press("SE");
 		Assert.Equal("3,4", TileOf(psm));
 		Assert.True(spikes.IsCurrentState<FloorHazardActiveState>());
 

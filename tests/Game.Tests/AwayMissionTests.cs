@@ -50,6 +50,13 @@ public class AwayMissionTests
 		EngineLoop.RunFrames(2);
 	}
 
+	/// <summary>
+	/// Presses the assign button of the officer's row in the HUD's officer list, which the
+	/// mission panel opens beside it.
+	/// </summary>
+	internal static void Assign(string officer) =>
+		RoomStore.Instance.officerStatsList.Find(row => row.currentOfficerData.code == officer).assignButton.GetComponent<Button>().onClick.Invoke();
+
 	[Fact]
 	public void Probing_an_idle_planet_takes_a_probe_and_saves_a_new_mission()
 	{
@@ -84,13 +91,10 @@ public class AwayMissionTests
 		Assert.Empty(SessionCommon.Instance().GetOfficersAssignedToAM());
 		Assert.False(engage.interactable);
 
-		// The officer saved for the mission fills a slot when the panel opens; engage is possible.
-		back.onClick.Invoke();
-		Assert.False(panel.activeSelf);
-		SessionCommon.Instance().UpdateAMAssignedOfficer("o3001", MISSION_OFFICER.ADD);
-		Tap(Planet("o401"));
-		Assert.True(panel.activeSelf);
+		// The officer's row in the officer list beside the panel puts it in the first slot.
+		Assign("o3001");
 		Assert.Equal("o3001", info.officerSlots[0].GetComponent<OfficerSlot>().occupiedOfficerCode);
+		Assert.Equal(new object[] { "o3001" }, SessionCommon.Instance().GetOfficersAssignedToAM().ToArray());
 		Assert.True(engage.interactable);
 
 		// Pressed, the slot gives its officer back.
@@ -101,6 +105,7 @@ public class AwayMissionTests
 
 		// Once the master value's number of maps is played, four slots.
 		back.onClick.Invoke();
+		Assert.False(panel.activeSelf);
 		TutorialSessionSavedData.Instance().SaveTutorialData(Const.TOTAL_MAP_PLAYED, sectors.minMaptoPlayForAllSLot);
 		Tap(Planet("o401"));
 		Assert.Equal(4, info.NumberOfActiveOfficerSlots);

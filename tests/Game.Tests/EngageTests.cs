@@ -13,8 +13,8 @@ using Xunit;
 public class EngageTests
 {
 	/// <summary>
-	/// A returning player who owns the officers given and has saved them for the next mission
-	/// probes planet o401 and engages its mission (o501): the warp plays until its clip ends, the
+	/// A returning player who owns the officers given probes planet o401, puts the officers in the
+	/// mission panel's slots from the officer list and engages the mission (o501): the warp plays until its clip ends, the
 	/// AwayMission scene loads its packs and the officers beam in. Returns once it is the first
 	/// officer's turn.
 	/// </summary>
@@ -22,11 +22,10 @@ public class EngageTests
 	{
 		PSectorManager sectors = AwayMissionTests.StarSystem();
 		foreach (string officer in officers)
-		{
 			SessionOfficerSavedData.Instance().SaveOfficerPurchased(officer);
-			SessionCommon.Instance().UpdateAMAssignedOfficer(officer, MISSION_OFFICER.ADD);
-		}
 		AwayMissionTests.Probe(AwayMissionTests.Planet("o401"));
+		foreach (string officer in officers)
+			AwayMissionTests.Assign(officer);
 		sectors.AwayMissionSelectionPanel.transform.Find("AwayMission/NextButton").GetComponent<Button>().onClick.Invoke();
 		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.AwayMission)
 			&& PlayerManager.Instance().currentPlayerGO != null
