@@ -103,16 +103,18 @@ public static partial class SceneRoots
 			beam.phaserEndParticle = new ParticleEffectsData { particleEffect = go.transform.Find("End").gameObject };
 		}, ". : AnimationEvent, PhaserProperty", ". @ Beam entry after 0.5: OnPhaserBeamAttackComplete",
 			"LaserBeam : LineRenderer", "Start : ParticleSystemRenderer", "End : ParticleSystemRenderer");
-		// The result of the mission: its title and rewards, the double-reward video, the officers
-		// to heal; Continue stays on the map, Beam Out leaves it (the tween closes child 1).
+		// The result of the mission: its title and rewards, the double-reward video, the injured
+		// officers (a row copied from the hidden first one) with the button that heals them for
+		// dilithium; Continue stays on the map, Beam Out leaves it (the tween closes child 1).
 		Prefab("Prefabs/AwayMission/WinLoosePopUp", ". : RectTransform, WinLoosePopUp", "Shade",
 			"PopUpBG/DoubleFrame/Title : Text", "PopUpBG/DoubleFrame/DoubleRewardsText : Text",
 			"PopUpBG/DoubleFrame/Scroll View/Viewport/Content/MissionCompletionText : Text",
 			"PopUpBG/DoubleFrame/videoButton : Image, Button", "PopUpBG/DoubleFrame/videoButton/Text : Text",
 			"PopUpBG/DoubleFrame/Continue : Image, Button => WinLoosePopUp.OnClickContinueButton", "PopUpBG/DoubleFrame/Continue/Text : Text",
 			"PopUpBG/DoubleFrame/BeamOut : Image, Button => WinLoosePopUp.OnClickExit", "PopUpBG/DoubleFrame/BeamOut/Text : Text",
-			"{healButton} : Image, Button", "{healButton}/Image/Cost : Text",
-			"{officerGO}/OfficerImage : Image", "{injuredOfficerGO}/OfficerImage : Image", "{officerFound} : Image");
+			"{officerGO}/OfficerImage : Image", "{officerFound} : Image",
+			"{injuredPanel}/Officer : Image, Animator -> WinLoosePopUp.injuredOfficerGO", "{injuredPanel}/Officer/OfficerImage : Image",
+			"{injuredPanel}/Officer [hidden]", "{injuredPanel} [hidden]", "{healButton} : Image, Button", "{healButton}/Image/Cost : Text", "{healButton} [hidden]");
 		// The offer to revive a fallen officer (dilithium, video) or let it go.
 		Prefab("Prefabs/AwayMission/RevivePopUp", ". : RectTransform", "Panel/Timer : Text", "Panel/OfficerName : Text", "Panel/VideoAdDescription : Text",
 			"Panel/OfficerImage/body : Image", "Panel/OfficerImage/head : Image", "Panel/Button1 : Image, Button", "Panel/Button1/Cost/Text : Text",

@@ -255,6 +255,17 @@ public class AwayMissionPlayTests
 		Assert.True(points > 0);
 		int xp = Hud.Instance()._currentXP;
 
+		// The Klingon's shot left an officer hurt: the result screen heals the injured for dilithium.
+		string hurt = PlayerManager.Instance()._playerList.ConvertAll(p => p.GetComponent<PlayerStateMachine>())
+			.Find(p => p.GetHealthPoints() < p.GetMaxHealthPoints()).officerCode;
+		Assert.True(result.healButton.activeSelf);
+		int cost = int.Parse(result.healButton.transform.Find("Image/Cost").GetComponent<Text>().text);
+		Hud.Instance()._CollectibleDilithium = cost + 5;
+		result.healButton.GetComponent<Button>().onClick.Invoke();
+		Assert.Equal(5, Hud.Instance()._CollectibleDilithium);
+		SessionOfficerData healed = SessionOfficerSavedData.Instance().getOfficerData(hurt);
+		Assert.Equal(healed.maxHealth, healed.health);
+
 		// Beaming out: the XP is granted, the officers beam out and the System scene loads.
 		result.transform.Find("PopUpBG/DoubleFrame/BeamOut").GetComponent<Button>().onClick.Invoke();
 		Assert.True(Run(() => am == null, 10), Logged());
@@ -316,7 +327,11 @@ public class AwayMissionPlayTests
 		Assert.Equal("2,3", TileOf(psm));
 		Assert.Equal(1, psm.GetPlayerStepCount());
 
-		Choose(device.getPopupActionObject(), "SubPanel_2");
+		// Its science (SubPanel_1) is closed: the last device of the order is only switched on.
+		Tap(device.getPopupActionObject());
+		Transform choice = PopUp.Instance()._popupObject.transform;
+		Assert.False(choice.Find("Panel/SubPanel_1/InitiateButton").GetComponent<Button>().interactable);
+		choice.Find("Panel/SubPanel_2/InitiateButton").GetComponent<Button>().onClick.Invoke();
 		Assert.Equal(1 + device.action2Points, psm.GetPlayerStepCount());
 		Assert.True(Run(() => device.IsCurrentState<AlienDeviceStateIdle>() && device.isEngineeringDone, 15), Logged());
 		// Seen and switched on; the only device of the map, so the order is complete.
@@ -363,6 +378,40 @@ public class AwayMissionPlayTests
 			StateOf(transponder) + " " + StateOf(psm) + Logged());
 		Assert.True(transponder.isRevealed);
 		Assert.Equal(transponder.action2Points, psm.GetPlayerStepCount());
+	}
+
+	[Fact]
+	public void Engineering_on_the_blockage_takes_it_apart_and_frees_its_tile()
+	{
+		Mission();
+		BlockageStateMachine blockage = BlockageManager.Instance()._blockageList[0].GetComponent<BlockageStateMachine>();
+		PlayerStateMachine psm = Current();
+		Press("NE");
+
+		Choose(blockage.getPopupActionObject(), "SubPanel_2");
+		Assert.True(Run(() => blockage.isEngineeringDone && blockage.IsCurrentState<BlockageStateIdle>() && psm.IsCurrentState<PlayerStateIdle>(), 15),
+			StateOf(blockage) + " " + StateOf(psm) + " " + blockage.actionType + Logged());
+		Assert.Equal(Const.WALKABLE, blockage.currentTile.tag);
+		Assert.Equal(blockage.action2Points, psm.GetPlayerStepCount());
+	}
+
+	[Fact]
+	public void Hailing_the_transponder_rolls_the_diplomacy_skill_and_reveals_it()
+	{
+		Mission();
+		AlienTransponderStateMachine transponder = AlienTransponderManager.Instance()._alienTransponderList[0].GetComponent<AlienTransponderStateMachine>();
+		PlayerStateMachine psm = Current();
+		// The hail rolls diplomacy against the transponder's first skill value: a sure thing here.
+		Assert.Equal(ActionType.Diplomacy, transponder.action1);
+		Assert.Equal(100, AMManager.Instance().skillCheck(psm.diplomacySkills, transponder.action1SkillPoints));
+
+		Choose(transponder.getPopupActionObject(), "SubPanel_1");
+		Assert.True(Run(() => transponder.isRevealed && transponder.IsCurrentState<AlienTransponderStateIdle>() && psm.IsCurrentState<PlayerStateIdle>(), 15),
+			StateOf(transponder) + " " + StateOf(psm) + Logged());
+		Assert.False(transponder.isDiplomacyFailed);
+		Assert.Equal(LocalizationManager.Instance.GetText("POPUP_ALIENTRANSPONDER_DIPLOMACY_SUCCESS"),
+			GameObject.Find("CombatCanvas").transform.Find("PopUpMsg/Text").GetComponent<Text>().text);
+		Assert.Equal(transponder.action1Points, psm.GetPlayerStepCount());
 	}
 
 	[Fact]
