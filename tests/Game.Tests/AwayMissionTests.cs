@@ -21,7 +21,10 @@ public class AwayMissionTests
 	internal static PSectorManager StarSystem()
 	{
 		TestWorld.Player();
-		Hud.Instance().AwayMissionMenu();   // TEMPORARY: the system button's action until main has the daily reward prefab
+		// TEMPORARY: what the HUD's system button does (Hud.AwayMissionMenu), until main holds the daily
+		// reward prefab (issue 18): the button gets its action on the ship view's load only after that
+		// popup opens; then press hudBottomPanel.systemButton here.
+		Hud.Instance().AwayMissionMenu();
 		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.System)
 			&& GameObject.Find("Canvas") != null && PSectorManager.Instance().planetsPanel != null && Planet("o402") != null, 300), TestWorld.Logged());
 		EngineLoop.RunFrames(5);
