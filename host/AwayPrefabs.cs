@@ -103,16 +103,18 @@ public static partial class SceneRoots
 			beam.phaserEndParticle = new ParticleEffectsData { particleEffect = go.transform.Find("End").gameObject };
 		}, ". : AnimationEvent, PhaserProperty", ". @ Beam entry after 0.5: OnPhaserBeamAttackComplete",
 			"LaserBeam : LineRenderer", "Start : ParticleSystemRenderer", "End : ParticleSystemRenderer");
-		// The result of the mission: its title and rewards, the double-reward video, the officers
-		// to heal; Continue stays on the map, Beam Out leaves it (the tween closes child 1).
+		// The result of the mission: its title and rewards, the double-reward video, the injured
+		// officers (a row copied from the hidden first one) with the button that heals them for
+		// dilithium; Continue stays on the map, Beam Out leaves it (the tween closes child 1).
 		Prefab("Prefabs/AwayMission/WinLoosePopUp", ". : RectTransform, WinLoosePopUp", "Shade",
 			"PopUpBG/DoubleFrame/Title : Text", "PopUpBG/DoubleFrame/DoubleRewardsText : Text",
 			"PopUpBG/DoubleFrame/Scroll View/Viewport/Content/MissionCompletionText : Text",
 			"PopUpBG/DoubleFrame/videoButton : Image, Button", "PopUpBG/DoubleFrame/videoButton/Text : Text",
 			"PopUpBG/DoubleFrame/Continue : Image, Button => WinLoosePopUp.OnClickContinueButton", "PopUpBG/DoubleFrame/Continue/Text : Text",
 			"PopUpBG/DoubleFrame/BeamOut : Image, Button => WinLoosePopUp.OnClickExit", "PopUpBG/DoubleFrame/BeamOut/Text : Text",
-			"{healButton} : Image, Button", "{healButton}/Image/Cost : Text",
-			"{officerGO}/OfficerImage : Image", "{injuredOfficerGO}/OfficerImage : Image", "{officerFound} : Image");
+			"{officerGO}/OfficerImage : Image", "{officerFound} : Image",
+			"{injuredPanel}/Officer : Image, Animator -> WinLoosePopUp.injuredOfficerGO", "{injuredPanel}/Officer/OfficerImage : Image",
+			"{injuredPanel}/Officer [hidden]", "{injuredPanel} [hidden]", "{healButton} : Image, Button", "{healButton}/Image/Cost : Text", "{healButton} [hidden]");
 		// The offer to revive a fallen officer (dilithium, video) or let it go.
 		Prefab("Prefabs/AwayMission/RevivePopUp", ". : RectTransform", "Panel/Timer : Text", "Panel/OfficerName : Text", "Panel/VideoAdDescription : Text",
 			"Panel/OfficerImage/body : Image", "Panel/OfficerImage/head : Image", "Panel/Button1 : Image, Button", "Panel/Button1/Cost/Text : Text",
@@ -128,18 +130,20 @@ public static partial class SceneRoots
 
 		// ---- the away mission's bundles (AMGameAsset) ----
 
-		// The officer on the map (PlayerManager spawns it by the ship view character's name): body
-		// and head with their animators, the fire point, the health bar, the effects over it, its
-		// range of one tile and its sight (3 tiles: the enemies and interactables it sees). The body
-		// clips whose events the officer's own script receives (the phaser's fire frame, the end of
-		// kneeling at a device) play on the root's animator.
+		// The officer on the map (PlayerManager spawns it by the ship view character's name, which
+		// adds its body's box collider): body and head with their animators, the fire point, the
+		// health bar, the effects over it, the collider at its feet, its range of one tile and its
+		// sight (3 tiles: the enemies and interactables it sees). The body clips whose events the
+		// officer's own script receives (the phaser's fire frame, the end of kneeling at a device)
+		// play on the root's animator.
 		BundlePrefab("AMGameAsset/SVPlayer_officer_multi", go =>
 		{
 			go.tag = "Player";
-			go.GetComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
-			go.GetComponent<CircleCollider2D>().radius = 0.1f;
+			CircleCollider2D feet = go.GetComponent<CircleCollider2D>();
+			feet.radius = 0.1f;
+			feet.offset = new Vector2(0, -0.25f);
 			Diamond(go.transform.Find("SightRange").gameObject, 3.5f);
-		}, ". : SpriteRenderer, SortingOrderAutoCalculator, Animator, PlayerStateMachine, BoxCollider2D, CircleCollider2D, Rigidbody2D",
+		}, ". : SpriteRenderer, SortingOrderAutoCalculator, Animator, PlayerStateMachine, CircleCollider2D, Rigidbody2D",
 			". -> PlayerStateMachine.anim_body @ Body_Stand-Fire-Phaser after 0.5: AttackAnim",
 			". @ Body_Kneel-use-tool: PlayerKneelUseToolAnimationEnded",
 			"MaleOfficer_Body : SpriteRenderer, Animator, SkinController, SortingOrderAutoCalculator", "MaleOfficer_Body/firePoint",

@@ -3,16 +3,15 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
-using X_UniTMX.Utils;
 using Xunit;
 
 /// <summary>
-/// Away-mission play (J15) through the game's own start: AMManager.Start on the scene's
-/// GameplayManager, the map from the planet bundle, the officers, enemies and interactables of its
-/// "Entities" layer placed by PlayerManager / EnemyManager / IOManager, then moves, fights,
-/// interactions, the end of the mission and the way back to the System scene. Scenes and prefabs
-/// are not written: the test builds the scene's objects and hands in the prefabs the bundles and
-/// Resources would give (only the components and named children the code uses).
+/// Away-mission play (J15) on a mission engaged from the star system (EngageTests.Engage): the map
+/// from the planet's bundle, the officers, enemies and interactables of its "Entities" layer placed
+/// by PlayerManager / EnemyManager / IOManager, then moves by the direction buttons, fights in
+/// attack mode, the interactables' action popups, the end of the mission and the way back to the
+/// System scene. The clips' events (the officer's fire frame, the beam's and the shots' ends, the
+/// stranger's reveal) come from the animators as the frames run.
 /// </summary>
 public class AwayMissionPlayTests
 {
@@ -28,111 +27,11 @@ public class AwayMissionPlayTests
 		throw new MissingFieldException(target.GetType().Name, field);
 	}
 
-	static void Set(object target, string field, object value)
-	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-			if (f != null) { f.SetValue(target, value); return; }
-		}
-		throw new MissingFieldException(target.GetType().Name, field);
-	}
-
 	/// <summary>
-	/// The game as the Loader scene leaves it, two officers assigned to the mission on planet o401
-	/// (map o501), then the AwayMission scene through SceneRoots: the mission loads its bundles from
-	/// the server stand-in. Runs the frames until the officers have beamed in and it is the first
-	/// officer's turn.
+	/// The mission o501 on planet o401, engaged by a returning player with two officers
+	/// (EngageTests.Engage): the officers have beamed in and it is the first officer's turn.
 	/// </summary>
-	static AMManager Mission()
-	{
-		Hud hud = ShipViewTests.Game();
-		SceneRoots.Install();
-		UnityEngine.Object.DontDestroyOnLoad(hud.gameObject);
-		TestWorld.At(hud.gameObject, "InGameAlerts", typeof(Image), typeof(PopUp));
-		EngineLoop.Frame();
-		MainDriver.Instance().StopAllCoroutines();
-		TestWorld.StartServer();
-		MainDriver.Instance().gameObject.AddComponent<SessionManager>();
-		MainDriver.Instance()._downloadManager.UpdateAssetbundleLinks();
-		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance()._downloadManager.BundleLinkListCount > 0, 100));
-		TestWorld.At(MainDriver.Instance().gameObject, "Facebook", typeof(FacebookManager));
-		GameObject loading = new GameObject("LoadingCanvas");
-		UnityEngine.Object.DontDestroyOnLoad(loading);
-		TestWorld.At(loading, "Panel", typeof(Fade));
-		loading.AddComponent<TweenAnimationManager>();
-		TestWorld.At(loading, "Panel/Hint", typeof(Text));
-		MainDriver.Instance().LoadingGO = loading;
-		foreach (string button in new[] { "CommandBtn", "PowerBtn", "ResearchBtn", "DilithiumBtn" })
-		{
-			TestWorld.At(hud.gameObject, "HudPanel/ResourcePanel/" + button, typeof(Animator));
-			TestWorld.At(hud.gameObject, "HudPanel/ResourcePanel/" + button + "/Fill");
-			TestWorld.At(hud.gameObject, "HudPanel/ResourcePanel/" + button + "/Fill ");
-		}
-		foreach (Component bar in new Component[] { hud._commandBar, hud._researchBar, hud._powerBar })
-			TestWorld.At(bar.transform.parent.gameObject, "flysourcedestinationObj");
-		TestWorld.At(hud._commandBar.transform.parent.gameObject, "cmd", typeof(Animator));
-		TestWorld.At(hud._researchBar.transform.parent.gameObject, "rsh", typeof(Animator));
-		TestWorld.At(hud._powerBar.transform.parent.gameObject, "pwr", typeof(Animator));
-		hud.gameObject.AddComponent<Canvas>();
-		TestWorld.At(hud.gameObject, "BlackBG", typeof(Image));
-		TestWorld.At(hud.objectiveCounter, "QuestCounter", typeof(Text));
-		TestWorld.At(hud.popupMsgGO, "Text", typeof(Text));
-		if (hud.popupMsgGO.GetComponent<Image>() == null) hud.popupMsgGO.AddComponent<Image>();
-		LeadPrefabs();
-		TutorialSessionSavedData.Instance().SaveTutorialData(Const.TUTORIAL_AM_COMPLETED, true);
-		TutorialSessionSavedData.Instance().SaveTutorialData("AMINTRODONE", true);
-		TutorialSessionSavedData.Instance().SaveTutorialData("NOOFTUTMAPFINISHED", 2);
-		foreach (string officer in new[] { "o3001", "o3002" })
-		{
-			SessionOfficerSavedData.Instance().SaveOfficerPurchased(officer);
-			SessionCommon.Instance().UpdateAMAssignedOfficer(officer, MISSION_OFFICER.ADD);
-		}
-		PlanetSessionSavedData planets = PlanetSessionSavedData.Instance();
-		planets.SavePlanetData("o401");
-		PlanetSessionData planet = planets.getPlanetData("o401");
-		planet.currentActiveMission = "o501";
-		planets.UpdatePlanetData(planet);
-		GlobalVariable.Instance.planetCodeSelected = "o401";
-
-		UnityEngine.SceneManagement.SceneManager.LoadScene(nameof(Const.SCENE.AwayMission));
-		if (!Run(() => PlayerManager.Instance().currentPlayerGO != null
-			&& PlayerManager.Instance().currentPlayerGO.GetComponent<PlayerStateMachine>().IsCurrentState<PlayerStateIdle>(), 12))
-			throw new Exception("the mission did not start: " + Logged());
-		return AMManager.Instance();
-	}
-
-	// TEMPORARY until main has the common popups (issue 14).
-	static void LeadPrefabs()
-	{
-		foreach (string alert in new[] { "AlertWithOneButton_New", "AlertWithThreeButtons_New" })
-			Resources.StandInPrefabs["Prefabs/Common/" + alert] = EngineLoop.Prefab(alert, go =>
-			{
-				go.AddComponent<RectTransform>();
-				foreach (string path in new[] { "Shade", "Panel/titleText", "Panel/descText", "Panel/Button1", "Panel/Button1/Text", "Panel/Button2", "Panel/Button2/Text", "Panel/Button3", "Panel/Button3/Text" })
-					TestWorld.At(go, path, path.EndsWith("Text") ? new[] { typeof(Text) } : path.StartsWith("Panel/Button") ? new[] { typeof(Image), typeof(Button), typeof(Animator) } : new Type[0]);
-			});
-		foreach (string choice in new[] { "InitiatePanel Single", "InitiatePanel New" })
-			Resources.StandInPrefabs["Prefabs/Loader/" + choice] = EngineLoop.Prefab(choice, go =>
-			{
-				go.AddComponent<RectTransform>();
-				foreach (string path in new[] { "Shade", "Panel/InteractiveItem/Title", "Panel/InteractiveItem/TopDesc", "Panel/InteractiveItem/Image", "Panel/Close" })
-					TestWorld.At(go, path, path.EndsWith("Image") ? typeof(Image) : path.EndsWith("Close") ? typeof(Button) : path.EndsWith("Shade") ? typeof(RectTransform) : typeof(Text));
-				foreach (string side in new[] { "Panel/SubPanel_1/", "Panel/SubPanel_2/" })
-				{
-					TestWorld.At(go, side + "SuccessChance", typeof(Text));
-					TestWorld.At(go, side + "InitiateButton", typeof(Image), typeof(Button));
-					TestWorld.At(go, side + "InitiateButton/text", typeof(Text));
-					TestWorld.At(go, side + "Desc", typeof(Text));
-					TestWorld.At(go, side + "SubPanelTitle", typeof(Image));
-					TestWorld.At(go, side + "SubPanelTitle/Heading", typeof(Text));
-					TestWorld.At(go, side + "Cost/Scroll View/Viewport/Content");
-				}
-			});
-		Resources.StandInPrefabs["Prefabs/Common/ActionPointUI"] = EngineLoop.Prefab("ActionPointUI", go => go.AddComponent<Image>());
-		foreach (string icon in new[] { "ResourceFlyCommand", "ResourceFlyResearch", "ResourceFlyPower", "ResourceFlyDilithium" })
-			Resources.StandInPrefabs["Prefabs/Common/" + icon] = EngineLoop.Prefab(icon, go => go.AddComponent<SpriteRenderer>());
-	}
+	static AMManager Mission() => EngageTests.Engage("o3001", "o3002");
 
 	/// <summary>
 	/// Runs frames until cond holds, at most seconds of the game's clock. The game's turn timers
@@ -175,25 +74,36 @@ public class AwayMissionPlayTests
 		return node._row + "," + node._col;
 	}
 
-	/// <summary>Presses a direction button and lets the officer walk the tile.</summary>
-	static void Press(Action button)
+	/// <summary>Presses a direction button (NE, NW, SE, SW) and lets the officer walk the tile.</summary>
+	static void Press(string direction)
 	{
-		button();
+		GameObject.Find("CombatCanvas/DirectionButtonPanel/" + direction).GetComponent<Button>().onClick.Invoke();
 		Assert.True(Run(() => Current().IsCurrentState<PlayerStateIdle>()), Logged());
 	}
+
+	/// <summary>Presses the attack button (attack mode on, or off again).</summary>
+	static void Attack() => GameObject.Find("CombatCanvas/AttackHUD/Attack").GetComponent<Button>().onClick.Invoke();
 
 	[Fact]
 	public void Officer_walks_by_the_direction_buttons_and_spends_a_step_a_tile()
 	{
 		Mission();
 		PlayerStateMachine psm = Current();
-		HUDUI hud = HUDUI.Instance();
+		// The map of the planet's bundle is the grid: 8 by 8 base tiles less the one under the
+		// untagged "Layer 0" tile, which blocks it; the tile tagged walkable there leaves its own.
+		AMManager am = AMManager.Instance();
+		Assert.Equal(8, am.GetMapMaxRow());
+		Assert.Equal(8, am.GetMapMaxCol());
+		Assert.Equal(63, am.mapTileObjs.Count);
+		Transform bg = am.currentAMMapObject.transform.GetChild(0).Find("BG");
+		Assert.Equal(Const.NONWALKABLE, bg.Find("BG[5, 5]").tag);
+		Assert.Equal(Const.WALKABLE, bg.Find("BG[6, 1]").tag);
 		// The first officer beams in on [2, 2], the second beside it on [3, 2].
 		Assert.Equal("2,2", TileOf(psm));
 		Assert.Equal(0, psm.GetPlayerStepCount());
 
-		Press(hud.SouthWest);
-		Press(hud.SouthWest);
+		Press("SW");
+		Press("SW");
 		Assert.Equal("2,4", TileOf(psm));
 		Assert.Equal(2, psm.GetPlayerStepCount());
 		Text steps = AwayMissionPlayerInfoHud.Instance().player[0].transform.Find("StepCount/stepCount").GetComponent<Text>();
@@ -203,9 +113,9 @@ public class AwayMissionPlayTests
 		Assert.Equal(Const.NONWALKABLE, psm.playerCurrentTile.tag);
 
 		// Back north-east twice and into the other officer: that tile is taken, nothing moves.
-		Press(hud.NorthEast);
-		Press(hud.NorthEast);
-		Press(hud.SouthEast);
+		Press("NE");
+		Press("NE");
+		Press("SE");
 		Assert.Equal("2,2", TileOf(psm));
 		Assert.Equal(4, psm.GetPlayerStepCount());
 	}
@@ -256,13 +166,13 @@ public class AwayMissionPlayTests
 		EnemyStateMachine klingon = EnemyManager.Instance()._enemyList[0].GetComponent<EnemyStateMachine>();
 		PlayerStateMachine first = Current();
 		PlayerStateMachine second = PlayerManager.Instance()._playerList[1].GetComponent<PlayerStateMachine>();
-		Press(HUDUI.Instance().SouthWest);
-		Press(HUDUI.Instance().SouthEast);
-		HUDUI.Instance().playerAttack();
+		Press("SW");
+		Press("SE");
+		Attack();
 		Tap(klingon.gameObject);
 		Shoot(first, klingon);
 		EnemyTurn();
-		HUDUI.Instance().playerAttack();
+		Attack();
 		Tap(klingon.gameObject);
 		Shoot(second, klingon);
 		Assert.True(Run(() => !klingon.gameObject.activeSelf && AMManager.Instance().amsm.IsCurrentState<AMStateIdle>(), 15), Logged());
@@ -280,12 +190,12 @@ public class AwayMissionPlayTests
 
 		// Two tiles towards it: the officer stands within its sight (two tiles) and the Klingon
 		// joins the turns.
-		Press(HUDUI.Instance().SouthWest);
-		Press(HUDUI.Instance().SouthEast);
+		Press("SW");
+		Press("SE");
 		Assert.Contains(klingon, first.inRangeEnemies);
 		Assert.Contains(klingon.gameObject, am._combatCharsList);
 		Assert.True(am.attackBtn.interactable);
-		HUDUI.Instance().playerAttack();
+		Attack();
 		Assert.True(am.amsm.IsCurrentState<AMStateAttack>());
 		// Attack mode: the Klingon is marked as a target and the officer cannot walk.
 		Assert.True(klingon.transform.Find("targetIcon").gameObject.activeSelf);
@@ -305,7 +215,7 @@ public class AwayMissionPlayTests
 
 		// The second officer finishes it from where it stands.
 		Assert.Contains(klingon, second.inRangeEnemies);
-		HUDUI.Instance().playerAttack();
+		Attack();
 		Tap(klingon.gameObject);
 		Shoot(second, klingon);
 		Assert.Equal(0, klingon._health);
@@ -330,8 +240,8 @@ public class AwayMissionPlayTests
 		Assert.False(AMObjective.Instance().isAllObjectivesComplete());
 
 		// Two tiles south-east lies the command pick-up: collected, the last objective is done.
-		Press(HUDUI.Instance().SouthEast);
-		Press(HUDUI.Instance().SouthEast);
+		Press("SE");
+		Press("SE");
 		Assert.Equal(20, am.commandColletedInAMBattle);
 		Assert.True(Run(() => AMObjective.Instance().isAllObjectivesComplete()), Logged());
 
@@ -344,6 +254,17 @@ public class AwayMissionPlayTests
 		int points = int.Parse(result.pointsTxt.text.Substring(1));
 		Assert.True(points > 0);
 		int xp = Hud.Instance()._currentXP;
+
+		// The Klingon's shot left an officer hurt: the result screen heals the injured for dilithium.
+		string hurt = PlayerManager.Instance()._playerList.ConvertAll(p => p.GetComponent<PlayerStateMachine>())
+			.Find(p => p.GetHealthPoints() < p.GetMaxHealthPoints()).officerCode;
+		Assert.True(result.healButton.activeSelf);
+		int cost = int.Parse(result.healButton.transform.Find("Image/Cost").GetComponent<Text>().text);
+		Hud.Instance()._CollectibleDilithium = cost + 5;
+		result.healButton.GetComponent<Button>().onClick.Invoke();
+		Assert.Equal(5, Hud.Instance()._CollectibleDilithium);
+		SessionOfficerData healed = SessionOfficerSavedData.Instance().getOfficerData(hurt);
+		Assert.Equal(healed.maxHealth, healed.health);
 
 		// Beaming out: the XP is granted, the officers beam out and the System scene loads.
 		result.transform.Find("PopUpBG/DoubleFrame/BeamOut").GetComponent<Button>().onClick.Invoke();
@@ -399,14 +320,18 @@ public class AwayMissionPlayTests
 		AlienDeviceStateMachine device = AlienDeviceManager.Instance()._alienDeviceList[0].GetComponent<AlienDeviceStateMachine>();
 		PlayerStateMachine psm = Current();
 		// One step to the tile beside it; its bulb comes on.
-		Press(HUDUI.Instance().SouthWest);
+		Press("SW");
 		Assert.Contains(device.gameObject, psm.inRangeInteractables);
 		// The device stands on its tile: no walking onto it.
-		Press(HUDUI.Instance().NorthWest);
+		Press("NW");
 		Assert.Equal("2,3", TileOf(psm));
 		Assert.Equal(1, psm.GetPlayerStepCount());
 
-		Choose(device.getPopupActionObject(), "SubPanel_2");
+		// Its science (SubPanel_1) is closed: the last device of the order is only switched on.
+		Tap(device.getPopupActionObject());
+		Transform choice = PopUp.Instance()._popupObject.transform;
+		Assert.False(choice.Find("Panel/SubPanel_1/InitiateButton").GetComponent<Button>().interactable);
+		choice.Find("Panel/SubPanel_2/InitiateButton").GetComponent<Button>().onClick.Invoke();
 		Assert.Equal(1 + device.action2Points, psm.GetPlayerStepCount());
 		Assert.True(Run(() => device.IsCurrentState<AlienDeviceStateIdle>() && device.isEngineeringDone, 15), Logged());
 		// Seen and switched on; the only device of the map, so the order is complete.
@@ -423,7 +348,7 @@ public class AwayMissionPlayTests
 		PlayerStateMachine psm = Current();
 		// Beside the first officer, on [2, 1]: in the way.
 		Assert.Equal(Const.NONWALKABLE, blockage.currentTile.tag);
-		Press(HUDUI.Instance().NorthEast);
+		Press("NE");
 		Assert.Equal("2,2", TileOf(psm));
 
 		Choose(blockage.getPopupActionObject(), "SubPanel_1");
@@ -431,7 +356,7 @@ public class AwayMissionPlayTests
 			StateOf(blockage) + " " + StateOf(psm) + " " + blockage.isCombatDone + " " + blockage.actionType + Logged());
 		Assert.Equal(Const.WALKABLE, blockage.currentTile.tag);
 		Assert.Equal(blockage.action1Points, psm.GetPlayerStepCount());
-		Press(HUDUI.Instance().NorthEast);
+		Press("NE");
 		Assert.Equal("2,1", TileOf(psm));
 	}
 
@@ -456,14 +381,48 @@ public class AwayMissionPlayTests
 	}
 
 	[Fact]
+	public void Engineering_on_the_blockage_takes_it_apart_and_frees_its_tile()
+	{
+		Mission();
+		BlockageStateMachine blockage = BlockageManager.Instance()._blockageList[0].GetComponent<BlockageStateMachine>();
+		PlayerStateMachine psm = Current();
+		Press("NE");
+
+		Choose(blockage.getPopupActionObject(), "SubPanel_2");
+		Assert.True(Run(() => blockage.isEngineeringDone && blockage.IsCurrentState<BlockageStateIdle>() && psm.IsCurrentState<PlayerStateIdle>(), 15),
+			StateOf(blockage) + " " + StateOf(psm) + " " + blockage.actionType + Logged());
+		Assert.Equal(Const.WALKABLE, blockage.currentTile.tag);
+		Assert.Equal(blockage.action2Points, psm.GetPlayerStepCount());
+	}
+
+	[Fact]
+	public void Hailing_the_transponder_rolls_the_diplomacy_skill_and_reveals_it()
+	{
+		Mission();
+		AlienTransponderStateMachine transponder = AlienTransponderManager.Instance()._alienTransponderList[0].GetComponent<AlienTransponderStateMachine>();
+		PlayerStateMachine psm = Current();
+		// The hail rolls diplomacy against the transponder's first skill value: a sure thing here.
+		Assert.Equal(ActionType.Diplomacy, transponder.action1);
+		Assert.Equal(100, AMManager.Instance().skillCheck(psm.diplomacySkills, transponder.action1SkillPoints));
+
+		Choose(transponder.getPopupActionObject(), "SubPanel_1");
+		Assert.True(Run(() => transponder.isRevealed && transponder.IsCurrentState<AlienTransponderStateIdle>() && psm.IsCurrentState<PlayerStateIdle>(), 15),
+			StateOf(transponder) + " " + StateOf(psm) + Logged());
+		Assert.False(transponder.isDiplomacyFailed);
+		Assert.Equal(LocalizationManager.Instance.GetText("POPUP_ALIENTRANSPONDER_DIPLOMACY_SUCCESS"),
+			GameObject.Find("CombatCanvas").transform.Find("PopUpMsg/Text").GetComponent<Text>().text);
+		Assert.Equal(transponder.action1Points, psm.GetPlayerStepCount());
+	}
+
+	[Fact]
 	public void Mining_the_dilithium_outcrop_pays_dilithium_and_clears_the_tile()
 	{
 		Mission();
 		DilithiumOutcropStateMachine outcrop = DilithiumOutcropManager.Instance()._dilOutList[0].GetComponent<DilithiumOutcropStateMachine>();
 		// Two steps south-west and the outcrop on [2, 5] is beside the first officer.
 		PlayerStateMachine psm = Current();
-		Press(HUDUI.Instance().SouthWest);
-		Press(HUDUI.Instance().SouthWest);
+		Press("SW");
+		Press("SW");
 		Assert.Equal(Const.NONWALKABLE, outcrop.currentTile.tag);
 		int dilithium = Hud.Instance()._CollectibleDilithium;
 
@@ -480,8 +439,8 @@ public class AwayMissionPlayTests
 		CloakedStateMachine stranger = CloakedManager.Instance().cloakedObjects[0].GetComponent<CloakedStateMachine>();
 		// Two steps south-west and the stranger on [1, 4] is beside the first officer.
 		PlayerStateMachine psm = Current();
-		Press(HUDUI.Instance().SouthWest);
-		Press(HUDUI.Instance().SouthWest);
+		Press("SW");
+		Press("SW");
 
 		Choose(stranger.getPopupActionObject(), "SubPanel_1");
 		Assert.True(Run(() => stranger.IsCurrentState<CloakedStateActive>(), 15), StateOf(stranger) + " " + StateOf(psm) + Logged());
@@ -505,10 +464,10 @@ public class AwayMissionPlayTests
 		FloorHazardStateMachine spikes = FloorHazardManager.Instance().floorHazardList[0];
 		PlayerStateMachine psm = Current();
 		// On [3, 4]: walkable on an officer's turn, the first one included.
-		Press(HUDUI.Instance().SouthWest);
-		Press(HUDUI.Instance().SouthWest);
+		Press("SW");
+		Press("SW");
 		int health = psm.GetHealthPoints();
-		Press(HUDUI.Instance().SouthEast);
+		Press("SE");
 		Assert.Equal("3,4", TileOf(psm));
 		Assert.True(spikes.IsCurrentState<FloorHazardActiveState>());
 
