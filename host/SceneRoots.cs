@@ -31,6 +31,7 @@ public static partial class SceneRoots
 		AssetBundle.StandInPrefabBuilder = (bundle, asset) => MapPrefab(bundle, asset) ?? BundlePrefab(asset);
 		s_BundlePrefabs.Clear();
 		BootPrefabs();
+		MetaPrefabs();
 	}
 
 	/// <summary>Creates the root objects of the scene just loaded.</summary>
@@ -130,6 +131,7 @@ public static partial class SceneRoots
 					"{go_Shop} : ShopController [hidden]",
 					"{go_Shop}/Parent/Panel/TitleTab/CloseButton : Button");
 				HudContents(hudCanvas.GetComponent<Hud>());
+				MetaContents(hudCanvas.GetComponent<Hud>());
 				break;
 			}
 
@@ -434,8 +436,8 @@ public static partial class SceneRoots
 	}
 
 	// What the HUD canvas' panels hold, with the links of their components: the officer training
-	// window, the special offer, the room store, the shop's item templates (inactive objects the shop
-	// copies) and the officer-pack opening their purchases go to.
+	// window, the special offer, the room store and the officer-pack opening their purchases go to
+	// (the shop's own contents: MetaContents).
 	static void HudContents(Hud hud)
 	{
 		ShopPurchaseController purchase = Contents(hud.purchaseContent, "Next : Button", "Share").GetComponent<ShopPurchaseController>();
@@ -463,16 +465,6 @@ public static partial class SceneRoots
 			"OfficersScroll View/Sort Panel/SkillSort : Image, Button",
 			"OfficersScroll View/Sort Panel/NameSort/up arrow", "OfficersScroll View/Sort Panel/NameSort/Down arrow",
 			"TabHolder/ShipTab", "TabHolder/ShipInventoryTab");
-
-		ShopController shop = hud.go_Shop.GetComponent<ShopController>();
-		Contents(shop.gameObject,
-			"{officerItem} : ShopItem [hidden]", "{freeOfficerItem} : ShopItem [hidden]", "{dilithiumItem} : ShopItem [hidden]",
-			"{commandItem} : ShopItem [hidden]", "{researchItem} : ShopItem [hidden]", "{powerItem} : ShopItem [hidden]",
-			"{comboPackItem} : ComboPackItem [hidden]", "{multiplierPackItem} : ResourceMultiplierPackItem [hidden]");
-		foreach (GameObject item in new[] { shop.officerItem, shop.freeOfficerItem, shop.dilithiumItem, shop.commandItem, shop.researchItem, shop.powerItem })
-			ShopItemContents(item.GetComponent<ShopItem>(), purchase, "{dilithiumButton}/Amount : Text", "{packcostButton}/Amount : Text", "{claimButton}/Cost : Text");
-		ShopItemContents(shop.comboPackItem.GetComponent<ComboPackItem>(), purchase);
-		ShopItemContents(shop.multiplierPackItem.GetComponent<ResourceMultiplierPackItem>(), purchase);
 	}
 
 	// A shop row: its own links, and the purchase controller its officer packs go to.
