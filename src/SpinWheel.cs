@@ -166,7 +166,7 @@ public class SpinWheel : MonoBehaviour
         }
 
         if (hudInstance.COUNTER_SPIN == 1) {
-            hudInstance.CheckSpinWheelCount();
+            hudInstance.CheckSpinWheelCount(true);
         }
         StartCoroutine(EnableDisableClosebutton());
 
