@@ -157,8 +157,8 @@ public static partial class SceneRoots
 			"{optionPanel}/Cheat : Image, Button -> Settings.cheatButton => Settings.ShowCheatPanel",
 			"ContentHolder/Frame/Connect -> Settings.connectPanel",
 			"{connectPanel}/GooglePlay : Image, Button => Settings.GooglePlayButtonAction", "{connectPanel}/GooglePlay/Connected [hidden]",
-			"{connectPanel}/Facebook : Image, Button => Settings.FacebookLoginLogout", "{connectPanel}/Facebook/Connected -> Settings.fbConnected",
-			"{connectPanel}/Twitter : Image, Button => Settings.TwitterLoginLogout", "{connectPanel}/Twitter/Connected -> Settings.twitterConnected",
+			"{connectPanel}/FacebookLogin : Image, Button => Settings.FacebookLoginLogout", "{connectPanel}/FacebookLogin/Connected -> Settings.fbConnected",
+			"{connectPanel}/TwitterLogin : Image, Button => Settings.TwitterLoginLogout", "{connectPanel}/TwitterLogin/Connected -> Settings.twitterConnected",
 			"{connectPanel}/Kongregate : Image, Button => Settings.KongregateButtonAction",
 			"ContentHolder/Frame/Help -> Settings.helpPanel [hidden]", "ContentHolder/Frame/Credits -> Settings.creditScreenPanel [hidden]",
 			"ContentHolder/Frame/Support -> Settings.supportPanel",
@@ -178,8 +178,9 @@ public static partial class SceneRoots
 
 	// What the meta windows hold on the HUD canvas: the shop (its tabs, each tab's item template
 	// that the shop copies into it, with the buy buttons wired), the pack opening's share button,
-	// the background the spin wheel moves onto, the HUD's short message line that their rewards
-	// use (its text on its image), and the social screen's leaderboard and friends.
+	// the background the spin wheel moves onto, what of the HUD their rewards use (the short
+	// message line, the alerts' backing image, the icons a reward moves to its HUD bar), and the
+	// social screen's leaderboard and friends.
 	static void MetaContents(Hud hud)
 	{
 		ShopPurchaseController purchase = Contents(hud.purchaseContent, "Share : Image, Button => ShopPurchaseController.ShareButtonAction")
@@ -214,6 +215,14 @@ public static partial class SceneRoots
 		ShopItemContents(shop.comboPackItem.GetComponent<ComboPackItem>(), purchase, "{packCostButton} => ComboPackItem.BuyButton");
 		ShopItemContents(shop.multiplierPackItem.GetComponent<ResourceMultiplierPackItem>(), purchase, "{packCostButton} => ResourceMultiplierPackItem.BuyButton");
 
+		// Where on the HUD a reward's icon lands (the resource bars, the dilithium count, the
+		// probes) and the flash each bar shows when it is paid.
+		Transform resources = hud.transform.Find("HudPanel/ResourcePanel");
+		foreach (var (bar, flash) in new[] { (resources.Find("CommandBtn"), "cmd"), (resources.Find("PowerBtn"), "pwr"), (resources.Find("ResearchBtn"), "rsh"),
+			(hud.DilithiumCountText.transform.parent, "dil"), (hud.transform.Find("HudPanel/HUD Info Box/Probe Button"), null) })
+			foreach (string part in new[] { "flysourcedestinationObj", flash })
+				if (part != null && bar.Find(part) == null) Child(bar.gameObject, part, typeof(RectTransform)).SetActive(part == "flysourcedestinationObj");
+
 		// The HUD's buttons that open these windows (the HUD's own wiring, here until the HUD's
 		// buttons are wired with the HUD).
 		const string middle = "HudPanel/HUD Info Box/HUD Info Box Middle/";
@@ -223,7 +232,8 @@ public static partial class SceneRoots
 
 		// The social screen (closed until opened): the leaderboard, asked for each time it opens,
 		// with the player's own bar; the Facebook friends with sign-in, search and sorting.
-		Contents(hud.gameObject, "SpinWheelBackground [hidden]", "PopUpMsg : Image", "PopUpMsg/Text : Text",
+		Contents(hud.gameObject, "SpinWheelBackground [hidden]", "PopUpMsg : Image", "PopUpMsg/Text : Text", "InGameAlerts : Image",
+			"{ShopResourceIcon}/Command", "{ShopResourceIcon}/Power", "{ShopResourceIcon}/Research", "{ShopResourceIcon}/Dilithium", "{ShopResourceIcon}/Probe",
 			"{socialCloseButton} : Image, Button => Hud.SocialWindowCloseButtonAction",
 			"Social/Leaderboard : LeaderboardUI", "Social/Leaderboard/Loading -> LeaderboardUI.loadingIndicator",
 			"Social/Leaderboard/Heading -> LeaderboardUI.heading",
