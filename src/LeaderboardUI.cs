@@ -89,9 +89,9 @@ public class LeaderboardUI : MonoBehaviour
 
     void ClearLeaderboard()
     {
-        // GetComponentInChildren<Transform> returns the holder's own transform. Enumerating a
-        // Transform visits its direct children.
-        foreach (Transform child in pvpPlayerRankItemHolder.GetComponentInChildren<Transform>())
+        // GetComponentInChildren<Transform>(true) returns the holder's own transform, also while it
+        // is inactive (as in OnDisable). Enumerating a Transform visits its direct children.
+        foreach (Transform child in pvpPlayerRankItemHolder.GetComponentInChildren<Transform>(true))
         {
             Destroy(child.gameObject);
         }
