@@ -15,10 +15,10 @@ public static partial class SceneRoots
 		// ---- the shop ----
 
 		// A resource pack bought with dilithium: the box opening, its skip button, the coloured
-		// parts and the resource icons that fly to the HUD bar (the first stays, icons 1 to 8 fly
-		// from the offsets ShopItem gives them).
+		// parts and the resource icons, each with its animation, that fly to the HUD bar (the first
+		// stays, icons 1 to 8 fly from the offsets ShopItem gives them).
 		Prefab("Prefabs/Common/Box", new[] { ". : RectTransform, Animator", "SkipButton : Image, Button", "01 : Image", "OL : Image", "Glow : Image",
-			"ResourceCommand : Image, Animator" }.Concat(Enumerable.Range(1, 8).Select(i => "ResourceCommand/Icon" + i + " : Image")).ToArray());
+			"ResourceCommand : Image, Animator" }.Concat(Enumerable.Range(1, 8).Select(i => "ResourceCommand/Icon" + i + " : Image, Animator")).ToArray());
 		// The officer-pack opening (PackOpen): the capsule whose clips open it (the capsule's
 		// animation event hands over to PackOpen on its parent), the cards it gathers into the
 		// final panel, the skip button and OK (OkButtonAction).
@@ -179,8 +179,8 @@ public static partial class SceneRoots
 	// What the meta windows hold on the HUD canvas: the shop (its tabs, each tab's item template
 	// that the shop copies into it, with the buy buttons wired), the pack opening's share button,
 	// the background the spin wheel moves onto, what of the HUD their rewards use (the short
-	// message line, the alerts' backing image, the icons a reward moves to its HUD bar), and the
-	// social screen's leaderboard and friends.
+	// message line, the icons a reward moves to its HUD bar, where they land and the bar's flash),
+	// and the social screen's leaderboard and friends.
 	static void MetaContents(Hud hud)
 	{
 		ShopPurchaseController purchase = Contents(hud.purchaseContent, "Share : Image, Button => ShopPurchaseController.ShareButtonAction")
@@ -223,18 +223,14 @@ public static partial class SceneRoots
 			foreach (string part in new[] { "flysourcedestinationObj", flash })
 				if (part != null && bar.Find(part) == null) Child(bar.gameObject, part, typeof(RectTransform)).SetActive(part == "flysourcedestinationObj");
 
-		// The HUD's buttons that open these windows (the HUD's own wiring, here until the HUD's
-		// buttons are wired with the HUD).
-		const string middle = "HudPanel/HUD Info Box/HUD Info Box Middle/";
-		Contents(hud.gameObject, "HUD BottomPanel/UI_QUARK => Hud.ShowQuark", "HUD BottomPanel/UI_STORE_TITLE => Hud.ShowShop",
-			middle + "UI_QUEST : Button => Hud.ShowQuests", middle + "UI_ACHIEVEMENT => Hud.ShowAchievements",
-			middle + "UI_SOCIAL => Hud.SocialButtonAction", "{go_SideButtonPanel}/Settings Button  => Hud.ShowSettingPanel(false)");
+		// The background the spin wheel moves onto; the HUD's message line, and the icons a reward
+		// moves to its bar.
+		Contents(hud.gameObject, "SpinWheelBackground [hidden]", "PopUpMsg : Image", "PopUpMsg/Text : Text",
+			"{ShopResourceIcon}/Command", "{ShopResourceIcon}/Power", "{ShopResourceIcon}/Research", "{ShopResourceIcon}/Dilithium", "{ShopResourceIcon}/Probe");
 
 		// The social screen (closed until opened): the leaderboard, asked for each time it opens,
 		// with the player's own bar; the Facebook friends with sign-in, search and sorting.
-		Contents(hud.gameObject, "SpinWheelBackground [hidden]", "PopUpMsg : Image", "PopUpMsg/Text : Text", "InGameAlerts : Image",
-			"{ShopResourceIcon}/Command", "{ShopResourceIcon}/Power", "{ShopResourceIcon}/Research", "{ShopResourceIcon}/Dilithium", "{ShopResourceIcon}/Probe",
-			"{socialCloseButton} : Image, Button => Hud.SocialWindowCloseButtonAction",
+		Contents(hud.gameObject, "{socialCloseButton} : Image, Button => Hud.SocialWindowCloseButtonAction",
 			"Social/Leaderboard : LeaderboardUI", "Social/Leaderboard/Loading -> LeaderboardUI.loadingIndicator",
 			"Social/Leaderboard/Heading -> LeaderboardUI.heading",
 			"Social/Leaderboard/Scroll View/Viewport/Content -> LeaderboardUI.pvpPlayerRankItemHolder",

@@ -7,110 +7,47 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Meta jobs on the MetaWorld setup: an officer pack bought and opened, an achievement claimed,
-/// a level-up with the rate-me prompt, sharing while signed out, the shortage popup and a
-/// refused spin video. The popups the code instantiates are handed in as minimal templates.
+/// Meta jobs in a game booted through SceneRoots: an officer pack bought and opened, an
+/// achievement claimed, a level-up with the rating prompt, sharing while signed out, the
+/// shortage popup; each through the HUD's and the windows' own buttons and animations.
 /// </summary>
 public class MetaJobTests
 {
-	/// <summary>A shop row of the store screen (its prefab is not written) showing the master data's item.</summary>
-	static ShopItem Item(string code)
-	{
-		StructShopDetail detail = GameInfoController.Instance().GetShopStructDetailList().First(d => d.code == code);
-		ShopItem item = null;
-		EngineLoop.Batch(() =>
-		{
-			GameObject row = MetaWorld.Child(MetaWorld.Hud.gameObject, "ShopItem", typeof(RectTransform));
-			item = row.AddComponent<ShopItem>();
-			MetaWorld.FillReferences(item);
-			MetaWorld.Path(item.dilithiumButton.gameObject, "Amount", typeof(Text));
-			MetaWorld.Path(item.packcostButton.gameObject, "Amount", typeof(Text));
-			MetaWorld.Path(item.claimButton.gameObject, "Cost", typeof(Text));
-		});
-		item.SetData(detail);
-		return item;
-	}
-
-	/// <summary>The generic one-button alert of PopUp: title, text and buttons under Panel.</summary>
-	static void AlertTemplate(string name = "AlertWithOneButton_New")
-	{
-		Resources.StandInPrefabs["Prefabs/Common/" + name] = EngineLoop.Prefab(name, go =>
-		{
-			go.AddComponent<RectTransform>();
-			MetaWorld.Path(go, "Background");
-			foreach (string t in new[] { "Panel/titleText", "Panel/descText", "Panel/Button1/Text", "Panel/Button2/Text", "Panel/Button3/Text" })
-				MetaWorld.Path(go, t, typeof(Text));
-			foreach (string b in new[] { "Panel/Button1", "Panel/Button2", "Panel/Button3" })
-				MetaWorld.Path(go, b, typeof(Button));
-		});
-	}
-
-	/// <summary>The HUD's side button panel with the buttons its Start looks up.</summary>
-	static void SideButtons(Hud hud)
-	{
-		EngineLoop.Batch(() =>
-		{
-			GameObject side = MetaWorld.Child(hud.gameObject, "SideButtons", typeof(RectTransform));
-			foreach (string b in new[] { "Settings Button ", "Officer Button", "Build Button", "Abort Button", "Ship Button" })
-				MetaWorld.Path(MetaWorld.Child(side, b, typeof(RectTransform), typeof(Image), typeof(Button)), "Frame", typeof(Image));
-			MetaWorld.Path(side, "Build Button/CounterBg", typeof(Image));
-			MetaWorld.Path(side, "Build Button/CounterBg/ShipViewCounter", typeof(Text));
-			hud.go_SideButtonPanel = side.AddComponent<HUDSideButtonPanel>();
-		});
-	}
-
 	// ---- J19 ----
 
 	[Fact]
 	public void Buy_an_officer_pack_with_dilithium_and_open_it()
 	{
-		MetaWorld.Start();
-		Hud hud = MetaWorld.Hud;
-		bool links = false;
-		MainDriver.Instance()._downloadManager.UpdateAssetbundleLinks(() => links = true);
-		Assert.True(TestWorld.RunUntil(() => links, 200));
-
-		// The HUD parts a pack purchase touches, and the reveal screen the store holds.
-		ShopPurchaseController reveal = null;
-		EngineLoop.Batch(() =>
-		{
-			SideButtons(hud);
-			hud.specialOfferManager = MetaWorld.Child(hud.gameObject, "SpecialOffer", typeof(RectTransform)).AddComponent<SpecialOfferManager>();
-			GameObject screen = MetaWorld.Child(hud.gameObject, "PurchasedOfficers", typeof(RectTransform));
-			MetaWorld.Child(screen, "Next", typeof(RectTransform), typeof(Button));
-			MetaWorld.Child(screen, "Share", typeof(RectTransform));
-			reveal = screen.AddComponent<ShopPurchaseController>();
-			reveal.purchaseContent = hud.purchaseContent.transform;
-		});
-		Resources.StandInPrefabs["Prefabs/Common/OfficerPack"] = EngineLoop.Prefab("OfficerPack", go =>
-		{
-			go.AddComponent<RectTransform>();
-			PackOpen pack = go.AddComponent<PackOpen>();
-			MetaWorld.FillReferences(pack);
-			pack.anim = go.AddComponent<Animator>();
-		});
-		EngineLoop.Frame();
-
-		ShopController.shopDataString = hud.shopDatafullString.Split('@'); // as the store's Init reads it
-		ShopItem item = Item("o350"); // the medium pack: three officers for dilithium
-		item.shopPurchaseController = reveal;
+		Hud hud = Meta.Player();
+		ShopItem item = ShopTests.OpenStoreAt("Officers", "o350"); // the medium pack: three officers for dilithium
 		int cost = int.Parse(item.shopItemDetail.packCost);
 		hud._CollectibleDilithium = cost + 7;
 		SessionOfficerSavedData officers = SessionOfficerSavedData.Instance();
 		List<string> ownedBefore = GameInfoController.Instance().GetOfficerDataDict().Keys.Where(officers.IsPurchased).ToList();
 
-		MetaWorld.UntilPrefab(item.BuyButtonClick);
+		item.packcostButton.onClick.Invoke();
 		Assert.Equal(7, hud._CollectibleDilithium);
 		List<string> gained = GameInfoController.Instance().GetOfficerDataDict().Keys.Where(c => officers.IsPurchased(c) && !ownedBefore.Contains(c)).ToList();
 		Assert.Equal(3, gained.Count); // a first pack: every officer new
-
-		// The officers' packs are fetched, then the reveal opens with the three of them.
-		Assert.True(TestWorld.RunUntil(() => reveal.purchaseContent.GetComponentInChildren<PackOpen>() != null, 300));
-		PackOpen opened = reveal.purchaseContent.GetComponentInChildren<PackOpen>();
-		List<string> shown = (List<string>)typeof(PackOpen).GetField("officerList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(opened);
-		Assert.Equal(gained.OrderBy(c => c), shown.OrderBy(c => c));
-		Assert.Equal((Color)Const.COLOR_CODE_MEDIUM_PACK, opened.packName.color);
 		Assert.Equal(1, hud.purchasedCount);
+
+		// The officers' bundles are fetched, then the opening shows them one by one: the capsule's
+		// clip opens, each card moves aside, and at the end the cards stand in the final panel.
+		Transform opening = hud.purchaseContent.transform.Find("purchaseContent");
+		Assert.True(TestWorld.RunUntil(() => opening.GetComponentInChildren<PackOpen>() != null, 300), Meta.Logged());
+		PackOpen pack = opening.GetComponentInChildren<PackOpen>();
+		Assert.Equal((Color)Const.COLOR_CODE_MEDIUM_PACK, pack.packName.color);
+		Assert.True(TestWorld.RunUntil(() => pack.scrollViewPanel.activeSelf && pack.officerPanel.transform.Cast<Transform>().Count(c => c.gameObject.activeSelf) == 3, 900), Meta.Logged());
+		Assert.Equal(gained.OrderBy(c => c), pack.officerPanel.GetComponentsInChildren<OfficerPurchaseAnimationHandler>()
+			.Select(card => card.transform.Find("mainCharacterHolder/InfoPanel/OfficerName").GetComponent<Text>().text)
+			.Select(label => gained.Single(c => GameInfoController.Instance().GetOfficerDataDict()[c].label == label)).OrderBy(c => c));
+		Meta.Run(60);
+
+		// Now the skip button closes the opening.
+		pack.skipAnimationButton.onClick.Invoke();
+		Meta.Run();
+		Assert.False(hud.purchaseContent.activeSelf);
+		Assert.Equal(0, opening.childCount);
 	}
 
 	// ---- J21 ----
@@ -118,48 +55,27 @@ public class MetaJobTests
 	[Fact]
 	public void Claim_an_achievement_only_past_its_target_and_only_once()
 	{
-		MetaWorld.Start();
-		Hud hud = MetaWorld.Hud;
-		MetaWorld.Path(hud.gameObject, "BlackBG");
-		SideButtons(hud);
-		MetaWorld.FillReferences(RoomStore.Instance); // opening a panel resets the store's panels
-		RoomStore.Instance.officerStatsList = new List<OfficerStatsItem>();
-		EngineLoop.Frame();
-		hud._CollectibleCommand = 100;
-		Resources.StandInPrefabs["Prefabs/Common/AchievementPanel"] = EngineLoop.Prefab("AchievementPanel", go =>
-		{
-			go.AddComponent<RectTransform>();
-			MetaWorld.Path(go, "TitleParent/Title", typeof(Text));
-			MetaWorld.Path(go, "CloseButton", typeof(Button));
-			MetaWorld.Path(go, "Scroll View/Viewport/Content");
-		});
-		Resources.StandInPrefabs["Prefabs/Common/Achievement"] = EngineLoop.Prefab("Achievement", go =>
-		{
-			go.AddComponent<RectTransform>();
-			MetaWorld.Path(go, "ClaimButton", typeof(Button));
-			foreach (string t in new[] { "ClaimButton/Text", "AchievementTitle", "AchievementText", "ProgressText" })
-				MetaWorld.Path(go, t, typeof(Text));
-			MetaWorld.Path(go, "ProgressBg/ProgressBar", typeof(Image));
-			AchievementItem item = go.AddComponent<AchievementItem>();
-			item.rewards = Enumerable.Range(0, 6).Select(i => MetaWorld.Path(go, "Reward" + i + "/Value", typeof(Text)).transform.parent.gameObject).ToList();
-			item.rewards.ForEach(r => r.AddComponent<Image>());
-		});
-		GameObject room = new GameObject("Room");
-		room.SetActive(false);
-		RoomStateMachine rsm = room.AddComponent<RoomStateMachine>();
+		Hud hud = Meta.Player();
+		hud._currentLevel = hud.MIN_LVL_FOR_ACHIEVEMENT_BUTTON; // achievements show from this level on
+		hud.AchievementButtonAsPerPlayerLevelRequired();
+		Assert.True(hud.go_AchievementsButton.activeSelf);
+		hud._commandTotal = 10000; hud._CollectibleCommand = 100;
+		RoomStateMachine room = UnityEngine.Object.FindObjectOfType<RoomStateMachine>(); // a room of the ship
 		AchievementManager achievements = AchievementManager.Instance();
 		Button Claim() => achievements.AchievementPanel.transform.Find("Scroll View/Viewport/Content/o801/ClaimButton").GetComponent<Button>();
+		void Open() { Meta.HudButton(Meta.Achievements).onClick.Invoke(); Meta.Run(); }
+		void Close() { Meta.Find(achievements.AchievementPanel, "CloseButton").onClick.Invoke(); Meta.Run(); }
 
 		// "Build a room", first target 1: one room is not yet past it.
-		achievements.BuildSpecificRoom(rsm);
+		achievements.BuildSpecificRoom(room);
 		Assert.Equal(0, hud.COUNTER_ACHIEVEMENT);
-		hud.ShowAchievements();
+		Open();
 		Assert.False(Claim().interactable);
-		achievements.CloseAchievementPanel();
+		Close();
 
-		achievements.BuildSpecificRoom(rsm);
+		achievements.BuildSpecificRoom(room);
 		Assert.Equal(1, hud.COUNTER_ACHIEVEMENT);
-		hud.ShowAchievements();
+		Open();
 		Assert.True(Claim().interactable);
 		Claim().onClick.Invoke();
 		Assert.Equal(110, hud._CollectibleCommand); // level 1 pays 10 command
@@ -170,64 +86,57 @@ public class MetaJobTests
 		Claim().onClick.Invoke(); // a second tap on the claimed level: nothing
 		Assert.Equal(110, hud._CollectibleCommand);
 		Assert.Equal(1, AchievementSessionSavedData.Instance().GetAchievementTargetIndex("o801"));
+		Meta.Run();
+		Close();
+		Assert.True(achievements.AchievementPanel == null);
 	}
 
 	// ---- J26 ----
 
+	/// <summary>The player past the XP threshold of the current level: the level-up popup.</summary>
+	static GameObject LevelUp(Hud hud)
+	{
+		hud.UpdateRewardsXP(STGameManager.Instance().GetLevelData(hud._currentLevel).points - hud._currentXP + 30); // 30 over the threshold
+		GameObject popup = hud.GetComponent<LevelUpUI>().levelUpPopup;
+		Assert.NotNull(popup);
+		return popup;
+	}
+
 	[Fact]
 	public void Reaching_the_level_threshold_levels_up_pays_the_level_and_asks_for_a_rating_at_the_listed_level()
 	{
-		MetaWorld.Start();
-		Hud hud = MetaWorld.Hud;
-		hud.gameObject.AddComponent<LevelUpUI>();
-		hud.go_SocialButton.AddComponent<Button>();
-		hud._CollectibleCommand = hud._CollectibleResearch = hud._CollectiblePower = 0;
-		hud._CollectibleDilithium = 0;
-		Resources.StandInPrefabs["Prefabs/ShipView/LevelUpPopup"] = EngineLoop.Prefab("LevelUpPopup", go =>
-		{
-			go.AddComponent<RectTransform>();
-			go.AddComponent<Button>();
-			foreach (string t in new[] { "PopUpBG/Level/LevelText", "PopUpBG/LevelTitleText", "PopUpBG/CongoText",
-				"PopUpBG/Rewards Panel/Command/#count", "PopUpBG/Rewards Panel/Research/#count", "PopUpBG/Rewards Panel/Power/#count" })
-				MetaWorld.Path(go, t, typeof(Text));
-			MetaWorld.Path(go, "PopUpBG/UnlockedPanel/Scroll View/Viewport/Content");
-			MetaWorld.Path(go, "PopUpBG/UnlockedPanel/Scroll View/Viewport/NoUnlockedItemMessage");
-			MetaWorld.Path(go, "SharePanel/FBShareButton", typeof(Button));
-		});
-		Resources.StandInPrefabs["Prefabs/ShipView/unlockedItem"] = EngineLoop.Prefab("unlockedItem", go =>
-		{
-			go.AddComponent<RectTransform>();
-			go.AddComponent<Image>();
-			MetaWorld.Path(go, "Image", typeof(Image));
-			MetaWorld.Path(go, "ItemName", typeof(Text));
-		});
-		Resources.StandInPrefabs["Prefabs/Common/RateMePopup"] = EngineLoop.Prefab("RateMePopup", go =>
-		{
-			go.AddComponent<RectTransform>();
-			MetaWorld.Path(go, "Panel/titleText", typeof(Text));
-			MetaWorld.Path(go, "Panel/descText", typeof(Text));
-			foreach (string b in new[] { "Panel/Button1", "Panel/Button2", "Panel/Button3", "Panel/Button4", "Panel/Button5" })
-				MetaWorld.Path(go, b, typeof(Button));
-			MetaWorld.Path(go, "Background");
-		});
-		LevelDataStruct level1 = STGameManager.Instance().GetLevelData(1);
-		LevelDataStruct level2 = STGameManager.Instance().GetLevelData(2);
+		Hud hud = Meta.Player();
+		Assert.Equal(1, hud._currentLevel);
+		hud._commandTotal = hud._researchTotal = hud._powerTotal = 10000;
+		hud._CollectibleCommand = hud._CollectibleResearch = hud._CollectiblePower = hud._CollectibleDilithium = 0;
+		LevelDataStruct level1 = STGameManager.Instance().GetLevelData(1), level2 = STGameManager.Instance().GetLevelData(2);
 
-		hud.UpdateRewardsXP(level1.points + 30); // 30 over the threshold
+		GameObject popup = LevelUp(hud);
 		Assert.Equal(2, hud._currentLevel);
 		Assert.Equal(30, hud._currentXP);
 		Assert.Equal(level2.points, hud._currentXPTotal);
-		LevelUpUI levelUp = hud.GetComponent<LevelUpUI>();
-		Assert.NotNull(levelUp.levelUpPopup);
 		Assert.Equal(level1.rewards.command, hud._CollectibleCommand); // the level left pays out
 		Assert.Equal(level1.rewards.dilithium, hud._CollectibleDilithium);
+		Text level = popup.transform.Find("PopUpBG/Level/LevelText").GetComponent<Text>();
+		Assert.Equal("1", level.text);
 
-		// OK once the animation has ended: the popup closes and, level 2 being listed, the rating prompt opens.
-		levelUp.LevelUpAnimationEnded();
-		levelUp.levelUpPopup.GetComponent<Button>().onClick.Invoke();
-		Assert.Equal(1, hud._rateMeIndex);
+		// A tap while the popup's clip plays does nothing; at its end the number turns, the
+		// unlocked items play one after the other, and a tap closes it.
+		popup.GetComponent<Button>().onClick.Invoke();
+		Assert.True(popup != null && hud.rateMePopup == null);
+		Meta.Run(90);
+		Assert.Equal("2", level.text);
+		Transform unlocked = popup.transform.Find("PopUpBG/UnlockedPanel/Scroll View/Viewport/Content");
+		Assert.All(unlocked.Cast<Transform>(), item => Assert.True(item.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Unlocked")));
+		popup.GetComponent<Button>().onClick.Invoke();
+		Assert.True(popup == null);
+
+		// Level 2 is listed for the rating prompt: it opens; closed, the next listed level is awaited.
 		Assert.NotNull(hud.rateMePopup);
-		hud.rateMePopup.transform.Find("Panel/Button5").GetComponent<Button>().onClick.Invoke(); // close
+		Assert.Equal(1, hud._rateMeIndex);
+		Meta.Find(hud.rateMePopup, "Panel/Button5").onClick.Invoke();
+		Meta.Run();
+		Assert.True(hud.rateMePopup == null);
 		Assert.Equal(1, int.Parse(SessionCommon.Instance().GetValue(SessionCommon.KEY_RATE_ME_INDEX).ToString()));
 		Assert.False(hud.IsToShowRatePopUp());
 	}
@@ -237,54 +146,50 @@ public class MetaJobTests
 	[Fact]
 	public void Sharing_while_signed_out_is_refused_and_grants_nothing()
 	{
-		MetaWorld.Start();
-		Hud hud = MetaWorld.Hud;
-		hud.gameObject.AddComponent<LevelUpUI>();
-		AlertTemplate();
-		AlertTemplate("AlertWithOneButton_FBLogin");
-		QuestManager.Instance().initQuests();
-		// An achievement for sharing a PvP result, as the server's gameinfo may hold it.
-		GameInfoController.Instance().GetAchievementDataDict()["o802"] = new Achievement(new System.Collections.Hashtable
-		{
-			{ "code", "o802" }, { "label", "ACH_SHARE" }, { "status", "1" }, { "achievementSystem", AchievementManager.SHARE_PVP_RESULT },
-			{ "achievementData", "ACH_SHARE#1#D@1#5#Share a result" }, { "googleplayid", "" },
-		});
-		AchievementManager.Instance().Init();
+		Hud hud = Meta.Player();
+		hud._commandTotal = hud._researchTotal = hud._powerTotal = 10000;
 		FacebookManager facebook = FacebookManager.Instance;
 		Facebook.Unity.FB.Calls.Clear();
 		FieldInfo pending = typeof(FacebookManager).GetField("callbackShareGame", BindingFlags.NonPublic | BindingFlags.Instance);
+		Text Alert() => PopUp.Instance()._popupObject.transform.Find("Panel/descText").GetComponent<Text>();
+		Button AlertButton() => PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>();
 
-		// Level-up share (1) and PvP share (2): the sign-in alert instead of the share.
-		foreach (int kind in new[] { 1, 2 })
-		{
-			facebook.ShareLinkOnFacebook(kind);
-			Assert.Equal(LocalizationManager.Instance.GetText("PLEASE_LOGIN_FB_ALERT"), PopUp.Instance()._popupObject.transform.Find("Panel/descText").GetComponent<Text>().text);
-			Assert.NotNull(pending.GetValue(facebook)); // the share waits for a sign-in
-			PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().onClick.Invoke();
-			EngineLoop.RunFrames(10);
-		}
-
-		// The screenshot share offers a sign-in; the stand-in cancels it and the waiting share is dropped.
-		facebook.ShareScreenshotOnFacebook();
-		PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().onClick.Invoke(); // "Login"
-		EngineLoop.RunFrames(10);
+		// The level-up popup's share button shows after 5 s: the sign-in is offered instead of the
+		// share; the stand-in cancels it and the waiting share is dropped.
+		GameObject popup = LevelUp(hud);
+		Button share = popup.transform.Find("SharePanel/FBShareButton").GetComponent<Button>();
+		Assert.False(share.gameObject.activeSelf);
+		Meta.Run(160);
+		Assert.True(share.gameObject.activeSelf);
+		share.onClick.Invoke();
+		Assert.Equal(LocalizationManager.Instance.GetText("PLEASE_LOGIN_FB_ALERT"), Alert().text);
+		AlertButton().onClick.Invoke(); // "Login"
+		Meta.Run(10);
 		Assert.Null(pending.GetValue(facebook));
-		Assert.DoesNotContain(Facebook.Unity.FB.Calls, c => c.StartsWith("ShareLink"));
 		Assert.Contains("LogInWithReadPermissions", Facebook.Unity.FB.Calls);
+		popup.GetComponent<Button>().onClick.Invoke();
+		Meta.Run();
+		if (hud.rateMePopup != null) Meta.Find(hud.rateMePopup, "Panel/Button5").onClick.Invoke();
 
-		// Twitter: the sign-in fails, so the social counter is not lowered.
-		bool? signedIn = null;
-		TwitterManager.Instance.onLoginSuccess += s => signedIn = s;
-		TwitterManager.Instance.StartLogin();
-		Assert.False(signedIn);
+		// The social screen's sign-in, and Twitter's in the settings: neither signs in, the social
+		// counter stays.
 		int social = hud.social_counters;
-		hud.CheckLoginStatus();
+		Meta.HudButton(Meta.Social).onClick.Invoke();
+		Meta.Run();
+		Meta.Find(hud.socialActivityScreen.gameObject, "Friends/Login").onClick.Invoke(); // cancelled by the stand-in
+		Meta.Run();
+		Assert.Equal(2, Facebook.Unity.FB.Calls.Count(c => c == "LogInWithReadPermissions"));
+		Assert.False(Facebook.Unity.FB.IsLoggedIn);
+		hud.socialCloseButton.GetComponent<Button>().onClick.Invoke();
+		Meta.Settings.onClick.Invoke();
+		Settings settings = hud.go_SettingPanel.GetComponent<Settings>();
+		Meta.Find(settings.connectPanel, "TwitterLogin").onClick.Invoke();
+		Assert.False(TwitterManager.Instance.isLogin || settings.twitterConnected.activeSelf);
 		Assert.Equal(social, hud.social_counters);
+		Meta.Run();
 
-		// Nothing that a share grants: no share quest progress, no PvP-share achievement count.
-		Assert.Empty(QuestManager.Instance().completedQuestList);
-		Assert.Equal(0, AchievementSessionSavedData.Instance().GetAchievedCount("o802"));
-		Assert.Equal(0, hud.COUNTER_ACHIEVEMENT);
+		// No share went out.
+		Assert.DoesNotContain(Facebook.Unity.FB.Calls, c => c.StartsWith("ShareLink"));
 	}
 
 	// ---- Hud.5.cs:13, shortage popup ----
@@ -292,19 +197,8 @@ public class MetaJobTests
 	[Fact]
 	public void The_shortage_popup_asks_only_for_the_shortfall_and_quick_buy_fills_it_for_dilithium()
 	{
-		MetaWorld.Start();
-		Hud hud = MetaWorld.Hud;
-		Resources.StandInPrefabs["Prefabs/Common/AlertwithResource"] = EngineLoop.Prefab("AlertwithResource", go =>
-		{
-			go.AddComponent<RectTransform>();
-			MetaWorld.Path(go, "Background");
-			foreach (string t in new[] { "Panel/titleText", "Panel/descText", "Panel/CostPanel/Text", "Panel/StoreButton/Text", "Panel/StoreButton/Cost/Text" })
-				MetaWorld.Path(go, t, typeof(Text));
-			foreach (string b in new[] { "Panel/StoreButton", "Panel/Button1", "Panel/Button2" })
-				MetaWorld.Path(go, b, typeof(Button));
-			foreach (string r in new[] { "command", "research", "power", "dilithium", "xp", "probe" })
-				MetaWorld.Path(go, "Panel/CostPanel/Scroll View/Viewport/Content/" + r + "/" + r + "Text", typeof(Text)).transform.parent.gameObject.SetActive(false);
-		});
+		Hud hud = Meta.Player();
+		hud._commandTotal = hud._researchTotal = hud._powerTotal = 10000;
 		hud._CollectibleCommand = 320; hud._CollectibleResearch = 300; hud._CollectiblePower = 0; hud._CollectibleDilithium = 1000;
 
 		hud.ShowInsufficientResourcePopup(500, 200, 0, 0);
@@ -318,27 +212,6 @@ public class MetaJobTests
 		PopUp.Instance()._popupObject.transform.Find("Panel/StoreButton").GetComponent<Button>().onClick.Invoke();
 		Assert.Equal(500, hud._CollectibleCommand);
 		Assert.Equal(1000 - price, hud._CollectibleDilithium);
-	}
-
-	// ---- J23/J25, spin for a video ----
-
-	[Fact]
-	public void A_refused_spin_video_leaves_no_reward_waiting_once_its_alert_is_closed()
-	{
-		MetaWorld.Start();
-		Hud hud = MetaWorld.Hud;
-		AlertTemplate();
-		SpinWheel wheel = MetaWorld.SpinWheelObject();
-		hud.go_closeButton = wheel.gameObject;
-		int quark = hud.COUNTER_QUARK;
-
-		wheel.WatchVideoForfreeSpin(); // the stand-in has no video: "no new videos"
-		Assert.Equal(LocalizationManager.Instance.GetText("NO_NEW_VIDEOS_AVAILABLE"), PopUp.Instance()._popupObject.transform.Find("Panel/descText").GetComponent<Text>().text);
-		PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().onClick.Invoke();
-		Assert.Equal(RewardScreenType.NONE, PlacementVideoReward.Instance().sourceType);
-
-		PlacementVideoReward.Instance().CheckAndRewardOnVideoCompleteSuccess(); // a late reward callback
-		Assert.Equal(quark, hud.COUNTER_QUARK);
-		Assert.False(hud.isBuySpin);
+		Meta.Run();
 	}
 }

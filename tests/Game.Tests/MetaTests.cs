@@ -9,189 +9,320 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The Loader scene's objects that the shop and meta screens reach (MainDriver with its session
-/// manager, the SK handler, Facebook, the ad objects, the HUD canvas and the alerts object), the
-/// master data read as the boot reads it, and a new player's session. The HUD's inspector
-/// references (labels, bars, buttons, panels) are given plain objects, as the prefab would.
+/// The windows around the ship in a game booted through SceneRoots (a returning player in the ship
+/// view), opened and used with the HUD's and the windows' own buttons as the player does.
 /// </summary>
-static class MetaWorld
+static class Meta
 {
 	public static Hud Hud => global::Hud.Instance();
 
-	public static void Start([System.Runtime.CompilerServices.CallerFilePath] string here = "")
-	{
-		TestWorld.Fresh();
-		// Built outside the tree (own artifacts folder), the data folder is found from this file.
-		if (!File.Exists(System.IO.Path.Combine(EngineSettings.DataDir, "gameinfo.json")))
-			EngineSettings.DataDir = System.IO.Path.GetFullPath(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(here), "../../data"));
-		TestWorld.StartServer();
-		EngineLoop.Batch(() =>
-		{
-			new GameObject("LoadingCanvas", typeof(RectTransform), typeof(Canvas), typeof(TweenAnimationManager));
-			GameObject driver = new GameObject("MainDriver", typeof(MainDriver), typeof(SessionManager));
-			driver.GetComponent<MainDriver>().enabled = false; // no boot: the test loads what the boot would
-			Child(driver, "SkApiHandler", typeof(SKApiHandler));
-			Child(driver, "Facebook", typeof(FacebookManager));
-			Child(driver, "IronSourceAds", typeof(ShowRewardedVideoScript), typeof(ShowOfferwallScript));
-			GameObject hud = new GameObject("CommonHUDCanvas", typeof(RectTransform), typeof(Canvas), typeof(Hud));
-			Path(hud, "InGameAlerts", typeof(Image), typeof(PopUp), typeof(StorePopUp));
-			Path(hud, "HUD BottomPanel", typeof(HUDBottomPanel));
-			foreach (string b in new[] { "UI_SYSTEM", "UI_FLEET", "UI_SHIP", "UI_QUARK", "UI_STORE_TITLE" })
-				Path(hud, "HUD BottomPanel/" + b + "/CounterBg");
-			Path(hud, "HUD BottomPanel/UI_FLEET/DamagedShipIndicator");
-			Path(hud, "StorePanelRoot/StorePanel", typeof(Animator));
-			foreach (string t in new[] { "ShipName", "HP/count", "SP/count", "Photons/count", "Phasers/count" })
-				Path(hud, "PVP_ShipInfoBox/" + t, typeof(Text));
-			Path(hud, "FireAlertPanel");
-			Path(hud, "SpinWheelBackground");
-			foreach (string r in new[] { "CommandBtn", "PowerBtn", "ResearchBtn" })
-				Path(hud, "HudPanel/ResourcePanel/" + r + "/MaxLimitText");
-		});
-		EngineLoop.Frame(); // SessionManager.Start: session folders and user
-		MainDriver.Instance()._dictInAppProductsLocalizedData = new Dictionary<string, string>(); // the store fills it
-		// The room store of the HUD's store panel; its rows (prefabs) are not written.
-		RoomStore roomStore = Hud.roomStorePanel.AddComponent<RoomStore>();
-		roomStore.roomthumbnailDict = new Dictionary<string, RoomThumbnail>();
+	/// <summary>A button of the HUD canvas, by its path.</summary>
+	public static Button HudButton(string path) => Hud.transform.Find(path).GetComponent<Button>();
 
-		Hud._commandTotal = Hud._researchTotal = Hud._powerTotal = 1000; // storage: the shop sizes its packs by it
-		// The language texts, as the localization pack registers them.
-		ResourceDatabase.Instance().UpdateTextAssetDatabase(Directory.GetFiles(System.IO.Path.Combine(EngineSettings.DataDir, "bundles", "localization"), "*.json")
-			.Select(f => new TextAsset(System.IO.Path.GetFileNameWithoutExtension(f), File.ReadAllBytes(f))).ToArray());
-		GameInfoController.Instance().ReadGameInfo(System.IO.Path.Combine(EngineSettings.DataDir, "gameinfo.json"));
-		SessionCommon.Instance().AddDefaultDataToHash();
+	public const string Quests = "HudPanel/HUD Info Box/HUD Info Box Middle/UI_QUEST";
+	public const string Achievements = "HudPanel/HUD Info Box/HUD Info Box Middle/UI_ACHIEVEMENT";
+	public const string Social = "HudPanel/HUD Info Box/HUD Info Box Middle/UI_SOCIAL";
+	public const string Quark = "HUD BottomPanel/UI_QUARK";
+	public const string Store = "HUD BottomPanel/UI_STORE_TITLE";
 
-		// A returning player: every tutorial done.
-		TutorialSessionSavedData.Instance().LoadTutorialData(true);
-		foreach (string key in new[] { Const.TUTORIAL_SHIPVIEW_COMPLETED, Const.TUTORIAL_FLEETSETUP_COMPLETED, Const.TUTORIAL_SYS_COMPLETED, Const.TUTORIAL_AM_COMPLETED, Const.TUTORIAL_PVP_COMPLETED })
-			TutorialSessionSavedData.Instance().SaveTutorialData(key, true);
-		// The sound manager prefab of the common pack.
-		// The prefabs of the common pack that the code takes from the resource database: the sound
-		// manager and the hidden child that carries a label's key for language changes.
-		ResourceDatabase.Instance().UpdatePrefabDatabase("Common", new[]
-		{
-			EngineLoop.Prefab("SoundManager", go => go.AddComponent<SoundManager>().musicClips = new AudioClip[Enum.GetValues(typeof(SoundManager.SOUND_ID)).Length + 1]),
-			EngineLoop.Prefab("LocalizeText", null),
-		});
+	/// <summary>The HUD's support button: it opens the settings at the support tab.</summary>
+	public static Button Settings => Hud.go_HUD_SupportButton.GetComponent<Button>();
 
-		Hud h = Hud;
-		FillReferences(h);
-		foreach (string counter in new[] { "SystemCounter", "FleetCounter", "ShipViewCounter", "QuarkCounter", "StoreCounter", "QuestCounter", "AchievementCounter", "SocialCounter" })
-			Path((GameObject)typeof(Hud).GetField(counter).GetValue(h), counter, typeof(Text));
-		Path(h.counterOnBuildBtn, "ShipViewCounter", typeof(Text));
-		Path(h.connectingToStoreTextPanel, "Text", typeof(Text), typeof(AddEllipsesScript));
-		Path(h.purchaseContent, "purchaseContent");
-		foreach (string icon in new[] { "Command", "Power", "Research", "Dilithium", "Probe" })
-			Path(h.ShopResourceIcon, icon);
-		foreach (GameObject tab in new[] { h.counterOnCommand, h.counterOnResearch, h.counterOnPower, h.counterOnOther })
-			Path(tab, "Text", typeof(Text));
-		h.mvController = MVController.Instance();
-		h.bUpdateStorageValues = true;
-		h._currentLevel = 1;
-		h._currentXPTotal = STGameManager.Instance().GetLevelData(1).points;
-		h.shopDatafullString = MVController.Instance().getStringMasterValueBasedOnKey("Officerpackdata");
-		h.officerPackCodes = MVController.Instance().getStringMasterValueBasedOnKey("officerpackcodes");
-	}
-
-	/// <summary>Sets a master value for this test, as the server's gameinfo would hold it.</summary>
-	public static void Master(string key, string value) => GameInfoController.Instance().GetMasterValuesHash()[key] = value;
-
-	public static GameObject Child(GameObject parent, string name, params Type[] components)
-	{
-		GameObject go = new GameObject(name, components);
-		go.transform.SetParent(parent.transform, false);
-		return go;
-	}
-
-	/// <summary>The object at the '/' path under root, made where missing; the components go on the last.</summary>
-	public static GameObject Path(GameObject root, string path, params Type[] components)
-	{
-		Transform t = root.transform;
-		foreach (string part in path.Split('/'))
-		{
-			Transform next = t.Find(part);
-			if (next == null) next = Child(t.gameObject, part, typeof(RectTransform)).transform;
-			t = next;
-		}
-		foreach (Type c in components)
-			if (t.gameObject.GetComponent(c) == null) t.gameObject.AddComponent(c);
-		return t.gameObject;
-	}
-
-	/// <summary>Every unset public label, image, button, toggle, animator or object field gets a child object holding it.</summary>
-	public static void FillReferences(MonoBehaviour owner)
-	{
-		foreach (FieldInfo f in owner.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-		{
-			if (f.GetValue(owner) is UnityEngine.Object o && o != null) continue;
-			Type t = f.FieldType;
-			if (t == typeof(GameObject))
-				f.SetValue(owner, Child(owner.gameObject, f.Name, typeof(RectTransform)));
-			else if (t == typeof(Text) || t == typeof(Image) || t == typeof(Button) || t == typeof(Toggle) || t == typeof(Animator) || t == typeof(Transform))
-				f.SetValue(owner, t == typeof(Transform) ? Child(owner.gameObject, f.Name).transform : (object)Child(owner.gameObject, f.Name, typeof(RectTransform), t).GetComponent(t));
-			else if (t == typeof(Button) || t == typeof(Toggle))
-				continue;
-		}
-		if (owner is Hud hud && hud.SpinWheelButton.GetComponent<Animator>() == null) hud.SpinWheelButton.gameObject.AddComponent<Animator>();
-	}
+	public static Button Find(GameObject root, string path) => root.transform.Find(path).GetComponent<Button>();
 
 	/// <summary>
-	/// Runs a step of the game up to the first popup or animation it instantiates from Resources:
-	/// those prefabs are not written, and the engine refuses to instantiate null. Any other
-	/// exception fails the test.
+	/// A returning player in the ship view once its ship has placed its rooms (3 s after it stands),
+	/// the launch's daily reward calendar closed; what the boot logged is dropped.
 	/// </summary>
-	public static void UntilPrefab(Action step)
+	public static Hud Player()
 	{
-		Exception e = Record.Exception(step);
-		if (e != null && !(e is ArgumentException && e.Message.Contains("instantiate is null"))) throw new Exception("step failed", e);
+		TestWorld.Player();
+		TestWorld.RunUntil(() => false, 120);
+		GameObject daily = DailyRewardManager.Instance().dailyRewardPopup;
+		if (daily != null) Find(daily, "CloseButton").onClick.Invoke();
+		EngineLoop.RunFrames(30);
+		lock (EngineLoop.LoggedExceptions) EngineLoop.LoggedExceptions.Clear();
+		return Hud;
 	}
 
-	/// <summary>The spin wheel object of the Quark window (its prefab is not written).</summary>
-	public static SpinWheel SpinWheelObject()
+	/// <summary>What was logged since the last check (an exception in a callback does not stop the game).</summary>
+	public static string Logged()
 	{
-		GameObject go = null;
-		EngineLoop.Batch(() =>
+		lock (EngineLoop.LoggedExceptions)
 		{
-			go = Child(Hud.gameObject, "SpinWheel", typeof(RectTransform));
-			Path(go, "CostIcon/BuySpinText", typeof(Text));
-			Path(go, "Wheel/Controller/Spin/Text", typeof(Text));
-			go.AddComponent<SpinWheel>().watchVideoButton = Path(go, "WatchVideo", typeof(Button)).GetComponent<Button>();
-		});
-		return go.GetComponent<SpinWheel>();
+			string all = string.Join("\n", EngineLoop.LoggedExceptions);
+			EngineLoop.LoggedExceptions.Clear();
+			return all;
+		}
+	}
+
+	/// <summary>Runs frames, letting web requests finish; fails on an exception logged meanwhile.</summary>
+	public static void Run(int frames = 30)
+	{
+		TestWorld.RunUntil(() => false, frames);
+		string logged = Logged();
+		Assert.True(logged.Length == 0, logged);
 	}
 }
 
 public class MetaTests
 {
-	// ---- rules ----
+	// ---- Quark's bar: the spin wheel ----
+
+	static SpinWheel OpenWheel(Hud hud)
+	{
+		Meta.HudButton(Meta.Quark).onClick.Invoke();
+		Meta.Run();
+		Assert.NotNull(hud.quarkPrefab);
+		Meta.Find(hud.quarkPrefab, "DaboTable").onClick.Invoke();
+		Meta.Run();
+		SpinWheel wheel = hud.quarkPrefab.GetComponent<QuarkManager>().go_spinWheel.GetComponent<SpinWheel>();
+		Assert.True(wheel.gameObject.activeInHierarchy);
+		return wheel;
+	}
+
+	[Fact]
+	public void Spin_the_wheel_free_then_for_dilithium()
+	{
+		Hud hud = Meta.Player();
+		hud._commandTotal = 10000; hud._CollectibleCommand = 100; hud._CollectibleDilithium = 20;
+		SpinWheel wheel = OpenWheel(hud);
+
+		// The first visit's spin is free: the wheel's spin button is live, no price shown.
+		Assert.True(hud.SpinWheelButton.interactable);
+		Assert.False(hud.spinCostObject.activeSelf);
+		hud.SpinWheelButton.onClick.Invoke();
+		wheel.OnFinishSpinning(2); // the wheel's controller stops on slot 2: command at the base value
+		Meta.Run(60);
+		Assert.Equal(100 + hud.commandBaseValue, hud._CollectibleCommand);
+		// Spun: the next free spin waits for the wheel's timer, the price and the video offer show.
+		Assert.True(hud.SPINWHEEL_RESET_TIME > TimerManager.Instance().GetTimeStamp());
+		Assert.True(hud.spinCostObject.activeSelf);
+
+		// A spin bought with dilithium; the next landing pays dilithium at the paid rate.
+		int cost = MVController.Instance().getMasterValueBasedOnKey("DaboWheelPaidSpinCost");
+		Meta.Find(wheel.gameObject, "CostIcon").onClick.Invoke();
+		Assert.Equal(20 - cost, hud._CollectibleDilithium);
+		Assert.True(hud.isPaidSpin && hud.SpinWheelButton.interactable);
+		wheel.OnFinishSpinning(8);
+		Meta.Run(60);
+		Assert.True(hud.dilithiumBaseValue > 0);
+		Assert.Equal(20 - cost + hud.dilithiumBaseValue, hud._CollectibleDilithium);
+		Assert.False(hud.isBuySpin);
+
+		// Closed by tapping the wheel.
+		wheel.GetComponent<Button>().onClick.Invoke();
+		Assert.False(wheel.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void A_spin_for_a_video_is_refused_while_no_video_is_offered_and_a_watched_one_gives_one_spin()
+	{
+		Hud hud = Meta.Player();
+		SpinWheel wheel = OpenWheel(hud);
+		wheel.OnFinishSpinning(2); // the free spin spent: the video offer shows
+		Meta.Run(60);
+		PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().onClick.Invoke(); // the reward's OK
+		Meta.Run();
+		Assert.True(hud.watchVideoToSpin.activeSelf);
+		int quark = hud.COUNTER_QUARK;
+
+		Meta.Find(wheel.gameObject, "WatchVideo").onClick.Invoke(); // the ad stand-in has no video
+		Assert.Equal(LocalizationManager.Instance.GetText("NO_NEW_VIDEOS_AVAILABLE"), PopUp.Instance()._popupObject.transform.Find("Panel/descText").GetComponent<Text>().text);
+		PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().onClick.Invoke();
+		Assert.Equal(RewardScreenType.NONE, PlacementVideoReward.Instance().sourceType);
+		PlacementVideoReward.Instance().CheckAndRewardOnVideoCompleteSuccess(); // a late reward callback
+		Assert.Equal(quark, hud.COUNTER_QUARK);
+		Assert.False(hud.isBuySpin);
+
+		// The video network's answer for a watched spin video: one spin, once.
+		PlacementVideoReward.Instance().sourceType = RewardScreenType.SPIN_WHEEL;
+		PlacementVideoReward.Instance().CheckAndRewardOnVideoCompleteSuccess();
+		Assert.Equal(quark + 1, hud.COUNTER_QUARK);
+		Assert.True(hud.isBuySpin && hud.SpinWheelButton.interactable);
+		Assert.Equal(1, hud.spinWheelCount);
+		Assert.Equal(RewardScreenType.NONE, PlacementVideoReward.Instance().sourceType);
+		PlacementVideoReward.Instance().CheckAndRewardOnVideoCompleteSuccess();
+		Assert.Equal(quark + 1, hud.COUNTER_QUARK);
+		Assert.Equal(1, hud.spinWheelCount);
+		Meta.Run();
+	}
 
 	[Fact]
 	public void Spin_multiplier_is_one_then_first_increment_then_both_and_paid_spins_add_the_bonus()
 	{
-		MetaWorld.Start();
-		MetaWorld.Master("DaboWheelPaidRewardIncrement", "1.5,2");
-		MetaWorld.Master("DaboWheelBaseReward", "100,100,100,100,100,100");
-		MetaWorld.Master("paidspinbonusmultiplier", "2");
-		Hud hud = MetaWorld.Hud;
+		Hud hud = Meta.Player();
+		OpenWheel(hud); // the wheel's reward labels are handed to the HUD
+		float bonus = MVController.Instance().getFloatValueBasedOnKey("paidspinbonusmultiplier");
+		string[] increments = MVController.Instance().getStringMasterValueBasedOnKey("DaboWheelPaidRewardIncrement").Split(',');
+		float first = float.Parse(increments[0], System.Globalization.CultureInfo.InvariantCulture), second = float.Parse(increments[1], System.Globalization.CultureInfo.InvariantCulture);
+		int command = int.Parse(MVController.Instance().getStringMasterValueBasedOnKey("DaboWheelBaseReward").Split(',')[0]);
 
-		int[] expected = { 100, 150, 300, 300 };
+		float[] factor = { 1, first, first * second, first * second };
 		for (int spin = 1; spin <= 4; spin++)
 		{
 			hud.COUNTER_SPIN = spin;
 			hud.isPaidSpin = false;
 			hud.SetSpinProbability();
-			Assert.Equal(expected[spin - 1], hud.commandBaseValue);
-			Assert.Equal(expected[spin - 1].ToString(), hud.commandBaseValueText1.text);
+			Assert.Equal(Mathf.RoundToInt(command * factor[spin - 1]), hud.commandBaseValue);
+			Assert.Equal(hud.commandBaseValue.ToString(), hud.commandBaseValueText1.text);
 		}
 		hud.isPaidSpin = true;
 		hud.SetSpinProbability();
-		Assert.Equal(600, hud.probeBaseValue);
+		Assert.Equal(Mathf.RoundToInt(command * first * second * bonus), hud.commandBaseValue);
 	}
+
+	// ---- the daily reward ----
+
+	[Fact]
+	public void Claim_the_daily_reward_once_a_day()
+	{
+		TestWorld.Player();
+		TestWorld.RunUntil(() => false, 120);
+		Hud hud = Meta.Hud;
+		hud._commandTotal = 10000; hud._CollectibleCommand = 100; hud._CollectibleDilithium = 10;
+		Cost day1 = GameInfoController.Instance().GetDailyRewardDataList()[0].rewards;
+
+		// The launch's first ship view opens the calendar by itself: the first day's reward waits.
+		GameObject calendar = DailyRewardManager.Instance().dailyRewardPopup;
+		Assert.True(calendar != null && calendar.transform.Find("Days/Day1/Current").gameObject.activeSelf);
+		Meta.Logged();
+		Meta.Find(calendar, "ClaimButton").onClick.Invoke();
+		Meta.Run();
+		Assert.Equal(100 + day1.command, hud._CollectibleCommand);
+		Assert.Equal(10 + day1.dilithium, hud._CollectibleDilithium);
+		Assert.Equal(1, int.Parse(SessionCommon.Instance().GetValue(SessionCommon.KEY_DAILYREWARD_DAY).ToString()));
+		Assert.True(DailyRewardManager.Instance().dailyRewardPopup == null);
+
+		// Again the same day, from Quark's calendar: day 1 shows claimed, the claim button is off.
+		Meta.HudButton(Meta.Quark).onClick.Invoke();
+		Meta.Find(hud.quarkPrefab, "Calendar").onClick.Invoke();
+		calendar = DailyRewardManager.Instance().dailyRewardPopup;
+		Assert.True(calendar.transform.Find("Days/Day1/Claimed").gameObject.activeSelf);
+		Assert.True(calendar.transform.Find("Days/Day2/Current").gameObject.activeSelf);
+		Assert.False(Meta.Find(calendar, "ClaimButton").interactable);
+		DailyRewardManager.Instance().ClaimDailyReward(); // even if called: nothing
+		Assert.Equal(100 + day1.command, hud._CollectibleCommand);
+		Meta.Find(calendar, "CloseButton").onClick.Invoke();
+		Meta.Run();
+		Assert.True(DailyRewardManager.Instance().dailyRewardPopup == null);
+	}
+
+	// ---- quests ----
+
+	[Fact]
+	public void Claim_a_finished_quest()
+	{
+		Hud hud = Meta.Player();
+		hud._commandTotal = 10000; hud._CollectibleCommand = 100;
+		Quest quest = GameInfoController.Instance().GetQuestDataDict()["o1101"]; // build a room
+		QuestManager.Instance().checkRoomConstruct(null); // a room built
+
+		Meta.HudButton(Meta.Quests).onClick.Invoke();
+		Meta.Run();
+		Transform row = QuestManager.Instance().questPanel.transform.Find("Scroll View/Viewport/Content/o1101");
+		Button claim = Meta.Find(row.gameObject, "ClaimButton");
+		Assert.True(claim.interactable);
+		claim.onClick.Invoke();
+		Meta.Run();
+		Assert.Equal(100 + quest.rewards.command, hud._CollectibleCommand);
+		Assert.Contains("o1101", QuestManager.Instance().claimedQuestList.Cast<string>());
+		Assert.DoesNotContain(QuestManager.Instance().getUnclaimedList(), q => q.code == "o1101");
+		Assert.Null(QuestManager.Instance().questPanel.transform.Find("Scroll View/Viewport/Content/o1101"));
+
+		Meta.Find(QuestManager.Instance().questPanel, "CloseButton").onClick.Invoke();
+		Meta.Run();
+		Assert.True(QuestManager.Instance().questPanel == null);
+	}
+
+	// ---- the leaderboard ----
+
+	[Fact]
+	public void See_the_leaderboard_from_the_game_server()
+	{
+		Hud hud = Meta.Player();
+		using (var web = new System.Net.Http.HttpClient())
+			foreach (var (user, points) in new[] { ("ada", 40), ("bob", 70) })
+				web.GetStringAsync(EngineSettings.ServerUrl + "users/savescore.json?username=" + user + "&points=" + points + "&level=3").Wait();
+		hud._rankPoints = 55;
+		hud.StartCoroutine(SKApiHandler.Instance.UpdateUserRankPoints(hud._rankPoints, 2)); // the player's own score
+		Meta.Run(5);
+
+		Meta.HudButton(Meta.Social).onClick.Invoke();
+		LeaderboardUI board = hud.socialActivityScreen.GetComponentInChildren<LeaderboardUI>();
+		Assert.True(TestWorld.RunUntil(() => board.transform.Find("Heading").gameObject.activeSelf, 100));
+		Assert.Equal(new[] { "bob", SessionManager.Instance().getUser(), "ada" }, board.allPlayersPVPRankInfo.Select(p => p.id).ToArray());
+		Assert.Equal(2, hud._publicRank);
+		// The others' rows; the player has the fixed bar with the rank the server gives.
+		Assert.Equal(new[] { "1", "3" }, board.pvpPlayerRankItemHolder.Cast<Transform>().Select(r => r.GetComponent<PlayerPVPRankItem>().playerRank.text));
+		Assert.Equal("2", board.transform.Find("PlayerBar/Rank").GetComponent<Text>().text);
+
+		// Closed and opened again: the rows are asked for again, not added twice.
+		hud.socialCloseButton.GetComponent<Button>().onClick.Invoke();
+		Meta.Run();
+		Meta.HudButton(Meta.Social).onClick.Invoke();
+		Assert.True(TestWorld.RunUntil(() => board.transform.Find("Heading").gameObject.activeSelf, 100));
+		Meta.Run();
+		Assert.Equal(2, board.pvpPlayerRankItemHolder.childCount);
+	}
+
+	// ---- settings ----
+
+	[Fact]
+	public void Change_each_setting_and_the_language()
+	{
+		Hud hud = Meta.Player();
+		GameInfoController.Instance().GetMasterValuesHash()["LanguagesSupported"] = "en,fr"; // the texts data/ holds
+		Meta.Settings.onClick.Invoke();
+		Meta.Run();
+		Settings settings = hud.go_SettingPanel.GetComponent<Settings>();
+		Assert.True(settings.supportPanel.activeSelf);
+		settings.transform.Find("ContentHolder/Frame/Tabs/Options").GetComponent<Toggle>().isOn = true;
+		Assert.True(settings.optionPanel.activeSelf && !settings.supportPanel.activeSelf);
+
+		foreach (var (toggle, key) in new[] { (settings.vibrationToggle, "Vibration"), (settings.notificationToggle, "Notification"), (settings.musicToggle, "Music"), (settings.sfxToggle, "sfx") })
+		{
+			Assert.True(toggle.isOn); // a fresh install: everything on
+			toggle.isOn = false;
+			Assert.Equal(0, PlayerPrefs.GetInt(key));
+			toggle.isOn = true;
+			Assert.Equal(1, PlayerPrefs.GetInt(key));
+		}
+		settings.vibrationToggle.isOn = false;
+		settings.notificationToggle.isOn = false;
+		settings.musicToggle.isOn = false;
+		Assert.False(MainDriver.Instance().isVibrationEnable);
+		Assert.False(MainDriver.Instance().isNotificationEnable);
+		Meta.Run();
+
+		// The language: the list opens on the HUD, French is picked and Continue keeps it.
+		settings.changeLanguageButton.onClick.Invoke();
+		Toggle french = settings.languageGO.GetComponentsInChildren<Toggle>().Single(t => t.name == "fr");
+		french.isOn = true;
+		Assert.Equal("fr", LocalizationManager.Instance.GetCurrentLanguage());
+		Meta.Find(settings.languageGO, "PopUpBG/Continue").onClick.Invoke();
+		Meta.Run();
+		Assert.Equal("fr", PlayerPrefs.GetString("selectLang"));
+		Assert.Equal("fr", SessionCommon.Instance().GetValue("language"));
+		Assert.Equal(LocalizationManager.Instance.GetNameWithKey("fr"), settings.selectedLang.text);
+
+		// Closed; opened again it shows what was chosen.
+		Meta.Find(hud.go_SettingPanel, "ContentHolder/Frame/Close").onClick.Invoke();
+		Meta.Run();
+		Assert.True(hud.go_SettingPanel == null);
+		Meta.Settings.onClick.Invoke();
+		settings = hud.go_SettingPanel.GetComponent<Settings>();
+		Assert.False(settings.musicToggle.isOn || settings.vibrationToggle.isOn || settings.notificationToggle.isOn);
+		Assert.True(settings.sfxToggle.isOn);
+		Meta.Run();
+	}
+
+	// ---- rules ----
 
 	[Fact]
 	public void Dilithium_cost_is_paid_in_dilithium_alone_otherwise_command_research_and_power_must_all_cover()
 	{
-		MetaWorld.Start();
-		Hud hud = MetaWorld.Hud;
+		Hud hud = Meta.Player();
 		hud._CollectibleCommand = 100; hud._CollectibleResearch = 100; hud._CollectiblePower = 100; hud._CollectibleDilithium = 5;
 		Assert.True(hud.HasEnoughResources(999, 999, 999, 5));
 		Assert.False(hud.HasEnoughResources(0, 0, 0, 6));
@@ -201,29 +332,9 @@ public class MetaTests
 	}
 
 	[Fact]
-	public void A_video_reward_for_an_extra_spin_is_granted_once()
-	{
-		MetaWorld.Start();
-		Hud hud = MetaWorld.Hud;
-		hud.go_closeButton = MetaWorld.SpinWheelObject().gameObject;
-		int quark = hud.COUNTER_QUARK;
-
-		PlacementVideoReward.Instance().sourceType = RewardScreenType.SPIN_WHEEL;
-		PlacementVideoReward.Instance().CheckAndRewardOnVideoCompleteSuccess();
-		Assert.Equal(quark + 1, hud.COUNTER_QUARK);
-		Assert.True(hud.isBuySpin);
-		Assert.Equal(1, hud.spinWheelCount);
-		Assert.Equal(RewardScreenType.NONE, PlacementVideoReward.Instance().sourceType);
-
-		PlacementVideoReward.Instance().CheckAndRewardOnVideoCompleteSuccess();
-		Assert.Equal(quark + 1, hud.COUNTER_QUARK);
-		Assert.Equal(1, hud.spinWheelCount);
-	}
-
-	[Fact]
 	public void The_special_offer_counts_as_bought_only_at_exactly_one()
 	{
-		MetaWorld.Start();
+		Meta.Player();
 		SessionCommon common = SessionCommon.Instance();
 		Assert.False(common.IsSpecialOfferPurchased());
 		common.SaveSpecialOfferPurchased();
@@ -234,191 +345,19 @@ public class MetaTests
 		Assert.False(common.IsSpecialOfferPurchased());
 	}
 
-	// ---- jobs ----
-
-	[Fact]
-	public void Spin_the_wheel_free_paid_and_for_a_video()
-	{
-		MetaWorld.Start();
-		MetaWorld.Master("DaboWheelPaidRewardIncrement", "1.5,2");
-		MetaWorld.Master("DaboWheelBaseReward", "100,100,100,10,100,1");
-		MetaWorld.Master("AdDaboowheel", "1,2");
-		Hud hud = MetaWorld.Hud;
-		SpinWheel wheel = MetaWorld.SpinWheelObject();
-		hud.go_closeButton = wheel.gameObject;
-		hud._CollectibleCommand = 100; hud._CollectibleDilithium = 20;
-
-		// free spin: landing on slot 2 pays command at the base value
-		hud.COUNTER_SPIN = 1;
-		hud.SetSpinProbability();
-		wheel.OnFinishSpinning(2);
-		Assert.Equal(200, hud._CollectibleCommand);
-
-		// paid spin: the cost in dilithium, and the next landing pays dilithium
-		int cost = MVController.Instance().getMasterValueBasedOnKey("DaboWheelPaidSpinCost");
-		wheel.BuySpinWheel();
-		Assert.Equal(20 - cost, hud._CollectibleDilithium);
-		Assert.True(hud.isPaidSpin);
-		wheel.OnFinishSpinning(8);
-		Assert.Equal(20 - cost + hud.dilithiumBaseValue, hud._CollectibleDilithium);
-
-		// a spin for a video: the ad stand-in has no video, so no spin is granted
-		int quark = hud.COUNTER_QUARK;
-		MetaWorld.UntilPrefab(() => wheel.WatchVideoForfreeSpin());
-		Assert.Equal(quark, hud.COUNTER_QUARK);
-		Assert.False(hud.isBuySpin);
-		EngineLoop.RunFrames(5);
-	}
-
-	[Fact]
-	public void Claim_the_daily_reward_once_a_day()
-	{
-		MetaWorld.Start();
-		Hud hud = MetaWorld.Hud;
-		hud._CollectibleCommand = 100; hud._CollectibleDilithium = 10;
-		DailyRewardManager daily = DailyRewardManager.Instance();
-		Assert.True(daily.CanPopUp());
-
-		MetaWorld.UntilPrefab(daily.ClaimDailyReward); // day 1: 50 command, 1 dilithium
-		Assert.Equal(150, hud._CollectibleCommand);
-		Assert.Equal(11, hud._CollectibleDilithium);
-		Assert.Equal(1, hud.currentDailyRewardDay);
-		Assert.False(daily.CanPopUp());
-
-		MetaWorld.UntilPrefab(daily.ClaimDailyReward); // the same day again: nothing
-		Assert.Equal(150, hud._CollectibleCommand);
-		Assert.Equal(1, int.Parse(SessionCommon.Instance().GetValue(SessionCommon.KEY_DAILYREWARD_DAY).ToString()));
-	}
-
-	[Fact]
-	public void Claim_a_finished_quest()
-	{
-		MetaWorld.Start();
-		Hud hud = MetaWorld.Hud;
-		hud._CollectibleCommand = 100;
-		QuestManager quests = QuestManager.Instance();
-		quests.initQuests();
-		quests.checkRoomConstruct(null); // "build a room": done
-		Assert.Contains("o1101", quests.completedQuestList.Cast<string>());
-
-		// The quest panel and its row (prefabs not written).
-		QuestItem item = null;
-		EngineLoop.Batch(() =>
-		{
-			GameObject panel = MetaWorld.Child(hud.gameObject, "QuestPanel", typeof(RectTransform), typeof(QuestUIManager));
-			MetaWorld.FillReferences(panel.GetComponent<QuestUIManager>());
-			quests.questUIManager = panel;
-			Transform content = panel.GetComponent<QuestUIManager>().questContentPanel.transform;
-			GameObject row = MetaWorld.Child(content.gameObject, "o1101", typeof(RectTransform));
-			item = row.AddComponent<QuestItem>();
-			MetaWorld.FillReferences(item);
-			MetaWorld.Path(item.ClaimButton, "Text", typeof(Text));
-			item.ClaimButton.AddComponent<Button>();
-			item.rewards = new List<GameObject>();
-			for (int i = 0; i < 6; i++)
-			{
-				GameObject slot = MetaWorld.Child(row, "Reward" + i, typeof(RectTransform), typeof(Image));
-				MetaWorld.Path(slot, "Value", typeof(Text));
-				item.rewards.Add(slot);
-			}
-		});
-		item.isCompleted = true;
-		item.Init(GameInfoController.Instance().GetQuestDataDict()["o1101"]);
-		Assert.True(item.ClaimButton.GetComponent<Button>().interactable);
-
-		MetaWorld.UntilPrefab(() => item.ClaimButton.GetComponent<Button>().onClick.Invoke());
-		Assert.Equal(150, hud._CollectibleCommand);
-		Assert.Contains("o1101", quests.claimedQuestList.Cast<string>());
-		Assert.DoesNotContain(quests.getUnclaimedList(), q => q.code == "o1101");
-	}
-
-	[Fact]
-	public void See_the_leaderboard_from_the_game_server()
-	{
-		MetaWorld.Start();
-		Hud hud = MetaWorld.Hud;
-		using (var web = new System.Net.Http.HttpClient())
-			foreach (var (user, points) in new[] { ("ada", 40), ("bob", 70) })
-				web.GetStringAsync(EngineSettings.ServerUrl + "users/savescore.json?username=" + user + "&points=" + points + "&level=3").Wait();
-		hud._rankPoints = 55;
-		hud.StartCoroutine(SKApiHandler.Instance.UpdateUserRankPoints(hud._rankPoints, 2)); // the player's own score
-		TestWorld.RunUntil(() => false, 5);
-
-		ResourceDatabase.Instance().UpdatePrefabDatabase("Leaderboard", new[] { EngineLoop.Prefab("PlayerRankContent", go =>
-		{
-			PlayerPVPRankItem row = go.AddComponent<PlayerPVPRankItem>();
-			MetaWorld.FillReferences(row);
-		}) });
-		GameObject board = new GameObject("Leaderboard", typeof(RectTransform));
-		board.SetActive(false);
-		LeaderboardUI ui = board.AddComponent<LeaderboardUI>();
-		ui.pvpPlayerRankItemHolder = MetaWorld.Child(board, "Holder", typeof(RectTransform)).transform;
-		GameObject heading = MetaWorld.Child(board, "Heading");
-		GameObject mine = MetaWorld.Child(board, "Mine", typeof(RectTransform));
-		PlayerPVPRankItem mineItem = mine.AddComponent<PlayerPVPRankItem>();
-		MetaWorld.FillReferences(mineItem);
-		typeof(LeaderboardUI).GetField("loadingIndicator", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ui, MetaWorld.Child(board, "Loading"));
-		typeof(LeaderboardUI).GetField("heading", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ui, heading);
-		typeof(LeaderboardUI).GetField("currentPlayerInfoBar", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ui, mineItem);
-
-		board.SetActive(true); // OnEnable asks the server
-		Assert.True(TestWorld.RunUntil(() => heading.activeSelf, 100));
-		Assert.Equal(new[] { "bob", SessionManager.Instance().getUser(), "ada" }, ui.allPlayersPVPRankInfo.Select(p => p.id).ToArray());
-		Assert.Equal(2, hud._publicRank);
-		Assert.Equal(2, ui.pvpPlayerRankItemHolder.childCount); // the others' rows; the player has the fixed bar
-	}
-
-	[Fact]
-	public void Change_each_setting_and_the_language()
-	{
-		MetaWorld.Start();
-		GameObject screen = new GameObject("Settings", typeof(RectTransform));
-		screen.SetActive(false); // its prefab's panels are not written: the toggles are used as the screen wires them
-		Settings settings = screen.AddComponent<Settings>();
-		MetaWorld.FillReferences(settings);
-
-		foreach (var (toggle, action, key) in new (Toggle, Action, string)[]
-		{
-			(settings.vibrationToggle, settings.VibrationToggle, "Vibration"),
-			(settings.notificationToggle, settings.NotificationToggle, "Notification"),
-			(settings.musicToggle, settings.MusicToggle, "Music"),
-			(settings.sfxToggle, settings.SFXToggle, "sfx"),
-		})
-		{
-			toggle.isOn = false; action();
-			Assert.Equal(0, PlayerPrefs.GetInt(key));
-			toggle.isOn = true; action();
-			Assert.Equal(1, PlayerPrefs.GetInt(key));
-		}
-		settings.vibrationToggle.isOn = false; settings.VibrationToggle();
-		settings.notificationToggle.isOn = false; settings.NotificationToggle();
-		Assert.False(MainDriver.Instance().isVibrationEnable);
-		Assert.False(MainDriver.Instance().isNotificationEnable);
-
-		GameObject panel = new GameObject("LanguagePanel", typeof(RectTransform));
-		panel.SetActive(false);
-		LanguageSelection language = panel.AddComponent<LanguageSelection>();
-		language.OnClickLanguageToggle("fr", panel);
-		language.OnClickOk();
-		Assert.Equal("fr", PlayerPrefs.GetString("selectLang"));
-		Assert.Equal("fr", SessionCommon.Instance().GetValue("language"));
-	}
-
 	[Fact]
 	public void Analytics_records_are_kept_and_sent_to_the_game_server()
 	{
-		MetaWorld.Start();
+		Meta.Player();
 		string name = ((string[])typeof(STAnalytics).GetField("EventNames", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(STAnalytics.Instance()))[(int)STAnalytics.EVENT_NAME.DABOWHEEL_PURCHASE];
 		STAnalytics.Instance().OnSessionStart(STAnalytics.ANALYTICS_TYPE.SK);
 		STAnalytics.Instance().OnLogEvent(STAnalytics.ANALYTICS_TYPE.SK, STAnalytics.EVENT_NAME.DABOWHEEL_PURCHASE, new Dictionary<string, object> { { "Dilithium_Cost", 5 } });
-		string kept = File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "AnalyticsData", "data.xml"));
+		string kept = File.ReadAllText(Path.Combine(Application.persistentDataPath, "AnalyticsData", "data.xml"));
 		Assert.Contains(name, kept);
 
 		STAnalytics.Instance().OnSessionEnd(STAnalytics.ANALYTICS_TYPE.SK);
 		STAnalytics.Instance().OnSessionStart(STAnalytics.ANALYTICS_TYPE.SK); // the next launch sends what was kept
-		string inbox = System.IO.Path.Combine(EngineSettings.PersistentDataPath, "server", "analytics");
-		Assert.True(TestWorld.RunUntil(() => Directory.Exists(inbox) && Directory.GetFiles(inbox).Length > 0, 100));
-		string sent = string.Join("\n", Directory.GetFiles(inbox).Select(File.ReadAllText));
-		Assert.Contains(name, sent);
+		string inbox = Path.Combine(EngineSettings.PersistentDataPath, "server", "analytics");
+		Assert.True(TestWorld.RunUntil(() => Directory.Exists(inbox) && Directory.GetFiles(inbox).Any(f => File.ReadAllText(f).Contains(name)), 100));
 	}
 }
