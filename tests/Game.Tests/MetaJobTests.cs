@@ -34,10 +34,10 @@ public class MetaJobTests
 		// The officers' bundles are fetched, then the opening shows them one by one: the capsule's
 		// clip opens, each card moves aside, and at the end the cards stand in the final panel.
 		Transform opening = hud.purchaseContent.transform.Find("purchaseContent");
-		Assert.True(TestWorld.RunUntil(() => opening.GetComponentInChildren<PackOpen>() != null, 300), Meta.Logged());
+		Assert.True(TestWorld.RunUntil(() => opening.GetComponentInChildren<PackOpen>() != null, 300), TestWorld.Logged());
 		PackOpen pack = opening.GetComponentInChildren<PackOpen>();
 		Assert.Equal((Color)Const.COLOR_CODE_MEDIUM_PACK, pack.packName.color);
-		Assert.True(TestWorld.RunUntil(() => pack.scrollViewPanel.activeSelf && pack.officerPanel.transform.Cast<Transform>().Count(c => c.gameObject.activeSelf) == 3, 900), Meta.Logged());
+		Assert.True(TestWorld.RunUntil(() => pack.scrollViewPanel.activeSelf && pack.officerPanel.transform.Cast<Transform>().Count(c => c.gameObject.activeSelf) == 3, 900), TestWorld.Logged());
 		Assert.Equal(gained.OrderBy(c => c), pack.officerPanel.GetComponentsInChildren<OfficerPurchaseAnimationHandler>()
 			.Select(card => card.transform.Find("mainCharacterHolder/InfoPanel/OfficerName").GetComponent<Text>().text)
 			.Select(label => gained.Single(c => GameInfoController.Instance().GetOfficerDataDict()[c].label == label)).OrderBy(c => c));

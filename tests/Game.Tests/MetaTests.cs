@@ -110,9 +110,32 @@ public class MetaTests
 		Assert.Equal(20 - cost + hud.dilithiumBaseValue, hud._CollectibleDilithium);
 		Assert.False(hud.isBuySpin);
 
-		// Closed by tapping the wheel.
+		// Closed by tapping the wheel; the ship button leaves Quark's.
 		wheel.GetComponent<Button>().onClick.Invoke();
 		Assert.False(wheel.gameObject.activeSelf);
+		Meta.HudButton("HUD BottomPanel/UI_SHIP").onClick.Invoke();
+		Meta.Run();
+		Assert.Equal(0, hud.go_QuarkObject.transform.childCount);
+	}
+
+	[Fact]
+	public void A_spin_landing_on_the_officer_slot_brings_a_new_officer_and_shows_who_was_found()
+	{
+		Hud hud = Meta.Player();
+		SpinWheel wheel = OpenWheel(hud);
+		List<string> owned = GameInfoController.Instance().GetOfficerDataDict().Keys.Where(SessionOfficerSavedData.Instance().IsPurchased).ToList();
+
+		wheel.OnFinishSpinning(5); // the officer slot: a basic or medium officer, one not owned yet
+		OfficerPopUp found = hud.GetComponentInChildren<OfficerPopUp>();
+		Assert.NotNull(found);
+		string officer = GameInfoController.Instance().GetOfficerDataDict().Keys.Single(c => SessionOfficerSavedData.Instance().IsPurchased(c) && !owned.Contains(c));
+		Assert.Equal(GameInfoController.Instance().GetOfficerDataDict()[officer].label, found.transform.Find("Panel/OfficerName").GetComponent<Text>().text);
+		Assert.Equal(LocalizationManager.Instance.GetText("NEW_OFFICER_FOUND"), found.transform.Find("Panel/descText").GetComponent<Text>().text);
+		Meta.Run(60); // the officer's bundle fetched, the officer placed in a room of the ship
+
+		found.okButton.onClick.Invoke();
+		Meta.Run();
+		Assert.Null(hud.GetComponentInChildren<OfficerPopUp>());
 	}
 
 	[Fact]
@@ -186,7 +209,7 @@ public class MetaTests
 		// The launch's first ship view opens the calendar by itself: the first day's reward waits.
 		GameObject calendar = DailyRewardManager.Instance().dailyRewardPopup;
 		Assert.True(calendar != null && calendar.transform.Find("Days/Day1/Current").gameObject.activeSelf);
-		Meta.Logged();
+		Meta.Logged(); // the boot's (this test waits for the calendar the boot opens)
 		Meta.Find(calendar, "ClaimButton").onClick.Invoke();
 		Meta.Run();
 		Assert.Equal(100 + day1.command, hud._CollectibleCommand);

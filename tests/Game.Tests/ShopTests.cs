@@ -66,19 +66,19 @@ public class ShopTests
 
 		UnityPurchasing.StandIn.requested.Clear();
 		pack.packcostButton.onClick.Invoke();
-		TestWorld.RunUntil(() => false, 10);
+		Meta.Run(10);
 		Assert.Contains("dilithium_small", UnityPurchasing.StandIn.requested);
 		Assert.Equal(5, hud._CollectibleDilithium);
 		Assert.Equal(LocalizationManager.Instance.GetText("PURCHASE_NOT_SUCCESS"), PopUp.Instance()._popupObject.transform.Find("Panel/descText").GetComponent<Text>().text);
 		PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().onClick.Invoke();
-		Meta.Logged();
+		Meta.Run();
 
 		// Paid by the store (a test's own call), but the receipt check answers INVALID: still nothing.
 		UnityPurchasing.StandIn.SetPaid(true);
 		try
 		{
 			pack.packcostButton.onClick.Invoke();
-			TestWorld.RunUntil(() => false, 10);
+			Meta.Run(10);
 			Assert.Equal(5, hud._CollectibleDilithium);
 		}
 		finally { UnityPurchasing.StandIn.SetPaid(false); }
