@@ -24,12 +24,12 @@ public static partial class SceneRoots
 		// final panel, the skip button and OK (OkButtonAction).
 		Prefab("Prefabs/Common/OfficerPack", ". : RectTransform, PackOpen",
 			"PackName : Text -> PackOpen.packName",
-			"Capsule : Image, Animator, AnimationEvent -> PackOpen.Capsule", "Capsule -> PackOpen.anim",
+			"Capsule : Animator, AnimationEvent -> PackOpen.Capsule", "Capsule -> PackOpen.anim",
 			"Capsule @ CharacterCapsuleBronze: OnOfficerAnimCompleted", "Capsule @ CharacterCapsule: OnOfficerAnimCompleted",
 			"Capsule @ CharacterCapsuleGold: OnOfficerAnimCompleted",
 			"OfficersScrollView -> PackOpen.scrollViewPanel [hidden]", "OfficersScrollView/Viewport/Content -> PackOpen.officerPanel",
 			"SkipButton : Image, Button -> PackOpen.skipAnimationButton",
-			"OkButton : Image, Button -> PackOpen.OkButton => PackOpen.OkButtonAction", "PackButton -> PackOpen.go_packbutton");
+			"OkButton : Image, Button -> PackOpen.OkButton => PackOpen.OkButtonAction");
 		// One officer card of the opening: the officer and, for a duplicate, the copy that brings
 		// the skill gain; its move is played by OfficerPurchaseAnimationHandler.
 		Prefab("Prefabs/Common/OfficerContent", new[]
@@ -85,8 +85,9 @@ public static partial class SceneRoots
 		// Quark's bar (QuarkManager): the spin timer, the two video buttons, the calendar, the
 		// table that opens the wheel, and the wheel itself (SpinWheel, closed until opened; the
 		// whole wheel is its close button): the buy-spin button with its cost, the free spin for
-		// a video, and the spin button of its controller. The reward labels are QuarkManager's
-		// own links.
+		// a video, and the spin button of its controller (the controller that turns the wheel and
+		// hands the slot it stops on to SpinWheel.OnFinishSpinning is a plug-in src does not hold).
+		// The reward labels are QuarkManager's own links.
 		Prefab("Prefabs/ShipView/Quark's", ". : RectTransform, QuarkManager",
 			"SpinNowTimer : Image -> QuarkManager.timerParentImage", "SpinNowTimer/Timer : Text -> QuarkManager.timer",
 			"SpinNowTimer/NextSpin : Text -> QuarkManager.nextSpinObj", "SpinNowTimer/SpinNow : Text -> QuarkManager.tapSpinObj",
@@ -167,7 +168,7 @@ public static partial class SceneRoots
 			"{supportPanel}/ContactUs : Image, Button -> Settings.contactUsButton => Settings.OnClickSend",
 			"{supportPanel}/Inbox : Image, Button -> Settings.inboxButton", "{supportPanel} [hidden]");
 		// A row of the leaderboard and a friend of the friends list, from the gameplay bundle.
-		BundlePrefab("PlayerRankContent", null, ". : RectTransform, Image, PlayerPVPRankItem");
+		BundlePrefab("PlayerRankContent", null, ". : RectTransform, PlayerPVPRankItem");
 		BundlePrefab("FriendsContent", null, ". : RectTransform, FacebookFriendsInfo", "ProfileImage/AvtarImage : Image", "PlayerName : Text",
 			"Challenge : Image, Button -> FacebookFriendsInfo.challengeButton", "Visit : Image, Button -> FacebookFriendsInfo.visitButton [hidden]");
 	}
