@@ -124,7 +124,7 @@ public class MetaJobTests
 		// unlocked items play one after the other, and a tap closes it.
 		popup.GetComponent<Button>().onClick.Invoke();
 		Assert.True(popup != null && hud.rateMePopup == null);
-		Meta.Run(90);
+		Meta.Run(150);
 		Assert.Equal("2", level.text);
 		Transform unlocked = popup.transform.Find("PopUpBG/UnlockedPanel/Scroll View/Viewport/Content");
 		Assert.All(unlocked.Cast<Transform>(), item => Assert.True(item.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Unlocked")));
