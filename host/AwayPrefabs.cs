@@ -44,7 +44,7 @@ public static partial class SceneRoots
 			"Progress/Level2/Fill : Image", "Progress/Level2/Badge : Image", "Progress/Level3/Fill : Image", "Progress/Level3/Badge : Image",
 			"ProgressRewardsButton : Image, Button");
 		// Each planet's picture with its animator (PlanetAnimAsset, "<code>_Anim").
-		foreach (string planet in new[] { "o401", "o402" })
+		foreach (string planet in new[] { "o74", "o401", "o402" })
 			BundlePrefab(planet + "_Anim", null, ". : RectTransform, Image, Animator");
 		// The probing film over the HUD: the planet's picture and name, the "probing" line.
 		Prefab("Prefabs/System/ProbingPlanetAnimation", ". : RectTransform", "PlanetImage : Image", "PlanetName : Text", "ProbingText : Text");

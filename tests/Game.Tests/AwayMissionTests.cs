@@ -21,10 +21,7 @@ public class AwayMissionTests
 	internal static PSectorManager StarSystem()
 	{
 		TestWorld.Player();
-		// TEMPORARY: what the HUD's system button does (Hud.AwayMissionMenu), until main holds the daily
-		// reward prefab (issue 18): the button gets its action on the ship view's load only after that
-		// popup opens; then press hudBottomPanel.systemButton here.
-		Hud.Instance().AwayMissionMenu();
+		Hud.Instance().hudBottomPanel.systemButton.GetComponent<Button>().onClick.Invoke();
 		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.System)
 			&& GameObject.Find("Canvas") != null && PSectorManager.Instance().planetsPanel != null && Planet("o402") != null, 300), TestWorld.Logged());
 		EngineLoop.RunFrames(5);

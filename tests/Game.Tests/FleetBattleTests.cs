@@ -34,10 +34,7 @@ public class FleetBattleTests
 			ships.saveShipAssignedOfficers(code, new ArrayList { "o3001" });
 		}
 		Hud.Instance()._currentLevel = 5;
-		// The way every button into the star system goes: its planets' bundle, then the scene (the
-		// ship view's system button has no listener until its load gets past the daily reward's
-		// popup, a prefab not held yet).
-		MainDriver.Instance().systemAssetDownloader.LoadAssetBundle(new System.Collections.Generic.Dictionary<int, object>());
+		Hud.Instance().hudBottomPanel.systemButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.System)
 			&& FleetBattleUIManager.Instance() != null && PSectorManager.Instance().SectorMap.activeInHierarchy, 900), TestWorld.Logged());
 		EngineLoop.RunFrames(10);

@@ -295,7 +295,6 @@ public class MetaTests
 	public void Change_each_setting_and_the_language()
 	{
 		Hud hud = Meta.Player();
-		GameInfoController.Instance().GetMasterValuesHash()["LanguagesSupported"] = "en,fr"; // the texts data/ holds
 		Meta.Settings.onClick.Invoke();
 		Meta.Run();
 		Settings settings = hud.go_SettingPanel.GetComponent<Settings>();
