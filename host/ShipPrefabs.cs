@@ -181,10 +181,15 @@ public static partial class SceneRoots
 		Contents(hud.gameObject, "{flyingShipPanel}/ShipImage : Image", "{flyingShipPanel}/ShipName : Text",
 			"{flyingShipPanel} : Animator, AnimationEvent @ FlyingShip entry: OnPurchasedShipCutSceneOver", "{flyingShipPanel} [hidden]");
 
+		// The HUD's short messages (Hud.ShowPopUpMsg: "the officer is busy", "storage full" ...).
+		Contents(hud.gameObject, "PopUpMsg : Image", "PopUpMsg/Text : Text");
 		// The officer story's icon, shown while a story waits for its next step.
 		Contents(hud.gameObject, "StoryIcon : Image, Button [hidden]");
-		// The storage's full marks beside the resource bars (Hud.UpdateHUDData).
+		// Beside the resource bars: the storage's full marks (Hud.UpdateHUDData) and the flashes
+		// shown while a collected resource flies in (TweenAnimationManager).
 		Contents(hud.gameObject, "HudPanel/ResourcePanel/CommandBtn/MaxLimitText", "HudPanel/ResourcePanel/PowerBtn/MaxLimitText",
-			"HudPanel/ResourcePanel/ResearchBtn/MaxLimitText");
+			"HudPanel/ResourcePanel/ResearchBtn/MaxLimitText",
+			"HudPanel/ResourcePanel/CommandBtn/cmd [hidden]", "HudPanel/ResourcePanel/ResearchBtn/rsh [hidden]",
+			"HudPanel/ResourcePanel/PowerBtn/pwr [hidden]", "HudPanel/ResourcePanel/DilithiumBtn/dil [hidden]");
 	}
 }

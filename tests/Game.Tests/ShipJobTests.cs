@@ -1,231 +1,166 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
-using X_UniTMX;
-using Object = UnityEngine.Object;
 using Xunit;
 
 /// <summary>
-/// The ship-view jobs (build, room actions, officers and crew, resources, training, sick bay,
-/// fleet setup, officer stories) on a ship loaded from its map (data/maps/ship/&lt;code&gt;.tmx) as
-/// ShipMapAssetBundle loads it. The scene and prefabs are not written: each test builds the
-/// scene's root objects and hands in the prefabs the code instantiates, with only the children
-/// it looks up.
+/// The ship-view jobs as the player plays them, on a returning player's ship view booted through
+/// SceneRoots (TestWorld.Player: the flagship o395 with its crew quarters, two crew and the
+/// captain o3002): the HUD's and the room store's buttons, taps on the ship's rooms, the room
+/// options' buttons and the popups they open. The helpers here serve the other ship test classes.
 /// </summary>
 public class ShipJobTests
 {
-	// ---- the ship view as ShipView.Start and ShipMapAssetBundle leave it ----
+	internal static Hud Hud => global::Hud.Instance();
+	static int s_Errors;
 
-	static Hud hud;
-	static int setupErrors;
+	// ---- the ship view, standing ----
 
 	/// <summary>
-	/// The ShipView scene with the flagship's map loaded and Ship.LoadShip run on it. The
-	/// ShipView object stays inactive (its Start would fetch the bundles from the server); the
-	/// test does the bundle loader's last step itself.
+	/// The returning player's ship view once its launch zoom is over, the player at the given level
+	/// with 400 command, research and power (under the flagship's storage of 500) and 100
+	/// dilithium; exceptions logged from here on count as the job's.
 	/// </summary>
-	internal static Ship ShipScene(string code = "o116")
+	internal static Ship Boot(int level = 2)
 	{
-		hud = ShipViewTests.Game();
-		hud.gameObject.AddComponent<GraphicRaycaster>();
-		ShipViewTests.Child(hud.gameObject, "Crew Button").AddComponent<HUDCrewDragManager>();
-		GameObject loading = new GameObject("LoadingCanvas", typeof(RectTransform), typeof(TweenAnimationManager));
-		Object.DontDestroyOnLoad(loading);
-		MainDriver.Instance().LoadingGO = loading;
-		MainDriver.Instance().gameObject.AddComponent<SessionManager>();
-		// What Hud.initValues (run by MainDriver once the master data is read) gives the room store;
-		// the whole of initValues needs the HUD prefab's panels.
-		hud.roomCostMultiplier = MVController.Instance().getFloatValueBasedOnKey("RoomCostIncrementValue");
-		hud.roomCostDilithiumMultiplier = MVController.Instance().getFloatValueBasedOnKey("RoomCostDilithiumIncrement");
-		hud._currentLevel = 1;   // a new player's level (SessionCommon defaults)
-		Prefabs();
-		ShipView sv = null;
-		EngineLoop.SceneNames = Enum.GetNames(typeof(Const.SCENE));
-		EngineLoop.SceneBuilder = scene =>
-		{
-			new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
-			new GameObject("Canvas", typeof(RectTransform), typeof(GraphicRaycaster));
-			new GameObject("GameManager", typeof(SVPlayerManager));
-			UIManager ui = new GameObject("UIManager", typeof(UIManager)).GetComponent<UIManager>();
-			new GameObject("SoundManager", typeof(SoundManager));
-			GameObject svo = new GameObject("ShipViewSceneObject");
-			svo.SetActive(false);
-			sv = svo.AddComponent<ShipView>();
-			sv.cameraUniverse = ShipViewTests.Child(svo, "CameraUniverse").AddComponent<Camera>();
-			sv.shellFGRoot = ShipViewTests.Child(svo, "ShellFGRoot");
-			sv._uiManager = ui;
-			GameObject storeGO = new GameObject("StorePanel");
-			storeGO.SetActive(false);
-			RoomStore.Instance = storeGO.AddComponent<RoomStore>();
-			RoomStore.Instance.roomthumbnailDict = new Dictionary<string, RoomThumbnail>();
-			// What RoomStore.Start finds under the store panel and that closing the store touches.
-			RoomStore.Instance.officerStatsList = new List<OfficerStatsItem>();
-			ShipViewTests.Fill(RoomStore.Instance);
-		};
-		UnityEngine.SceneManagement.SceneManager.LoadScene(nameof(Const.SCENE.ShipView));
-		EngineLoop.RunFrames(2);
-		Assert.True(MainDriver.Instance().IsInShipView());
-		typeof(ShipView).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, sv);
-		sv.CreateDefaultCrewOnlyOnce = true;
+		TestWorld.Player();
+		Stand();
+		Hud._currentLevel = level;
+		Give(400, 400, 400, 100);
+		s_Errors = EngineLoop.LoggedExceptions.Count;
+		return Ship.Instance();
+	}
 
-		// What the room and ship bundles hand in: the room sprites and the ship's map prefab.
-		string sheet = File.ReadAllText(Path.Combine(EngineSettings.DataDir, "bundles", "roomasset", "dynamic_tileset_1.sprites"));
-		ResourceDatabase.Instance().UpdateSpriteArrayDatabase("Dynamic_Tileset_1",
-			sheet.Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(n => Sprite.Placeholder(n.Trim())).ToArray());
-		sv.InitializeRoomImageDictionary();
-		SessionShipSavedData.Instance().currentFlagShipCode = code;
-		string file = Path.Combine(EngineSettings.DataDir, "maps", "ship", code + ".tmx");
-		GameObject prefab = EngineLoop.Prefab(code, go => go.AddComponent<TiledMapComponent>().Initialize(File.ReadAllText(file), code, Path.GetDirectoryName(file)));
-		GameObject shipObj = (GameObject)Object.Instantiate(prefab);
-		shipObj.name = code;
-		Ship ship = shipObj.AddComponent<Ship>();
-		ship.LoadShip(code, false);
+	/// <summary>Runs until the ship view stands: rooms and crew placed, the launch zoom over.</summary>
+	internal static void Stand()
+	{
+		Assert.True(TestWorld.RunUntil(() => ShipView.Instance() != null && ShipView.Instance().isShipLoaded && !ShipView.Instance().zoomShipOnLaunch
+			&& SVPlayerManager.Instance()._crewList.Count > 0, 900), TestWorld.Logged());
+		EngineLoop.RunFrames(30);
+	}
+
+	internal static string Errors() => string.Join("\n", EngineLoop.LoggedExceptions.Skip(s_Errors).Select(e => string.Join("\n", e.ToString().Split('\n').Take(6))));
+
+	internal static void NoErrors() => Assert.True(EngineLoop.LoggedExceptions.Count == s_Errors, Errors());
+
+	/// <summary>The player's stock (as a saved session hands it to the HUD).</summary>
+	internal static void Give(int command, int research, int power, int dilithium) =>
+		(Hud._CollectibleCommand, Hud._CollectibleResearch, Hud._CollectiblePower, Hud._CollectibleDilithium) = (command, research, power, dilithium);
+
+	internal static (int, int, int, int) Stock() => (Hud._CollectibleCommand, Hud._CollectibleResearch, Hud._CollectiblePower, Hud._CollectibleDilithium);
+
+	// ---- what the player presses and taps ----
+
+	internal static void Press(Transform button)
+	{
+		Assert.True(button != null, "no such button\n" + Errors());
+		button.GetComponent<Button>().onClick.Invoke();
+	}
+
+	/// <summary>A button of the room store panel (its lists' cards and tabs).</summary>
+	internal static Transform Store(string path) => Hud.roomStorePanel.transform.Find(path);
+
+	/// <summary>A button of the open popup (PopUp's alert).</summary>
+	internal static Transform Popup(string name) => PopUp.Instance()._popupObject.transform.Find("Panel/" + name);
+
+	/// <summary>A button of the room options over the tapped room.</summary>
+	internal static Transform Option(string name) => Hud.go_RoomOptionsPanel.transform.Find("Panel/" + name);
+
+	/// <summary>A finger's tap at a point of the world (a touch for the ship's rooms, the mouse for what reads it).</summary>
+	internal static void TapAt(Vector3 world)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(world);
+		Input.SetMousePosition(screen);
+		Input.SetTouches(new Touch { phase = TouchPhase.Began, position = screen });
+		Input.SetMouseButton(0, true);
 		EngineLoop.Frame();
-		setupErrors = EngineLoop.LoggedExceptions.Count;
-		return ship;
+		Input.SetTouches(new Touch { phase = TouchPhase.Ended, position = screen });
+		Input.SetMouseButton(0, false);
+		EngineLoop.Frame();
+		Input.SetTouches();
 	}
 
-	/// <summary>A prefab template: a root with the given components and named children ("a/b");
-	/// the game components' inspector references filled (ShipViewTests.Fill).</summary>
-	static void Template(string path, Type[] rootComponents, params (string child, Type[] comps)[] children)
+	/// <summary>A point of the room's (parent) tile where a tap reaches the room, not a crew member standing in it.</summary>
+	internal static Vector3 Inside(RoomStateMachine room)
 	{
-		Resources.StandInPrefabs[path] = EngineLoop.Prefab(Path.GetFileName(path), go =>
-		{
-			foreach (Type t in rootComponents) go.AddComponent(t);
-			foreach (var (child, comps) in children)
+		GameObject tile = ShipView.Instance().getParentRoom(room.gameObject);
+		int layers = LayerMask.GetMask("Player") | LayerMask.GetMask("Default");
+		for (float y = 0.4f; y > -0.5f; y -= 0.1f)
+			for (float x = -0.4f; x < 0.5f; x += 0.1f)
 			{
-				Transform at = go.transform;
-				foreach (string part in child.Split('/'))
-				{
-					Transform next = at.Find(part);
-					if (next == null)
-					{
-						next = new GameObject(part, typeof(RectTransform)).transform;
-						next.SetParent(at, false);
-					}
-					at = next;
-				}
-				foreach (Type t in comps) if (at.GetComponent(t) == null) at.gameObject.AddComponent(t);
+				Vector3 point = tile.transform.position + new Vector3(x, y, 0f);
+				if (Physics2D.Raycast(point, Vector2.zero, 1000f, layers).collider?.gameObject == tile) return point;
 			}
-			foreach (Type t in rootComponents)
-				if (t.Assembly == typeof(MainDriver).Assembly) ShipViewTests.Fill(go.GetComponent(t));
-		});
+		throw new InvalidOperationException("no free spot on " + tile.name);
 	}
 
-	static Type[] T(params Type[] t) => t;
+	internal static bool OptionsOpen => Hud.go_RoomOptionsPanel.activeSelf;
 
-	static void Prefabs()
+	/// <summary>Closes the room options the way the player does (a tap on the ship); waits until the view has zoomed out.</summary>
+	internal static void CloseOptions()
 	{
-		Template("Prefabs/ShipView/RoomPlaceIndicator", T(), ("Canvas/Frame", T(typeof(Image))));
-		Template("Prefabs/ShipView/RoomTransparentImage", T(typeof(SpriteRenderer)));
-		Template("Prefabs/ShipView/SickBed", T(typeof(SickBed)));
-		Template("Prefabs/ShipView/RoomNew", T(typeof(RoomThumbnail)),
-			("RoomName", T(typeof(Text))), ("countBg/totalCount", T(typeof(Text))), ("countBg/placedCount", T(typeof(Text))),
-			("LockedPanel/LockText", T(typeof(Text))), ("LockedPanel/LockImage", T(typeof(Image))), ("Function txt", T(typeof(Text))),
-			("Bg/image/RoomSize/1x1", T()), ("Bg/image/RoomSize/1x2", T()), ("Bg/image/RoomSize/2x1", T()), ("Bg/image/RoomSize/1x3", T()),
-			("Bg/image/RoomSize/2x2", T()), ("Bg/image", T(typeof(Image))), ("DropDownPanel/desc", T(typeof(Text))),
-			("DropDownPanel/Room size", T(typeof(Text))), ("noArt", T()), ("CostPanel/CommandBg/count", T(typeof(Text))),
-			("CostPanel/ResearchBg/count", T(typeof(Text))), ("CostPanel/PowerBg/count", T(typeof(Text))),
-			("CostPanel/DilithiumBg/count", T(typeof(Text))), ("InfoButton", T(typeof(Button))), ("BuildButton/Text", T(typeof(Text))),
-			("BuildButton", T(typeof(Image), typeof(Button))));
-		Template("Prefabs/ShipView/SVRooms_Anim", T(typeof(SpriteRenderer)), ("Canvas/Frame/Overlay", T(typeof(Image))), ("Canvas/Frame/Process Bg/Txt panel", T()),
-			("Canvas/Frame/Process Bg", T(typeof(Animator))), ("Canvas/Frame/BG/FG", T(typeof(Image))), ("Canvas/Frame/Timer", T(typeof(Text))));
-		// The character prefab of the CommonGameplayAsset bundle.
-		GameObject character = EngineLoop.Prefab("SVPlayer_officer_multi", go =>
-		{
-			new GameObject("SickIconHolder").transform.SetParent(go.transform, false);
-			foreach (string part in new[] { "MaleOfficer_Body", "MaleOfficer_Head" })
-			{
-				GameObject p = new GameObject(part, typeof(SpriteRenderer), typeof(SkinController), typeof(Animator));
-				p.transform.SetParent(go.transform, false);
-			}
-			ShipViewTests.Fill(go.AddComponent<SVPlayerStateMachine>());
-		});
-		GameObject localizeText = EngineLoop.Prefab("LocalizeText", null);
-		ResourceDatabase.Instance().UpdatePrefabDatabase("CommonGameplayElementsPrefab", new[] { character, localizeText });
+		if (OptionsOpen) TapAt(Inside(UIManager.Instance().filledRoomClicked.GetComponent<RoomStateMachine>()));
+		Assert.True(TestWorld.RunUntil(() => !OptionsOpen && !ShipView.Instance().backToNormalPos, 300), Errors());
 	}
 
-	static string Errors() => string.Join("\n", EngineLoop.LoggedExceptions.Skip(setupErrors).Select(e => e.ToString().Split('\n').Take(4).Aggregate((a, b) => a + "\n" + b)));
-
-	/// <summary>The room store's card for a room (the store panel's RoomNew prefab, initialised as
-	/// RoomStore.createRoomsFor_RoomShopPanel does).</summary>
-	static RoomThumbnail Card(string code)
+	/// <summary>The player taps the room: the view zooms on it and the HUD opens its options.</summary>
+	internal static void Tap(RoomStateMachine room)
 	{
-		GameObject card = (GameObject)Object.Instantiate(Resources.Load("Prefabs/ShipView/RoomNew", typeof(GameObject)));
-		RoomThumbnail rt = card.GetComponent<RoomThumbnail>();
-		rt.Init(GameInfoController.Instance().GetRoomDataDict()[code]);
-		RoomStore.Instance.roomthumbnailDict[code] = rt;
-		return rt;
+		CloseOptions();
+		TapAt(Inside(room));
+		Assert.True(TestWorld.RunUntil(() => OptionsOpen, 300), "no options for " + room.name + "\n" + Errors());
 	}
 
-	/// <summary>A finished crew quarters (o3) from the save, placed at (1,1)-(2,1) as ShipView.PlaceRoom
-	/// places saved rooms; its crew come with it.</summary>
-	static RoomStateMachine CrewQuarters()
+	/// <summary>Builds a room from the store: the side panel's build button, then the card's BUILD.</summary>
+	internal static RoomStateMachine Build(string code)
 	{
-		RoomSessionData rsd = SessionRoomSavedData.Instance().addRoomToShip("o3", SessionRoomSavedData.Instance().indexCount);
-		rsd.roomState = (int)ShipView.RoomState.Idle;
-		rsd.multiParentRowCol = "1,1";
-		RoomDataStruct rds = Utility.getRoomData("o3");
-		ShipView sv = ShipView.Instance();
-		Assert.True(sv.canPlaceRoom(rds.height, rds.width, Ship.Instance().getNode(1, 1).gameObject));
-		for (int i = 0; i < sv.multipleRoomsList.Count; i++)
-		{
-			RoomStateMachine tile = sv.multipleRoomsList[i];
-			tile.imageIndex = i;
-			tile.setMultiRoomParentRowCol(i == 0 ? "1,1" : string.Empty);
-			tile.isMultipleRoom = true;
-			tile.multiRoomHeight = rds.height;
-			tile.multiRoomWidth = rds.width;
-			Ship.Instance().placeMultipleRoom(tile.gameObject, rds, rsd, true);
-		}
-		EngineLoop.RunFrames(3);
-		return Ship.Instance().getNode(1, 1).GetComponent<RoomStateMachine>();
+		CloseOptions();
+		Press(Hud.go_SideButtonPanel.buildButtonObject.transform);
+		Press(Store("RoomsScroll View/Viewport/Content/" + code + "/BuildButton"));
+		EngineLoop.Frame();
+		return Ship.Instance().placedRoomsList.Select(g => g.GetComponent<RoomStateMachine>()).Last(r => r.code == code);
 	}
 
-	/// <summary>The player's stock (as a saved session would hand it to the HUD).</summary>
-	static void Give(int command, int research, int power, int dilithium)
+	/// <summary>Lets the given seconds of game time pass on a running timer (the game's timers read the clock).</summary>
+	internal static void Pass(Timer timer, int seconds, int frames = 5)
 	{
-		(hud._CollectibleCommand, hud._CollectibleResearch, hud._CollectiblePower, hud._CollectibleDilithium) = (command, research, power, dilithium);
+		timer.updateTimer(seconds);
+		EngineLoop.RunFrames(frames);
 	}
-
-	static (int, int, int, int) Resources4() => (hud._CollectibleCommand, hud._CollectibleResearch, hud._CollectiblePower, hud._CollectibleDilithium);
 
 	// ---- J6 build and place a room ----
 
 	[Fact]
-	public void Building_a_room_takes_its_cost_places_it_under_construction_and_saves_it()
+	public void Building_a_room_from_the_store_takes_its_cost_places_it_under_construction_and_saves_it()
 	{
-		ShipScene();
-		RoomStateMachine quarters = CrewQuarters();
-		Assert.True(SVPlayerManager.Instance().isCrewAvailable(), Errors());   // the quarters' crew are free
-		Give(1000, 1000, 1000, 100);
-		var before = Resources4();
+		Boot();
+		var before = Stock();
 
-		RoomThumbnail card = Card("o1");
-		card.BuildButtonAction();
-		EngineLoop.Frame();
+		RoomStateMachine room = Build("o1");
 
 		// The first o1 costs its base 50 command times RoomCostIncrementValue (1.5) once.
-		Assert.Equal((before.Item1 - 75, before.Item2, before.Item3, before.Item4), Resources4());
-		RoomStateMachine room = Ship.Instance().placedRoomsList.Select(g => g.GetComponent<RoomStateMachine>()).Single(r => r.code == "o1");
+		Assert.Equal((before.Item1 - 75, before.Item2, before.Item3, before.Item4), Stock());
 		Assert.True(room.IsCurrentState<RoomStateConstructing>(), Errors());
 		Assert.Equal(1, SessionRoomSavedData.Instance().getRoomPurchasedCount("o1"));
 		RoomSessionData saved = SessionRoomSavedData.Instance().getRoomSavedData("o1_" + room.roomID);
 		Assert.Equal((room._row, room._col, true), (saved._row, saved._col, saved.isInShip));
+		NoErrors();
 	}
 
 	[Fact]
-	public void Ship_map_gives_the_ship_view_its_tiles_floors_and_lifts()
+	public void A_room_too_dear_is_not_built()
 	{
-		Ship ship = ShipScene();
-		Assert.True(EngineLoop.LoggedExceptions.Count == setupErrors, Errors());
-		Assert.Equal(10, ship._roomsList.Count);
-		Assert.Equal(6, ship._staticRoomsList.Count);
-		PathNode slot = ship.getNode(1, 1);
-		Assert.Equal(ShipView.RoomType.EmptyRoom, slot.GetComponent<RoomStateMachine>().roomType);
+		Boot();
+		Give(74, 400, 400, 0);   // o1 costs 75 command, and no dilithium to make up for it
+		int placed = Ship.Instance().placedRoomsList.Count;
+
+		Press(Hud.go_SideButtonPanel.buildButtonObject.transform);
+		Press(Store("RoomsScroll View/Viewport/Content/o1/BuildButton"));
+		EngineLoop.Frame();
+
+		Assert.Equal(placed, Ship.Instance().placedRoomsList.Count);
+		Assert.Equal((74, 400, 400, 0), Stock());
+		Assert.Equal(0, SessionRoomSavedData.Instance().getRoomPurchasedCount("o1"));
 	}
 }
