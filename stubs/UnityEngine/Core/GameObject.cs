@@ -143,9 +143,11 @@ namespace UnityEngine
 
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
-			if (!includeInactive && !activeInHierarchy) return default;
+			// The object itself is always searched, active or not (the engine's rule); its children
+			// only when active or includeInactive.
 			T own = GetComponent<T>();
 			if (own != null) return own;
+			if (!includeInactive && !activeInHierarchy) return default;
 			foreach (Transform child in m_Transform.m_Children)
 			{
 				T found = child.m_GameObject.GetComponentInChildren<T>(includeInactive);
