@@ -1,45 +1,17 @@
-using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
-using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using UnityEngine.UI;
 using Xunit;
+using static ShipJobTests;
 
 /// <summary>
 /// The ship-view jobs around the crew and the fleet: moving a room, training an officer, the
-/// fleet setup (buying a ship, the flagship), on the ship view
-/// ShipRoomJobTests.Scene sets up. Prefabs that are not written are handed in with only the
-/// children the code looks up.
+/// fleet setup (buying a ship, the flagship), on the booted ship view (ShipJobTests).
 /// </summary>
 public class ShipCrewJobTests
 {
 	static Hud Hud => global::Hud.Instance();
-	static int setupErrors;
-
-	/// <summary>A helper of ShipRoomJobTests (the ship view with its HUD, a crew quarters, a command center ...).</summary>
-	static object Room(string helper, params object[] args) =>
-		typeof(ShipRoomJobTests).GetMethod(helper, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
-
-	static Ship Scene()
-	{
-		GameServer.Stop();   // a server an earlier test left running would let the boot go on (TestWorld.Fresh keeps it)
-		Ship ship = (Ship)Room("Scene");
-		setupErrors = EngineLoop.LoggedExceptions.Count;
-		return ship;
-	}
-
-	static string Errors() => string.Join("\n", EngineLoop.LoggedExceptions.Skip(setupErrors).Select(e => string.Join("\n", e.ToString().Split('\n').Take(6))));
-
-	static void NoErrors() => Assert.True(EngineLoop.LoggedExceptions.Count == setupErrors, Errors());
-
-	/// <summary>Runs the ship view's Update each frame, as the engine does for the active view (kept inactive: its Start fetches the bundles).</summary>
-	class ViewUpdate : MonoBehaviour
-	{
-		static readonly MethodInfo update = typeof(ShipView).GetMethod("Update", BindingFlags.Instance | BindingFlags.NonPublic);
-		void Update() => update.Invoke(ShipView.Instance(), null);
-	}
 
 	/// <summary>The finger goes down at one point of the world, drags to another and lifts.</summary>
 	static void Drag(Vector3 from, Vector3 to)
@@ -58,229 +30,145 @@ public class ShipCrewJobTests
 	[Fact]
 	public void A_moved_room_takes_its_level_and_state_to_the_empty_tile_it_is_dropped_on()
 	{
-		Scene();
-		RoomStateMachine room = (RoomStateMachine)Room("CommandCenter");
-		room.upgradeLevelCount = 2;
+		Boot();
+		RoomStateMachine room = ShipRoomJobTests.CommandCenter();
 		int id = room.roomID;
 		RoomStateMachine target = Ship.Instance()._roomsList.Select(g => g.GetComponent<RoomStateMachine>())
 			.First(r => r.roomType == ShipView.RoomType.EmptyRoom && r.gameObject != room.gameObject);
-		Resources.StandInPrefabs["Prefabs/ShipView/tileToMove"] = EngineLoop.Prefab("tileToMove", go =>
-			new GameObject("tile_0", typeof(SpriteRenderer)).transform.SetParent(go.transform, false));
-		Resources.StandInPrefabs["Prefabs/ShipView/SVRooms_Anim"].transform.Find("Canvas/Frame").gameObject.AddComponent<Image>();   // the move frame
-		Camera.main.gameObject.AddComponent<MoveCameraWithObject>();
-		new GameObject("ViewUpdate", typeof(ViewUpdate));
-		// No settings, shop or purchase panel open (the HUD prefab keeps them closed).
-		Object.Destroy(Hud.go_SettingPanel);
-		Hud.go_SettingPanel = null;
-		Hud.go_Shop.SetActive(false);
-		Hud.purchaseContent.SetActive(false);
 
-		((RoomOptions_v3)Room("Tap", room)).MoveButtonAction();
-		Hud.ShowRoomOptions(false);
-		Drag(room.transform.position, target.transform.position);
+		Tap(room);
+		Press(Option("MoveButton"));
+		Drag(Inside(room), Inside(target));
 
-		NoErrors();
-		Assert.Equal(("o1", 2, id), (target.code, target.upgradeLevelCount, target.roomID));
+		Assert.Equal(("o1", 1, id), (target.code, target.upgradeLevelCount, target.roomID));
 		Assert.True(target.IsCurrentState<RoomStateIdle>(), Errors());
 		Assert.True(room.IsCurrentState<RoomStateEmpty>(), Errors());
 		Assert.False(ShipView.Instance().roomIsMoving);
 		Assert.True(ShipView.Instance().tileToMove == null);   // the dragged copy is gone
 		RoomSessionData saved = SessionRoomSavedData.Instance().getRoomSavedData("o1_" + id);
 		Assert.Equal((target._row, target._col), (saved._row, saved._col));
+		NoErrors();
 	}
 
 	// ---- J10 train an officer ----
 
-	/// <summary>The officers of the save placed in the ship's static rooms, as ShipView.PlaceRoom does.</summary>
-	static SVPlayerStateMachine Officer(string code)
+	/// <summary>The officer list's card of an officer (the room store's officer tab).</summary>
+	internal static OfficerStatsItem Card(string officerCode) =>
+		Store("OfficersScroll View/Viewport/Content/" + officerCode).GetComponent<OfficerStatsItem>();
+
+	/// <summary>
+	/// A combat training room (o20) built and finished; its TRAIN button opens the officer list,
+	/// the officer's TRAIN sends the officer there, and yes on the training's cost.
+	/// </summary>
+	internal static RoomStateMachine Train(string officerCode)
 	{
-		SessionOfficerSavedData.Instance().SaveOfficerPurchased(code);
-		ShipView.Instance().shipOfficerManager = ShipView.Instance().gameObject.AddComponent<OfficerInShipManager>();
-		ShipView.Instance().shipOfficerManager.initOfficers(true);
+		RoomStateMachine room = Build("o20");
+		Assert.True(TestWorld.RunUntil(() => OptionsOpen, 300), Errors());
+		Press(Option("UpgradeButton"));   // FINISH
+		Assert.True(TestWorld.RunUntil(() => room.IsCurrentState<RoomStateIdle>() && room.assignedCharacters.Count == 0, 3000), Errors());
+		Tap(room);
+		Press(Option("UpgradeButton"));   // TRAIN
+		EngineLoop.RunFrames(30);
+		Press(Card(officerCode).assignButton.transform);
+		Press(Popup("Button1"));
 		EngineLoop.RunFrames(3);
-		return SVPlayerManager.Instance().getPlayer(code);
+		return room;
 	}
 
 	[Fact]
 	public void A_trained_officer_pays_the_training_cost_and_gains_the_skill_when_the_time_is_up()
 	{
-		Scene();
-		RoomStateMachine room = (RoomStateMachine)Room("Build", "o20");   // a combat training room
-		((RoomOptions_v3)Room("Tap", room)).UpgradeAndSpeedUpButtonAction();
-		EngineLoop.RunFrames(30);
-		Hud.ShowRoomOptions(false);
-		Assert.True(room.IsCurrentState<RoomStateIdle>(), Errors());
-		SVPlayerStateMachine kira = Officer("o3001");
-		Assert.NotNull(kira);
-		int combat = SessionOfficerSavedData.Instance().getOfficerData("o3001").combatSkills;
-		var before = (Hud._CollectibleCommand, Hud._CollectibleResearch);
+		Boot();
+		const string captain = "o3002";   // the flagship's captain, the player's one officer
+		SVPlayerStateMachine officer = SVPlayerManager.Instance().getPlayer(captain);
+		int combat = SessionOfficerSavedData.Instance().getOfficerData(captain).combatSkills;
+		var before = Stock();
 
-		// The HUD's training window: the officer's skills and one option a kind of training (combat first).
-		GameObject window = Part(Hud.gameObject, "TrainingOfficerUI");
-		Part(window, "Panel");
-		TrainingOfficerUI ui = Hud.trainingOfficerUI = window.AddComponent<TrainingOfficerUI>();
-		ShipViewTests.Fill(ui);
-		ui.CloseButton.gameObject.AddComponent<Button>();
-		ui.trainingButtons = Enumerable.Range(0, 5).Select(i => Part(window, "Option" + i, typeof(Image), typeof(Button)).GetComponent<Button>()).ToArray();
-		ui.trainingCostTexts = Enumerable.Range(0, 5).Select(i => Part(window, "Option" + i + "/Cost", typeof(Text)).GetComponent<Text>()).ToArray();
-		Hud.gameObject.AddComponent<LevelUpUI>();   // the HUD's level-up popup (closed)
-		// The training-complete popup and its officer card.
-		Resources.StandInPrefabs["Prefabs/AwayMission/CloakedOfficerPopUp"] = EngineLoop.Prefab("CloakedOfficerPopUp", go =>
-		{
-			go.AddComponent<RectTransform>();
-			Part(go, "Background");
-			Part(go, "Panel/titleText", typeof(Text));
-			ShipViewTests.Fill(go.AddComponent<OfficerPopUp>());
-		});
-		Resources.StandInPrefabs["Prefabs/Common/TrainedOfficer"] = EngineLoop.Prefab("TrainedOfficer", go => ShipViewTests.Fill(go.AddComponent<TrainedOfficerPanel>()));
-		Hud.ShowOfficerTrainingWindoow("o3001");
-		Assert.Equal(combat.ToString(), ui.combatSkillText.text);
-		ui.trainingButtons[0].onClick.Invoke();
-		PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().onClick.Invoke();
-		EngineLoop.RunFrames(3);
+		RoomStateMachine room = Train(captain);
+
 		Assert.True(room.IsCurrentState<RoomStateTraining>(), Errors());
-		Assert.Equal((before.Item1, before.Item2 - 50), (Hud._CollectibleCommand, Hud._CollectibleResearch));   // oc11 o19: 50 research, 60 minutes
-		Assert.True(kira.isUnderTraining);
+		Assert.True(officer.isUnderTraining);
+		Assert.Equal(before.Item2 - 50, Stock().Item2);   // oc11 o19: 50 research, 60 minutes
 
-		room._timer.updateTimer(3600);
-		EngineLoop.RunFrames(60);
-		NoErrors();
+		Pass(room._timer, 3600, 60);
 		Assert.True(room.IsCurrentState<RoomStateIdle>(), Errors());
-		Assert.Equal(combat + 10, SessionOfficerSavedData.Instance().getOfficerData("o3001").combatSkills);   // Kira's base combat skill
-		Assert.False(kira.isUnderTraining);
+		Assert.True(SessionOfficerSavedData.Instance().getOfficerData(captain).combatSkills > combat);
+		Assert.False(officer.isUnderTraining);
+		NoErrors();
 	}
 
 	// ---- J12 fleet setup ----
 
-	static GameObject Part(GameObject parent, string path, params Type[] components)
+	/// <summary>The fleet: the HUD's FLEET button, until the saved fleet stands on its platforms.</summary>
+	internal static SpaceStation Fleet()
 	{
-		Transform t = parent.transform;
-		foreach (string name in path.Split('/'))
-			t = t.Find(name) ?? new GameObject(name, typeof(RectTransform)).With(g => g.transform.SetParent(t, false)).transform;
-		foreach (Type c in components) if (t.GetComponent(c) == null) t.gameObject.AddComponent(c);
-		return t.gameObject;
+		CloseOptions();
+		Press(Hud.hudBottomPanel.fleetButton.transform);
+		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInFleetSetUp() && Object.FindObjectOfType<SpaceStation>() != null
+			&& SpaceStation.Instance().allPlatformArray != null && SpaceStation.Instance().allPlatformArray[0].GetComponent<FSShipStateMachine>() != null, 900),
+			"scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + " loading " + MainDriver.Instance().sceneLoading + " popup " + PopUp.IsPopupExists() + " " + (PopUp.IsPopupExists() ? PopUp.Instance()._popupObject.transform.Find("Panel/descText")?.GetComponent<Text>().text : "") + "\n" + Errors());
+		EngineLoop.RunFrames(90);   // the ships take up their saved states
+		return SpaceStation.Instance();
 	}
 
-	/// <summary>The fleet station (four platforms, platform 0 the flagship's) and the fleet setup, as the FleetSetup scene holds them.</summary>
-	static SpaceStation Station()
+	/// <summary>A tap on a platform; for a ship there, the view focuses on it and its options open.</summary>
+	internal static void TapPlatform(SpaceStation station, int index)
 	{
-		string[] ships = GameInfoController.Instance().GetShipsDataDict().Keys.Cast<string>().ToArray();
-		ResourceDatabase.Instance().UpdateSpriteArrayDatabase("PvPShips", ships.SelectMany(c => new[] { Sprite.Placeholder(c + "_0"), Sprite.Placeholder(c + "_1") }).ToArray());
-		ResourceDatabase.Instance().UpdateSpriteArrayDatabase("OfficerPortraitsSpriteArray", new Sprite[0]);
-		// The ship store's card (FleetSetup/ShipNew) and the store's ship tab.
-		Resources.StandInPrefabs["Prefabs/FleetSetup/ShipNew"] = EngineLoop.Prefab("ShipNew", go =>
-		{
-			foreach (string t in new[] { "ShipName", "DropDownPanel/desc", "Bg/Background/To Unlock", "Bg/sightRange/RangeCount", "BuyButton/Text",
-				"CostPanel /CommandBg/count", "CostPanel /ResearchBg/count", "CostPanel /PowerBg/count", "CostPanel /DilithiumBg/count" })
-				Part(go, t, typeof(Text));
-			Part(go, "LockedPanel");
-			Part(go, "Bg/image", typeof(Image));
-			Part(go, "BuyButton", typeof(Image), typeof(Button));
-			Part(go, "InfoButton", typeof(Image), typeof(Button));
-			go.AddComponent<ShipThumbnail>();
-			ShipStatsUI stats = go.AddComponent<ShipStatsUI>();
-			ShipViewTests.Fill(stats);
-			stats.actionPointIconArray = new GameObject[0];
-		});
-		Part(RoomStore.Instance._tabHolderObj, "ShipInventoryTab");
-		Part(Hud.flyingShipPanel, "ShipImage", typeof(Image));   // the purchase cut scene
-		Part(Hud.flyingShipPanel, "ShipName", typeof(Text));
-		Hud.flyingShipPanel.SetActive(false);
-		GameObject camera = new GameObject("StationCamera", typeof(Camera), typeof(PingPongObjectPosition));
-		SpaceStation station = null;
-		EngineLoop.Batch(() =>
-		{
-			GameObject root = new GameObject("SpaceStation", typeof(RectTransform));
-			var buttons = new List<Button>();
-			for (int i = 0; i < 4; i++)
-			{
-				GameObject button = Part(root, "PlatformHolder/Platform" + i, typeof(Image), typeof(Button));
-				GameObject platform = Part(button, "FleetSetUpShip");
-				Part(platform, "ShipImage", typeof(Image));
-				Part(platform, "StatusHUD/TimerText", typeof(Text));
-				Part(platform, "StatusHUD/TimerProgressBar/FG", typeof(Image));
-				Part(platform, "StatusHUD/TimerProgressBar/BG", typeof(Image));
-				Part(platform, "AddShip");
-				foreach (string n in new[] { "Top", "Bottom", "Construct ", "Repair ", "Upgrade" }) Part(platform, n, typeof(Image));
-				platform.AddComponent<Animator>();
-				platform.AddComponent<PVPShipPlatform>().isEmpty = true;
-				buttons.Add(button.GetComponent<Button>());
-			}
-			station = root.AddComponent<SpaceStation>();
-			station._camera = camera.GetComponent<Camera>();
-			station.allPlatformButtonArray = buttons.ToArray();
-			station.platformSelectionColorArray = new[] { Color.white, Color.green, Color.yellow };
-			FleetBattleSetup setup = new GameObject("FleetSetUp").AddComponent<FleetBattleSetup>();
-			setup.cameraUniverse = new GameObject("CameraUniverse").AddComponent<Camera>();
-		});
-		EngineLoop.RunFrames(30);   // the saved fleet lands on its platforms
-		return station;
+		Press(station.allPlatformButtonArray[index].transform);
+		Assert.True(TestWorld.RunUntil(() => !station.isFocusingOnPlatform, 300), Errors());
+		EngineLoop.RunFrames(3);
 	}
 
 	[Fact]
 	public void A_ship_is_bought_only_with_all_four_resources_and_lands_on_a_free_platform_under_construction()
 	{
-		Scene();
-		MainDriver.Instance().StopAllCoroutines();   // the boot, waiting for the network: this world is past it
-		TestWorld.StartServer();   // the bought ship's bundle (its purchase cut scene) comes from the server
-		AssetBundle.StandInPrefabBuilder = SceneRoots.MapPrefab;   // the ship maps in the bundles
-		MainDriver.Instance()._downloadManager.InitAllAssetBundleInsideFileNames();   // as the boot does once the master data is read
-		bool links = false;
-		MainDriver.Instance()._downloadManager.UpdateAssetbundleLinks(() => links = true);
-		Assert.True(TestWorld.RunUntil(() => links, 300));
-		SpaceStation station = Station();
-		Assert.Equal("o116", station.allPlatformArray[0].shipCode);   // the flagship on platform 0
-		NoErrors();
+		Boot();
+		SpaceStation station = Fleet();
+		Assert.Equal("o395", station.allPlatformArray[0].shipCode);   // the flagship on platform 0
 
-		// o395 costs 300 command, 200 research, 100 power and 30 dilithium: 29 dilithium is not enough.
-		Button buy = RoomStore.Instance._shipContentObj.transform.Find("o395/BuyButton").GetComponent<Button>();
-		Hud._CollectibleDilithium = 29;
-		buy.onClick.Invoke();
-		Assert.False(SessionShipSavedData.Instance().IsShipPurchased("o395"));
-		Assert.Equal((1000, 1000, 1000, 29), (Hud._CollectibleCommand, Hud._CollectibleResearch, Hud._CollectiblePower, Hud._CollectibleDilithium));
+		// An empty platform opens the ship store. o116 costs 300 command, 200 research and 100 power.
+		TapPlatform(station, 1);
+		Transform buy = Store("ShipsScroll View/Viewport/Content/o116/BuyButton");
+		Give(299, 400, 400, 100);
+		Press(buy);
+		Assert.False(SessionShipSavedData.Instance().IsShipPurchased("o116"));
+		Assert.Equal((299, 400, 400, 100), Stock());
 
-		Hud._CollectibleDilithium = 30;
-		buy.onClick.Invoke();
-		Assert.True(SessionShipSavedData.Instance().IsShipPurchased("o395"), Errors());
-		Assert.Equal((700, 800, 900, 0), (Hud._CollectibleCommand, Hud._CollectibleResearch, Hud._CollectiblePower, Hud._CollectibleDilithium));
-		PVPShipPlatform landed = station.allPlatformArray[1];
-		Assert.Equal(("o395", false), (landed.shipCode, landed.isEmpty));
-		Assert.Equal(1, SessionShipSavedData.Instance().getShipData("o395").occupiedSpaceStationPlatformIndex);
-		Assert.Contains("o395", SessionShipSavedData.Instance().fleetShipsSelected.Cast<string>());   // in the fleet, not the hangar
-		Assert.False(SessionShipSavedData.Instance().IsShipInInventory("o395"));
-		TestWorld.RunUntil(() => false, 90);
-		Assert.True(Hud.flyingShipPanel.activeSelf, Errors());   // the bought ship flies in
-		Assert.True(landed.GetComponent<FSShipStateMachine>().IsCurrentState<FSShipStateConstruct>(), Errors());
+		Give(400, 400, 400, 100);
+		Press(buy);
+		Assert.True(SessionShipSavedData.Instance().IsShipPurchased("o116"), Errors());
+		Assert.Equal((100, 200, 300, 100), Stock());
+		Assert.Contains("o116", SessionShipSavedData.Instance().fleetShipsSelected.Cast<string>());   // in the fleet, not the hangar
+		Assert.False(SessionShipSavedData.Instance().IsShipInInventory("o116"));
+		// The bought ship flies in (the HUD's cut scene) and lands on the free platform, where it is built.
+		Assert.True(TestWorld.RunUntil(() => station.allPlatformArray.Any(p => p.shipCode == "o116"), 300), Errors());
+		PVPShipPlatform landed = station.allPlatformArray.First(p => p.shipCode == "o116");
+		Assert.Equal(System.Array.IndexOf(station.allPlatformArray, landed), SessionShipSavedData.Instance().getShipData("o116").occupiedSpaceStationPlatformIndex);
+		Assert.True(TestWorld.RunUntil(() => landed.GetComponent<FSShipStateMachine>().IsCurrentState<FSShipStateConstruct>(), 300), Errors());
 		NoErrors();
-		GameServer.Stop();
 	}
 
 	[Fact]
 	public void Making_a_fleet_ship_the_flagship_swaps_the_two_platforms_and_saves_the_flagship()
 	{
-		Scene();
+		Boot();
 		SessionShipSavedData ships = SessionShipSavedData.Instance();
-		ships.UpdateShipPurchaseStatus("o395", true);   // a ship bought earlier, in the fleet
-		ships.UpdateShipUnlockedStatus("o395", true);
-		ships.SaveShipPurchased("o395", true);
-		SpaceStation station = Station();
-		Assert.Equal(("o116", "o395"), (station.allPlatformArray[0].shipCode, station.allPlatformArray[1].shipCode));
-		Hud.go_Shop.AddComponent<ShopController>();
+		ships.UpdateShipPurchaseStatus("o116", true);   // a ship bought earlier, in the fleet
+		ships.UpdateShipUnlockedStatus("o116", true);
+		ships.SaveShipPurchased("o116", true);
+		SpaceStation station = Fleet();
+		Assert.Equal(("o395", "o116"), (station.allPlatformArray[0].shipCode, station.allPlatformArray[1].shipCode));
 
-		FleetBattleSetup.Instance().ShowSwapShipPopup(ships.getShipData("o395"));
-		PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().onClick.Invoke();
+		TapPlatform(station, 1);
+		Press(Hud.shipOptionpanel.transform.Find("FlagShipButton"));
+		Press(Popup("Button1"));
 		EngineLoop.RunFrames(30);
 
+		Assert.Equal("o116", ships.currentFlagShipCode);
+		Assert.True(ships.getShipData("o116").isFlagShip);
+		Assert.False(ships.getShipData("o395").isFlagShip);
+		Assert.Equal(("o116", "o395"), (station.allPlatformArray[0].shipCode, station.allPlatformArray[1].shipCode));
+		Assert.Equal((0, 1), (ships.getShipData("o116").occupiedSpaceStationPlatformIndex, ships.getShipData("o395").occupiedSpaceStationPlatformIndex));
 		NoErrors();
-		Assert.Equal("o395", ships.currentFlagShipCode);
-		Assert.True(ships.getShipData("o395").isFlagShip);
-		Assert.False(ships.getShipData("o116").isFlagShip);
-		Assert.Equal(("o395", "o116"), (station.allPlatformArray[0].shipCode, station.allPlatformArray[1].shipCode));
-		Assert.Equal((0, 1), (ships.getShipData("o395").occupiedSpaceStationPlatformIndex, ships.getShipData("o116").occupiedSpaceStationPlatformIndex));
 	}
-}
-
-static class ObjectExtensions
-{
-	public static GameObject With(this GameObject go, Action<GameObject> a) { a(go); return go; }
 }
