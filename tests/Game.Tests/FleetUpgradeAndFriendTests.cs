@@ -1,123 +1,114 @@
-using System;
+using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
+using static ShipJobTests;
 
 /// <summary>
-/// Two ship jobs: upgrading a fleet ship from the ship upgrade store, and collecting on a
-/// friend's ship as one of the visit's three actions. The setups are those of ShipCrewJobTests
-/// (the fleet station) and ShipViewTests (the friend's ship view).
+/// Two ship jobs: upgrading a fleet ship from the ship upgrade store (the fleet of
+/// ShipCrewJobTests), and visiting a friend's ship, where the player collects and advances the
+/// friend's work with the visit's three actions; on the booted game (ShipJobTests).
 /// </summary>
 public class FleetUpgradeAndFriendTests
 {
 	static Hud Hud => global::Hud.Instance();
 
-	static object Crew(string helper, params object[] args) =>
-		typeof(ShipCrewJobTests).GetMethod(helper, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
+	/// <summary>The upgrade store's card i of the ship in the ship options, and whether it can be tapped.</summary>
+	static Transform UpgradeCard(int i) => ShipUpgradeStore.Instance().allShipUpgradeThumbnails[i].transform.Find("UpgradeButton");
 
-	static string Errors(int from) => string.Join("\n", EngineLoop.LoggedExceptions.Skip(from).Select(e => string.Join("\n", e.ToString().Split('\n').Take(6))));
-
-	static GameObject Part(GameObject parent, string path, params Type[] components) =>
-		(GameObject)Crew("Part", parent, path, components);
+	static bool Tappable(int i) => UpgradeCard(i).gameObject.activeInHierarchy && UpgradeCard(i).GetComponent<UnityEngine.UI.Button>().interactable;
 
 	[Fact]
-	public void Upgrading_a_fleet_ship_takes_the_cost_and_saves_the_upgrade_on_the_ship()
+	public void The_first_upgrade_card_of_a_new_ship_starts_the_upgrade_and_each_finished_upgrade_makes_the_next_card_tappable()
 	{
-		Crew("Scene");
-		SpaceStation station = (SpaceStation)Crew("Station");
-		int errors = EngineLoop.LoggedExceptions.Count;
-		// The upgrade store's card (FleetSetup/ShipUpgradeNew).
-		Resources.StandInPrefabs["Prefabs/FleetSetup/ShipUpgradeNew"] = EngineLoop.Prefab("ShipUpgradeNew", go =>
-		{
-			foreach (string t in new[] { "ComponentName", "DropDownPanel/desc", "UpgradeButton/Text",
-				"CostPanel /CommandBg/count", "CostPanel /ResearchBg/count", "CostPanel /PowerBg/count", "CostPanel /DilithiumBg/count" })
-				Part(go, t, typeof(Text));
-			Part(go, "Bg/image", typeof(Image));
-			Part(go, "UpgradeButton", typeof(Image), typeof(Button));
-			Part(go, "InfoButton", typeof(Image), typeof(Button));
-			go.AddComponent<ShipUpgradeThumbnail>();
-		});
-
-		// The flagship's platform selected and its option panel (HUD prefab, kept closed) showing the ship, as a tap on it leaves them.
-		station.selectedPlatformIndex = 0;
-		station.currentShipStateMachine = station.allPlatformArray[0].GetComponent<FSShipStateMachine>();
-		Hud.shipOptionpanel.SetActive(false);
-		if (Hud.shipOption == null) Hud.shipOption = Hud.shipOptionpanel.AddComponent<ShipOption>();
-		Hud.shipOption.ship = SessionShipSavedData.Instance().getShipData("o116");
-		Part(RoomStore.Instance._tabHolderObj, "ShipTab");   // the store's ship tab
-		RoomStore.Instance.enabled = false;   // the store panel shown (its Start's lookups stood in by the scene setup)
-		RoomStore.Instance.gameObject.SetActive(true);
-		Hud.ShowStore(3);
+		Boot();
+		SpaceStation station = ShipCrewJobTests.Fleet();
+		ShipCrewJobTests.TapPlatform(station, 0);   // the flagship o395, its options open
+		Press(Hud.shipOptionpanel.transform.Find("UpgradeButton"));   // the ship upgrade store
 		EngineLoop.RunFrames(3);
-		var cards = ShipUpgradeStore.Instance().allShipUpgradeThumbnails;
-		Assert.Equal(2, cards.Count);   // o116: o197, o181
-		var before = (Hud._CollectibleCommand, Hud._CollectibleResearch, Hud._CollectiblePower);
+		Assert.Equal(2, ShipUpgradeStore.Instance().allShipUpgradeThumbnails.Count);   // o395: o197, o181
+		Assert.True(Tappable(0), Errors());
+		Assert.False(Tappable(1));
+		var before = Stock();
 
-		cards[0].transform.Find("UpgradeButton").GetComponent<Button>().onClick.Invoke();   // o197: 100 command, 60 minutes
+		Press(UpgradeCard(0));   // o197: 100 command, 60 minutes
 		EngineLoop.RunFrames(3);
-		Assert.True(EngineLoop.LoggedExceptions.Count == errors, Errors(errors));
-		Assert.Equal((before.Item1 - 100, before.Item2, before.Item3), (Hud._CollectibleCommand, Hud._CollectibleResearch, Hud._CollectiblePower));
 		FSShipStateMachine ship = station.allPlatformArray[0].GetComponent<FSShipStateMachine>();
-		Assert.True(ship.IsCurrentState<FSShipStateUpgrade>());
-		ShipSessionData saved = SessionShipSavedData.Instance().getShipData("o116");
+		Assert.True(ship.IsCurrentState<FSShipStateUpgrade>(), Errors());
+		Assert.Equal((before.Item1 - 100, before.Item2, before.Item3), (Stock().Item1, Stock().Item2, Stock().Item3));
+		ShipSessionData saved = SessionShipSavedData.Instance().getShipData("o395");
 		Assert.Equal(("o197", true), (saved.recentShipUpgradeCode, saved.isShipUpgrading));
 
-		ship._timer.updateTimer(3600);
-		EngineLoop.RunFrames(10);
-		Assert.True(EngineLoop.LoggedExceptions.Count == errors, Errors(errors));
-		Assert.True(ship.IsCurrentState<FSShipStateIdle>());
+		Pass(ship._timer, 3600, 10);
+		Assert.True(ship.IsCurrentState<FSShipStateIdle>(), Errors());
 		// What the next start reads: the upgrade used, none pending.
 		SessionShipSavedData.instance = null;
 		SessionShipSavedData.Instance().loadData();
-		saved = SessionShipSavedData.Instance().getShipData("o116");
-		Assert.Equal(new[] { "o197" }, saved.usedUpgrades.Cast<object>().Select(o => o.ToString()));
+		saved = SessionShipSavedData.Instance().getShipData("o395");
+		Assert.Contains("o197", saved.usedUpgrades.Cast<object>().Select(o => o.ToString()));
 		Assert.Equal(("", false), (saved.recentShipUpgradeCode, saved.isShipUpgrading));
+
+		// The next card: the store opened again offers o181.
+		ShipCrewJobTests.TapPlatform(station, 0);
+		ShipCrewJobTests.TapPlatform(station, 0);
+		Press(Hud.shipOptionpanel.transform.Find("UpgradeButton"));
+		EngineLoop.RunFrames(3);
+		Assert.True(Tappable(1), Errors());
+		Press(UpgradeCard(1));
+		EngineLoop.RunFrames(3);
+		Assert.True(ship.IsCurrentState<FSShipStateUpgrade>(), Errors());
+		Assert.Equal("o181", SessionShipSavedData.Instance().getShipData("o395").recentShipUpgradeCode);
+		NoErrors();
+	}
+
+	// ---- a friend's ship ----
+
+	/// <summary>
+	/// A friend's ship: the friend (here the player's own account, its progress saved to the
+	/// server) chosen as a friends list's card does once it has looked the friend up
+	/// (FriendSessionManager.SetUserDetails; Facebook stays signed out in this program, so there
+	/// is no list to press); the friend's session is downloaded and the friend's ship view stands.
+	/// </summary>
+	static FriendShip VisitFriend()
+	{
+		CloseOptions();
+		SessionRoomSavedData.Instance().saveData();
+		SessionManager.Instance().zipAndUploadFiles(SessionManager.UPLOAD_SESSION.UpdateResources);
+		string zip = SessionManager.Instance().getSessionUploadFilePath();
+		Assert.True(TestWorld.RunUntil(() => !File.Exists(zip), 300), Errors());   // the server has it
+		FriendSessionManager.Instance().SetUserDetails(SessionManager.Instance().getUser(), "friend-fb-id");
+		// The friend's rooms placed (PlaceRoom, 3 s after the ship), and their crew.
+		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInFriendShipView() && FriendShip.Instance() != null
+			&& Object.FindObjectsOfType<FriendRoomStateMachine>().Any(r => !string.IsNullOrEmpty(r.code)), 900), Errors());
+		EngineLoop.RunFrames(60);
+		return FriendShip.Instance();
 	}
 
 	[Fact]
-	public void Collecting_on_a_friends_ship_flies_the_resource_to_the_HUD_and_uses_one_of_the_three_actions()
+	public void On_a_friends_ship_a_collect_and_two_taps_that_advance_the_work_use_the_three_actions_of_the_visit()
 	{
-		ShipViewTests.Game();   // the friend's ship view, as ShipViewTests sets it up
-		GameObject.Find("MainDriver").AddComponent<FriendSessionManager>();
-		GameObject loading = new GameObject("LoadingCanvas", typeof(RectTransform), typeof(TweenAnimationManager));   // the loader's canvas
-		Object.DontDestroyOnLoad(loading);
-		MainDriver.Instance().LoadingGO = loading;
-		EngineLoop.SceneBuilder = scene =>
-		{
-			if (scene != nameof(Const.SCENE.FriendShipView)) return;
-			new GameObject("Canvas", typeof(RectTransform));
-			new GameObject("UIManager", typeof(UIManager));
-			new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
-			GameObject view = new GameObject("FriendShipViewSceneObject");
-			view.SetActive(false);
-			ShipViewTests.Fill(view.AddComponent<FriendShipView>());
-			view.SetActive(true);
-		};
-		SceneManager.LoadScene(nameof(Const.SCENE.FriendShipView));
-		EngineLoop.RunFrames(2);
-		int errors = EngineLoop.LoggedExceptions.Count;
-		Resources.StandInPrefabs["Prefabs/Common/ResourceFlyCommand"] = EngineLoop.Prefab("ResourceFlyCommand", go => { });
-		ShipViewTests.Child(Hud._commandBar.transform.parent.gameObject, "flysourcedestinationObj");   // where the icon lands
-		ShipViewTests.Child(Hud._commandBar.transform.parent.gameObject, "cmd");
-		// The friend's command center, its output ready: the icon the player taps.
-		FriendRoomStateMachine room = new GameObject("Room[2, 3]", typeof(SpriteRenderer)).AddComponent<FriendRoomStateMachine>();
-		EngineLoop.Frame();
-		(room.code, room.roomID, room.roomType, room._timer) = ("o1", 7, FriendShipView.RoomType.CommandGenRoom, new Timer(600, 1));
-		GameObject icon = ShipViewTests.Child(room.gameObject, "collectibleIcons");
-		icon.AddComponent<CollectResources>();
+		Boot();
+		RoomStateMachine own = ShipRoomJobTests.CommandCenter();   // the friend's command center, with a crew member at work
+		ShipRoomJobTests.Assign(own);
 
-		FriendShipView.Instance().TakeActionOnFriendShipView("COLLECT", room, icon);
-		Assert.True(EngineLoop.LoggedExceptions.Count == errors, Errors(errors));
-		Assert.NotNull(GameObject.Find("ResourceFlyCommand(Clone)"));   // the command icon flies to the HUD
-		Assert.True(EngineLoop.RunUntil(() => GameObject.Find("ResourceFlyCommand(Clone)") == null, 120), Errors(errors));
-		// Two actions are left: two timer advances, then none.
+		VisitFriend();
+		FriendRoomStateMachine room = Object.FindObjectsOfType<FriendRoomStateMachine>().Single(r => r.code == "o1" && r.roomID == own.roomID);
+		Pass(room._timer, 3600);   // the friend's crew finish their work while the player looks
+		Transform icon = room.transform.Find("collectibleIcons");
+		Assert.True(icon != null && icon.gameObject.activeInHierarchy, Errors());
+
+		TapAt(icon.position);
+		Assert.NotNull(GameObject.Find("ResourceFlyCommand(Clone)"));   // the friend's command flies to the HUD
+		Assert.True(TestWorld.RunUntil(() => room._timer != null && !room._timer.isTimerCompleted, 300), Errors());   // the friend's crew works again
+
 		for (int i = 0; i < 3; i++)
-			FriendShipView.Instance().TakeActionOnFriendShipView("ADVTIME", room);
-		Assert.Equal(120, room.advancedTime);
-		Assert.True(EngineLoop.LoggedExceptions.Count == errors, Errors(errors));
+		{
+			TapAt(room.transform.position);   // a tap on the working room: 60 s sooner
+			EngineLoop.RunFrames(3);
+		}
+		Assert.Equal(120, room.advancedTime);   // two actions were left
+		string friendFile = FriendSessionManager.Instance().exportDownloadedSessionFilesLocation + "/shipViewData.json";
+		Assert.True(File.Exists(friendFile));
+		NoErrors();
 	}
 }
