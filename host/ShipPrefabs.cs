@@ -183,6 +183,9 @@ public static partial class SceneRoots
 
 		// The HUD's short messages (Hud.ShowPopUpMsg: "the officer is busy", "storage full" ...).
 		Contents(hud.gameObject, "PopUpMsg : Image", "PopUpMsg/Text : Text");
+		// The icon that flies a reward's resource to its bar (the story's reward, a friend's output).
+		Contents(hud.gameObject, "{ShopResourceIcon}/Command : Image", "{ShopResourceIcon}/Power : Image", "{ShopResourceIcon}/Research : Image",
+			"{ShopResourceIcon}/Dilithium : Image", "{ShopResourceIcon}/Probe : Image");
 		// The officer story's icon, shown while a story waits for its next step.
 		Contents(hud.gameObject, "StoryIcon : Image, Button [hidden]");
 		// Beside the resource bars: the storage's full marks (Hud.UpdateHUDData) and the flashes

@@ -94,6 +94,10 @@ public class ShipCrewJobTests
 		Assert.True(room.IsCurrentState<RoomStateIdle>(), Errors());
 		Assert.True(SessionOfficerSavedData.Instance().getOfficerData(captain).combatSkills > combat);
 		Assert.False(officer.isUnderTraining);
+		// The training-complete popup with the officer's card; OK closes it.
+		Assert.NotNull(Popup("Content").GetComponentInChildren<TrainedOfficerPanel>());
+		Press(Popup("OkButton"));
+		Assert.True(TestWorld.RunUntil(() => !PopUp.IsPopupExists() && PopUp.Instance()._popupObject == null, 60), Errors());
 		NoErrors();
 	}
 

@@ -32,6 +32,29 @@ public class ShipJobTests
 		return Ship.Instance();
 	}
 
+	/// <summary>
+	/// The game started again on the same device (its saves and PlayerPrefs; the server keeps its
+	/// users), until the ship view stands; the player's level and stock are kept from before.
+	/// </summary>
+	internal static void Restart()
+	{
+		var (level, stock) = (Hud._currentLevel, Stock());
+		// The progress saved as the game saves it (a device session lacking a part is replaced by the server's copy).
+		SessionCommon.Instance().UpdateAllCommonDataToHash();
+		QuestSessionSavedData.Instance().saveQuests(true);
+		string folder = EngineSettings.PersistentDataPath;
+		int port = new Uri(GameServer.BaseUrl).Port;
+		TestWorld.Fresh();
+		GameServer.Start(port, EngineSettings.DataDir, System.IO.Path.Combine(folder, "server"));
+		EngineSettings.ServerUrl = GameServer.BaseUrl;
+		EngineSettings.PersistentDataPath = folder;
+		TestWorld.Boot();
+		Stand();
+		Hud._currentLevel = level;
+		Give(stock.Item1, stock.Item2, stock.Item3, stock.Item4);
+		s_Errors = EngineLoop.LoggedExceptions.Count;
+	}
+
 	/// <summary>Runs until the ship view stands: rooms and crew placed, the launch zoom over.</summary>
 	internal static void Stand()
 	{
