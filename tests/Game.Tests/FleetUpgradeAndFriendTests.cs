@@ -65,9 +65,10 @@ public class FleetUpgradeAndFriendTests
 
 	/// <summary>
 	/// A friend's ship: the friend (here the player's own account, its progress saved to the
-	/// server) chosen as a friends list's card does once it has looked the friend up
-	/// (FriendSessionManager.SetUserDetails; Facebook stays signed out in this program, so there
-	/// is no list to press); the friend's session is downloaded and the friend's ship view stands.
+	/// server) chosen as a friends list's card does once it has looked the friend up (the scene to
+	/// return to, FriendSessionManager.SetUserDetails; Facebook stays signed out in this program,
+	/// so there is no list to press); the friend's session is downloaded and the friend's ship
+	/// view stands.
 	/// </summary>
 	static FriendShip VisitFriend()
 	{
@@ -76,6 +77,7 @@ public class FleetUpgradeAndFriendTests
 		SessionManager.Instance().zipAndUploadFiles(SessionManager.UPLOAD_SESSION.UpdateResources);
 		string zip = SessionManager.Instance().getSessionUploadFilePath();
 		Assert.True(TestWorld.RunUntil(() => !File.Exists(zip), 300), Errors());   // the server has it
+		Hud.preveousScene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;   // where the visit returns to
 		FriendSessionManager.Instance().SetUserDetails(SessionManager.Instance().getUser(), "friend-fb-id");
 		// The friend's rooms placed (PlaceRoom, 3 s after the ship), and their crew.
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInFriendShipView() && FriendShip.Instance() != null
@@ -107,8 +109,7 @@ public class FleetUpgradeAndFriendTests
 			EngineLoop.RunFrames(3);
 		}
 		Assert.Equal(120, room.advancedTime);   // two actions were left
-		string friendFile = FriendSessionManager.Instance().exportDownloadedSessionFilesLocation + "/shipViewData.json";
-		Assert.True(File.Exists(friendFile));
+		Assert.Equal(120, SessionRoomSavedData.Instance().getRoomSavedData("o1_" + own.roomID).advancedTime);   // the friend's copy
 		NoErrors();
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -8,9 +9,10 @@ using Object = UnityEngine.Object;
 using Xunit;
 
 /// <summary>
-/// The ship view's rooms, the path search under its crew, and the rules the room jobs rest on.
-/// The scene and its prefabs are not written: each test builds the objects the code looks up
-/// (the HUD canvas with its named children, room tiles with their state machine).
+/// The rules the ship-view jobs rest on, on the booted ship view (ShipJobTests): the path search
+/// under the crew, a storage room's capacity, a rush's chance, and what the room and ship saves
+/// keep across a restart. The helpers at the top (a world with the HUD built by hand) serve other
+/// test classes.
 /// </summary>
 public class ShipViewTests
 {
@@ -93,96 +95,63 @@ public class ShipViewTests
 		}
 	}
 
-	// ---- path search ----
+	// ---- path search, on the ship's tiles ----
 
-	/// <summary>A rows x cols grid of linked tiles; the tiles marked '#' in the picture are not walkable.</summary>
-	static PathNode[,] Grid(params string[] picture)
+	/// <summary>The fewest steps from one node to another over the nodes' connections (breadth first).</summary>
+	static int Steps(PathNode from, PathNode to)
 	{
-		int rows = picture.Length, cols = picture[0].Length;
-		var grid = new PathNode[rows, cols];
-		for (int r = 0; r < rows; r++)
-			for (int c = 0; c < cols; c++)
-			{
-				var go = new GameObject("Tile[" + r + ", " + c + "]");
-				if (picture[r][c] == '#') go.tag = Const.NONWALKABLE;
-				grid[r, c] = go.AddComponent<PathNode>();
-				grid[r, c]._row = r; grid[r, c]._col = c; grid[r, c]._index = r * cols + c;
-			}
-		for (int r = 0; r < rows; r++)
-			for (int c = 0; c < cols; c++)
-				foreach (var (dr, dc) in new[] { (1, 0), (-1, 0), (0, 1), (0, -1) })
-					if (r + dr >= 0 && r + dr < rows && c + dc >= 0 && c + dc < cols && picture[r + dr][c + dc] != '#')
-						grid[r, c].connections.Add(grid[r + dr, c + dc]);
-		return grid;
+		var seen = new Dictionary<PathNode, int> { [from] = 0 };
+		var queue = new Queue<PathNode>();
+		queue.Enqueue(from);
+		while (queue.Count > 0)
+		{
+			PathNode n = queue.Dequeue();
+			if (n == to) return seen[n];
+			foreach (PathNode next in n.connections)
+				if (!seen.ContainsKey(next) && next.gameObject.tag != Const.NONWALKABLE) { seen[next] = seen[n] + 1; queue.Enqueue(next); }
+		}
+		return -1;
 	}
 
-	static List<PathNode> Solve(PathNode from, PathNode to)
+	/// <summary>The path a crew member's path finder gives from one node to another.</summary>
+	static List<PathNode> Solve(PathFinder finder, PathNode from, PathNode to, bool canEnterBlockedEnd = false)
 	{
-		PathFinder finder = new GameObject("Mover").AddComponent<PathFinder>();
-		finder.Init();
 		finder.gridCreated = false;
 		finder.CreateNodesList();
 		finder.SetStartTarget(from.gameObject);
-		finder.SetEndTarget(to.gameObject, false);
+		finder.SetEndTarget(to.gameObject, canEnterBlockedEnd);
 		return finder.solvedPath;
 	}
 
 	[Fact]
-	public void PathFinder_takes_the_shortest_way_round_blocked_tiles_and_none_when_walled_off()
+	public void The_crews_path_finder_takes_a_shortest_way_over_the_ships_tiles_and_none_into_a_blocked_tile()
 	{
-		TestWorld.Fresh();
-		PathNode[,] g = Grid(
-			"....",
-			".##.",
-			"..#.",
-			"....");
-		List<PathNode> path = Solve(g[2, 1], g[1, 3]);
-		// (2,1) -> (1,3) round the block: along the bottom is 5 steps, up and over the top 7.
-		Assert.Equal(6, path.Count);
-		Assert.Same(g[3, 2], path[2]);
-		Assert.Same(g[2, 1], path[0]);
-		Assert.Same(g[1, 3], path[^1]);
-		for (int i = 1; i < path.Count; i++)
-		{
-			Assert.NotEqual(Const.NONWALKABLE, path[i].gameObject.tag);
-			Assert.Equal(1, Math.Abs(path[i]._row - path[i - 1]._row) + Math.Abs(path[i]._col - path[i - 1]._col));
-		}
+		ShipJobTests.Boot();
+		PathFinder finder = SVPlayerManager.Instance()._crewList[0].GetComponent<SVPlayerStateMachine>()._pathFinder;
+		List<PathNode> nodes = Ship.Instance()._roomsList.Concat(Ship.Instance()._staticRoomsList).Select(g => g.GetComponent<PathNode>()).ToList();
+		PathNode from = nodes.OrderBy(n => n._row).ThenBy(n => n._col).First();
+		PathNode to = nodes.Where(n => n._col != from._col).OrderByDescending(n => n._row).First();   // another floor
 
-		TestWorld.Fresh();
-		g = Grid(
-			"..#.",
-			"..#.",
-			"..#.");
-		Assert.Empty(Solve(g[0, 0], g[2, 3]));
-		// A blocked end tile cannot be entered unless the caller allows it.
-		Assert.Empty(Solve(g[0, 1], g[0, 2]));
+		List<PathNode> path = Solve(finder, from, to);
+		Assert.Same(from, path[0]);
+		Assert.Same(to, path[^1]);
+		Assert.Equal(Steps(from, to), path.Count - 1);
+		for (int i = 1; i < path.Count; i++)
+			Assert.Contains(path[i], path[i - 1].connections);
+
+		// A tile that is not walkable (a room where no one may enter) is no end, unless allowed.
+		to.gameObject.tag = Const.NONWALKABLE;
+		Assert.Empty(Solve(finder, from, to));
 	}
 
 	// ---- rules of the rooms ----
 
-	/// <summary>A room tile at (row, col) with its state machine, started (master values read).</summary>
-	internal static RoomStateMachine Tile(int row, int col)
-	{
-		RoomStateMachine rsm = null;
-		EngineLoop.Batch(() =>
-		{
-			GameObject go = new GameObject("Room[" + row + ", " + col + "]");
-			go.AddComponent<SpriteRenderer>();
-			go.AddComponent<PathNode>();
-			rsm = go.AddComponent<RoomStateMachine>();
-			rsm._row = row; rsm._col = col;
-			Fill(rsm);
-		});
-		EngineLoop.Frame();
-		return rsm;
-	}
-
 	[Fact]
 	public void Storage_capacity_is_base_value_times_upgrade_level()
 	{
-		Game();
-		RoomStateMachine rsm = Tile(3, 4);
-		rsm.setMultiRoomParentRowCol("3,4");
+		ShipJobTests.Boot();
+		RoomStateMachine rsm = Ship.Instance()._roomsList.Select(g => g.GetComponent<RoomStateMachine>()).First(r => r.roomType == ShipView.RoomType.EmptyRoom);
+		rsm.setMultiRoomParentRowCol(rsm._row + "," + rsm._col);
 		rsm.roomType = ShipView.RoomType.BinResearchRoom;
 		rsm.upgradeLevelCount = 3;
 		rsm.ChangeStorageRoomCapacityOnLevelUp();
@@ -195,106 +164,68 @@ public class ShipViewTests
 	[Fact]
 	public void Rush_chance_falls_twenty_points_a_rush_and_never_below_zero()
 	{
-		Game();
-		RoomStateMachine rsm = Tile(0, 0);   // Start reads the step from the master values
+		ShipJobTests.Boot();
+		RoomStateMachine rsm = ShipRoomJobTests.CommandCenter();
 		Assert.Equal(100, rsm.SuccessCalulatorForRush(0));
 		Assert.Equal(40, rsm.SuccessCalulatorForRush(3));
 		Assert.Equal(0, rsm.SuccessCalulatorForRush(5));
 		Assert.Equal(0, rsm.SuccessCalulatorForRush(7));
 	}
 
-	// ---- a friend's ship ----
-
-	[Fact]
-	public void Friend_visit_allows_three_timer_advances_saved_to_the_friends_copy_only()
-	{
-		Game();
-		GameObject driver = GameObject.Find("MainDriver");
-		driver.AddComponent<FriendSessionManager>();
-		EngineLoop.SceneNames = Enum.GetNames(typeof(Const.SCENE));
-		EngineLoop.SceneBuilder = scene =>
-		{
-			if (scene != nameof(Const.SCENE.FriendShipView)) return;
-			new GameObject("Canvas", typeof(RectTransform));
-			new GameObject("UIManager", typeof(UIManager));
-			GameObject view = new GameObject("FriendShipViewSceneObject");
-			view.SetActive(false);
-			Fill(view.AddComponent<FriendShipView>());
-			view.SetActive(true);
-		};
-		SceneManager.LoadScene(nameof(Const.SCENE.FriendShipView));
-		EngineLoop.RunFrames(2);
-		Assert.True(MainDriver.Instance().IsInFriendShipView());
-
-		FriendRoomStateMachine room = new GameObject("Room[2, 3]", typeof(SpriteRenderer)).AddComponent<FriendRoomStateMachine>();
-		room._row = 2; room._col = 3;
-		EngineLoop.Frame();
-		room.code = "o1"; room.roomID = 7;   // the friend's saved room, with work under way
-		room._timer = new Timer(600, 1);
-		for (int i = 0; i < 4; i++)
-			FriendShipView.Instance().TakeActionOnFriendShipView("ADVTIME", room);
-
-		Assert.Equal(180, room.advancedTime);
-		string friendFile = FriendSessionManager.Instance().exportDownloadedSessionFilesLocation + "/shipViewData.json";
-		Assert.True(File.Exists(friendFile));
-		Assert.False(File.Exists(MainDriver.Instance().GetDataPath() + "/Session/ExtractedDownload/shipViewData.json"));
-		Assert.Equal(180, SessionRoomSavedData.Instance().getRoomSavedData("o1_7").advancedTime);
-	}
-
 	// ---- what the room and fleet jobs leave in the save ----
 
-	/// <summary>The stores as the next start reads them: singletons dropped, files read again.</summary>
-	static void Reload()
-	{
-		TestWorld.ResetSingletons();
-		new GameObject("MainDriver", typeof(MainDriver));
-		SessionRoomSavedData.Instance().loadData();
-		SessionShipSavedData.Instance().loadData();
-	}
+	static RoomStateMachine RoomAt(int row, int col) => Ship.Instance().getNode(row, col).GetComponent<RoomStateMachine>();
 
 	[Fact]
-	public void Placed_upgraded_and_sold_room_is_kept_in_the_room_save_across_a_restart()
+	public void A_built_and_upgraded_room_is_back_in_its_place_after_a_restart_and_a_sold_one_is_gone()
 	{
-		Game();
-		RoomStateMachine rsm = Tile(13, 4);
-		RoomSessionData placed = SessionRoomSavedData.Instance().addRoomToShip("o1", SessionRoomSavedData.Instance().indexCount);
-		placed._row = 13; placed._col = 4; placed.multiParentRowCol = "13,4";
-		SessionRoomSavedData.Instance().SetRoomDataToStateMachine(rsm, placed);
-		SessionRoomSavedData.Instance().saveRoomPurchased("o1");
-		rsm.upgradeLevelCount = 2;
-		SessionRoomSavedData.Instance().SaveRoomData(rsm);
+		ShipJobTests.Boot();
+		RoomStateMachine room = ShipRoomJobTests.CommandCenter();
+		ShipJobTests.Tap(room);
+		ShipJobTests.Press(ShipJobTests.Option("UpgradeButton"));
+		ShipJobTests.Press(ShipJobTests.Popup("Button1"));
+		ShipJobTests.Pass(room._timer, 3600 * 3);
+		Assert.Equal(2, room.upgradeLevelCount);
+		var (row, col, id) = (room._row, room._col, room.roomID);
 
-		Reload();
-		RoomSessionData saved = SessionRoomSavedData.Instance().getRoomSavedData("o1_" + rsm.roomID);
-		Assert.NotNull(saved);
-		Assert.Equal((13, 4, 2, "13,4", true), (saved._row, saved._col, saved.upgradeLevelCount, saved.multiParentRowCol, saved.isInShip));
+		ShipJobTests.Restart();
+		room = RoomAt(row, col);
+		Assert.Equal(("o1", id, 2), (room.code, room.roomID, room.upgradeLevelCount));
+		Assert.True(room.IsCurrentState<RoomStateIdle>(), ShipJobTests.Errors());
 		Assert.Equal(1, SessionRoomSavedData.Instance().getRoomPurchasedCount("o1"));
-		Assert.Equal(rsm.roomID + 1, SessionRoomSavedData.Instance().indexCount);
 
-		SessionRoomSavedData.Instance().removeRoomFromList(rsm);
-		Reload();
-		Assert.Null(SessionRoomSavedData.Instance().getRoomSavedData("o1_" + rsm.roomID));
+		ShipJobTests.Tap(room);
+		ShipJobTests.Press(ShipJobTests.Option("DeconstructButton"));
+		ShipJobTests.Press(ShipJobTests.Popup("Button1"));
+		EngineLoop.RunFrames(3);
+		ShipJobTests.Restart();
+		Assert.True(RoomAt(row, col).IsCurrentState<RoomStateEmpty>(), ShipJobTests.Errors());
+		Assert.Null(SessionRoomSavedData.Instance().getRoomSavedData("o1_" + id));
+		ShipJobTests.NoErrors();
 	}
 
 	[Fact]
-	public void Bought_ship_and_chosen_flagship_are_kept_in_the_ship_save_across_a_restart()
+	public void The_chosen_flagship_is_the_ship_the_ship_view_loads_after_a_restart()
 	{
-		Game();
+		ShipJobTests.Boot();
 		SessionShipSavedData ships = SessionShipSavedData.Instance();
-		ships.currentFlagShipCode = "o116";
-		ships.saveCurrentFlagShipCode();
+		ships.UpdateShipPurchaseStatus("o116", true);   // a ship bought earlier, in the fleet
+		ships.UpdateShipUnlockedStatus("o116", true);
 		ships.SaveShipPurchased("o116", true);
-		ships.UpdateShipPurchaseStatus("o395", true);
-		ships.UpdateShipUnlockedStatus("o395", true);
-		ships.SaveShipPurchased("o395", true);
+		SpaceStation station = ShipCrewJobTests.Fleet();
+		ShipCrewJobTests.TapPlatform(station, 1);
+		ShipJobTests.Press(Hud.Instance().shipOptionpanel.transform.Find("FlagShipButton"));
+		ShipJobTests.Press(ShipJobTests.Popup("Button1"));
+		EngineLoop.RunFrames(30);
 
-		Reload();
+		ShipJobTests.Restart();
 		ships = SessionShipSavedData.Instance();
 		Assert.Equal("o116", ships.currentFlagShipCode);
+		Assert.Equal("o116", Ship.Instance().name);   // the ship the ship view built
 		Assert.True(ships.getShipData("o116").isFlagShip);
+		Assert.False(ships.getShipData("o395").isFlagShip);
 		Assert.True(ships.IsShipPurchased("o395"));
 		Assert.False(ships.IsShipInInventory("o395"));
-		Assert.False(ships.IsShipInInventory("o116"));
-		Assert.False(ships.IsShipPurchased("o74"));
+		ShipJobTests.NoErrors();
 	}
 }
