@@ -8,7 +8,8 @@
 // --scene NAME (a scene after the Loader): the player's start from PermissionCheck as always, and
 // once the game has its master data and session loaded (in the ship view, or in the Loader where a
 // new player's tutorial waits), the scene NAME opened by the game's own scene switch
-// (MainDriver.LoadSceneByName), as the ship view's buttons do. The frames count from the start.
+// (MainDriver.LoadSceneByName), as the ship view's buttons do; a friend's ship (FriendShipView) from
+// the ship view, once its ship stands, as the player visits it. The frames count from the start.
 // With --bare the scene is loaded alone, without the Loader's objects (MainDriver, HUD).
 //
 // Without --frames or --seconds it runs until the game quits. The server keeps its users and

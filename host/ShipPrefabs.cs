@@ -4,7 +4,6 @@
 // each by path, the components it takes, the links it uses, and the editor's wiring of their
 // buttons and animations. Art stays blank.
 using UnityEngine;
-using UnityEngine.UI;
 
 public static partial class SceneRoots
 {
