@@ -4,7 +4,6 @@
 // each by path, the components it takes, the links it uses, and the editor's wiring of their
 // buttons and animations. Art stays blank.
 using UnityEngine;
-using UnityEngine.UI;
 
 public static partial class SceneRoots
 {
@@ -181,10 +180,18 @@ public static partial class SceneRoots
 		Contents(hud.gameObject, "{flyingShipPanel}/ShipImage : Image", "{flyingShipPanel}/ShipName : Text",
 			"{flyingShipPanel} : Animator, AnimationEvent @ FlyingShip entry: OnPurchasedShipCutSceneOver", "{flyingShipPanel} [hidden]");
 
+		// The HUD's short messages (Hud.ShowPopUpMsg: "the officer is busy", "storage full" ...).
+		Contents(hud.gameObject, "PopUpMsg : Image", "PopUpMsg/Text : Text");
+		// The icon that flies a reward's resource to its bar (the story's reward, a friend's output).
+		Contents(hud.gameObject, "{ShopResourceIcon}/Command : Image", "{ShopResourceIcon}/Power : Image", "{ShopResourceIcon}/Research : Image",
+			"{ShopResourceIcon}/Dilithium : Image", "{ShopResourceIcon}/Probe : Image");
 		// The officer story's icon, shown while a story waits for its next step.
 		Contents(hud.gameObject, "StoryIcon : Image, Button [hidden]");
-		// The storage's full marks beside the resource bars (Hud.UpdateHUDData).
+		// Beside the resource bars: the storage's full marks (Hud.UpdateHUDData) and the flashes
+		// shown while a collected resource flies in (TweenAnimationManager).
 		Contents(hud.gameObject, "HudPanel/ResourcePanel/CommandBtn/MaxLimitText", "HudPanel/ResourcePanel/PowerBtn/MaxLimitText",
-			"HudPanel/ResourcePanel/ResearchBtn/MaxLimitText");
+			"HudPanel/ResourcePanel/ResearchBtn/MaxLimitText",
+			"HudPanel/ResourcePanel/CommandBtn/cmd [hidden]", "HudPanel/ResourcePanel/ResearchBtn/rsh [hidden]",
+			"HudPanel/ResourcePanel/PowerBtn/pwr [hidden]", "HudPanel/ResourcePanel/DilithiumBtn/dil [hidden]");
 	}
 }
