@@ -11,90 +11,10 @@ using Xunit;
 /// <summary>
 /// The rules the ship-view jobs rest on, on the booted ship view (ShipJobTests): the path search
 /// under the crew, a storage room's capacity, a rush's chance, and what the room and ship saves
-/// keep across a restart. The helpers at the top (a world with the HUD built by hand) serve other
-/// test classes.
+/// keep across a restart.
 /// </summary>
 public class ShipViewTests
 {
-	// ---- the game as the Loader scene leaves it: MainDriver, master data, the HUD canvas ----
-
-	/// <summary>A fresh world with MainDriver, gameinfo.json read as MainDriver reads it, and the HUD.</summary>
-	internal static Hud Game()
-	{
-		TestWorld.Fresh();
-		new GameObject("MainDriver", typeof(MainDriver));
-		Hud hud = NewHud();
-		bool read = false;
-		GameInfoController.Instance().ReadGameInfo(Path.Combine(EngineSettings.DataDir, "gameinfo.json"), () => read = true);
-		Assert.True(read);
-		return hud;
-	}
-
-	/// <summary>The HUD canvas with the children Hud.Awake looks up; inspector references filled.</summary>
-	internal static Hud NewHud()
-	{
-		Hud hud = null;
-		EngineLoop.Batch(() =>
-		{
-			GameObject canvas = new GameObject("CommonHUDCanvas", typeof(RectTransform));
-			Child(canvas, "HUD BottomPanel").AddComponent<HUDBottomPanel>();
-			Child(Child(canvas, "StorePanelRoot"), "StorePanel").AddComponent<Animator>();
-			GameObject info = Child(canvas, "PVP_ShipInfoBox");
-			Child(info, "ShipName").AddComponent<UnityEngine.UI.Text>();
-			foreach (string n in new[] { "HP", "SP", "Photons", "Phasers" })
-				Child(Child(info, n), "count").AddComponent<UnityEngine.UI.Text>();
-			Child(canvas, "FireAlertPanel");
-			Object.DontDestroyOnLoad(canvas);
-			hud = canvas.AddComponent<Hud>();
-			GameObject side = Child(canvas, "SideButtonPanel");
-			foreach (string b in new[] { "Settings Button ", "Officer Button", "Build Button", "Abort Button", "Ship Button" })
-			{
-				GameObject button = Child(side, b);
-				button.AddComponent<UnityEngine.UI.Image>();
-				button.AddComponent<UnityEngine.UI.Button>();
-				Child(button, "Frame").AddComponent<UnityEngine.UI.Image>();
-			}
-			GameObject counter = Child(side.transform.Find("Build Button").gameObject, "CounterBg");
-			counter.AddComponent<UnityEngine.UI.Image>();
-			Child(counter, "ShipViewCounter").AddComponent<UnityEngine.UI.Text>();
-			hud.go_SideButtonPanel = side.AddComponent<HUDSideButtonPanel>();
-			Fill(hud.go_SideButtonPanel);
-			hud.countryCode = "IN";
-			Fill(hud);
-		});
-		return hud;
-	}
-
-	internal static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name, typeof(RectTransform));
-		go.transform.SetParent(parent.transform, false);
-		return go;
-	}
-
-	/// <summary>
-	/// Stands in for the inspector: every empty field of an engine type (GameObject, Text, Image,
-	/// Button, Transform ...) gets a child object of that name with that component.
-	/// </summary>
-	internal static void Fill(Component owner)
-	{
-		for (Type t = owner.GetType(); t != null && t.Assembly == typeof(MainDriver).Assembly; t = t.BaseType)
-		{
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if (f.GetValue(owner) is object value && !(value is UnityEngine.Object o && o == null)) continue;
-				if (f.FieldType == typeof(GameObject))
-					f.SetValue(owner, Child(owner.gameObject, f.Name));
-				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract
-					&& (f.FieldType.Namespace ?? "").StartsWith("UnityEngine"))
-				{
-					GameObject go = Child(owner.gameObject, f.Name);
-					f.SetValue(owner, f.FieldType == typeof(Transform) || f.FieldType == typeof(RectTransform) ? go.transform : go.AddComponent(f.FieldType));
-				}
-			}
-		}
-	}
-
 	// ---- path search, on the ship's tiles ----
 
 	/// <summary>The fewest steps from one node to another over the nodes' connections (breadth first).</summary>

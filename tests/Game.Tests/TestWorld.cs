@@ -109,25 +109,6 @@ public static class TestWorld
 		return GameServer.BaseUrl;
 	}
 
-	/// <summary>The object at path under root, made (with the components asked for) where missing.</summary>
-	public static GameObject At(GameObject root, string path, params Type[] components)
-	{
-		Transform t = root.transform;
-		foreach (string name in path.Split('/'))
-		{
-			Transform child = t.Find(name);
-			if (child == null)
-			{
-				child = new GameObject(name).transform;
-				child.SetParent(t, false);
-			}
-			t = child;
-		}
-		foreach (Type type in components)
-			if (t.gameObject.GetComponent(type) == null) t.gameObject.AddComponent(type);
-		return t.gameObject;
-	}
-
 	// ---- the game started as the player starts it ----
 
 	/// <summary>
