@@ -67,6 +67,14 @@ public static class Program
 			GameServer.Stop();
 			return 2;
 		}
+		// An away mission and a fleet battle play what the System scene chose (a planet's mission with
+		// its officers, the lobby's match): they are reached from there, not opened by name.
+		if (!bare && (scene == nameof(Const.SCENE.AwayMission) || scene == nameof(Const.SCENE.PvP)))
+		{
+			Console.Error.WriteLine(scene + " is reached from the System scene (--scene System): a planet's mission panel or the fleet battle lobby");
+			GameServer.Stop();
+			return 2;
+		}
 		// A scene after the Loader is opened from the running game unless --bare.
 		string later = bare || scene == nameof(Const.SCENE.PermissionCheck) || scene == nameof(Const.SCENE.Loader) ? null : scene;
 		SceneManager.LoadScene(later == null ? scene : nameof(Const.SCENE.PermissionCheck));
