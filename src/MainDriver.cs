@@ -238,12 +238,22 @@ public class MainDriver : MonoBehaviour
 		}
 	}
 
+	// The scene before the one just loaded.
+	private string previousSceneName = string.Empty;
+
 	void OnLevelWasLoaded(int level)
 	{
 		if (SceneManager.GetActiveScene().name == sceneLoading)
 		{
 			isShipViewLoadStarted = false;
 		}
+		// Back from a friend's ship the stores still hold the friend's session: the player's own
+		// is read again before the scene's objects start.
+		if (previousSceneName == Const.SCENE.FriendShipView.ToString() && !IsInFriendShipView())
+		{
+			SessionManager.Instance().LoadUserSessionFile();
+		}
+		previousSceneName = SceneManager.GetActiveScene().name;
 	}
 
 	void OnApplicationPause(bool isPaused)
