@@ -629,9 +629,7 @@ public static partial class SceneRoots
 	static object Blank(GameObject root, string name, Type type)
 	{
 		GameObject go = root.transform.Find(name)?.gameObject ?? Child(root, name, type == typeof(RectTransform) ? [typeof(RectTransform)] : UI(root));
-		if (type == typeof(GameObject)) return go;
-		if (type == typeof(Transform) || type == typeof(RectTransform)) return go.transform;
-		return go.GetComponent(type) ?? go.AddComponent(type);
+		return Part(go, type);
 	}
 
 	static Type[] UI(GameObject root) => root.GetComponent<RectTransform>() != null ? [typeof(RectTransform)] : [];

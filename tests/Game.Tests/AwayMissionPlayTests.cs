@@ -128,14 +128,7 @@ public class AwayMissionPlayTests
 	}
 
 	/// <summary>Taps the screen where the object is, as a finger would.</summary>
-	static void Tap(GameObject target)
-	{
-		Input.SetMousePosition(Camera.main.WorldToScreenPoint(target.transform.position));
-		Input.SetMouseButton(0, true);
-		EngineLoop.Frame();
-		Input.SetMouseButton(0, false);
-		EngineLoop.Frame();
-	}
+	static void Tap(GameObject target) => TestWorld.Tap(target.transform.position);
 
 	/// <summary>
 	/// The officer's shot in the attack close-up, as its clips play it: the officer's fire frame

@@ -15,19 +15,7 @@ public class BootTests
 {
 	static void Boot() => TestWorld.Boot();
 
-	// The same device, the game started again (restart: same folder; reinstall: a new empty one
-	// that keeps only the device id).
-	static void Restart(string folder)
-	{
-		// Only the game restarts: the server (which Fresh stops) answers again on its address with its users.
-		string server = Path.Combine(EngineSettings.PersistentDataPath, "server");   // as TestWorld.StartServer
-		int port = new System.Uri(GameServer.BaseUrl).Port;
-		TestWorld.Fresh();
-		GameServer.Start(port, EngineSettings.DataDir, server);
-		EngineSettings.ServerUrl = GameServer.BaseUrl;
-		EngineSettings.PersistentDataPath = folder;
-		Boot();
-	}
+	static void Restart(string folder) => TestWorld.Restart(folder);
 
 	static TutorialStateMachine Tutorial() => TestWorld.Tutorial();
 

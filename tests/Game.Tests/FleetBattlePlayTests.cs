@@ -47,14 +47,7 @@ public class FleetBattlePlayTests
 	static Button CanvasButton(string path) => FBUIManager.Instance()._canvasObj.transform.Find(path).GetComponent<Button>();
 
 	/// <summary>A tap on the screen where the ship is.</summary>
-	static void Tap(FBShipStateMachine ship)
-	{
-		Input.SetMousePosition(Camera.main.WorldToScreenPoint(ship.transform.position));
-		Input.SetMouseButton(0, true);
-		EngineLoop.Frame();
-		Input.SetMouseButton(0, false);
-		EngineLoop.Frame();
-	}
+	static void Tap(FBShipStateMachine ship) => TestWorld.Tap(ship.transform.position);
 
 	/// <summary>The ship's ability button (ship or officer row), then Engage on its preview.</summary>
 	static Button UseAbility(GameObject viewport, FBShipStateMachine ship, string code)

@@ -5,17 +5,11 @@ using Xunit;
 
 public class SaveTests
 {
-	// The game started again on the same device (its storage, and the server with its users): a new
-	// process, booted as the player starts it until the session files are read.
+	// The game started again on the same device, booted as the player starts it until the session
+	// files are read.
 	static void Restart(string folder)
 	{
-		string server = Path.Combine(folder, "server");            // as TestWorld.StartServer
-		int port = new System.Uri(GameServer.BaseUrl).Port;
-		TestWorld.Fresh();
-		GameServer.Start(port, EngineSettings.DataDir, server);
-		EngineSettings.ServerUrl = GameServer.BaseUrl;
-		EngineSettings.PersistentDataPath = folder;
-		TestWorld.Boot();
+		TestWorld.Restart(folder);
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance() != null && MainDriver.Instance().bSessionInitialized, 900), TestWorld.Logged());
 	}
 

@@ -13,12 +13,8 @@ using Xunit;
 public class ServerTests
 {
 	// What went wrong on the way, for a failed wait.
-	static string Logged()
-	{
-		lock (EngineLoop.LoggedExceptions)
-			return string.Join("\n", EngineLoop.LoggedExceptions) + "\nscene " + SceneManager.GetActiveScene().name
-				+ ", country " + Hud.Instance()?.countryCode + ", ad count " + MainDriver.Instance()?.adsOWtype;
-	}
+	static string Logged() =>
+		TestWorld.Logged() + ", country " + Hud.Instance()?.countryCode + ", ad count " + MainDriver.Instance()?.adsOWtype;
 
 	[Fact]
 	public void At_the_start_the_game_takes_the_machines_country_and_the_ad_count_kept_on_the_players_record()
@@ -34,8 +30,7 @@ public class ServerTests
 			Directory.CreateDirectory(Path.Combine(folder, "server", "users", user));
 			File.WriteAllText(Path.Combine(folder, "server", "users", user, "user.json"),
 				new JsonObject { ["username"] = user, ["ad_id"] = "2" }.ToJsonString());
-			SceneRoots.Install();
-			SceneManager.LoadScene(nameof(Const.SCENE.PermissionCheck));
+			TestWorld.Boot();
 
 			Assert.True(TestWorld.RunUntil(() => Hud.Instance() != null && Hud.Instance().countryCode != null
 				&& MainDriver.Instance().adsOWtype != 0, 900), Logged());

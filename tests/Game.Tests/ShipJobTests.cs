@@ -42,13 +42,7 @@ public class ShipJobTests
 		// The progress saved as the game saves it (a device session lacking a part is replaced by the server's copy).
 		SessionCommon.Instance().UpdateAllCommonDataToHash();
 		QuestSessionSavedData.Instance().saveQuests(true);
-		string folder = EngineSettings.PersistentDataPath;
-		int port = new Uri(GameServer.BaseUrl).Port;
-		TestWorld.Fresh();
-		GameServer.Start(port, EngineSettings.DataDir, System.IO.Path.Combine(folder, "server"));
-		EngineSettings.ServerUrl = GameServer.BaseUrl;
-		EngineSettings.PersistentDataPath = folder;
-		TestWorld.Boot();
+		TestWorld.Restart(EngineSettings.PersistentDataPath);
 		Stand();
 		Hud._currentLevel = level;
 		Give(stock.Item1, stock.Item2, stock.Item3, stock.Item4);

@@ -124,6 +124,22 @@ public static class TestWorld
 		SceneManager.LoadScene(nameof(Const.SCENE.PermissionCheck));
 	}
 
+	/// <summary>
+	/// The game started again as a new process on the device whose storage is folder (the same one
+	/// for a restart; a new one that keeps only the device id for a reinstall). Only the game
+	/// restarts: the server (which Fresh stops) answers again on its address with its users.
+	/// </summary>
+	public static void Restart(string folder)
+	{
+		string server = Path.Combine(EngineSettings.PersistentDataPath, "server");   // as StartServer
+		int port = new Uri(GameServer.BaseUrl).Port;
+		Fresh();
+		GameServer.Start(port, EngineSettings.DataDir, server);
+		EngineSettings.ServerUrl = GameServer.BaseUrl;
+		EngineSettings.PersistentDataPath = folder;
+		Boot();
+	}
+
 	/// <summary>The tutorial's state machine, once the tutorial manager has made it.</summary>
 	public static TutorialStateMachine Tutorial()
 	{
@@ -208,6 +224,16 @@ public static class TestWorld
 			Directory.CreateDirectory(Path.GetDirectoryName(target));
 			File.Copy(file, target, true);
 		}
+	}
+
+	/// <summary>A tap of the mouse on the screen where the world point is, down one frame and up the next.</summary>
+	public static void Tap(Vector3 world)
+	{
+		Input.SetMousePosition(Camera.main.WorldToScreenPoint(world));
+		Input.SetMouseButton(0, true);
+		EngineLoop.Frame();
+		Input.SetMouseButton(0, false);
+		EngineLoop.Frame();
 	}
 
 	/// <summary>Runs frames until cond holds, letting web requests finish between frames.</summary>
