@@ -77,12 +77,12 @@ public class AwayMissionPlayTests
 	/// <summary>Presses a direction button (NE, NW, SE, SW) and lets the officer walk the tile.</summary>
 	static void Press(string direction)
 	{
-		GameObject.Find("CombatCanvas/DirectionButtonPanel/" + direction).GetComponent<Button>().onClick.Invoke();
+		GameObject.Find("CombatCanvas/DirectionButtonPanel/" + direction).GetComponent<Button>().Press();
 		Assert.True(Run(() => Current().IsCurrentState<PlayerStateIdle>()), Logged());
 	}
 
 	/// <summary>Presses the attack button (attack mode on, or off again).</summary>
-	static void Attack() => GameObject.Find("CombatCanvas/AttackHUD/Attack").GetComponent<Button>().onClick.Invoke();
+	static void Attack() => GameObject.Find("CombatCanvas/AttackHUD/Attack").GetComponent<Button>().Press();
 
 	[Fact]
 	public void Officer_walks_by_the_direction_buttons_and_spends_a_step_a_tile()
@@ -240,7 +240,7 @@ public class AwayMissionPlayTests
 
 		// The beam-out question comes up; continuing shows the result screen with the rewards.
 		Assert.True(Run(() => PopUp.IsPopupExists()), Logged());
-		PopUp.Instance()._popupObject.transform.Find("Panel/Button2").GetComponent<Button>().onClick.Invoke();
+		PopUp.Instance()._popupObject.transform.Find("Panel/Button2").GetComponent<Button>().Press();
 		Assert.True(am.amsm.IsCurrentState<AMStateMissionSuccess>(), PopUp.Instance()._popupObject?.name + " " + am.showWinLoosePopup + am.isRewardsPopupShown + StateOf(am.amsm) + Logged());
 		WinLoosePopUp result = UnityEngine.Object.FindObjectOfType<WinLoosePopUp>();
 		Assert.Equal("+20", result.commandTxt.text);
@@ -254,13 +254,13 @@ public class AwayMissionPlayTests
 		Assert.True(result.healButton.activeSelf);
 		int cost = int.Parse(result.healButton.transform.Find("Image/Cost").GetComponent<Text>().text);
 		Hud.Instance()._CollectibleDilithium = cost + 5;
-		result.healButton.GetComponent<Button>().onClick.Invoke();
+		result.healButton.GetComponent<Button>().Press();
 		Assert.Equal(5, Hud.Instance()._CollectibleDilithium);
 		SessionOfficerData healed = SessionOfficerSavedData.Instance().getOfficerData(hurt);
 		Assert.Equal(healed.maxHealth, healed.health);
 
 		// Beaming out: the XP is granted, the officers beam out and the System scene loads.
-		result.transform.Find("PopUpBG/DoubleFrame/BeamOut").GetComponent<Button>().onClick.Invoke();
+		result.transform.Find("PopUpBG/DoubleFrame/BeamOut").GetComponent<Button>().Press();
 		Assert.True(Run(() => am == null, 10), Logged());
 		Assert.Equal(xp + points, Hud.Instance()._currentXP);
 		Assert.True(Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == nameof(Const.SCENE.System), 10), Logged());
@@ -278,7 +278,7 @@ public class AwayMissionPlayTests
 			Assert.True(Run(() => psm.IsCurrentState<PlayerStateRevive>()), Logged());
 			// Not revived: the offer is closed.
 			GameObject offer = PopUp.Instance().transform.Find("RevivePopUp(Clone)").gameObject;
-			offer.transform.Find("Panel/Button2").GetComponent<Button>().onClick.Invoke();
+			offer.transform.Find("Panel/Button2").GetComponent<Button>().Press();
 			Assert.True(Run(() => !psm.IsPlayerAlive() && !psm.IsCurrentState<PlayerStateRevive>()), Logged());
 		}
 
@@ -290,7 +290,7 @@ public class AwayMissionPlayTests
 		int xp = Hud.Instance()._currentXP;
 
 		// Beaming out with nothing won.
-		result.transform.Find("PopUpBG/DoubleFrame/BeamOut").GetComponent<Button>().onClick.Invoke();
+		result.transform.Find("PopUpBG/DoubleFrame/BeamOut").GetComponent<Button>().Press();
 		Assert.True(Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == nameof(Const.SCENE.System), 10), Logged());
 		Assert.Equal(xp, Hud.Instance()._currentXP);
 	}
@@ -303,7 +303,7 @@ public class AwayMissionPlayTests
 		Assert.True(bulb.activeSelf);
 		Tap(bulb);
 		Assert.True(PopUp.IsPopupExists());
-		PopUp.Instance()._popupObject.transform.Find("Panel/" + panel + "/InitiateButton").GetComponent<Button>().onClick.Invoke();
+		PopUp.Instance()._popupObject.transform.Find("Panel/" + panel + "/InitiateButton").GetComponent<Button>().Press();
 	}
 
 	[Fact]
@@ -324,7 +324,7 @@ public class AwayMissionPlayTests
 		Tap(device.getPopupActionObject());
 		Transform choice = PopUp.Instance()._popupObject.transform;
 		Assert.False(choice.Find("Panel/SubPanel_1/InitiateButton").GetComponent<Button>().interactable);
-		choice.Find("Panel/SubPanel_2/InitiateButton").GetComponent<Button>().onClick.Invoke();
+		choice.Find("Panel/SubPanel_2/InitiateButton").GetComponent<Button>().Press();
 		Assert.Equal(1 + device.action2Points, psm.GetPlayerStepCount());
 		Assert.True(Run(() => device.IsCurrentState<AlienDeviceStateIdle>() && device.isEngineeringDone, 15), Logged());
 		// Seen and switched on; the only device of the map, so the order is complete.
@@ -446,7 +446,7 @@ public class AwayMissionPlayTests
 		Assert.True(Run(() => PopUp.Instance()._popupTraining != null), Logged());
 		OfficerPopUp found = PopUp.Instance()._popupTraining.GetComponent<OfficerPopUp>();
 		Assert.Equal(GameInfoController.Instance().GetOfficerDataDict()["o3003"].label, found.transform.Find("Panel/OfficerName").GetComponent<Text>().text);
-		found.okButton.onClick.Invoke();
+		found.okButton.Press();
 		Assert.True(Run(() => ((List<CloakedStateMachine>)Get(CloakedManager.Instance(), "foundOfficers")).Contains(stranger)), Logged());
 	}
 

@@ -21,7 +21,7 @@ public class AwayMissionTests
 	internal static PSectorManager StarSystem()
 	{
 		TestWorld.Player();
-		Hud.Instance().hudBottomPanel.systemButton.GetComponent<Button>().onClick.Invoke();
+		Hud.Instance().hudBottomPanel.systemButton.GetComponent<Button>().Press();
 		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.System)
 			&& GameObject.Find("Canvas") != null && PSectorManager.Instance().planetsPanel != null && Planet("o402") != null, 300), TestWorld.Logged());
 		EngineLoop.RunFrames(5);
@@ -33,7 +33,7 @@ public class AwayMissionTests
 		PSectorManager.Instance().planetsPanel.transform.Find(code)?.GetComponent<PSectorStateMachine>();
 
 	/// <summary>Taps a planet of the sector map.</summary>
-	internal static void Tap(PSectorStateMachine planet) => planet.GetComponent<Button>().onClick.Invoke();
+	internal static void Tap(PSectorStateMachine planet) => planet.GetComponent<Button>().Press();
 
 	/// <summary>
 	/// Probes a planet as the player does: the planet tapped, Yes on the probe's question, then the
@@ -44,7 +44,7 @@ public class AwayMissionTests
 	{
 		Tap(planet);
 		Assert.True(PopUp.IsPopupExists(), TestWorld.Logged());
-		PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().onClick.Invoke();
+		PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().Press();
 		Assert.True(TestWorld.RunUntil(() => planet.IsCurrentState<PSectorProbingCompleteState>()
 			&& PSectorManager.Instance().AwayMissionSelectionPanel.activeSelf, 600), TestWorld.Logged());
 		EngineLoop.RunFrames(2);
@@ -55,7 +55,7 @@ public class AwayMissionTests
 	/// mission panel opens beside it.
 	/// </summary>
 	internal static void Assign(string officer) =>
-		RoomStore.Instance.officerStatsList.Find(row => row.currentOfficerData.code == officer).assignButton.GetComponent<Button>().onClick.Invoke();
+		RoomStore.Instance.officerStatsList.Find(row => row.currentOfficerData.code == officer).assignButton.GetComponent<Button>().Press();
 
 	[Fact]
 	public void Probing_an_idle_planet_takes_a_probe_and_saves_a_new_mission()
@@ -98,13 +98,13 @@ public class AwayMissionTests
 		Assert.True(engage.interactable);
 
 		// Pressed, the slot gives its officer back.
-		info.officerSlots[0].GetComponent<Button>().onClick.Invoke();
+		info.officerSlots[0].GetComponent<Button>().Press();
 		Assert.True(info.officerSlots[0].GetComponent<OfficerSlot>().IsEmpty());
 		Assert.False(engage.interactable);
 		Assert.Empty(SessionCommon.Instance().GetOfficersAssignedToAM());
 
 		// Once the master value's number of maps is played, four slots.
-		back.onClick.Invoke();
+		back.Press();
 		Assert.False(panel.activeSelf);
 		TutorialSessionSavedData.Instance().SaveTutorialData(Const.TOTAL_MAP_PLAYED, sectors.minMaptoPlayForAllSLot);
 		Tap(Planet("o401"));

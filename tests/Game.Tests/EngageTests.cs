@@ -26,7 +26,7 @@ public class EngageTests
 		AwayMissionTests.Probe(AwayMissionTests.Planet("o401"));
 		foreach (string officer in officers)
 			AwayMissionTests.Assign(officer);
-		sectors.AwayMissionSelectionPanel.transform.Find("AwayMission/NextButton").GetComponent<Button>().onClick.Invoke();
+		sectors.AwayMissionSelectionPanel.transform.Find("AwayMission/NextButton").GetComponent<Button>().Press();
 		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.AwayMission)
 			&& PlayerManager.Instance().currentPlayerGO != null
 			&& PlayerManager.Instance().currentPlayerGO.GetComponent<PlayerStateMachine>().IsCurrentState<PlayerStateIdle>(), 900), TestWorld.Logged());

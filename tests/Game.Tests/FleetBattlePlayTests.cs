@@ -30,9 +30,9 @@ public class FleetBattlePlayTests
 		Const.BOT_START_TIME = 1;
 		match.MIN_BOT_ENGAGE_TIME = 1;
 		match.MAX_BOT_ENGAGE_TIME = 2;
-		FleetBattleTests.Rift().onClick.Invoke();
+		FleetBattleTests.Rift().Press();
 		Assert.True(FleetBattleTests.RunSeconds(10, () => lobby.lobbyPanel.activeSelf), TestWorld.Logged());
-		lobby.readyforBattleButton.onClick.Invoke();
+		lobby.readyforBattleButton.Press();
 		// The map pack loads, 3.2 s later the ships are spawned and 3 s after that the turns start.
 		Assert.True(FleetBattleTests.RunSeconds(30, () => SceneManager.GetActiveScene().name == nameof(Const.SCENE.PvP)
 			&& FBGameplayHandler.Instance() != null && FBGameplayHandler.Instance()._currentPlayerGo != null), TestWorld.Logged());
@@ -53,9 +53,9 @@ public class FleetBattlePlayTests
 	static Button UseAbility(GameObject viewport, FBShipStateMachine ship, string code)
 	{
 		Button button = viewport.transform.Find(ship._code + "/" + code).GetComponent<Button>();
-		button.onClick.Invoke();
+		button.Press();
 		GameObject preview = FBUIManager.Instance().abilityPreviewHolder.Find("AbilityPreview").gameObject;
-		preview.transform.Find("EngageButton").GetComponent<Button>().onClick.Invoke();
+		preview.transform.Find("EngageButton").GetComponent<Button>().Press();
 		EngineLoop.Frame();
 		return button;
 	}
@@ -85,7 +85,7 @@ public class FleetBattlePlayTests
 
 		// A move one tile north (the north-east arrow): one action point.
 		GameObject northTile = FBMapManager.Instance().getNode(2, 4).gameObject;
-		CanvasButton("DirectionButtonPanel/NE").onClick.Invoke();
+		CanvasButton("DirectionButtonPanel/NE").Press();
 		Assert.True(TestWorld.RunUntil(() => player._currentTile == northTile && Active(player), 200));
 		Assert.Equal(1, player.GetPlayerStepCount());
 
@@ -106,7 +106,7 @@ public class FleetBattlePlayTests
 
 		// Skip: the bot's turn. It fires at the player, whose ability halves the damage.
 		int playerShield = player.GetShieldPoints();
-		CanvasButton("EndTurnButton").onClick.Invoke();
+		CanvasButton("EndTurnButton").Press();
 		Assert.Same(bot.gameObject, handler._currentPlayerGo);
 		Assert.True(FleetBattleTests.RunSeconds(15, () => handler._currentPlayerGo == player.gameObject && Active(player)));
 		Assert.True(player.GetShieldPoints() < playerShield);
@@ -129,7 +129,7 @@ public class FleetBattlePlayTests
 
 		// The exit button comes up and leads back to the star system.
 		Assert.True(TestWorld.RunUntil(() => ui.exitButton.gameObject.activeSelf, 200));
-		ui.exitButton.onClick.Invoke();
+		ui.exitButton.Press();
 		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.System)
 			&& PSectorManager.Instance().SectorMap.activeInHierarchy, 600), TestWorld.Logged());
 		Assert.True(EngineLoop.LoggedExceptions.Count == 0, TestWorld.Logged());
@@ -159,7 +159,7 @@ public class FleetBattlePlayTests
 		var seen = new List<GameObject>();
 		for (int i = 0; i < 3; i++)
 		{
-			CanvasButton("EndTurnButton").onClick.Invoke();
+			CanvasButton("EndTurnButton").Press();
 			seen.Add(handler._currentPlayerGo);
 			EngineLoop.Frame();
 		}
@@ -177,7 +177,7 @@ public class FleetBattlePlayTests
 
 		// The bot, worn down to its last hull point, is shot at long range (a tile north of the
 		// start).
-		CanvasButton("DirectionButtonPanel/NE").onClick.Invoke();
+		CanvasButton("DirectionButtonPanel/NE").Press();
 		Assert.True(TestWorld.RunUntil(() => player.inLR_Enemies.Contains(bot.gameObject) && Active(player), 200));
 		bot.setShield(0);
 		bot.SetHealthPoints(1);
@@ -191,12 +191,12 @@ public class FleetBattlePlayTests
 		Assert.Equal(hud.PVP_RANKPOINTS_REWARD, hud._rankPoints);
 		Assert.Equal(Const.WALKABLE, bot._currentTile.tag);
 		Assert.False(bot.gameObject.activeSelf);
-		CanvasButton("EndTurnButton").onClick.Invoke();
+		CanvasButton("EndTurnButton").Press();
 		Assert.Null(handler._currentPlayerGo);
 
 		// The win screen's animation brings the exit button, which leads back to the star system.
 		Assert.True(TestWorld.RunUntil(() => ui.exitButton.gameObject.activeSelf, 60));
-		ui.exitButton.onClick.Invoke();
+		ui.exitButton.Press();
 		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.System), 600), TestWorld.Logged());
 	}
 }

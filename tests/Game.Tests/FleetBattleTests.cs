@@ -34,7 +34,7 @@ public class FleetBattleTests
 			ships.saveShipAssignedOfficers(code, new ArrayList { "o3001" });
 		}
 		Hud.Instance()._currentLevel = 5;
-		Hud.Instance().hudBottomPanel.systemButton.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Hud.Instance().hudBottomPanel.systemButton.GetComponent<UnityEngine.UI.Button>().Press();
 		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.System)
 			&& FleetBattleUIManager.Instance() != null && PSectorManager.Instance().SectorMap.activeInHierarchy, 900), TestWorld.Logged());
 		EngineLoop.RunFrames(10);
@@ -70,7 +70,7 @@ public class FleetBattleTests
 		Const.BOT_START_TIME = 60;                              // no bot while the other player comes
 
 		// The search finds no match open and opens one, which this device hosts.
-		Rift().onClick.Invoke();
+		Rift().Press();
 		Assert.True(ui.searchingPanel.activeSelf);
 		Assert.True(TestWorld.RunUntil(() => FBNetworkManager.Instance.matchInfo != null && FBNetworkManager.Instance.connectedPlayers.Count == 1, 100), TestWorld.Logged());
 		Assert.True(PSectorManager.isOnlineBattleMode);
@@ -97,7 +97,7 @@ public class FleetBattleTests
 		Assert.Equal(Fleet.Length, match.clientPlayerData.shipsList.Count);
 
 		// Both engage: the battle scene loads with the two fleets, this device playing the host's.
-		ui.readyforBattleButton.onClick.Invoke();
+		ui.readyforBattleButton.Press();
 		Assert.True(ui.waitingPanelUNET.activeSelf);
 		opponent.CallCmdClientReady();
 		Assert.True(RunSeconds(30, () => SceneManager.GetActiveScene().name == nameof(Const.SCENE.PvP)
@@ -119,7 +119,7 @@ public class FleetBattleTests
 		match.MIN_BOT_ENGAGE_TIME = 1;
 		match.MAX_BOT_ENGAGE_TIME = 2;
 
-		Rift().onClick.Invoke();
+		Rift().Press();
 		Assert.True(ui.searchingPanel.activeSelf);
 		Assert.False(ui.lobbyPanel.activeSelf);
 
@@ -133,13 +133,13 @@ public class FleetBattleTests
 
 		// Another opponent: the search again, then the next bot.
 		FBPlayerData first = match.clientPlayerData;
-		ui.newOpponentButton.onClick.Invoke();
+		ui.newOpponentButton.Press();
 		Assert.True(RunSeconds(5, () => ui.searchingPanel.activeSelf && !ui.lobbyPanel.activeSelf), TestWorld.Logged());
 		Assert.True(RunSeconds(Const.BOT_START_TIME + 5, () => ui.lobbyPanel.activeSelf), TestWorld.Logged());
 		Assert.NotSame(first, match.clientPlayerData);
 
 		// Engage: the battle scene loads once the bot has engaged too.
-		ui.readyforBattleButton.onClick.Invoke();
+		ui.readyforBattleButton.Press();
 		Assert.False(ui.readyforBattleButton.interactable);
 		Assert.True(RunSeconds(match.MAX_BOT_ENGAGE_TIME + 5, () => SceneManager.GetActiveScene().name == nameof(Const.SCENE.PvP)), TestWorld.Logged());
 		Assert.True(EngineLoop.LoggedExceptions.Count == 0, TestWorld.Logged());
@@ -153,14 +153,14 @@ public class FleetBattleTests
 		// The master data stops the fleet battles: the rift says so, no bot is waited for.
 		FleetBattleUIManager ui = InTheSystem(Fleet);
 		GameInfoController.Instance().GetMasterValuesHash()["StopPvP"] = "1";
-		Rift().onClick.Invoke();
+		Rift().Press();
 		Assert.Equal(LocalizationManager.Instance.GetText("DISABLE_PVP_MESSAGE"), Alert());
 		Assert.Null(FBOnlineGameplayHandler.Instance().botStartTimer);
 
 		// Below the level that opens them.
 		ui = InTheSystem(Fleet);
 		Hud.Instance()._currentLevel = Hud.Instance().MIN_LVL_FOR_PVP - 1;
-		Rift().onClick.Invoke();
+		Rift().Press();
 		Assert.Equal(LocalizationManager.Instance.GetText("YOU_NEED_REACH") + " " + Hud.Instance().MIN_LVL_FOR_PVP, Alert());
 		Assert.Null(FBOnlineGameplayHandler.Instance().botStartTimer);
 		Assert.False(ui.lobbyPanel.activeSelf);

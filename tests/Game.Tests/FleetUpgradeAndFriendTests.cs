@@ -112,7 +112,7 @@ public class FleetUpgradeAndFriendTests
 		Assert.Equal(120, SessionRoomSavedData.Instance().getRoomSavedData("o1_" + own.roomID).advancedTime);   // the friend's copy
 
 		// Back home (the side panel's abort button): the player's own ship, not the friend's copy.
-		Hud.Instance().go_SideButtonPanel.abortButtonObject.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Hud.Instance().go_SideButtonPanel.abortButtonObject.GetComponent<UnityEngine.UI.Button>().Press();
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInShipView() && Ship.Instance() != null, 600), Errors());
 		Assert.Equal(0, SessionRoomSavedData.Instance().getRoomSavedData("o1_" + own.roomID).advancedTime);
 		NoErrors();

@@ -25,7 +25,7 @@ public class MetaJobTests
 		SessionOfficerSavedData officers = SessionOfficerSavedData.Instance();
 		List<string> ownedBefore = GameInfoController.Instance().GetOfficerDataDict().Keys.Where(officers.IsPurchased).ToList();
 
-		item.packcostButton.onClick.Invoke();
+		item.packcostButton.Press();
 		Assert.Equal(7, hud._CollectibleDilithium);
 		List<string> gained = GameInfoController.Instance().GetOfficerDataDict().Keys.Where(c => officers.IsPurchased(c) && !ownedBefore.Contains(c)).ToList();
 		Assert.Equal(3, gained.Count); // a first pack: every officer new
@@ -44,7 +44,7 @@ public class MetaJobTests
 		Meta.Run(60);
 
 		// Now the skip button closes the opening.
-		pack.skipAnimationButton.onClick.Invoke();
+		pack.skipAnimationButton.Press();
 		Meta.Run();
 		Assert.False(hud.purchaseContent.activeSelf);
 		Assert.Equal(0, opening.childCount);
@@ -63,8 +63,8 @@ public class MetaJobTests
 		RoomStateMachine room = UnityEngine.Object.FindObjectOfType<RoomStateMachine>(); // a room of the ship
 		AchievementManager achievements = AchievementManager.Instance();
 		Button Claim() => achievements.AchievementPanel.transform.Find("Scroll View/Viewport/Content/o801/ClaimButton").GetComponent<Button>();
-		void Open() { Meta.HudButton(Meta.Achievements).onClick.Invoke(); Meta.Run(); }
-		void Close() { Meta.Find(achievements.AchievementPanel, "CloseButton").onClick.Invoke(); Meta.Run(); }
+		void Open() { Meta.HudButton(Meta.Achievements).Press(); Meta.Run(); }
+		void Close() { Meta.Find(achievements.AchievementPanel, "CloseButton").Press(); Meta.Run(); }
 
 		// "Build a room", first target 1: one room is not yet past it.
 		achievements.BuildSpecificRoom(room);
@@ -77,13 +77,13 @@ public class MetaJobTests
 		Assert.Equal(1, hud.COUNTER_ACHIEVEMENT);
 		Open();
 		Assert.True(Claim().interactable);
-		Claim().onClick.Invoke();
+		Claim().Press();
 		Assert.Equal(110, hud._CollectibleCommand); // level 1 pays 10 command
 		Assert.Equal(1, AchievementSessionSavedData.Instance().GetAchievementTargetIndex("o801"));
 		Assert.Equal(0, hud.COUNTER_ACHIEVEMENT);
 		Assert.False(Claim().interactable); // 2 rooms are not past the next target, 5
 
-		Claim().onClick.Invoke(); // a second tap on the claimed level: nothing
+		Claim().Press(); // a second tap on the claimed level: nothing
 		Assert.Equal(110, hud._CollectibleCommand);
 		Assert.Equal(1, AchievementSessionSavedData.Instance().GetAchievementTargetIndex("o801"));
 		Meta.Run();
@@ -122,19 +122,19 @@ public class MetaJobTests
 
 		// A tap while the popup's clip plays does nothing; at its end the number turns, the
 		// unlocked items play one after the other, and a tap closes it.
-		popup.GetComponent<Button>().onClick.Invoke();
+		popup.GetComponent<Button>().Press();
 		Assert.True(popup != null && hud.rateMePopup == null);
 		Meta.Run(150);
 		Assert.Equal("2", level.text);
 		Transform unlocked = popup.transform.Find("PopUpBG/UnlockedPanel/Scroll View/Viewport/Content");
 		Assert.All(unlocked.Cast<Transform>(), item => Assert.True(item.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Unlocked")));
-		popup.GetComponent<Button>().onClick.Invoke();
+		popup.GetComponent<Button>().Press();
 		Assert.True(popup == null);
 
 		// Level 2 is listed for the rating prompt: it opens; closed, the next listed level is awaited.
 		Assert.NotNull(hud.rateMePopup);
 		Assert.Equal(1, hud._rateMeIndex);
-		Meta.Find(hud.rateMePopup, "Panel/Button5").onClick.Invoke();
+		Meta.Find(hud.rateMePopup, "Panel/Button5").Press();
 		Meta.Run();
 		Assert.True(hud.rateMePopup == null);
 		Assert.Equal(1, int.Parse(SessionCommon.Instance().GetValue(SessionCommon.KEY_RATE_ME_INDEX).ToString()));
@@ -161,29 +161,29 @@ public class MetaJobTests
 		Assert.False(share.gameObject.activeSelf);
 		Meta.Run(160);
 		Assert.True(share.gameObject.activeSelf);
-		share.onClick.Invoke();
+		share.Press();
 		Assert.Equal(LocalizationManager.Instance.GetText("PLEASE_LOGIN_FB_ALERT"), Alert().text);
-		AlertButton().onClick.Invoke(); // "Login"
+		AlertButton().Press(); // "Login"
 		Meta.Run(10);
 		Assert.Null(pending.GetValue(facebook));
 		Assert.Contains("LogInWithReadPermissions", Facebook.Unity.FB.Calls);
-		popup.GetComponent<Button>().onClick.Invoke();
+		popup.GetComponent<Button>().Press();
 		Meta.Run();
-		if (hud.rateMePopup != null) Meta.Find(hud.rateMePopup, "Panel/Button5").onClick.Invoke();
+		if (hud.rateMePopup != null) Meta.Find(hud.rateMePopup, "Panel/Button5").Press();
 
 		// The social screen's sign-in, and Twitter's in the settings: neither signs in, the social
 		// counter stays.
 		int social = hud.social_counters;
-		Meta.HudButton(Meta.Social).onClick.Invoke();
+		Meta.HudButton(Meta.Social).Press();
 		Meta.Run();
-		Meta.Find(hud.socialActivityScreen.gameObject, "Friends/Login").onClick.Invoke(); // cancelled by the stand-in
+		Meta.Find(hud.socialActivityScreen.gameObject, "Friends/Login").Press(); // cancelled by the stand-in
 		Meta.Run();
 		Assert.Equal(2, Facebook.Unity.FB.Calls.Count(c => c == "LogInWithReadPermissions"));
 		Assert.False(Facebook.Unity.FB.IsLoggedIn);
-		hud.socialCloseButton.GetComponent<Button>().onClick.Invoke();
-		Meta.Settings.onClick.Invoke();
+		hud.socialCloseButton.GetComponent<Button>().Press();
+		Meta.Settings.Press();
 		Settings settings = hud.go_SettingPanel.GetComponent<Settings>();
-		Meta.Find(settings.connectPanel, "TwitterLogin").onClick.Invoke();
+		Meta.Find(settings.connectPanel, "TwitterLogin").Press();
 		Assert.False(TwitterManager.Instance.isLogin || settings.twitterConnected.activeSelf);
 		Assert.Equal(social, hud.social_counters);
 		Meta.Run();
@@ -209,7 +209,7 @@ public class MetaJobTests
 
 		int price = new ResourceToDilithiumConversion().GetDilithiumFromResources(180, 0, 0);
 		Assert.True(price > 0);
-		PopUp.Instance()._popupObject.transform.Find("Panel/StoreButton").GetComponent<Button>().onClick.Invoke();
+		PopUp.Instance()._popupObject.transform.Find("Panel/StoreButton").GetComponent<Button>().Press();
 		Assert.Equal(500, hud._CollectibleCommand);
 		Assert.Equal(1000 - price, hud._CollectibleDilithium);
 		Meta.Run();

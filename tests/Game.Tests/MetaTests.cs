@@ -39,7 +39,7 @@ static class Meta
 		TestWorld.Player();
 		TestWorld.RunUntil(() => false, 120);
 		GameObject daily = DailyRewardManager.Instance().dailyRewardPopup;
-		if (daily != null) Find(daily, "CloseButton").onClick.Invoke();
+		if (daily != null) Find(daily, "CloseButton").Press();
 		EngineLoop.RunFrames(30);
 		lock (EngineLoop.LoggedExceptions) EngineLoop.LoggedExceptions.Clear();
 		return Hud;
@@ -71,10 +71,10 @@ public class MetaTests
 
 	static SpinWheel OpenWheel(Hud hud)
 	{
-		Meta.HudButton(Meta.Quark).onClick.Invoke();
+		Meta.HudButton(Meta.Quark).Press();
 		Meta.Run();
 		Assert.NotNull(hud.quarkPrefab);
-		Meta.Find(hud.quarkPrefab, "DaboTable").onClick.Invoke();
+		Meta.Find(hud.quarkPrefab, "DaboTable").Press();
 		Meta.Run();
 		SpinWheel wheel = hud.quarkPrefab.GetComponent<QuarkManager>().go_spinWheel.GetComponent<SpinWheel>();
 		Assert.True(wheel.gameObject.activeInHierarchy);
@@ -91,7 +91,7 @@ public class MetaTests
 		// The first visit's spin is free: the wheel's spin button is live, no price shown.
 		Assert.True(hud.SpinWheelButton.interactable);
 		Assert.False(hud.spinCostObject.activeSelf);
-		hud.SpinWheelButton.onClick.Invoke();
+		hud.SpinWheelButton.Press();
 		wheel.OnFinishSpinning(2); // the wheel's controller stops on slot 2: command at the base value
 		Meta.Run(60);
 		Assert.Equal(100 + hud.commandBaseValue, hud._CollectibleCommand);
@@ -101,7 +101,7 @@ public class MetaTests
 
 		// A spin bought with dilithium; the next landing pays dilithium at the paid rate.
 		int cost = MVController.Instance().getMasterValueBasedOnKey("DaboWheelPaidSpinCost");
-		Meta.Find(wheel.gameObject, "CostIcon").onClick.Invoke();
+		Meta.Find(wheel.gameObject, "CostIcon").Press();
 		Assert.Equal(20 - cost, hud._CollectibleDilithium);
 		Assert.True(hud.isPaidSpin && hud.SpinWheelButton.interactable);
 		wheel.OnFinishSpinning(8);
@@ -111,9 +111,9 @@ public class MetaTests
 		Assert.False(hud.isBuySpin);
 
 		// Closed by tapping the wheel; the ship button leaves Quark's.
-		wheel.GetComponent<Button>().onClick.Invoke();
+		wheel.GetComponent<Button>().Press();
 		Assert.False(wheel.gameObject.activeSelf);
-		Meta.HudButton("HUD BottomPanel/UI_SHIP").onClick.Invoke();
+		Meta.HudButton("HUD BottomPanel/UI_SHIP").Press();
 		Meta.Run();
 		Assert.Equal(0, hud.go_QuarkObject.transform.childCount);
 	}
@@ -133,7 +133,7 @@ public class MetaTests
 		Assert.Equal(LocalizationManager.Instance.GetText("NEW_OFFICER_FOUND"), found.transform.Find("Panel/descText").GetComponent<Text>().text);
 		Meta.Run(60); // the officer's bundle fetched, the officer placed in a room of the ship
 
-		found.okButton.onClick.Invoke();
+		found.okButton.Press();
 		Meta.Run();
 		Assert.Null(hud.GetComponentInChildren<OfficerPopUp>());
 	}
@@ -145,14 +145,14 @@ public class MetaTests
 		SpinWheel wheel = OpenWheel(hud);
 		wheel.OnFinishSpinning(2); // the free spin spent: the video offer shows
 		Meta.Run(60);
-		PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().onClick.Invoke(); // the reward's OK
+		PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().Press(); // the reward's OK
 		Meta.Run();
 		Assert.True(hud.watchVideoToSpin.activeSelf);
 		int quark = hud.COUNTER_QUARK;
 
-		Meta.Find(wheel.gameObject, "WatchVideo").onClick.Invoke(); // the ad stand-in has no video
+		Meta.Find(wheel.gameObject, "WatchVideo").Press(); // the ad stand-in has no video
 		Assert.Equal(LocalizationManager.Instance.GetText("NO_NEW_VIDEOS_AVAILABLE"), PopUp.Instance()._popupObject.transform.Find("Panel/descText").GetComponent<Text>().text);
-		PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().onClick.Invoke();
+		PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().Press();
 		Assert.Equal(RewardScreenType.NONE, PlacementVideoReward.Instance().sourceType);
 		PlacementVideoReward.Instance().CheckAndRewardOnVideoCompleteSuccess(); // a late reward callback
 		Assert.Equal(quark, hud.COUNTER_QUARK);
@@ -210,7 +210,7 @@ public class MetaTests
 		GameObject calendar = DailyRewardManager.Instance().dailyRewardPopup;
 		Assert.True(calendar != null && calendar.transform.Find("Days/Day1/Current").gameObject.activeSelf);
 		Meta.Logged(); // the boot's (this test waits for the calendar the boot opens)
-		Meta.Find(calendar, "ClaimButton").onClick.Invoke();
+		Meta.Find(calendar, "ClaimButton").Press();
 		Meta.Run();
 		Assert.Equal(100 + day1.command, hud._CollectibleCommand);
 		Assert.Equal(10 + day1.dilithium, hud._CollectibleDilithium);
@@ -218,15 +218,15 @@ public class MetaTests
 		Assert.True(DailyRewardManager.Instance().dailyRewardPopup == null);
 
 		// Again the same day, from Quark's calendar: day 1 shows claimed, the claim button is off.
-		Meta.HudButton(Meta.Quark).onClick.Invoke();
-		Meta.Find(hud.quarkPrefab, "Calendar").onClick.Invoke();
+		Meta.HudButton(Meta.Quark).Press();
+		Meta.Find(hud.quarkPrefab, "Calendar").Press();
 		calendar = DailyRewardManager.Instance().dailyRewardPopup;
 		Assert.True(calendar.transform.Find("Days/Day1/Claimed").gameObject.activeSelf);
 		Assert.True(calendar.transform.Find("Days/Day2/Current").gameObject.activeSelf);
 		Assert.False(Meta.Find(calendar, "ClaimButton").interactable);
 		DailyRewardManager.Instance().ClaimDailyReward(); // even if called: nothing
 		Assert.Equal(100 + day1.command, hud._CollectibleCommand);
-		Meta.Find(calendar, "CloseButton").onClick.Invoke();
+		Meta.Find(calendar, "CloseButton").Press();
 		Meta.Run();
 		Assert.True(DailyRewardManager.Instance().dailyRewardPopup == null);
 	}
@@ -241,19 +241,19 @@ public class MetaTests
 		Quest quest = GameInfoController.Instance().GetQuestDataDict()["o1101"]; // build a room
 		QuestManager.Instance().checkRoomConstruct(null); // a room built
 
-		Meta.HudButton(Meta.Quests).onClick.Invoke();
+		Meta.HudButton(Meta.Quests).Press();
 		Meta.Run();
 		Transform row = QuestManager.Instance().questPanel.transform.Find("Scroll View/Viewport/Content/o1101");
 		Button claim = Meta.Find(row.gameObject, "ClaimButton");
 		Assert.True(claim.interactable);
-		claim.onClick.Invoke();
+		claim.Press();
 		Meta.Run();
 		Assert.Equal(100 + quest.rewards.command, hud._CollectibleCommand);
 		Assert.Contains("o1101", QuestManager.Instance().claimedQuestList.Cast<string>());
 		Assert.DoesNotContain(QuestManager.Instance().getUnclaimedList(), q => q.code == "o1101");
 		Assert.Null(QuestManager.Instance().questPanel.transform.Find("Scroll View/Viewport/Content/o1101"));
 
-		Meta.Find(QuestManager.Instance().questPanel, "CloseButton").onClick.Invoke();
+		Meta.Find(QuestManager.Instance().questPanel, "CloseButton").Press();
 		Meta.Run();
 		Assert.True(QuestManager.Instance().questPanel == null);
 	}
@@ -271,7 +271,7 @@ public class MetaTests
 		hud.StartCoroutine(SKApiHandler.Instance.UpdateUserRankPoints(hud._rankPoints, 2)); // the player's own score
 		Meta.Run(5);
 
-		Meta.HudButton(Meta.Social).onClick.Invoke();
+		Meta.HudButton(Meta.Social).Press();
 		LeaderboardUI board = hud.socialActivityScreen.GetComponentInChildren<LeaderboardUI>();
 		Assert.True(TestWorld.RunUntil(() => board.transform.Find("Heading").gameObject.activeSelf, 100));
 		Assert.Equal(new[] { "bob", SessionManager.Instance().getUser(), "ada" }, board.allPlayersPVPRankInfo.Select(p => p.id).ToArray());
@@ -281,9 +281,9 @@ public class MetaTests
 		Assert.Equal("2", board.transform.Find("PlayerBar/Rank").GetComponent<Text>().text);
 
 		// Closed and opened again: the rows are asked for again, not added twice.
-		hud.socialCloseButton.GetComponent<Button>().onClick.Invoke();
+		hud.socialCloseButton.GetComponent<Button>().Press();
 		Meta.Run();
-		Meta.HudButton(Meta.Social).onClick.Invoke();
+		Meta.HudButton(Meta.Social).Press();
 		Assert.True(TestWorld.RunUntil(() => board.transform.Find("Heading").gameObject.activeSelf, 100));
 		Meta.Run();
 		Assert.Equal(2, board.pvpPlayerRankItemHolder.childCount);
@@ -295,44 +295,44 @@ public class MetaTests
 	public void Change_each_setting_and_the_language()
 	{
 		Hud hud = Meta.Player();
-		Meta.Settings.onClick.Invoke();
+		Meta.Settings.Press();
 		Meta.Run();
 		Settings settings = hud.go_SettingPanel.GetComponent<Settings>();
 		Assert.True(settings.supportPanel.activeSelf);
-		settings.transform.Find("ContentHolder/Frame/Tabs/Options").GetComponent<Toggle>().isOn = true;
+		settings.transform.Find("ContentHolder/Frame/Tabs/Options").GetComponent<Toggle>().Flip(true);
 		Assert.True(settings.optionPanel.activeSelf && !settings.supportPanel.activeSelf);
 
 		foreach (var (toggle, key) in new[] { (settings.vibrationToggle, "Vibration"), (settings.notificationToggle, "Notification"), (settings.musicToggle, "Music"), (settings.sfxToggle, "sfx") })
 		{
 			Assert.True(toggle.isOn); // a fresh install: everything on
-			toggle.isOn = false;
+			toggle.Flip(false);
 			Assert.Equal(0, PlayerPrefs.GetInt(key));
-			toggle.isOn = true;
+			toggle.Flip(true);
 			Assert.Equal(1, PlayerPrefs.GetInt(key));
 		}
-		settings.vibrationToggle.isOn = false;
-		settings.notificationToggle.isOn = false;
-		settings.musicToggle.isOn = false;
+		settings.vibrationToggle.Flip(false);
+		settings.notificationToggle.Flip(false);
+		settings.musicToggle.Flip(false);
 		Assert.False(MainDriver.Instance().isVibrationEnable);
 		Assert.False(MainDriver.Instance().isNotificationEnable);
 		Meta.Run();
 
 		// The language: the list opens on the HUD, French is picked and Continue keeps it.
-		settings.changeLanguageButton.onClick.Invoke();
+		settings.changeLanguageButton.Press();
 		Toggle french = settings.languageGO.GetComponentsInChildren<Toggle>().Single(t => t.name == "fr");
-		french.isOn = true;
+		french.Flip(true);
 		Assert.Equal("fr", LocalizationManager.Instance.GetCurrentLanguage());
-		Meta.Find(settings.languageGO, "PopUpBG/Continue").onClick.Invoke();
+		Meta.Find(settings.languageGO, "PopUpBG/Continue").Press();
 		Meta.Run();
 		Assert.Equal("fr", PlayerPrefs.GetString("selectLang"));
 		Assert.Equal("fr", SessionCommon.Instance().GetValue("language"));
 		Assert.Equal(LocalizationManager.Instance.GetNameWithKey("fr"), settings.selectedLang.text);
 
 		// Closed; opened again it shows what was chosen.
-		Meta.Find(hud.go_SettingPanel, "ContentHolder/Frame/Close").onClick.Invoke();
+		Meta.Find(hud.go_SettingPanel, "ContentHolder/Frame/Close").Press();
 		Meta.Run();
 		Assert.True(hud.go_SettingPanel == null);
-		Meta.Settings.onClick.Invoke();
+		Meta.Settings.Press();
 		settings = hud.go_SettingPanel.GetComponent<Settings>();
 		Assert.False(settings.musicToggle.isOn || settings.vibrationToggle.isOn || settings.notificationToggle.isOn);
 		Assert.True(settings.sfxToggle.isOn);

@@ -72,7 +72,7 @@ public class ShipJobTests
 	internal static void Press(Transform button)
 	{
 		Assert.True(button != null, "no such button\n" + Errors());
-		button.GetComponent<Button>().onClick.Invoke();
+		button.GetComponent<Button>().Press();
 	}
 
 	/// <summary>A button of the room store panel (its lists' cards and tabs).</summary>

@@ -81,13 +81,13 @@ public class ShipStoryTests
 		Assert.InRange(int.Parse(kira.allotedSickBed._ptrSpeedUpCostText.text), 29, 30);
 
 		Hud._CollectibleDilithium = 28;
-		finish.onClick.Invoke();
+		finish.Press();
 		EngineLoop.RunFrames(30);
 		Assert.True(kira.IsCurrentState<SVPlayerStateHealing>(), Errors());
 		Assert.Equal(28, Hud._CollectibleDilithium);
 
 		Hud._CollectibleDilithium = 100;
-		finish.onClick.Invoke();
+		finish.Press();
 		EngineLoop.RunFrames(30);
 		Assert.InRange(Hud._CollectibleDilithium, 70, 71);
 		Assert.Equal(100, SessionOfficerSavedData.Instance().getOfficerData("o3001").health);

@@ -15,10 +15,10 @@ public class ShopTests
 	/// <summary>The store opened on a tab (its toggle pressed); the shop's row for a master-data item there.</summary>
 	internal static ShopItem OpenStoreAt(string tab, string code)
 	{
-		Meta.HudButton(Meta.Store).onClick.Invoke();
+		Meta.HudButton(Meta.Store).Press();
 		GameObject shop = Meta.Hud.go_Shop;
 		Assert.True(shop.activeInHierarchy);
-		shop.transform.Find("Parent/Panel/Tabs/" + tab).GetComponent<Toggle>().isOn = true;
+		shop.transform.Find("Parent/Panel/Tabs/" + tab).GetComponent<Toggle>().Flip(true);
 		Meta.Run();
 		Transform content = shop.transform.Find("Parent/Panel/Scroll View/Viewport/" + tab);
 		Assert.True(content.gameObject.activeSelf);
@@ -35,7 +35,7 @@ public class ShopTests
 		Assert.True(size > 0 && size <= 1000 && cost > 0);
 		hud._CollectibleDilithium = cost + 5;
 
-		pack.dilithiumButton.onClick.Invoke();
+		pack.dilithiumButton.Press();
 		Assert.Equal(5, hud._CollectibleDilithium);
 		Assert.Equal(size, hud._CollectibleCommand);
 		// The box opens over the HUD and its icons fly to the command bar; then it is gone.
@@ -47,7 +47,7 @@ public class ShopTests
 
 		// Too little dilithium: the shortage popup for the missing dilithium, nothing changes.
 		hud._CollectibleCommand = 0; hud._CollectibleDilithium = cost - 1;
-		pack.dilithiumButton.onClick.Invoke();
+		pack.dilithiumButton.Press();
 		Assert.Equal(cost - 1, hud._CollectibleDilithium);
 		Assert.Equal(0, hud._CollectibleCommand);
 		Transform shortage = PopUp.Instance()._popupObject.transform.Find("Panel/CostPanel/Scroll View/Viewport/Content/dilithium");
@@ -65,19 +65,19 @@ public class ShopTests
 		Assert.True(pack.packcostButton.gameObject.activeSelf && !pack.dilithiumButton.gameObject.activeSelf);
 
 		UnityPurchasing.StandIn.requested.Clear();
-		pack.packcostButton.onClick.Invoke();
+		pack.packcostButton.Press();
 		Meta.Run(10);
 		Assert.Contains("dilithium_small", UnityPurchasing.StandIn.requested);
 		Assert.Equal(5, hud._CollectibleDilithium);
 		Assert.Equal(LocalizationManager.Instance.GetText("PURCHASE_NOT_SUCCESS"), PopUp.Instance()._popupObject.transform.Find("Panel/descText").GetComponent<Text>().text);
-		PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().onClick.Invoke();
+		PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().Press();
 		Meta.Run();
 
 		// Paid by the store (a test's own call), but the receipt check answers INVALID: still nothing.
 		UnityPurchasing.StandIn.SetPaid(true);
 		try
 		{
-			pack.packcostButton.onClick.Invoke();
+			pack.packcostButton.Press();
 			Meta.Run(10);
 			Assert.Equal(5, hud._CollectibleDilithium);
 		}

@@ -175,10 +175,10 @@ public static class TestWorld
 		Transform panel = NamePanel();
 		panel.Find("InputField").GetComponent<InputField>().text = name;
 		EngineLoop.Frame();
-		panel.Find("Continue").GetComponent<Button>().onClick.Invoke();
+		panel.Find("Continue").GetComponent<Button>().Press();
 		Assert.True(RunUntil(() => MainDriver.Instance().intro_Controller != null, 60), Logged());
 		EngineLoop.RunFrames(150);                              // the film's opening, up to the choice
-		MainDriver.Instance().intro_Controller.transform.Find("ShipChoice/Botany").GetComponent<Button>().onClick.Invoke();
+		MainDriver.Instance().intro_Controller.transform.Find("ShipChoice/Botany").GetComponent<Button>().Press();
 		Assert.True(RunUntil(() => Tutorial().IsCurrentState<TutorialSVPrebuildInstructions>(), 900), Logged());
 	}
 
@@ -225,6 +225,29 @@ public static class TestWorld
 			File.Copy(file, target, true);
 		}
 	}
+
+	/// <summary>
+	/// The player's press: fails unless the button is there, active in the hierarchy and
+	/// interactable, as the player sees it; then its onClick runs.
+	/// </summary>
+	public static void Press(this Button button)
+	{
+		Assert.True(button != null, "no such button\n" + Logged());
+		Assert.True(button.gameObject.activeInHierarchy && button.IsInteractable(),
+			"the player can't press " + PathOf(button.transform) + (button.gameObject.activeInHierarchy ? " (not interactable)" : " (hidden)"));
+		button.onClick.Invoke();
+	}
+
+	/// <summary>The player's flip of a toggle, checked as Press checks a button.</summary>
+	public static void Flip(this Toggle toggle, bool on)
+	{
+		Assert.True(toggle != null, "no such toggle\n" + Logged());
+		Assert.True(toggle.gameObject.activeInHierarchy && toggle.IsInteractable(),
+			"the player can't flip " + PathOf(toggle.transform) + (toggle.gameObject.activeInHierarchy ? " (not interactable)" : " (hidden)"));
+		toggle.isOn = on;
+	}
+
+	static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
 	/// <summary>A tap of the mouse on the screen where the world point is, down one frame and up the next.</summary>
 	public static void Tap(Vector3 world)

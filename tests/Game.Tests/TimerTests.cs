@@ -66,7 +66,7 @@ public class TimerTests
 		Assert.NotNull(hud.probeTimer);
 		Assert.Equal(hud.probeGenerationTimeInSeconds, hud.probeTimer.getRemainingTime(), 1.0);
 		Assert.Equal(hud.probeTimer.getFinishTime(), SessionCommon.Instance().GetValue("probeEndTime"));
-		hud.probeButtonObject.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		hud.probeButtonObject.GetComponent<UnityEngine.UI.Button>().Press();
 
 		Tick();
 		Assert.Equal(4, hud._probeCount);                        // still counting

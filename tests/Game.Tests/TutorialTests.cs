@@ -48,12 +48,12 @@ public class TutorialTests
 		Transform name = TestWorld.NamePanel();
 		name.Find("InputField").GetComponent<InputField>().text = "Picard";
 		EngineLoop.Frame();
-		name.Find("Continue").GetComponent<Button>().onClick.Invoke();
+		name.Find("Continue").GetComponent<Button>().Press();
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().intro_Controller != null, 60));
 		Transform choice = MainDriver.Instance().intro_Controller.transform.Find("ShipChoice");
 
-		choice.Find("Dominion").GetComponent<Button>().onClick.Invoke();
-		choice.Find("Botany").GetComponent<Button>().onClick.Invoke();   // a second tap changes nothing
+		choice.Find("Dominion").GetComponent<Button>().Press();
+		choice.Find("Botany").GetComponent<Button>().Press();   // a second tap changes nothing
 
 		// IntroShipAndCaptains "o116,o3001:o395,o3002": the first pair's captain goes with o116.
 		Assert.Equal("o116", SessionShipSavedData.Instance().currentFlagShipCode);
@@ -83,11 +83,11 @@ public class TutorialTests
 		SessionOfficerSavedData.Instance().SaveOfficerPurchased("o3003");
 		Assert.Equal(Const.TUTORIAL_FLEETSETUP_COMPLETED, MainDriver.Instance()._tutManager.tutorialLastCompletedForSystem);
 
-		Hud.Instance().hudBottomPanel.systemButton.GetComponent<Button>().onClick.Invoke();
+		Hud.Instance().hudBottomPanel.systemButton.GetComponent<Button>().Press();
 		Assert.True(TestWorld.RunUntil(() => Tutorial.IsCurrentState<TutorialSystemIntroduction>(), 600), TestWorld.Logged());
 
 		for (int step = 0; step < 3 && Tutorial.IsCurrentState<TutorialSystemIntroduction>(); step++)
-			Tutorial.TutorialNextButton.onClick.Invoke();
+			Tutorial.TutorialNextButton.Press();
 		Assert.False(Tutorial.IsCurrentState<TutorialSystemIntroduction>());
 		Assert.Equal(Const.TUTORIAL_STEP_SYSINTRO, TutorialSessionSavedData.Instance().GetTutorialData(Const.TUTORIAL_LAST_STEP_SY));
 
