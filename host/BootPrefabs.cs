@@ -77,7 +77,7 @@ public static partial class SceneRoots
 		Prefab("TutorialStepTwo", ". : RectTransform, Image",
 			"PopUpBG/Speech/Title : Text", "PopUpBG/Speech/Continue : Image, Button", "PopUpBG/Speech/Continue/Image : Image");
 		Prefab("TutorialStepThree", "Canvas : RectTransform, Canvas", "Canvas/Frame : Image");
-		Prefab("HandGestures", ". : RectTransform, Image");
+		Prefab("HandGestures", ". : RectTransform, Image, Animator");
 		// The ship's room place frame and transparent layer (Ship.LoadShip), which the new player's
 		// first ship view needs.
 		Prefab("Prefabs/ShipView/RoomPlaceIndicator", "Canvas : RectTransform, Canvas", "Canvas/Frame : Image");

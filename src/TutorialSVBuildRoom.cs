@@ -148,9 +148,9 @@ public class TutorialSVBuildRoom : State
 			instance.DestroyElement(indicator);
 			indicator = null;
 		}
-		// The empty tile was tapped while idle, so the hand moves onto the store's build button;
+		// The empty tile was tapped, so the hand moves onto the store's build button;
 		// isStoreOpened keeps this from repeating.
-		if (!instance.TutorialPanel.gameObject.activeSelf && rsm.roomState == ShipView.RoomState.Idle && ShipView.Instance()._emptyRoomClicked != null && !isStoreOpened)
+		if (!instance.TutorialPanel.gameObject.activeSelf && rsm.roomState == ShipView.RoomState.Empty && ShipView.Instance()._emptyRoomClicked != null && !isStoreOpened)
 		{
 			instance.TutorialHandTapGesture.transform.SetParent(roomStorePanel.transform, false);
 			rect.anchoredPosition = new Vector3(156f, 0f, 0f);

@@ -21,7 +21,8 @@ public class TutorialSVFinishCRQR : State
 		base.Enter();
 		STGameManager.Instance().TriggerTutorialEventForKongregate(STGameManager.TUTORIAL_TYPE.SHIP_VIEW.ToString(), "TutorialSVFinishCRQR", 7, false);
 		instance.ShowAllButton(false);
-		targetRoom = Ship.Instance()._roomsList[1];
+		// The crew quarters just bought, under construction (the second tile, as a restart finds it).
+		targetRoom = Ship.Instance()._roomsList.Find(r => r.GetComponent<RoomStateMachine>().code == "o16" && r.GetComponent<RoomStateMachine>().roomState == ShipView.RoomState.Construction) ?? Ship.Instance()._roomsList[1];
 		rsm = targetRoom.GetComponent<RoomStateMachine>();
 		roomOptionPanel = Hud.Instance().go_RoomOptionsPanel;
 		moveButton = roomOptionPanel.transform.Find("Panel/MoveButton").GetComponent<Button>();

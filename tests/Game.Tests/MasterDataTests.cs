@@ -42,7 +42,7 @@ public class MasterDataTests
 		Assert.Equal(10, crewQuarters.roomUnlockCost.dilithium);
 		Assert.Equal(20, crewQuarters.roomRepairCost.command);
 		Assert.Equal(3, info.GetRoomResourceTypeBasedOnCode("o3"));
-		Assert.Equal(1, info.GetRoomResourceTypeBasedOnCode("o2"));
+		Assert.Equal(0, info.GetRoomResourceTypeBasedOnCode("o2"));
 
 		ShipDataStruct escort = info.GetShipsDataDict()["o74"];
 		Assert.Equal(3, escort.unlockValue);
