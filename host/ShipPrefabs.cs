@@ -57,9 +57,9 @@ public static partial class SceneRoots
 		Prefab("Prefabs/ShipView/DragAnimation", ". : GhostPlayer");
 		// What an officer says on a tap: the bubble's text.
 		Prefab("Prefabs/ShipView/SpeechBubble", "Bubble/Text : Text");
-		// The officer list's row (the room store's officer tab).
+		// The officer list's row (the room store's officer tab); the fleet tutorial finds its assign button by path.
 		Prefab("Prefabs/Common/OfficerNew", ". : RectTransform, OfficerStatsItem",
-			"{assignButton} : Image, Button, Animator", "{assignButton}/Text : Text", "{infoButton} : Image");
+			"BG/AssignButton : Image, Button, Animator -> OfficerStatsItem.assignButton", "BG/AssignButton/Text : Text", "{infoButton} : Image");
 		// The training-complete popup (PopUp.ShowTrainedOfficerPopUp): child 1 is the panel that
 		// tweens; one trained officer's card per training, with arrows between them.
 		Prefab("Prefabs/AwayMission/CloakedOfficerPopUp", ". : RectTransform, OfficerPopUp", "Background",

@@ -234,9 +234,13 @@ public class SpaceStation : MonoBehaviour
 	}
 	
 
+	// A new zoom replaces one still running (two resets at once left the older one to clear a
+	// later selection when it ended).
+	Coroutine focusRoutine;
 	public void FocusOnSelectedShip(int index , bool reset = false)
 	{
-		StartCoroutine(Coroutine_FocusOnShip(index, reset));
+		if(focusRoutine != null) StopCoroutine(focusRoutine);
+		focusRoutine = StartCoroutine(Coroutine_FocusOnShip(index, reset));
 	}
 
 	/// <summary>

@@ -19,10 +19,10 @@ public class TutorialPlayTests
 	/// else a tap on the room the tutorial frames (its collect icon once it has one); false when
 	/// nothing is pointed at yet.
 	/// </summary>
-	static bool Follow()
+	internal static bool Follow()
 	{
 		Button pointed = Object.FindObjectsOfType<Animator>().Where(a => a.name == "HandGestures(Clone)" && a.gameObject.activeInHierarchy)
-			.Select(a => a.transform.parent?.GetComponent<Button>()).FirstOrDefault(b => b != null && b.IsInteractable());
+			.Select(a => a.transform.parent?.GetComponentInParent<Button>()).FirstOrDefault(b => b != null && b.IsInteractable() && b.GetComponent<Image>()?.raycastTarget != false);
 		Button next = Tutorial.tutorialpanel != null && Tutorial.tutorialpanel.activeInHierarchy ? Tutorial.TutorialNextButton : null;
 		GameObject frame = GameObject.Find("TutorialStepThree(Clone)");
 		if (next != null && next.gameObject.activeInHierarchy && next.IsInteractable()) next.Press();
@@ -38,12 +38,15 @@ public class TutorialPlayTests
 		return true;
 	}
 
-	/// <summary>Follows the tutorial until done holds, a move every 20 frames (the bubbles' and hands' short delays).</summary>
-	static void FollowUntil(System.Func<bool> done, int moves = 200)
+	/// <summary>
+	/// Follows the tutorial until done holds, a move every 20 frames (the bubbles' and hands' short
+	/// delays); first the test's own move when it makes one.
+	/// </summary>
+	static void FollowUntil(System.Func<bool> done, System.Func<bool> own = null, int moves = 200)
 	{
 		for (int i = 0; i < moves && !done(); i++)
 		{
-			Follow();
+			if (own == null || !own()) Follow();
 			EngineLoop.RunFrames(20);
 		}
 		Assert.True(done(), TestWorld.Logged());
@@ -71,5 +74,48 @@ public class TutorialPlayTests
 		RoomStateMachine lab = Ship.Instance().getRoomObjectUsingRowAndCol(3, 1).GetComponent<RoomStateMachine>();
 		Assert.Equal("o2", lab.code);
 		Assert.Equal(2, Ship.Instance()._roomsList.Count(r => r.GetComponent<RoomStateMachine>().code == "o16" && r.GetComponent<RoomStateMachine>().IsParentRoom()));
+	}
+
+	// ---- the later tutorials, each from where the player reaches it ----
+
+	/// <summary>
+	/// The returning player as the ship view tutorial leaves a player: only that tutorial done (its
+	/// flag saved last, as the tutorial saves it), started again; level 2 with a stock that has grown
+	/// since, and an officer free (hired since).
+	/// </summary>
+	static void PastTheShipView(params string[] done)
+	{
+		TestWorld.Player();
+		foreach (string flag in new[] { Const.TUTORIAL_FLEETSETUP_COMPLETED, Const.TUTORIAL_SYS_COMPLETED, Const.TUTORIAL_PVP_COMPLETED,
+			Const.TUTORIAL_AM_COMPLETED, Const.TUTORIAL_AM_INTRO_DONE })
+			TutorialSessionSavedData.Instance().SaveTutorialData(flag, false);
+		TutorialSessionSavedData.Instance().SaveTutorialData("NOOFTUTMAPFINISHED", 0);
+		foreach (string flag in new[] { Const.TUTORIAL_SHIPVIEW_COMPLETED }.Concat(done))
+			TutorialSessionSavedData.Instance().SaveTutorialData(flag, true);
+		SessionOfficerSavedData.Instance().SaveOfficerPurchased("o3001");
+		ShipJobTests.Restart();
+		Hud.Instance()._currentLevel = 2;
+		ShipJobTests.Give(400, 400, 400, 100);
+	}
+
+	[Fact]
+	public void The_fleet_setup_tutorial_buys_and_finishes_a_ship_gives_it_an_officer_and_makes_it_the_flagship()
+	{
+		PastTheShipView();
+		Hud.Instance().hudBottomPanel.fleetButton.GetComponent<Button>().Press();
+		Assert.True(TestWorld.RunUntil(() => Tutorial.IsCurrentState<TutorialFleetIntroduction>(), 900), TestWorld.Logged());
+
+		// The hand on the ship options' flagship button points at the finish button above it.
+		Transform options = Hud.Instance().shipOptionpanel.transform;
+		FollowUntil(() => Saved(Const.TUTORIAL_FLEETSETUP_COMPLETED), () =>
+		{
+			Transform hand = options.Find("FlagShipButton/HandGestures(Clone)");
+			if (hand == null || !hand.gameObject.activeInHierarchy || options.Find("FlagShipButton").GetComponent<Button>().IsInteractable()) return false;
+			options.Find("UpgradeButton").GetComponent<Button>().Press();
+			return true;
+		});
+
+		Assert.Equal("o116", SessionShipSavedData.Instance().currentFlagShipCode);
+		Assert.Contains("o3001", SessionShipSavedData.Instance().getShipData("o116").officersAssigned.ToArray());
 	}
 }
