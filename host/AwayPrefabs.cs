@@ -62,8 +62,8 @@ public static partial class SceneRoots
 		Prefab("Prefabs/Common/ProbeDragAnim", ". : SpriteRenderer, Animator");
 		Prefab("Prefabs/AwayMission/AM_OfficerDragAnim", ". : Animator, DraggedOfficerForSelection", "{officerImage} : SpriteRenderer");
 		// The warp to the planet before the mission: the planet's zoom clip tells the sector manager
-		// when it is over.
-		Prefab("Prefabs/AwayMission/AwayMissionCutScenePrefab", ". : RectTransform, Canvas", "WarpCanvas/Panel/Warp/Planet : Image, Animator, AnimationEvent @ Zoom entry after 2: OnPlanetZoomAnimationComplete");
+		// when it is over; the system tutorial's line shows on it (CutScene).
+		Prefab("Prefabs/AwayMission/AwayMissionCutScenePrefab", ". : RectTransform, Canvas, CutScene", "WarpCanvas/Panel/Warp/Planet : Image, Animator, AnimationEvent @ Zoom entry after 2: OnPlanetZoomAnimationComplete");
 		// A map of the cheat list (PSectorManager.showCheatPanel): its name and objectives.
 		Prefab("Prefabs/AwayMission/MapCheatButton", ". : RectTransform, Image, Button", "Text : Text", "ObjectiveText : Text");
 

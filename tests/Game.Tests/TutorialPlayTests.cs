@@ -42,7 +42,7 @@ public class TutorialPlayTests
 	/// Follows the tutorial until done holds, a move every 20 frames (the bubbles' and hands' short
 	/// delays); first the test's own move when it makes one.
 	/// </summary>
-	static void FollowUntil(System.Func<bool> done, System.Func<bool> own = null, int moves = 200)
+	internal static void FollowUntil(System.Func<bool> done, System.Func<bool> own = null, int moves = 200)
 	{
 		for (int i = 0; i < moves && !done(); i++)
 		{
@@ -81,9 +81,9 @@ public class TutorialPlayTests
 	/// <summary>
 	/// The returning player as the ship view tutorial leaves a player: only that tutorial done (its
 	/// flag saved last, as the tutorial saves it), started again; level 2 with a stock that has grown
-	/// since, and an officer free (hired since).
+	/// since, and two officers free (hired since).
 	/// </summary>
-	static void PastTheShipView(params string[] done)
+	internal static void PastTheShipView(params string[] done)
 	{
 		TestWorld.Player();
 		foreach (string flag in new[] { Const.TUTORIAL_FLEETSETUP_COMPLETED, Const.TUTORIAL_SYS_COMPLETED, Const.TUTORIAL_PVP_COMPLETED,
@@ -93,6 +93,7 @@ public class TutorialPlayTests
 		foreach (string flag in new[] { Const.TUTORIAL_SHIPVIEW_COMPLETED }.Concat(done))
 			TutorialSessionSavedData.Instance().SaveTutorialData(flag, true);
 		SessionOfficerSavedData.Instance().SaveOfficerPurchased("o3001");
+		SessionOfficerSavedData.Instance().SaveOfficerPurchased("o3003");
 		ShipJobTests.Restart();
 		Hud.Instance()._currentLevel = 2;
 		ShipJobTests.Give(400, 400, 400, 100);
@@ -117,5 +118,21 @@ public class TutorialPlayTests
 
 		Assert.Equal("o116", SessionShipSavedData.Instance().currentFlagShipCode);
 		Assert.Contains("o3001", SessionShipSavedData.Instance().getShipData("o116").officersAssigned.ToArray());
+	}
+
+	[Fact]
+	public void The_system_tutorial_probes_its_planet_fills_the_mission_with_two_officers_and_engages()
+	{
+		PastTheShipView(Const.TUTORIAL_FLEETSETUP_COMPLETED);
+		Hud.Instance().hudBottomPanel.systemButton.GetComponent<Button>().Press();
+		Assert.True(TestWorld.RunUntil(() => Tutorial.IsCurrentState<TutorialSystemIntroduction>(), 900), TestWorld.Logged());
+
+		// The probe's Continue once the mission panel, which the planet's bundles open, is there.
+		GameObject mission = PSectorManager.Instance().AwayMissionSelectionPanel;
+		FollowUntil(() => Saved(Const.TUTORIAL_SYS_COMPLETED), () => Tutorial.IsCurrentState<TutorialSystemProbe>()
+			&& Tutorial.TutorialNextButton.gameObject.activeInHierarchy && !mission.activeInHierarchy);
+
+		Assert.Equal(2, AwayMissionInfoManager.Instance().selectedOfficersCount);
+		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInAwayMission(), 900), TestWorld.Logged());
 	}
 }
