@@ -59,6 +59,8 @@ public class TutorialSystemProbe : Framework.StateMachine.State
             {
                 SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_TAP_GENERIC);
                 instance.tutorialSessionData.SaveTutorialData("SYSPROBE", true);
+                // The delayed change StartChooseOfficers started would bring the step back later.
+                instance.StopAllCoroutines();
                 instance.ChangeState<TutorialSystemAssignOfficer>();
             
             });

@@ -133,6 +133,7 @@ public class TutorialPlayTests
 			&& Tutorial.TutorialNextButton.gameObject.activeInHierarchy && !mission.activeInHierarchy);
 
 		Assert.Equal(2, AwayMissionInfoManager.Instance().selectedOfficersCount);
-		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInAwayMission(), 900), TestWorld.Logged());
+		// The away mission it warps to starts the away mission's tutorial.
+		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInAwayMission() && Tutorial.IsCurrentState<AMTutorialIntroduction>(), 900), TestWorld.Logged());
 	}
 }
