@@ -339,6 +339,26 @@ public class MetaTests
 		Meta.Run();
 	}
 
+	[Fact]
+	public void A_new_profile_name_and_avatar_are_kept_when_the_game_is_quit_and_started_again()
+	{
+		Hud hud = Meta.Player();
+		Meta.HudButton("HudPanel/HUD Info Box/ProfilePanel").Press();
+		Meta.Run();
+		GameObject profile = hud.transform.Find("GetPlayerName(Clone)").gameObject;
+		profile.transform.Find("PopUpBG/InputField").GetComponent<InputField>().text = "Nova";
+		Button avatar = Meta.Find(profile, "PopUpBG/Scroll View/Viewport/Content/avatar1");
+		string code = avatar.GetComponent<Image>().sprite.name;
+		avatar.Press();
+		Meta.Find(profile, "PopUpBG/Continue").Press();
+		Meta.Run();
+		Assert.Equal(("Nova", code), (hud.GetProfileName(), hud.GetProfileCode()));
+
+		TestWorld.Restart(EngineSettings.PersistentDataPath);
+		ShipJobTests.Stand();
+		Assert.Equal(("Nova", code), (Meta.Hud.GetProfileName(), Meta.Hud.GetProfileCode()));
+	}
+
 	// ---- rules ----
 
 	[Fact]

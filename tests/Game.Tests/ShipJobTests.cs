@@ -34,18 +34,12 @@ public class ShipJobTests
 
 	/// <summary>
 	/// The game started again on the same device (its saves and PlayerPrefs; the server keeps its
-	/// users), until the ship view stands; the player's level and stock are kept from before.
+	/// users), until the ship view stands; the player's level and stock are what the game saved.
 	/// </summary>
 	internal static void Restart()
 	{
-		var (level, stock) = (Hud._currentLevel, Stock());
-		// The progress saved as the game saves it (a device session lacking a part is replaced by the server's copy).
-		SessionCommon.Instance().UpdateAllCommonDataToHash();
-		QuestSessionSavedData.Instance().saveQuests(true);
 		TestWorld.Restart(EngineSettings.PersistentDataPath);
 		Stand();
-		Hud._currentLevel = level;
-		Give(stock.Item1, stock.Item2, stock.Item3, stock.Item4);
 		s_Errors = EngineLoop.LoggedExceptions.Count;
 	}
 

@@ -125,12 +125,15 @@ public static class TestWorld
 	}
 
 	/// <summary>
-	/// The game started again as a new process on the device whose storage is folder (the same one
-	/// for a restart; a new one that keeps only the device id for a reinstall). Only the game
-	/// restarts: the server (which Fresh stops) answers again on its address with its users.
+	/// The game quit as the host quits it (EngineLoop.Quit), then started again as a new process on
+	/// the device whose storage is folder (the same one for a restart; a new one that keeps only the
+	/// device id for a reinstall). Only the game restarts: the server (which Fresh stops) answers
+	/// again on its address with its users.
 	/// </summary>
 	public static void Restart(string folder)
 	{
+		EngineLoop.Quit();
+		StandInWeb.WaitIdle(2000);
 		string server = Path.Combine(EngineSettings.PersistentDataPath, "server");   // as StartServer
 		int port = new Uri(GameServer.BaseUrl).Port;
 		Fresh();

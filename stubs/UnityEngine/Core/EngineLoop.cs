@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -116,10 +117,14 @@ namespace UnityEngine
 				if (b.m_Awakened && !b.m_Destroyed) SendWithArg(b, "OnApplicationPause", paused);
 		}
 
+		// The app's end, as the engine ends it (the player leaves the app and it is closed):
+		// OnApplicationPause(true), then OnApplicationQuit, on the live components; then every
+		// object is destroyed (OnDisable, OnDestroy). The host's end and the tests' restart use it.
 		public static void Quit()
 		{
-			foreach (Behaviour b in Snapshot())
-				if (b.m_Awakened && !b.m_Destroyed) Send(b, "OnApplicationQuit");
+			foreach (Behaviour b in LiveBehaviours().ToArray()) SendWithArg(b, "OnApplicationPause", true);
+			foreach (Behaviour b in LiveBehaviours().ToArray()) Send(b, "OnApplicationQuit");
+			foreach (GameObject go in Scenes.AllRoots()) DestroyNow(go);
 			QuitRequested = true;
 		}
 
