@@ -260,7 +260,18 @@ public class MainDriver : MonoBehaviour
 	{
 		if (isPaused && bSessionInitialized && !isResetingData)
 		{
+			SaveHudToSession();
 			SessionManager.Instance().zipAndUploadFiles(SessionManager.UPLOAD_SESSION.AppPause);
+		}
+	}
+
+	// The HUD's values (XP, resources, name ...) that no save has written yet go into the session
+	// files before they are zipped, so the device's session is as current as the upload.
+	void SaveHudToSession()
+	{
+		if (hudInitialized && Hud.Instance() != null)
+		{
+			SessionCommon.Instance().UpdateAllCommonDataToHash();
 		}
 	}
 
@@ -272,6 +283,7 @@ public class MainDriver : MonoBehaviour
 			return;
 		}
 		STAnalytics.Instance().OnSessionEnd(STAnalytics.ANALYTICS_TYPE.SK);
+		SaveHudToSession();
 		SessionManager.Instance().zipAndUploadFiles(SessionManager.UPLOAD_SESSION.AppQuit);
 	}
 

@@ -226,7 +226,8 @@ public class QuestManager
 	/// <summary>
 	/// Finds the quests open at the current level (at start and on each level up), marks the ones
 	/// already reached as completed, counts the ones not seen yet and sets the quest counter of the
-	/// HUD to finished-but-unclaimed plus new.
+	/// HUD to finished-but-unclaimed plus new. The store is saved each time, so the device's
+	/// session holds the quest file from the first start (SessionManager.CheckSessionExists).
 	/// </summary>
 	public void initQuests()
 	{
@@ -235,13 +236,11 @@ public class QuestManager
 
 		activeQuests = getUnclaimedList();
 
-		bool changed = false;
 		for (int i = 0; i < activeQuests.Count; i++)
 		{
 			if (!completedQuestList.Contains(activeQuests[i].code) && IsGoalReached(activeQuests[i]))
 			{
 				completedQuestList.Add(activeQuests[i].code);
-				changed = true;
 			}
 		}
 
@@ -256,8 +255,7 @@ public class QuestManager
 				newQuest++;
 		}
 
-		if (changed)
-			Save();
+		Save();
 
 		if (Hud.Instance() != null)
 		{

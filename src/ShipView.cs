@@ -1173,7 +1173,7 @@ public class ShipView:MonoBehaviour
 	}
     #endregion
 
-    private void OnDestroy()
+    private void OnDestory()
 	{
 		QuestSessionSavedData.Instance().saveQuests(true);
 		instance = null;

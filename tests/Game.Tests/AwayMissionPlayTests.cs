@@ -264,6 +264,13 @@ public class AwayMissionPlayTests
 		Assert.True(Run(() => am == null, 10), Logged());
 		Assert.Equal(xp + points, Hud.Instance()._currentXP);
 		Assert.True(Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == nameof(Const.SCENE.System), 10), Logged());
+
+		// The game quit and started again: the XP, the heal and its dilithium are as they were.
+		TestWorld.Restart(EngineSettings.PersistentDataPath);
+		ShipJobTests.Stand();
+		Assert.Equal((xp + points, 5), (Hud.Instance()._currentXP, Hud.Instance()._CollectibleDilithium));
+		healed = SessionOfficerSavedData.Instance().getOfficerData(hurt);
+		Assert.Equal(healed.maxHealth, healed.health);
 	}
 
 	[Fact]
