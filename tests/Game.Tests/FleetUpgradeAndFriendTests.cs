@@ -61,6 +61,35 @@ public class FleetUpgradeAndFriendTests
 		NoErrors();
 	}
 
+	[Fact]
+	public void An_upgrade_finished_for_dilithium_is_kept_done_and_paid_when_the_game_is_quit_and_started_again()
+	{
+		Boot();
+		SpaceStation station = ShipCrewJobTests.Fleet();
+		ShipCrewJobTests.TapPlatform(station, 0);
+		Press(Hud.shipOptionpanel.transform.Find("UpgradeButton"));
+		EngineLoop.RunFrames(3);
+		Press(UpgradeCard(0));   // o197: 100 command, 60 minutes
+		EngineLoop.RunFrames(3);
+		FSShipStateMachine ship = station.allPlatformArray[0].GetComponent<FSShipStateMachine>();
+		ShipCrewJobTests.TapPlatform(station, 0);
+		ShipCrewJobTests.TapPlatform(station, 0);
+		Press(Hud.shipOptionpanel.transform.Find("UpgradeButton"));   // FINISH, for dilithium
+		EngineLoop.RunFrames(10);
+		Assert.True(ship.IsCurrentState<FSShipStateIdle>(), Errors());
+		var paid = Stock();
+		Assert.True(paid.Item4 < 100);
+
+		Restart();
+		Assert.Equal(paid, Stock());
+		ship = ShipCrewJobTests.Fleet().allPlatformArray[0].GetComponent<FSShipStateMachine>();
+		Assert.True(ship.IsCurrentState<FSShipStateIdle>(), Errors());
+		ShipSessionData saved = SessionShipSavedData.Instance().getShipData("o395");
+		Assert.Contains("o197", saved.usedUpgrades.Cast<object>().Select(o => o.ToString()));
+		Assert.Equal(("", false), (saved.recentShipUpgradeCode, saved.isShipUpgrading));
+		NoErrors();
+	}
+
 	// ---- a friend's ship ----
 
 	/// <summary>

@@ -203,7 +203,7 @@ public static class TestWorld
 				Const.TUTORIAL_SYS_COMPLETED, Const.TUTORIAL_PVP_COMPLETED, Const.TUTORIAL_AM_COMPLETED, Const.TUTORIAL_AM_INTRO_DONE })
 				TutorialSessionSavedData.Instance().SaveTutorialData(done, true);
 			TutorialSessionSavedData.Instance().SaveTutorialData("NOOFTUTMAPFINISHED", 3);
-			SessionCommon.Instance().UpdateAllCommonDataToHash();    // the name and resources saved, as progress saves them
+			EngineLoop.Quit();                                       // the name and resources saved as the game saves them at its end
 			string folder = EngineSettings.PersistentDataPath;
 			GameServer.Stop();
 			EngineLoop.Reset();
