@@ -23,23 +23,28 @@ public class BootTests
 
 	static string Logged() => TestWorld.Logged();
 
-	static int Saved(string key) => int.Parse(SessionCommon.Instance().GetValue(key).ToString());
-
-	// A new player's first session, ended by an upload: the first minutes as the player plays them
-	// (name, the intro's ship choice, the film's end in the ship view), some progress on the HUD;
-	// then the session zipped and uploaded, done when the server has taken it (the zip is deleted).
-	static void FirstSession(string name, int command, int level)
+	// A new player's first session, as the player plays it: the first minutes (name, the intro's
+	// ship choice, the film's end in the ship view); then the player leaves the app, whose pause
+	// uploads the session, done when the server has taken it (the zip is deleted).
+	static void FirstSession(string name)
 	{
 		Assert.True(TestWorld.RunUntil(() => TestWorld.NamePanel() != null, 900), Logged());
 		TestWorld.FirstMinutes(name);
-
-		Hud hud = Hud.Instance();
-		hud._CollectibleCommand = command;
-		hud._currentLevel = level;
-		SessionCommon.Instance().UpdateAllCommonDataToHash();
-		SessionManager.Instance().zipAndUploadFiles(SessionManager.UPLOAD_SESSION.UpdateResources);
+		EngineLoop.Pause(true);
 		string zip = SessionManager.Instance().getSessionUploadFilePath();
 		Assert.True(TestWorld.RunUntil(() => !File.Exists(zip), 300), Logged());
+		EngineLoop.Pause(false);
+	}
+
+	// The player's new name, typed in the profile that the HUD's avatar opens.
+	static void Rename(string name)
+	{
+		Hud.Instance().transform.Find("HudPanel/HUD Info Box/ProfilePanel").GetComponent<Button>().Press();
+		EngineLoop.RunFrames(3);
+		Transform profile = Hud.Instance().transform.Find("GetPlayerName(Clone)");
+		profile.Find("PopUpBG/InputField").GetComponent<InputField>().text = name;
+		profile.Find("PopUpBG/Continue").GetComponent<Button>().Press();
+		EngineLoop.RunFrames(30);
 	}
 
 	[Fact]
@@ -72,7 +77,8 @@ public class BootTests
 		string first = TestWorld.Fresh();
 		TestWorld.StartServer();
 		Boot();
-		FirstSession("Kira", 345, 4);
+		FirstSession("Kira");
+		var (command, level) = (Hud.Instance()._CollectibleCommand, Hud.Instance()._currentLevel);
 
 		string second = first + "-reinstalled";
 		Directory.CreateDirectory(second);
@@ -81,8 +87,8 @@ public class BootTests
 
 		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.ShipView), 900), Logged());
 		Assert.Equal("Kira", Hud.Instance().GetProfileName());
-		Assert.Equal(345, Hud.Instance()._CollectibleCommand);
-		Assert.Equal(4, Hud.Instance()._currentLevel);
+		Assert.Equal("o395", SessionShipSavedData.Instance().currentFlagShipCode);
+		Assert.Equal((command, level), (Hud.Instance()._CollectibleCommand, Hud.Instance()._currentLevel));
 	}
 
 	[Fact]
@@ -91,17 +97,15 @@ public class BootTests
 		string folder = TestWorld.Fresh();
 		TestWorld.StartServer();
 		Boot();
-		FirstSession("Kira", 100, 2);
+		FirstSession("Kira");
 		string user = SessionManager.Instance().getUser();
-		// Later progress, saved on the device only: resources, a room, a quest.
-		Hud.Instance()._CollectibleCommand = 200;
-		SessionCommon.Instance().UpdateAllCommonDataToHash();
-		SessionRoomSavedData.Instance().saveData();
-		QuestSessionSavedData.Instance().saveQuests(true);
+		// Later progress, saved on the device only: a new name.
+		Rename("Nova");
+		EngineLoop.RunFrames(120);   // the ship's rooms placed (and saved)
 
 		Restart(folder);
 		Assert.True(TestWorld.RunUntil(SessionLoaded, 900), Logged());
-		Assert.Equal(200, Saved("command"));
+		Assert.Equal("Nova", SessionCommon.Instance().GetValue("playerName"));
 
 		// The server's copy is marked as changed by hand: the next start takes it, once.
 		string record = Path.Combine(folder, "server", "users", user, "user.json");
@@ -110,7 +114,7 @@ public class BootTests
 		File.WriteAllText(record, json.ToJsonString());
 		Restart(folder);
 		Assert.True(TestWorld.RunUntil(SessionLoaded, 900), Logged());
-		Assert.Equal(100, Saved("command"));
+		Assert.Equal("Kira", SessionCommon.Instance().GetValue("playerName"));
 		Assert.Equal("0", JsonNode.Parse(File.ReadAllText(record))["manuallyModified"].ToString());
 	}
 }

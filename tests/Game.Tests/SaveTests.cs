@@ -19,16 +19,15 @@ public class SaveTests
 		TestWorld.NewPlayer();
 		string folder = EngineSettings.PersistentDataPath;
 
+		// What play left on the HUD; the game writes it when it is quit.
 		Hud hud = Hud.Instance();
-		hud._playerName = "Sisko";
-		SessionCommon.Instance().UpdatePlayerName();
+		hud.SetPlayerName("Sisko");
 		hud._CollectibleCommand = 1200;
 		hud._CollectibleResearch = 340;
 		hud._CollectiblePower = 56;
 		hud._CollectibleDilithium = 7;
 		hud._currentLevel = 4;
 		hud._currentXP = 950;
-		SessionCommon.Instance().UpdateHudCommonData();
 
 		SessionShipSavedData ships = SessionShipSavedData.Instance();
 		ships.currentFlagShipCode = "o116";
@@ -47,11 +46,11 @@ public class SaveTests
 		TutorialSessionSavedData.Instance().SaveTutorialData(Const.TUTORIAL_STEP_BUY_ROOM, true);
 		PlanetSessionSavedData.Instance().SavePlanetData("o401");
 
-		// Each store wrote its file, under the name the session upload zips, encrypted.
-		foreach (string file in new[] { "sessionCommonData", "shipHashSavedData", "shipViewData", "officerHashSavedData", "tutorialSessionSavedData", "planetHashSavedData" })
-			Assert.DoesNotContain("{", File.ReadAllText(folder + "/Session/ExtractedDownload/" + file + ".json"));
-
 		Restart(folder);
+
+		// Each store wrote its file, under the name the session upload zips, encrypted.
+		foreach (string file in new[] { "sessionCommonData", "shipHashSavedData", "shipViewData", "officerHashSavedData", "questHashSavedData", "tutorialSessionSavedData", "planetHashSavedData" })
+			Assert.DoesNotContain("{", File.ReadAllText(folder + "/Session/ExtractedDownload/" + file + ".json"));
 
 		SessionCommon common = SessionCommon.Instance();
 		Assert.Equal("Sisko", common.GetValue(SessionCommon.KEY_PLAYERNAME).ToString());
