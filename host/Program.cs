@@ -121,7 +121,7 @@ public static class Program
 			if (wait > 0) Thread.Sleep(TimeSpan.FromMilliseconds(wait));
 		}
 
-		// ---- end: the player quits ----
+		// ---- end: the player quits (EngineLoop.Quit: the pause and quit messages, then every object destroyed) ----
 		EngineLoop.Quit();
 		UnityEngine.StandInWeb.WaitIdle(2000);
 		GameServer.Stop();
