@@ -116,10 +116,9 @@ public class ShipStoryTests
 	static SVPlayerStateMachine Kira()
 	{
 		Boot();
-		SessionOfficerSavedData.Instance().SaveOfficerPurchased("o3001");
-		SessionOfficerSavedData.Instance().saveData();
-		Restart();
 		Hud._CollectibleCommand = 300;   // under the o395 storage of 500 (a full store takes nothing)
+		SessionOfficerSavedData.Instance().SaveOfficerPurchased("o3001");
+		Restart();
 		return SVPlayerManager.Instance().getPlayer("o3001");
 	}
 
