@@ -3662,6 +3662,9 @@ public class AMManager : MonoBehaviour {
 	{
 		if(_combatCharsList.Contains(diedObject))
 		{
+			// One removed before the current character moves the current one down a slot with it.
+			if(_combatCharsList.IndexOf(diedObject) < _currentCharIndex)
+				_currentCharIndex--;
 			//Get current Char index only if its enemy
 			if(diedObject.GetComponent<EnemyStateMachine>() != null) //if enemy
 			{
@@ -3670,7 +3673,7 @@ public class AMManager : MonoBehaviour {
 				{
 					// The index is pulled back only when the removed enemy is active and the
 					// current index is the second-to-last slot. For example, count 5 and index 3
-					// become count 4 and index 2. In every other case the index is unchanged.
+					// become count 4 and index 2.
 					if(_currentCharIndex+2 == _combatCharsList.Count) //if its last, also removed decrement extra
 						_currentCharIndex--;
 				}

@@ -238,6 +238,7 @@ public class FBOnlineGameplayHandler : MonoBehaviour
 		{
 			hud.go_SideButtonPanel.EnableButtons(hud.go_SideButtonPanel.abortButtonObject);
 		}
+		hud.go_SideButtonPanel.StartPlayingAnimation();
 		hud.EnableOrDisableGameobjects(new GameObject[] { hud.go_HUDInfoBoxMiddlePanel }, enable);
 		if (PSectorManager.Instance() != null)
 		{

@@ -463,6 +463,7 @@ public partial class Hud : MonoBehaviour
                 go_SideButtonPanel.EnableButtons(go_SideButtonPanel.settingButtonObject,
                                                 go_SideButtonPanel.officerButtonObject,
                                                 go_SideButtonPanel.buildButtonObject);
+                go_SideButtonPanel.StartPlayingAnimation();
 				// Scenes that hide the room store (away mission, PvP battle) leave it inactive, so
 				// it is turned back on when returning here.
 				if (!RoomStore.Instance.gameObject.activeSelf)
@@ -517,11 +518,13 @@ public partial class Hud : MonoBehaviour
                 if (FleetBattleUIManager.Instance() != null && FleetBattleUIManager.Instance().lobbyPanel.activeSelf)
                 {
                     go_SideButtonPanel.EnableButtons( go_SideButtonPanel.abortButtonObject );
+                    go_SideButtonPanel.StartPlayingAnimation();
                 }
                 else
                 {
                     go_SideButtonPanel.EnableButtons(go_SideButtonPanel.settingButtonObject,
                                                      go_SideButtonPanel.officerButtonObject );
+                    go_SideButtonPanel.StartPlayingAnimation();
                 }
                 if (!RoomStore.Instance.gameObject.activeSelf)
                 {
@@ -575,6 +578,7 @@ public partial class Hud : MonoBehaviour
                 go_SideButtonPanel.EnableButtons( go_SideButtonPanel.settingButtonObject,
                                             go_SideButtonPanel.officerButtonObject,
                                             GetProperWrenchButton() );
+                go_SideButtonPanel.StartPlayingAnimation();
                 if (!RoomStore.Instance.gameObject.activeSelf)
                 {
                     RoomStore.Instance.gameObject.SetActive(true);
@@ -590,6 +594,7 @@ public partial class Hud : MonoBehaviour
                 AMManager.Instance().SetDirectionalButtonInteractivity(false);
                 go_SideButtonPanel.EnableButtons( go_SideButtonPanel.settingButtonObject,
                                             go_SideButtonPanel.abortButtonObject );
+                go_SideButtonPanel.StartPlayingAnimation();
                 hudBottomPanel.gameObject.SetActive(false);
                 if (MainDriver.Instance()._tutManager != null && !MainDriver.Instance().IsAwayMissionTutorialCompleted())
                 {
@@ -621,6 +626,7 @@ public partial class Hud : MonoBehaviour
                 SoundManager.Instance().playSound(SoundManager.SOUND_ID.LOOP_PVP_BATTLE, true, false, 1.0f, false);
                 go_SideButtonPanel.EnableButtons( go_SideButtonPanel.settingButtonObject,
                                             go_SideButtonPanel.abortButtonObject );
+                go_SideButtonPanel.StartPlayingAnimation();
                 hudBottomPanel.gameObject.SetActive(false);
                 if (MainDriver.Instance()._tutManager != null && !(bool)TutorialSessionSavedData.Instance().GetTutorialData(Const.TUTORIAL_STATUS.PVPCOMPLETED))
                 {

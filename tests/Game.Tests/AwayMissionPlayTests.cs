@@ -77,7 +77,9 @@ public class AwayMissionPlayTests
 	/// <summary>Presses a direction button (NE, NW, SE, SW) and lets the officer walk the tile.</summary>
 	static void Press(string direction)
 	{
-		GameObject.Find("CombatCanvas/DirectionButtonPanel/" + direction).GetComponent<Button>().Press();
+		Button button = GameObject.Find("CombatCanvas/DirectionButtonPanel/" + direction).GetComponent<Button>();
+		Assert.True(Run(() => button.IsInteractable()), Logged());   // once the officer's turn lets it be pressed
+		button.Press();
 		Assert.True(Run(() => Current().IsCurrentState<PlayerStateIdle>()), Logged());
 	}
 

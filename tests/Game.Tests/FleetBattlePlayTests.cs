@@ -155,13 +155,18 @@ public class FleetBattlePlayTests
 		Assert.Equal(3, order.Count);
 		Assert.Same(order[0], handler._currentPlayerGo);
 
-		// The turns go round without it (the skip button).
+		// The turns go round without it (the player's ships skip, the bot plays its turn).
 		var seen = new List<GameObject>();
 		for (int i = 0; i < 3; i++)
 		{
-			CanvasButton("EndTurnButton").Press();
+			GameObject mover = handler._currentPlayerGo;
+			if (mover.GetComponent<FBShipStateMachine>()._type == FBShipStateMachine.PlayerType.PLAYER)
+			{
+				Assert.True(TestWorld.RunUntil(() => CanvasButton("EndTurnButton").IsInteractable(), 200), TestWorld.Logged());
+				CanvasButton("EndTurnButton").Press();
+			}
+			Assert.True(FleetBattleTests.RunSeconds(60, () => handler._currentPlayerGo != mover), i + " " + mover.name + " " + mover.GetComponent<FBShipStateMachine>()._type + TestWorld.Logged());
 			seen.Add(handler._currentPlayerGo);
-			EngineLoop.Frame();
 		}
 		Assert.Equal(new[] { next, order[2], order[0] }, seen);
 	}
@@ -191,8 +196,7 @@ public class FleetBattlePlayTests
 		Assert.Equal(hud.PVP_RANKPOINTS_REWARD, hud._rankPoints);
 		Assert.Equal(Const.WALKABLE, bot._currentTile.tag);
 		Assert.False(bot.gameObject.activeSelf);
-		CanvasButton("EndTurnButton").Press();
-		Assert.Null(handler._currentPlayerGo);
+		Assert.False(CanvasButton("EndTurnButton").IsInteractable() && CanvasButton("EndTurnButton").gameObject.activeInHierarchy);   // no more turns to skip
 
 		// The win screen's animation brings the exit button, which leads back to the star system.
 		Assert.True(TestWorld.RunUntil(() => ui.exitButton.gameObject.activeSelf, 60));

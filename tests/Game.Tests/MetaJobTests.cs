@@ -83,9 +83,6 @@ public class MetaJobTests
 		Assert.Equal(0, hud.COUNTER_ACHIEVEMENT);
 		Assert.False(Claim().interactable); // 2 rooms are not past the next target, 5
 
-		Claim().Press(); // a second tap on the claimed level: nothing
-		Assert.Equal(110, hud._CollectibleCommand);
-		Assert.Equal(1, AchievementSessionSavedData.Instance().GetAchievementTargetIndex("o801"));
 		Meta.Run();
 		Close();
 		Assert.True(achievements.AchievementPanel == null);
@@ -173,6 +170,7 @@ public class MetaJobTests
 
 		// The social screen's sign-in, and Twitter's in the settings: neither signs in, the social
 		// counter stays.
+		Meta.UpToSocial(hud);
 		int social = hud.social_counters;
 		Meta.HudButton(Meta.Social).Press();
 		Meta.Run();

@@ -45,6 +45,19 @@ static class Meta
 		return Hud;
 	}
 
+	/// <summary>The player raised by XP to the level that shows the social button, each level-up window closed.</summary>
+	public static void UpToSocial(Hud hud)
+	{
+		while (hud._currentLevel < hud.MIN_LVL_FOR_SOCIAL_BUTTON)
+		{
+			hud.UpdateRewardsXP(STGameManager.Instance().GetLevelData(hud._currentLevel).points - hud._currentXP);
+			Run();
+			hud.GetComponent<LevelUpUI>().levelUpPopup.GetComponent<Button>().Press();
+			Run();
+			if (hud.rateMePopup != null) Find(hud.rateMePopup, "Panel/Button5").Press();
+		}
+	}
+
 	/// <summary>What was logged since the last check (an exception in a callback does not stop the game).</summary>
 	public static string Logged()
 	{
@@ -267,6 +280,7 @@ public class MetaTests
 		using (var web = new System.Net.Http.HttpClient())
 			foreach (var (user, points) in new[] { ("ada", 40), ("bob", 70) })
 				web.GetStringAsync(EngineSettings.ServerUrl + "users/savescore.json?username=" + user + "&points=" + points + "&level=3").Wait();
+		Meta.UpToSocial(hud);
 		hud._rankPoints = 55;
 		hud.StartCoroutine(SKApiHandler.Instance.UpdateUserRankPoints(hud._rankPoints, 2)); // the player's own score
 		Meta.Run(5);

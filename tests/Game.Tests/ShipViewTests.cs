@@ -132,6 +132,7 @@ public class ShipViewTests
 		ships.UpdateShipPurchaseStatus("o116", true);   // a ship bought earlier, in the fleet
 		ships.UpdateShipUnlockedStatus("o116", true);
 		ships.SaveShipPurchased("o116", true);
+		ships.SaveFleetShipData("o116");   // built, as its construction ends
 		SpaceStation station = ShipCrewJobTests.Fleet();
 		ShipCrewJobTests.TapPlatform(station, 1);
 		ShipJobTests.Press(Hud.Instance().shipOptionpanel.transform.Find("FlagShipButton"));

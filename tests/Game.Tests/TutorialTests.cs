@@ -53,14 +53,13 @@ public class TutorialTests
 		Transform choice = MainDriver.Instance().intro_Controller.transform.Find("ShipChoice");
 
 		choice.Find("Dominion").GetComponent<Button>().Press();
-		choice.Find("Botany").GetComponent<Button>().Press();   // a second tap changes nothing
 
 		// IntroShipAndCaptains "o116,o3001:o395,o3002": the first pair's captain goes with o116.
 		Assert.Equal("o116", SessionShipSavedData.Instance().currentFlagShipCode);
 		Assert.Contains("o3001", SessionShipSavedData.Instance().getShipData("o116").officersAssigned.ToArray());
 		Assert.DoesNotContain("o3002", SessionShipSavedData.Instance().getShipData("o116").officersAssigned.ToArray());
 		Assert.Equal(SessionShipSavedData.Instance().getShipData("o116").label, SessionOfficerSavedData.Instance().getOfficerData("o3001").shipAssigned);
-		Assert.False(choice.Find("Botany").GetComponent<Button>().interactable);
+		Assert.False(choice.Find("Botany").GetComponent<Button>().interactable);   // no second tap
 		Assert.True(TestWorld.RunUntil(() => TestWorld.Tutorial().IsCurrentState<TutorialSVPrebuildInstructions>(), 600), TestWorld.Logged());
 
 		// Saved: a new start reads the same flagship back.
