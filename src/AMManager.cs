@@ -3678,10 +3678,6 @@ public class AMManager : MonoBehaviour {
 						_currentCharIndex--;
 				}
 			}
-			// One that acted before the current character takes its slot along: the index follows
-			// the current character.
-			if(_combatCharsList.IndexOf(diedObject) < _currentCharIndex)
-				_currentCharIndex--;
 			_combatCharsList.Remove(diedObject);
 		}
 		// enemyObjToRemove is removed without any index adjustment.
