@@ -3662,6 +3662,9 @@ public class AMManager : MonoBehaviour {
 	{
 		if(_combatCharsList.Contains(diedObject))
 		{
+			// One that acted before the current character leaves: the current one moves up a slot.
+			if(_combatCharsList.IndexOf(diedObject) < _currentCharIndex)
+				_currentCharIndex--;
 			//Get current Char index only if its enemy
 			if(diedObject.GetComponent<EnemyStateMachine>() != null) //if enemy
 			{

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using System.Collections.Generic;
 
 /// <summary>
@@ -14,6 +15,7 @@ public class ResourceDatabase
 	private Dictionary<string, Sprite> spriteDatabase = new Dictionary<string, Sprite>();
 	private Dictionary<string, GameObject[]> prefabGroupDatabase = new Dictionary<string, GameObject[]>();
 	private Dictionary<string, GameObject> prefabDatabase = new Dictionary<string, GameObject>();
+	private Dictionary<string, Dictionary<string, GameObject>> scenePrefabDatabase = new Dictionary<string, Dictionary<string, GameObject>>();
 	private Dictionary<string, RuntimeAnimatorController> animatorControllerDatabase = new Dictionary<string, RuntimeAnimatorController>();
 	private Dictionary<string, TextAsset> textAssetDatabase = new Dictionary<string, TextAsset>();
 	private List<GameObject> awayMissionObjects = new List<GameObject>();
@@ -64,8 +66,8 @@ public class ResourceDatabase
 	}
 
 	/// <summary>
-	/// Keeps the prefabs under the group and each one under its own name; a later pack replaces
-	/// a prefab of the same name.
+	/// Keeps the prefabs under the group and each one under its own name, also for the scene that
+	/// loaded the pack; a later pack replaces a prefab of the same name.
 	/// </summary>
 	public void UpdatePrefabDatabase(string group, GameObject[] prefabs)
 	{
@@ -74,11 +76,17 @@ public class ResourceDatabase
 			prefabs = new GameObject[0];
 		}
 		prefabGroupDatabase[group] = prefabs;
+		string scene = SceneManager.GetActiveScene().name;
+		if (!scenePrefabDatabase.ContainsKey(scene))
+		{
+			scenePrefabDatabase[scene] = new Dictionary<string, GameObject>();
+		}
 		for (int i = 0; i < prefabs.Length; i++)
 		{
 			if (prefabs[i] != null)
 			{
 				prefabDatabase[prefabs[i].name] = prefabs[i];
+				scenePrefabDatabase[scene][prefabs[i].name] = prefabs[i];
 			}
 		}
 	}
@@ -200,8 +208,8 @@ public class ResourceDatabase
 	}
 
 	/// <summary>
-	/// A prefab by name from the registered packs, otherwise from Resources; null when neither
-	/// has it.
+	/// A prefab by name from the packs the active scene loaded, then from the other registered
+	/// packs, otherwise from Resources; null when none has it.
 	/// </summary>
 	public GameObject GetPrefab(string prefabName)
 	{
@@ -210,6 +218,12 @@ public class ResourceDatabase
 			return null;
 		}
 		GameObject prefab;
+		Dictionary<string, GameObject> scenePrefabs;
+		if (scenePrefabDatabase.TryGetValue(SceneManager.GetActiveScene().name, out scenePrefabs)
+			&& scenePrefabs.TryGetValue(prefabName, out prefab) && prefab != null)
+		{
+			return prefab;
+		}
 		if (prefabDatabase.TryGetValue(prefabName, out prefab) && prefab != null)
 		{
 			return prefab;

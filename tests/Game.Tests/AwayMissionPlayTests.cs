@@ -295,6 +295,26 @@ public class AwayMissionPlayTests
 		Assert.Equal(xp, Hud.Instance()._currentXP);
 	}
 
+	[Fact]
+	public void Back_from_a_won_mission_the_ship_view_stands_with_its_own_crew()
+	{
+		Mission();
+		int errors = EngineLoop.LoggedExceptions.Count;
+		DefeatKlingon();
+		Press("SE");
+		Press("SE");
+		Assert.True(Run(() => PopUp.IsPopupExists()), Logged());
+		PopUp.Instance()._popupObject.transform.Find("Panel/Button2").GetComponent<Button>().Press();
+		UnityEngine.Object.FindObjectOfType<WinLoosePopUp>().transform.Find("PopUpBG/DoubleFrame/BeamOut").GetComponent<Button>().Press();
+		Assert.True(Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == nameof(Const.SCENE.System), 10), Logged());
+
+		// The HUD's ship button: the ship view again, its crew made from its own character.
+		Hud.Instance().hudBottomPanel.shipButton.GetComponent<Button>().Press();
+		ShipJobTests.Stand();
+		Assert.All(SVPlayerManager.Instance()._crewList, crew => Assert.NotNull(crew.GetComponent<SVPlayerStateMachine>()));
+		Assert.True(EngineLoop.LoggedExceptions.Count == errors, Logged());
+	}
+
 	// ---- interactables ----
 
 	/// <summary>Taps the bulb over an interactable and presses the action's button in the popup.</summary>
