@@ -21,7 +21,7 @@ public partial class Hud : MonoBehaviour
              researchCost > _CollectibleResearch ? researchCost - _CollectibleResearch : 0,
              powerCost > _CollectiblePower ? powerCost - _CollectiblePower : 0,
              dilithiumCost > _CollectibleDilithium ? dilithiumCost - _CollectibleDilithium : 0,
-             _callback: _callback
+             isPoor: true, _callback: _callback
          );
     }
 

@@ -252,7 +252,7 @@ public class PopUp : MonoBehaviour
         }
     }
 
-    public void CreateResourcePopUp(string description_key, int command = 0, int research = 0, int power = 0, int dilithium = 0, bool isPoor = true,
+    public void CreateResourcePopUp(string description_key, int command = 0, int research = 0, int power = 0, int dilithium = 0, bool isPoor = false,
                                                         string stringToAppend = "", int xp = 0, int probe = 0, Action _callback = null)
     {
         SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_POP_UP);

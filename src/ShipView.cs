@@ -318,6 +318,8 @@ public class ShipView:MonoBehaviour
 
 	public void PlaceRoom() {
 		Utility.DebugLogError("Place room");
+		// The saved rooms' states read their data from the room store's thumbnails.
+		CreateRoomStore();
 		ShipDataStruct shipData = GameInfoController.Instance().GetShipsDataDict()[SessionShipSavedData.Instance().currentFlagShipCode];
 		int defaultRoomX=0,defaultroomY=0;
 		int.TryParse(shipData.defaultshiproom[0].ToString(), out defaultRoomX);
@@ -463,7 +465,6 @@ public class ShipView:MonoBehaviour
 		// a ship change keeps one instance.
 		shipOfficerManager = Instance().gameObject.AddComponent<OfficerInShipManager>(); // added to initialize every Time while ship Loads.
 		shipOfficerManager.initOfficers(true);
-		CreateRoomStore();
 
 		// Characters are assigned one second later so the rooms placed above can finish their
 		// setup first.

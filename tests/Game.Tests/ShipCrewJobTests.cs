@@ -62,7 +62,7 @@ public class ShipCrewJobTests
 	/// </summary>
 	internal static RoomStateMachine Train(string officerCode)
 	{
-		RoomStateMachine room = Build("o20");
+		RoomStateMachine room = Build("o20", "OtherTab");
 		Assert.True(TestWorld.RunUntil(() => OptionsOpen, 300), Errors());
 		Press(Option("UpgradeButton"));   // FINISH
 		Assert.True(TestWorld.RunUntil(() => room.IsCurrentState<RoomStateIdle>() && room.assignedCharacters.Count == 0, 3000), Errors());

@@ -129,11 +129,12 @@ public class ShipJobTests
 		Assert.True(TestWorld.RunUntil(() => OptionsOpen, 300), "no options for " + room.name + "\n" + Errors());
 	}
 
-	/// <summary>Builds a room from the store: the side panel's build button, then the card's BUILD.</summary>
-	internal static RoomStateMachine Build(string code)
+	/// <summary>Builds a room from the store: the side panel's build button, the room's tab, then the card's BUILD.</summary>
+	internal static RoomStateMachine Build(string code, string tab = "CommandTab")
 	{
 		CloseOptions();
 		Press(Hud.go_SideButtonPanel.buildButtonObject.transform);
+		Press(Store("TabHolder/" + tab));
 		Press(Store("RoomsScroll View/Viewport/Content/" + code + "/BuildButton"));
 		EngineLoop.Frame();
 		return Ship.Instance().placedRoomsList.Select(g => g.GetComponent<RoomStateMachine>()).Last(r => r.code == code);
@@ -162,6 +163,24 @@ public class ShipJobTests
 		Assert.Equal(1, SessionRoomSavedData.Instance().getRoomPurchasedCount("o1"));
 		RoomSessionData saved = SessionRoomSavedData.Instance().getRoomSavedData("o1_" + room.roomID);
 		Assert.Equal((room._row, room._col, true), (saved._row, saved._col, saved.isInShip));
+		NoErrors();
+	}
+
+	[Fact]
+	public void A_room_under_construction_at_quit_is_there_after_a_restart_and_finishes()
+	{
+		Boot();
+		RoomStateMachine built = Build("o1");
+		var (row, col, id) = (built._row, built._col, built.roomID);
+
+		TestWorld.Restart(EngineSettings.PersistentDataPath);
+		s_Errors = 0;
+		Stand();
+		RoomStateMachine room = Ship.Instance().getNode(row, col).GetComponent<RoomStateMachine>();
+		Assert.Equal(("o1", id), (room.code, room.roomID));
+		Assert.True(room.IsCurrentState<RoomStateConstructing>() && room._timer != null, Errors());
+		Pass(room._timer, 3600);
+		Assert.True(room.IsCurrentState<RoomStateIdle>(), Errors());
 		NoErrors();
 	}
 
