@@ -86,7 +86,8 @@ public static partial class SceneRoots
 		// table that opens the wheel, and the wheel itself (SpinWheel, closed until opened; the
 		// whole wheel is its close button): the buy-spin button with its cost, the free spin for
 		// a video, and the spin button of its controller (the controller that turns the wheel and
-		// hands the slot it stops on to SpinWheel.OnFinishSpinning is a plug-in src does not hold).
+		// hands the slot it stops on to SpinWheel.OnFinishSpinning is a plug-in src does not hold:
+		// WheelSpinner stands in for it; a spin locks the spin and close buttons).
 		// The reward labels are QuarkManager's own links.
 		Prefab("Prefabs/ShipView/Quark's", ". : RectTransform, QuarkManager",
 			"SpinNowTimer : Image -> QuarkManager.timerParentImage", "SpinNowTimer/Timer : Text -> QuarkManager.timer",
@@ -99,7 +100,9 @@ public static partial class SceneRoots
 			"Spin-Wheel/CostIcon/Dilithium/Dilithium# : Text",
 			"Spin-Wheel/WatchVideo : Image, Button -> SpinWheel.watchVideoButton => SpinWheel.WatchVideoForfreeSpin",
 			"Spin-Wheel/WatchVideo/Dilithium/Dilithium# : Text",
-			"Spin-Wheel/Wheel/Controller/Spin : Image, Button, Animator -> QuarkManager.spinWheelButton",
+			"Spin-Wheel/Wheel/Controller : WheelSpinner => SpinWheel.OnFinishSpinning", "Spin-Wheel/Wheel -> WheelSpinner.wheel",
+			"Spin-Wheel/Wheel/Controller/Spin : Image, Button, Animator -> QuarkManager.spinWheelButton => WheelSpinner.Spin",
+			"Spin-Wheel/Wheel/Controller/Spin -> WheelSpinner.disabledOnSpin", "Spin-Wheel -> WheelSpinner.disabledOnSpin",
 			"Spin-Wheel/Wheel/Controller/Spin/Text : Text",
 			"Spin-Wheel [hidden]");
 		// The officer a spin or a daily reward brings (OfficerPopUp): its skills and gains, the

@@ -501,16 +501,19 @@ public static partial class SceneRoots
 			argument = int.TryParse(text, out int n) ? n : bool.TryParse(text, out bool b) ? b : (object)text;
 		}
 		Component target = Target(root, at, handler, out string method);
-		foreach (Component c in at.GetComponents<Component>())
-		{
-			PropertyInfo p = c.GetType().GetProperty("onClick") ?? c.GetType().GetProperty("onValueChanged");
-			FieldInfo f = p == null ? c.GetType().GetField("onValueChanged") : null;
-			if ((p?.GetValue(c) ?? f?.GetValue(c)) is UnityEngine.Events.UnityEventBase e)
+		// A button's or control's event; else (a plug-in's component) its own event field.
+		foreach (bool control in new[] { true, false })
+			foreach (Component c in at.GetComponents<Component>())
 			{
-				e.AddPersistentListener(target, method, argument, hasArgument);
-				return;
+				PropertyInfo p = control ? c.GetType().GetProperty("onClick") ?? c.GetType().GetProperty("onValueChanged") : null;
+				FieldInfo f = p != null ? null : control ? c.GetType().GetField("onValueChanged")
+					: c.GetType().GetFields().FirstOrDefault(x => typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(x.FieldType));
+				if ((p?.GetValue(c) ?? f?.GetValue(c)) is UnityEngine.Events.UnityEventBase e)
+				{
+					e.AddPersistentListener(target, method, argument, hasArgument);
+					return;
+				}
 			}
-		}
 		throw new ArgumentException("no button or control at " + at.name + " for " + handler);
 	}
 

@@ -232,7 +232,17 @@ public class FacebookUI : SocialNetworkUI
     void ShowNextTenFriends()
     {
         connectedPanel.SetActive(false);
-        
+        // A row for each of the next ten friends that play, after the rows already shown.
+        foreach (string fbID in allSessionFilteredFriendIDList.Skip(allFriendList.Count).Take(10).ToList())
+        {
+            GameObject friendInfo = Instantiate<GameObject>(ResourceDatabase.Instance().GetPrefab("FriendsContent"));
+            friendInfo.transform.SetParent(friendListContent, false);
+            friendInfo.transform.localScale = Vector3.one;
+            friendInfo.GetComponent<FacebookFriendsInfo>().InitFriendsInfoContent(FacebookManager.Instance.playingFriendsInfoDictionary[fbID]);
+            friendInfo.name = FacebookManager.Instance.playingFriendsInfoDictionary[fbID].name.ToLower();
+            friendInfo.SetActive(true);
+            allFriendList.Add(friendInfo.GetComponent<FacebookFriendsInfo>());
+        }
     }
 
     void ViewFriendsList()

@@ -1,7 +1,9 @@
 // Stands in for the IronSource ads SDK for Unity (global namespace): IronSource.Agent, IronSourceEvents,
-// IronSourcePlacement, IronSourceError, IronSourceAdUnits, IronSourceConfig. No ad is ever available:
-// isRewardedVideoAvailable / isOfferwallAvailable answer false; a show call fires the matching
-// "show failed" event. Every call is recorded in IronSource.Calls (for tests) and dropped.
+// IronSourcePlacement, IronSourceError, IronSourceAdUnits, IronSourceConfig. An ad network with ads to
+// show: a rewarded video is always available, and showing one sends the SDK's events on the next
+// frames, in the SDK's order: opened, started, ended, rewarded (the placement shown, one unit of its
+// reward), closed. An interstitial loads (ready), shows and closes; the offerwall opens and closes
+// with no credit. Every call is recorded in IronSource.Calls (for tests).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -31,34 +33,48 @@ public class IronSource
 	/// limited.</summary>
 	public string getAdvertiserId() { return "00000000-0000-0000-0000-000000000000"; }
 
-	public bool isRewardedVideoAvailable() { return false; }
+	public bool isRewardedVideoAvailable() { return true; }
 
 	public void showRewardedVideo(string placementName = null)
 	{
 		Record("showRewardedVideo " + placementName);
-		IronSourceEvents.RaiseRewardedVideoShowFailed(new IronSourceError(509, "No ads to show"));
+		IronSourcePlacement placement = new IronSourcePlacement(placementName, "reward", 1);
+		StandInDispatch.Post(() => IronSourceEvents.RaiseRewardedVideoWatched(placement));
 	}
+
+	// An interstitial loaded and not yet shown.
+	private static bool interstitialReady;
 
 	public void loadInterstitial()
 	{
 		Record("loadInterstitial");
-		IronSourceEvents.RaiseInterstitialAdLoadFailed(new IronSourceError(509, "No ads to load"));
+		StandInDispatch.Post(() =>
+		{
+			interstitialReady = true;
+			IronSourceEvents.RaiseInterstitialAdReady();
+		});
 	}
 
-	public bool isInterstitialReady() { return false; }
+	public bool isInterstitialReady() { return interstitialReady; }
 
 	public void showInterstitial(string placementName = null)
 	{
 		Record("showInterstitial " + placementName);
-		IronSourceEvents.RaiseInterstitialAdShowFailed(new IronSourceError(509, "No ads to show"));
+		if (!interstitialReady)
+		{
+			StandInDispatch.Post(() => IronSourceEvents.RaiseInterstitialAdShowFailed(new IronSourceError(509, "No ads to show")));
+			return;
+		}
+		interstitialReady = false;
+		StandInDispatch.Post(() => IronSourceEvents.RaiseInterstitialAdClosed());
 	}
 
-	public bool isOfferwallAvailable() { return false; }
+	public bool isOfferwallAvailable() { return true; }
 
 	public void showOfferwall(string placementName = null)
 	{
 		Record("showOfferwall " + placementName);
-		IronSourceEvents.RaiseOfferwallShowFailed(new IronSourceError(509, "No ads to show"));
+		StandInDispatch.Post(() => IronSourceEvents.RaiseOfferwallShown());
 	}
 }
 
@@ -85,24 +101,34 @@ public static class IronSourceEvents
 	public static event Action<IronSourceError> onInterstitialAdShowFailedEvent;
 	public static event Action onInterstitialAdClosedEvent;
 
-	internal static void RaiseInterstitialAdLoadFailed(IronSourceError error)
+	static void Raise(Action e)
 	{
-		if (onInterstitialAdLoadFailedEvent != null) onInterstitialAdLoadFailedEvent(error);
+		if (e != null) e();
 	}
+
+	// A rewarded video played to its end: the SDK's events in its order.
+	internal static void RaiseRewardedVideoWatched(IronSourcePlacement placement)
+	{
+		Raise(onRewardedVideoAdOpenedEvent);
+		Raise(onRewardedVideoAdStartedEvent);
+		Raise(onRewardedVideoAdEndedEvent);
+		if (onRewardedVideoAdRewardedEvent != null) onRewardedVideoAdRewardedEvent(placement);
+		Raise(onRewardedVideoAdClosedEvent);
+	}
+
+	internal static void RaiseInterstitialAdReady() { Raise(onInterstitialAdReadyEvent); }
+	internal static void RaiseInterstitialAdClosed() { Raise(onInterstitialAdClosedEvent); }
 
 	internal static void RaiseInterstitialAdShowFailed(IronSourceError error)
 	{
 		if (onInterstitialAdShowFailedEvent != null) onInterstitialAdShowFailedEvent(error);
 	}
 
-	internal static void RaiseRewardedVideoShowFailed(IronSourceError error)
+	// The offerwall opened and closed by the player, no offer completed: no credit.
+	internal static void RaiseOfferwallShown()
 	{
-		if (onRewardedVideoAdShowFailedEvent != null) onRewardedVideoAdShowFailedEvent(error);
-	}
-
-	internal static void RaiseOfferwallShowFailed(IronSourceError error)
-	{
-		if (onOfferwallShowFailedEvent != null) onOfferwallShowFailedEvent(error);
+		Raise(onOfferwallOpenedEvent);
+		Raise(onOfferwallClosedEvent);
 	}
 }
 

@@ -64,21 +64,63 @@ public class FleetUpgradeAndFriendTests
 	// ---- a friend's ship ----
 
 	/// <summary>
-	/// A friend's ship: the friend (here the player's own account, its progress saved to the
-	/// server) chosen as a friends list's card does once it has looked the friend up (the scene to
-	/// return to, FriendSessionManager.SetUserDetails; Facebook stays signed out in this program,
-	/// so there is no list to press); the friend's session is downloaded and the friend's ship
-	/// view stands.
+	/// The social screen's Facebook sign-in, until the profile is read and (after its 5 s) the
+	/// session with the Facebook id is on the server; the friends list then shows the friends that
+	/// play on this server.
 	/// </summary>
-	static FriendShip VisitFriend()
+	internal static FacebookUI SignIn()
+	{
+		Meta.HudButton(Meta.Social).Press();
+		EngineLoop.RunFrames(3);
+		FacebookUI friends = Hud.socialActivityScreen.GetComponentInChildren<FacebookUI>();
+		Meta.Find(friends.gameObject, "Login").Press();
+		float signedIn = Time.time;
+		string zip = SessionManager.Instance().getSessionUploadFilePath();
+		Assert.True(TestWorld.RunUntil(() => !string.IsNullOrEmpty(FacebookManager.Instance.playerFBID) && Time.time > signedIn + 6f && !File.Exists(zip), 900), Errors());
+		return friends;
+	}
+
+	/// <summary>
+	/// The player at level 3 (where the social screen is offered) as the game's level-up brings it,
+	/// and another device with a copy of these saves: another persistent folder, its own device id
+	/// (another user on the same server), this machine's Facebook accounts.
+	/// </summary>
+	static string SecondDevice()
+	{
+		Hud.UpdateRewardsXP(STGameManager.Instance().GetLevelData(Hud._currentLevel).points - Hud._currentXP + 1);
+		Assert.True(TestWorld.RunUntil(() => Hud._currentLevel == 3 && Hud.go_SocialButton.activeInHierarchy, 300), Errors());
+		SessionCommon.Instance().UpdateAllCommonDataToHash();
+		string folder = EngineSettings.PersistentDataPath, device = folder + "-second";
+		foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
+		{
+			string relative = Path.GetRelativePath(folder, file);
+			if (relative == "device-id.txt" || relative.StartsWith("server") || relative.StartsWith("facebook")) continue;
+			Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(device, relative)));
+			File.Copy(file, Path.Combine(device, relative));
+		}
+		return device;
+	}
+
+	/// <summary>
+	/// A friend's ship: the player (the friend) signs in to Facebook; on the second device the other
+	/// player signs in, finds the first in the social screen's friends list and presses Visit: the
+	/// friend's session is downloaded and the friend's ship view stands.
+	/// </summary>
+	static FriendShip VisitFriend(string device)
 	{
 		CloseOptions();
 		SessionRoomSavedData.Instance().saveData();
-		SessionManager.Instance().zipAndUploadFiles(SessionManager.UPLOAD_SESSION.UpdateResources);
-		string zip = SessionManager.Instance().getSessionUploadFilePath();
-		Assert.True(TestWorld.RunUntil(() => !File.Exists(zip), 300), Errors());   // the server has it
-		Hud.preveousScene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;   // where the visit returns to
-		FriendSessionManager.Instance().SetUserDetails(SessionManager.Instance().getUser(), "friend-fb-id");
+		SignIn();
+		string friend = FacebookManager.Instance.playerFBID, name = Path.GetFileName(EngineSettings.PersistentDataPath);
+
+		TestWorld.Restart(device);
+		Stand();
+		FacebookUI friends = SignIn();
+		Assert.NotEqual(friend, FacebookManager.Instance.playerFBID);
+		Assert.True(TestWorld.RunUntil(() => friends.allFriendList.Count > 0, 300), Errors());
+		FacebookFriendsInfo row = Assert.Single(friends.allFriendList);
+		Assert.Equal((friend, name), (row._profileInfo.id, row.transform.Find("PlayerName").GetComponent<UnityEngine.UI.Text>().text));
+		row.visitButton.Press();
 		// The friend's rooms placed (PlaceRoom, 3 s after the ship), and their crew.
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInFriendShipView() && FriendShip.Instance() != null
 			&& Object.FindObjectsOfType<FriendRoomStateMachine>().Any(r => !string.IsNullOrEmpty(r.code)), 900), Errors());
@@ -90,10 +132,11 @@ public class FleetUpgradeAndFriendTests
 	public void On_a_friends_ship_a_collect_and_two_taps_that_advance_the_work_use_the_three_actions_of_the_visit()
 	{
 		Boot();
+		string second = SecondDevice();
 		RoomStateMachine own = ShipRoomJobTests.CommandCenter();   // the friend's command center, with a crew member at work
 		ShipRoomJobTests.Assign(own);
 
-		VisitFriend();
+		VisitFriend(second);
 		FriendRoomStateMachine room = Object.FindObjectsOfType<FriendRoomStateMachine>().Single(r => r.code == "o1" && r.roomID == own.roomID);
 		Pass(room._timer, 3600);   // the friend's crew finish their work while the player looks
 		Transform icon = room.transform.Find("collectibleIcons");
@@ -114,7 +157,7 @@ public class FleetUpgradeAndFriendTests
 		// Back home (the side panel's abort button): the player's own ship, not the friend's copy.
 		Hud.Instance().go_SideButtonPanel.abortButtonObject.GetComponent<UnityEngine.UI.Button>().Press();
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInShipView() && Ship.Instance() != null, 600), Errors());
-		Assert.Equal(0, SessionRoomSavedData.Instance().getRoomSavedData("o1_" + own.roomID).advancedTime);
+		Assert.Null(SessionRoomSavedData.Instance().getRoomSavedData("o1_" + own.roomID));
 		NoErrors();
 	}
 }

@@ -81,6 +81,19 @@ public class MetaTests
 		return wheel;
 	}
 
+	/// <summary>
+	/// The player's spin, with the random draw set so that the wheel's controller stops on one of
+	/// slots; runs until the wheel has stopped and the reward is paid.
+	/// </summary>
+	static void Spin(Hud hud, params int[] slots)
+	{
+		int seed = Enumerable.Range(0, 1000).First(s => { UnityEngine.Random.InitState(s); return slots.Contains(UnityEngine.Random.Range(0, 11)); });
+		UnityEngine.Random.InitState(seed);
+		hud.SpinWheelButton.Press();
+		Assert.False(hud.SpinWheelButton.interactable || hud.go_closeButton.GetComponent<Button>().interactable);   // turning
+		Meta.Run(150);
+	}
+
 	[Fact]
 	public void Spin_the_wheel_free_then_for_dilithium()
 	{
@@ -91,21 +104,20 @@ public class MetaTests
 		// The first visit's spin is free: the wheel's spin button is live, no price shown.
 		Assert.True(hud.SpinWheelButton.interactable);
 		Assert.False(hud.spinCostObject.activeSelf);
-		hud.SpinWheelButton.Press();
-		wheel.OnFinishSpinning(2); // the wheel's controller stops on slot 2: command at the base value
-		Meta.Run(60);
+		Spin(hud, 2, 10); // the wheel stops on a command slot: command at the base value
 		Assert.Equal(100 + hud.commandBaseValue, hud._CollectibleCommand);
-		// Spun: the next free spin waits for the wheel's timer, the price and the video offer show.
+		// Spun: the next free spin waits for the wheel's timer, the price and the video offer show
+		// and the spin button waits for a spin bought or earned.
 		Assert.True(hud.SPINWHEEL_RESET_TIME > TimerManager.Instance().GetTimeStamp());
-		Assert.True(hud.spinCostObject.activeSelf);
+		Assert.True(hud.spinCostObject.activeSelf && hud.watchVideoToSpin.activeSelf);
+		Assert.False(hud.SpinWheelButton.interactable);
 
 		// A spin bought with dilithium; the next landing pays dilithium at the paid rate.
 		int cost = MVController.Instance().getMasterValueBasedOnKey("DaboWheelPaidSpinCost");
 		Meta.Find(wheel.gameObject, "CostIcon").Press();
 		Assert.Equal(20 - cost, hud._CollectibleDilithium);
 		Assert.True(hud.isPaidSpin && hud.SpinWheelButton.interactable);
-		wheel.OnFinishSpinning(8);
-		Meta.Run(60);
+		Spin(hud, 8);
 		Assert.True(hud.dilithiumBaseValue > 0);
 		Assert.Equal(20 - cost + hud.dilithiumBaseValue, hud._CollectibleDilithium);
 		Assert.False(hud.isBuySpin);
@@ -125,7 +137,7 @@ public class MetaTests
 		SpinWheel wheel = OpenWheel(hud);
 		List<string> owned = GameInfoController.Instance().GetOfficerDataDict().Keys.Where(SessionOfficerSavedData.Instance().IsPurchased).ToList();
 
-		wheel.OnFinishSpinning(5); // the officer slot: a basic or medium officer, one not owned yet
+		Spin(hud, 5); // the officer slot: a basic or medium officer, one not owned yet
 		OfficerPopUp found = hud.GetComponentInChildren<OfficerPopUp>();
 		Assert.NotNull(found);
 		string officer = GameInfoController.Instance().GetOfficerDataDict().Keys.Single(c => SessionOfficerSavedData.Instance().IsPurchased(c) && !owned.Contains(c));
@@ -139,36 +151,32 @@ public class MetaTests
 	}
 
 	[Fact]
-	public void A_spin_for_a_video_is_refused_while_no_video_is_offered_and_a_watched_one_gives_one_spin()
+	public void A_video_watched_for_a_free_spin_gives_one_spin_once()
 	{
 		Hud hud = Meta.Player();
 		SpinWheel wheel = OpenWheel(hud);
-		wheel.OnFinishSpinning(2); // the free spin spent: the video offer shows
-		Meta.Run(60);
+		Spin(hud, 2, 10); // the free spin spent: the video offer shows
 		PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().Press(); // the reward's OK
 		Meta.Run();
 		Assert.True(hud.watchVideoToSpin.activeSelf);
-		int quark = hud.COUNTER_QUARK;
+		int quark = hud.COUNTER_QUARK, command = hud._CollectibleCommand;
 
-		Meta.Find(wheel.gameObject, "WatchVideo").Press(); // the ad stand-in has no video
-		Assert.Equal(LocalizationManager.Instance.GetText("NO_NEW_VIDEOS_AVAILABLE"), PopUp.Instance()._popupObject.transform.Find("Panel/descText").GetComponent<Text>().text);
-		PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().Press();
-		Assert.Equal(RewardScreenType.NONE, PlacementVideoReward.Instance().sourceType);
-		PlacementVideoReward.Instance().CheckAndRewardOnVideoCompleteSuccess(); // a late reward callback
-		Assert.Equal(quark, hud.COUNTER_QUARK);
-		Assert.False(hud.isBuySpin);
-
-		// The video network's answer for a watched spin video: one spin, once.
-		PlacementVideoReward.Instance().sourceType = RewardScreenType.SPIN_WHEEL;
-		PlacementVideoReward.Instance().CheckAndRewardOnVideoCompleteSuccess();
+		// The video plays (the ad network's events follow on the next frame): one spin, once.
+		IronSource.Calls.Clear();
+		Meta.Find(wheel.gameObject, "WatchVideo").Press();
+		Meta.Run();
+		Assert.Equal("showRewardedVideo DefaultRewardedVideo", Assert.Single(IronSource.Calls));
 		Assert.Equal(quark + 1, hud.COUNTER_QUARK);
 		Assert.True(hud.isBuySpin && hud.SpinWheelButton.interactable);
 		Assert.Equal(1, hud.spinWheelCount);
 		Assert.Equal(RewardScreenType.NONE, PlacementVideoReward.Instance().sourceType);
-		PlacementVideoReward.Instance().CheckAndRewardOnVideoCompleteSuccess();
+		PlacementVideoReward.Instance().CheckAndRewardOnVideoCompleteSuccess(); // a late reward callback
 		Assert.Equal(quark + 1, hud.COUNTER_QUARK);
-		Assert.Equal(1, hud.spinWheelCount);
-		Meta.Run();
+
+		Spin(hud, 2, 10);
+		Assert.True(hud._CollectibleCommand > command);
+		Assert.Equal(quark, hud.COUNTER_QUARK);
+		Assert.False(hud.isBuySpin || hud.SpinWheelButton.interactable);
 	}
 
 	[Fact]

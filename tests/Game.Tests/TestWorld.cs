@@ -32,6 +32,7 @@ public static class TestWorld
 		Directory.CreateDirectory(dir);
 		EngineSettings.PersistentDataPath = dir;
 		EngineSettings.DataDir = DataFolder();
+		EngineSettings.FacebookDir = Path.Combine(dir, "facebook");   // this machine's Facebook accounts
 		return dir;
 	}
 
@@ -98,13 +99,15 @@ public static class TestWorld
 		}
 	}
 
+	static string s_ServerDir;
+
 	public static string StartServer()
 	{
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
-		GameServer.Start(port, EngineSettings.DataDir, Path.Combine(EngineSettings.PersistentDataPath, "server"));
+		GameServer.Start(port, EngineSettings.DataDir, s_ServerDir = Path.Combine(EngineSettings.PersistentDataPath, "server"));
 		EngineSettings.ServerUrl = GameServer.BaseUrl;
 		return GameServer.BaseUrl;
 	}
@@ -131,9 +134,10 @@ public static class TestWorld
 	/// </summary>
 	public static void Restart(string folder)
 	{
-		string server = Path.Combine(EngineSettings.PersistentDataPath, "server");   // as StartServer
+		string server = s_ServerDir, facebook = EngineSettings.FacebookDir;
 		int port = new Uri(GameServer.BaseUrl).Port;
 		Fresh();
+		EngineSettings.FacebookDir = facebook;
 		GameServer.Start(port, EngineSettings.DataDir, server);
 		EngineSettings.ServerUrl = GameServer.BaseUrl;
 		EngineSettings.PersistentDataPath = folder;

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: the settings the engine would take from the device and the build,
 // read from environment variables (GAME_PERSISTENT_PATH, GAME_DATA_DIR, GAME_SERVER_URL,
-// GAME_APP_VERSION); the host and tests may also set them directly.
+// GAME_APP_VERSION, GAME_FACEBOOK_DIR); the host and tests may also set them directly.
 using System;
 using System.IO;
 
@@ -8,7 +8,7 @@ namespace UnityEngine
 {
 	public static class EngineSettings
 	{
-		static string s_Persistent, s_DataDir, s_ServerUrl, s_Version;
+		static string s_Persistent, s_DataDir, s_ServerUrl, s_Version, s_FacebookDir;
 
 		// Application.persistentDataPath; the folder is created when asked for.
 		public static string PersistentDataPath
@@ -50,6 +50,14 @@ namespace UnityEngine
 		{
 			get { return s_Version ?? (s_Version = Env("GAME_APP_VERSION") ?? "1.0"); }
 			set { s_Version = value; }
+		}
+
+		// Where the Facebook stand-in keeps the accounts signed in on this machine, which every start
+		// on this machine reads (each the friend of the others).
+		public static string FacebookDir
+		{
+			get { return s_FacebookDir ?? (s_FacebookDir = Env("GAME_FACEBOOK_DIR") ?? Path.Combine(Path.GetTempPath(), "game-facebook")); }
+			set { s_FacebookDir = value; }
 		}
 
 		static string Env(string name)

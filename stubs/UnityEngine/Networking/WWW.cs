@@ -2,7 +2,7 @@
 // starts a real HTTP request (see WebFetch) at once; `yield return www` waits until it is done (WWW is a
 // CustomYieldInstruction). text/bytes are the body, error is null or the engine's error string
 // ("404 Not Found", "Cannot connect to destination host" ...). texture is a blank placeholder Texture2D
-// (nothing is decoded). EscapeURL/UnEscapeURL code as the engine does (space -> '+', %XX upper case).
+// of the image's size (nothing is decoded). EscapeURL/UnEscapeURL code as the engine does (space -> '+', %XX upper case).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -57,13 +57,14 @@ namespace UnityEngine
             }
         }
 
-        // Nothing is decoded: a finished request gives a blank texture named after the URL.
+        // Nothing is decoded: a finished request gives a blank texture named after the URL, of the size
+        // that a PNG or JPEG body gives (Texture2D.LoadImage), else the engine's small "?" image.
         public Texture2D texture
         {
             get
             {
                 if (!isDone) return null;
-                if (m_Texture == null) { m_Texture = new Texture2D(2, 2); m_Texture.name = url; }
+                if (m_Texture == null) { m_Texture = new Texture2D(2, 2); m_Texture.LoadImage(bytes); m_Texture.name = url; }
                 return m_Texture;
             }
         }
