@@ -13,7 +13,8 @@
 // With --bare the scene is loaded alone, without the Loader's objects (MainDriver, HUD).
 //
 // Without --frames or --seconds it runs until the game quits. The server keeps its users and
-// sessions in "<persistent folder>-server".
+// sessions in "<persistent folder>-server"; with GAME_SERVER_URL set, the start uses that server
+// (another start's) and runs none.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -54,9 +55,14 @@ public static class Program
 		if (persistent != null) EngineSettings.PersistentDataPath = Path.GetFullPath(persistent);
 		persistent = EngineSettings.PersistentDataPath;
 		string data = EngineSettings.DataDir;
-		if (port == 0) port = FreePort();
-		EngineSettings.ServerUrl = "http://127.0.0.1:" + port + "/";
-		GameServer.Start(port, data, persistent.TrimEnd('/', '\\') + "-server");
+		// This start's own server on loopback, unless GAME_SERVER_URL points at another start's (a
+		// second device on this machine).
+		if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
+		{
+			if (port == 0) port = FreePort();
+			EngineSettings.ServerUrl = "http://127.0.0.1:" + port + "/";
+			GameServer.Start(port, data, persistent.TrimEnd('/', '\\') + "-server");
+		}
 		Say("data " + data + ", persistent " + persistent + ", server " + EngineSettings.ServerUrl);
 
 		SceneRoots.Install();

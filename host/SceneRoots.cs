@@ -379,7 +379,8 @@ public static partial class SceneRoots
 	///   " -> Comp.field"       the object (its component of the field's type) set in that field of the
 	///                          first Comp under the root, or added to it when the field is an array or list;
 	///   " => Comp.Method(arg)" the editor's wiring: the object's button (onClick) or other control
-	///                          (onValueChanged) calls Method of the first Comp under the root (or, for
+	///                          (onValueChanged), else a component's own event (a plug-in's), calls
+	///                          Method of the first Comp under the root (or, for
 	///                          a scene object, in the scene), with the fixed argument when one is given;
 	///   " @ State[ entry][ on Param][ after Seconds][ then Next]: Event, Event"  a state of the object's
 	///                          animator controller: it plays on enable (entry), when the trigger or bool

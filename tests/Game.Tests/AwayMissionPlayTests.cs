@@ -224,7 +224,7 @@ public class AwayMissionPlayTests
 	// ---- the end of the mission ----
 
 	[Fact]
-	public void Defeating_the_klingon_and_collecting_the_command_wins_rewards_and_beams_back_to_the_system()
+	public void Defeating_the_klingon_and_collecting_the_command_wins_rewards_doubled_for_a_video_and_beams_back_to_the_system()
 	{
 		AMManager am = Mission();
 		DefeatKlingon();
@@ -259,10 +259,17 @@ public class AwayMissionPlayTests
 		SessionOfficerData healed = SessionOfficerSavedData.Instance().getOfficerData(hurt);
 		Assert.Equal(healed.maxHealth, healed.health);
 
-		// Beaming out: the XP is granted, the officers beam out and the System scene loads.
+		// A video watched for double rewards: the ad plays, the rewards shown are doubled, once.
+		Button video = result.transform.Find("PopUpBG/DoubleFrame/videoButton").GetComponent<Button>();
+		video.Press();
+		Assert.True(Run(() => result.commandTxt.text == "+40", 30), Logged());
+		Assert.Equal("+" + 2 * points, result.pointsTxt.text);
+		Assert.False(video.interactable);
+
+		// Beaming out: the doubled XP is granted, the officers beam out and the System scene loads.
 		result.transform.Find("PopUpBG/DoubleFrame/BeamOut").GetComponent<Button>().Press();
 		Assert.True(Run(() => am == null, 10), Logged());
-		Assert.Equal(xp + points, Hud.Instance()._currentXP);
+		Assert.Equal(xp + 2 * points, Hud.Instance()._currentXP);
 		Assert.True(Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == nameof(Const.SCENE.System), 10), Logged());
 	}
 

@@ -144,18 +144,17 @@ public class MetaJobTests
 	// ---- J32 ----
 
 	[Fact]
-	public void Sharing_while_signed_out_is_refused_and_grants_nothing()
+	public void Sharing_while_signed_out_signs_in_first_then_shares_and_the_settings_sign_out()
 	{
 		Hud hud = Meta.Player();
-		hud._commandTotal = hud._researchTotal = hud._powerTotal = 10000;
 		FacebookManager facebook = FacebookManager.Instance;
 		Facebook.Unity.FB.Calls.Clear();
 		FieldInfo pending = typeof(FacebookManager).GetField("callbackShareGame", BindingFlags.NonPublic | BindingFlags.Instance);
 		Text Alert() => PopUp.Instance()._popupObject.transform.Find("Panel/descText").GetComponent<Text>();
 		Button AlertButton() => PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>();
 
-		// The level-up popup's share button shows after 5 s: the sign-in is offered instead of the
-		// share; the stand-in cancels it and the waiting share is dropped.
+		// The level-up popup's share button shows after 5 s: the sign-in is offered first; once
+		// signed in, the waiting share goes out and the game says so.
 		GameObject popup = LevelUp(hud);
 		Button share = popup.transform.Find("SharePanel/FBShareButton").GetComponent<Button>();
 		Assert.False(share.gameObject.activeSelf);
@@ -163,33 +162,29 @@ public class MetaJobTests
 		Assert.True(share.gameObject.activeSelf);
 		share.Press();
 		Assert.Equal(LocalizationManager.Instance.GetText("PLEASE_LOGIN_FB_ALERT"), Alert().text);
+		Assert.NotNull(pending.GetValue(facebook));
 		AlertButton().Press(); // "Login"
-		Meta.Run(10);
+		Meta.Run();
+		Assert.True(Facebook.Unity.FB.IsLoggedIn);
 		Assert.Null(pending.GetValue(facebook));
-		Assert.Contains("LogInWithReadPermissions", Facebook.Unity.FB.Calls);
+		Assert.Single(Facebook.Unity.FB.Calls, c => c.StartsWith("ShareLink"));
+		Assert.Equal(LocalizationManager.Instance.GetText("FB_SHARE_SUCCESS_MSG"), Alert().text);
+		AlertButton().Press();
 		popup.GetComponent<Button>().Press();
 		Meta.Run();
 		if (hud.rateMePopup != null) Meta.Find(hud.rateMePopup, "Panel/Button5").Press();
 
-		// The social screen's sign-in, and Twitter's in the settings: neither signs in, the social
-		// counter stays.
-		int social = hud.social_counters;
-		Meta.HudButton(Meta.Social).Press();
-		Meta.Run();
-		Meta.Find(hud.socialActivityScreen.gameObject, "Friends/Login").Press(); // cancelled by the stand-in
-		Meta.Run();
-		Assert.Equal(2, Facebook.Unity.FB.Calls.Count(c => c == "LogInWithReadPermissions"));
-		Assert.False(Facebook.Unity.FB.IsLoggedIn);
-		hud.socialCloseButton.GetComponent<Button>().Press();
+		// The settings show Facebook connected; its button signs out (after the alert's OK).
+		// Twitter's sign-in there never signs in.
 		Meta.Settings.Press();
 		Settings settings = hud.go_SettingPanel.GetComponent<Settings>();
+		Assert.True(settings.fbConnected.activeSelf);
+		Meta.Find(settings.connectPanel, "FacebookLogin").Press();
+		AlertButton().Press();
+		Assert.False(Facebook.Unity.FB.IsLoggedIn || settings.fbConnected.activeSelf);
 		Meta.Find(settings.connectPanel, "TwitterLogin").Press();
 		Assert.False(TwitterManager.Instance.isLogin || settings.twitterConnected.activeSelf);
-		Assert.Equal(social, hud.social_counters);
 		Meta.Run();
-
-		// No share went out.
-		Assert.DoesNotContain(Facebook.Unity.FB.Calls, c => c.StartsWith("ShareLink"));
 	}
 
 	// ---- Hud.5.cs:13, shortage popup ----
