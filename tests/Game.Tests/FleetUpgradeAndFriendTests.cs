@@ -81,14 +81,13 @@ public class FleetUpgradeAndFriendTests
 	}
 
 	/// <summary>
-	/// The player at level 3 (where the social screen is offered) as the game's level-up brings it,
+	/// The player at the level where the social screen is offered, as the game's level-ups bring it,
 	/// and another device with a copy of these saves: another persistent folder, its own device id
 	/// (another user on the same server), this machine's Facebook accounts.
 	/// </summary>
 	static string SecondDevice()
 	{
-		Hud.UpdateRewardsXP(STGameManager.Instance().GetLevelData(Hud._currentLevel).points - Hud._currentXP + 1);
-		Assert.True(TestWorld.RunUntil(() => Hud._currentLevel == 3 && Hud.go_SocialButton.activeInHierarchy, 300), Errors());
+		Meta.UpToSocial(Hud);
 		SessionCommon.Instance().UpdateAllCommonDataToHash();
 		string folder = EngineSettings.PersistentDataPath, device = folder + "-second";
 		foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
