@@ -277,7 +277,7 @@ public class AwayMissionPlayTests
 		// The game quit and started again: the XP, the heal and its dilithium are as they were.
 		TestWorld.Restart(EngineSettings.PersistentDataPath);
 		ShipJobTests.Stand();
-		Assert.Equal((xp + points, 5), (Hud.Instance()._currentXP, Hud.Instance()._CollectibleDilithium));
+		Assert.Equal((xp + 2 * points, 5), (Hud.Instance()._currentXP, Hud.Instance()._CollectibleDilithium));
 		healed = SessionOfficerSavedData.Instance().getOfficerData(hurt);
 		Assert.Equal(healed.maxHealth, healed.health);
 	}

@@ -117,7 +117,6 @@ public class FleetUpgradeAndFriendTests
 	static string SecondDevice()
 	{
 		Meta.UpToSocial(Hud);
-		SessionCommon.Instance().UpdateAllCommonDataToHash();
 		string folder = EngineSettings.PersistentDataPath, device = folder + "-second";
 		foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
 		{
@@ -137,7 +136,6 @@ public class FleetUpgradeAndFriendTests
 	static FriendShip VisitFriend(string device)
 	{
 		CloseOptions();
-		SessionRoomSavedData.Instance().saveData();
 		SignIn();
 		string friend = FacebookManager.Instance.playerFBID, name = Path.GetFileName(EngineSettings.PersistentDataPath);
 
