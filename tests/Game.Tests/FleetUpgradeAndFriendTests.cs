@@ -54,10 +54,39 @@ public class FleetUpgradeAndFriendTests
 		Press(Hud.shipOptionpanel.transform.Find("UpgradeButton"));
 		EngineLoop.RunFrames(3);
 		Assert.True(Tappable(1), Errors());
-		Press(UpgradeCard(1));
+		before = Stock();
+		Press(UpgradeCard(1));   // o181: the base 100 command times ShipUpgradeCostMultiplier (1.5)
 		EngineLoop.RunFrames(3);
 		Assert.True(ship.IsCurrentState<FSShipStateUpgrade>(), Errors());
 		Assert.Equal("o181", SessionShipSavedData.Instance().getShipData("o395").recentShipUpgradeCode);
+		Assert.Equal((before.Item1 - 150, before.Item2, before.Item3), (Stock().Item1, Stock().Item2, Stock().Item3));
+		NoErrors();
+	}
+
+	[Fact]
+	public void The_second_upgrade_card_too_dear_is_refused_and_the_shortfall_asked_for()
+	{
+		Boot();
+		Give(240, 400, 400, 0);   // 140 command left after o197, o181 costs 150, and no dilithium
+		SpaceStation station = ShipCrewJobTests.Fleet();
+		FSShipStateMachine ship = station.allPlatformArray[0].GetComponent<FSShipStateMachine>();
+		ShipCrewJobTests.TapPlatform(station, 0);
+		Press(Hud.shipOptionpanel.transform.Find("UpgradeButton"));
+		EngineLoop.RunFrames(3);
+		Press(UpgradeCard(0));
+		EngineLoop.RunFrames(3);
+		Pass(ship._timer, 3600, 10);
+		ShipCrewJobTests.TapPlatform(station, 0);
+		ShipCrewJobTests.TapPlatform(station, 0);
+		Press(Hud.shipOptionpanel.transform.Find("UpgradeButton"));
+		EngineLoop.RunFrames(3);
+
+		Press(UpgradeCard(1));
+		EngineLoop.RunFrames(3);
+		Assert.True(ship.IsCurrentState<FSShipStateIdle>(), Errors());
+		Assert.Equal((140, 400, 400, 0), Stock());
+		Assert.Equal("", SessionShipSavedData.Instance().getShipData("o395").recentShipUpgradeCode);
+		Assert.Equal("10", Popup("CostPanel/Scroll View/Viewport/Content/command/commandText").GetComponent<UnityEngine.UI.Text>().text);
 		NoErrors();
 	}
 

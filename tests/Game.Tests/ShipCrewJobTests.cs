@@ -175,4 +175,28 @@ public class ShipCrewJobTests
 		Assert.Equal((0, 1), (ships.getShipData("o116").occupiedSpaceStationPlatformIndex, ships.getShipData("o395").occupiedSpaceStationPlatformIndex));
 		NoErrors();
 	}
+
+	[Fact]
+	public void A_scrapped_fleet_ship_pays_back_its_resale_value_and_leaves_the_fleet()
+	{
+		Boot();
+		SessionShipSavedData ships = SessionShipSavedData.Instance();
+		ships.UpdateShipPurchaseStatus("o116", true);   // a ship bought earlier, in the fleet
+		ships.UpdateShipUnlockedStatus("o116", true);
+		ships.SaveShipPurchased("o116", true);
+		SpaceStation station = Fleet();
+		var before = Stock();
+
+		TapPlatform(station, 1);
+		Press(Hud.shipOptionpanel.transform.Find("ScrapShipButton"));
+		Press(Popup("Button1"));
+		EngineLoop.RunFrames(30);
+
+		// o116 cost 300 command, 200 research and 100 power; ShipScrapCostDivider (4) gives a quarter back.
+		Assert.Equal((before.Item1 + 75, before.Item2 + 50, before.Item3 + 25, before.Item4), Stock());
+		Assert.False(ships.IsShipPurchased("o116"));
+		Assert.DoesNotContain("o116", ships.fleetShipsSelected.Cast<string>());
+		Assert.DoesNotContain(station.allPlatformArray, p => p.shipCode == "o116");
+		NoErrors();
+	}
 }
