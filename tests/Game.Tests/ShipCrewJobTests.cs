@@ -185,6 +185,7 @@ public class ShipCrewJobTests
 		ships.UpdateShipPurchaseStatus("o116", true);   // a ship bought earlier, in the fleet
 		ships.UpdateShipUnlockedStatus("o116", true);
 		ships.SaveShipPurchased("o116", true);
+		ships.SaveFleetShipData("o116");   // built, as its construction ends
 		SpaceStation station = Fleet();
 		var before = Stock();
 
