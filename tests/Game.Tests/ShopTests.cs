@@ -29,10 +29,10 @@ public class ShopTests
 	public void Buy_a_command_pack_with_dilithium()
 	{
 		Hud hud = Meta.Player();
-		hud._commandTotal = 1000; hud._CollectibleCommand = 0;
+		hud._commandTotal = 500; hud._CollectibleCommand = 0;
 		ShopItem pack = OpenStoreAt("Command", "o902"); // a command pack; its size and price follow the storage
 		int cost = int.Parse(pack.shopItemDetail.packCost), size = pack.packValue;
-		Assert.True(size > 0 && size <= 1000 && cost > 0);
+		Assert.True(size > 0 && size <= 500 && cost > 0, size + " command for " + cost);   // even the smallest storage's pack has a price
 		hud._CollectibleDilithium = cost + 5;
 
 		pack.dilithiumButton.Press();
