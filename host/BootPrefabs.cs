@@ -90,11 +90,10 @@ public static partial class SceneRoots
 		foreach (string alert in new[] { "AlertWithOneButton_New", "AlertWithThreeButtons_New", "AlertWithTwoButtonsCombat",
 			"AlertWithOneButton_FBLogin", "AlertWithOneButton_StoryStepComplete", "MaintainencePopUp" })
 			Prefab("Prefabs/Common/" + alert, Alert());
-		// A cost with the quick buy (StoreButton) and OK (Button1), the yes of the room upgrade, the
-		// repairs and the ship scrap that ask with it.
+		// The cost of what is missing, with the quick buy (StoreButton) or a plain OK (Button1).
 		Prefab("Prefabs/Common/AlertwithResource", Alert(Amounts("Panel/CostPanel/Scroll View/Viewport/Content",
 			"Panel/CostPanel/Text : Text", "Panel/StoreButton : Image, Button", "Panel/StoreButton/Text : RectTransform, Text",
-			"Panel/StoreButton/Cost", "Panel/StoreButton/Cost/Text : Text")));
+			"Panel/StoreButton/Cost", "Panel/StoreButton/Cost/Text : Text", "Panel/Button1 [hidden]")));
 		// The spin wheel's win, with the bonus panel of a paid spin.
 		Prefab("Prefabs/Common/RewardsPopup", Alert(Amounts("Panel/RewardsPanelBonus", Amounts("Panel/RewardsPanel",
 			"Panel/rewardsTitleText : Text", "Panel/RewardsPanel [hidden]", "Panel/RewardsPanelBonus [hidden]"))));
