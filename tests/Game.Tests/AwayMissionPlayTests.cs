@@ -77,7 +77,9 @@ public class AwayMissionPlayTests
 	/// <summary>Presses a direction button (NE, NW, SE, SW) and lets the officer walk the tile.</summary>
 	static void Press(string direction)
 	{
-		GameObject.Find("CombatCanvas/DirectionButtonPanel/" + direction).GetComponent<Button>().Press();
+		Button button = GameObject.Find("CombatCanvas/DirectionButtonPanel/" + direction).GetComponent<Button>();
+		Assert.True(Run(() => button.IsInteractable()), Logged());   // once the officer's turn lets it be pressed
+		button.Press();
 		Assert.True(Run(() => Current().IsCurrentState<PlayerStateIdle>()), Logged());
 	}
 
@@ -224,7 +226,7 @@ public class AwayMissionPlayTests
 	// ---- the end of the mission ----
 
 	[Fact]
-	public void Defeating_the_klingon_and_collecting_the_command_wins_rewards_and_beams_back_to_the_system()
+	public void Defeating_the_klingon_and_collecting_the_command_wins_rewards_doubled_for_a_video_and_beams_back_to_the_system()
 	{
 		AMManager am = Mission();
 		DefeatKlingon();
@@ -259,11 +261,25 @@ public class AwayMissionPlayTests
 		SessionOfficerData healed = SessionOfficerSavedData.Instance().getOfficerData(hurt);
 		Assert.Equal(healed.maxHealth, healed.health);
 
-		// Beaming out: the XP is granted, the officers beam out and the System scene loads.
+		// A video watched for double rewards: the ad plays, the rewards shown are doubled, once.
+		Button video = result.transform.Find("PopUpBG/DoubleFrame/videoButton").GetComponent<Button>();
+		video.Press();
+		Assert.True(Run(() => result.commandTxt.text == "+40", 30), Logged());
+		Assert.Equal("+" + 2 * points, result.pointsTxt.text);
+		Assert.False(video.interactable);
+
+		// Beaming out: the doubled XP is granted, the officers beam out and the System scene loads.
 		result.transform.Find("PopUpBG/DoubleFrame/BeamOut").GetComponent<Button>().Press();
 		Assert.True(Run(() => am == null, 10), Logged());
-		Assert.Equal(xp + points, Hud.Instance()._currentXP);
+		Assert.Equal(xp + 2 * points, Hud.Instance()._currentXP);
 		Assert.True(Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == nameof(Const.SCENE.System), 10), Logged());
+
+		// The game quit and started again: the XP, the heal and its dilithium are as they were.
+		TestWorld.Restart(EngineSettings.PersistentDataPath);
+		ShipJobTests.Stand();
+		Assert.Equal((xp + 2 * points, 5), (Hud.Instance()._currentXP, Hud.Instance()._CollectibleDilithium));
+		healed = SessionOfficerSavedData.Instance().getOfficerData(hurt);
+		Assert.Equal(healed.maxHealth, healed.health);
 	}
 
 	[Fact]
@@ -293,6 +309,26 @@ public class AwayMissionPlayTests
 		result.transform.Find("PopUpBG/DoubleFrame/BeamOut").GetComponent<Button>().Press();
 		Assert.True(Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == nameof(Const.SCENE.System), 10), Logged());
 		Assert.Equal(xp, Hud.Instance()._currentXP);
+	}
+
+	[Fact]
+	public void Back_from_a_won_mission_the_ship_view_stands_with_its_own_crew()
+	{
+		Mission();
+		int errors = EngineLoop.LoggedExceptions.Count;
+		DefeatKlingon();
+		Press("SE");
+		Press("SE");
+		Assert.True(Run(() => PopUp.IsPopupExists()), Logged());
+		PopUp.Instance()._popupObject.transform.Find("Panel/Button2").GetComponent<Button>().Press();
+		UnityEngine.Object.FindObjectOfType<WinLoosePopUp>().transform.Find("PopUpBG/DoubleFrame/BeamOut").GetComponent<Button>().Press();
+		Assert.True(Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == nameof(Const.SCENE.System), 10), Logged());
+
+		// The HUD's ship button: the ship view again, its crew made from its own character.
+		Hud.Instance().hudBottomPanel.shipButton.GetComponent<Button>().Press();
+		ShipJobTests.Stand();
+		Assert.All(SVPlayerManager.Instance()._crewList, crew => Assert.NotNull(crew.GetComponent<SVPlayerStateMachine>()));
+		Assert.True(EngineLoop.LoggedExceptions.Count == errors, Logged());
 	}
 
 	// ---- interactables ----

@@ -54,31 +54,128 @@ public class FleetUpgradeAndFriendTests
 		Press(Hud.shipOptionpanel.transform.Find("UpgradeButton"));
 		EngineLoop.RunFrames(3);
 		Assert.True(Tappable(1), Errors());
-		Press(UpgradeCard(1));
+		before = Stock();
+		Press(UpgradeCard(1));   // o181: the base 100 command times ShipUpgradeCostMultiplier (1.5)
 		EngineLoop.RunFrames(3);
 		Assert.True(ship.IsCurrentState<FSShipStateUpgrade>(), Errors());
 		Assert.Equal("o181", SessionShipSavedData.Instance().getShipData("o395").recentShipUpgradeCode);
+		Assert.Equal((before.Item1 - 150, before.Item2, before.Item3), (Stock().Item1, Stock().Item2, Stock().Item3));
+		NoErrors();
+	}
+
+	[Fact]
+	public void The_second_upgrade_card_too_dear_is_refused_and_the_shortfall_asked_for()
+	{
+		Boot();
+		Give(240, 400, 400, 0);   // 140 command left after o197, o181 costs 150, and no dilithium
+		SpaceStation station = ShipCrewJobTests.Fleet();
+		FSShipStateMachine ship = station.allPlatformArray[0].GetComponent<FSShipStateMachine>();
+		ShipCrewJobTests.TapPlatform(station, 0);
+		Press(Hud.shipOptionpanel.transform.Find("UpgradeButton"));
+		EngineLoop.RunFrames(3);
+		Press(UpgradeCard(0));
+		EngineLoop.RunFrames(3);
+		Pass(ship._timer, 3600, 10);
+		ShipCrewJobTests.TapPlatform(station, 0);
+		ShipCrewJobTests.TapPlatform(station, 0);
+		Press(Hud.shipOptionpanel.transform.Find("UpgradeButton"));
+		EngineLoop.RunFrames(3);
+
+		Press(UpgradeCard(1));
+		EngineLoop.RunFrames(3);
+		Assert.True(ship.IsCurrentState<FSShipStateIdle>(), Errors());
+		Assert.Equal((140, 400, 400, 0), Stock());
+		Assert.Equal("", SessionShipSavedData.Instance().getShipData("o395").recentShipUpgradeCode);
+		Assert.Equal("10", Popup("CostPanel/Scroll View/Viewport/Content/command/commandText").GetComponent<UnityEngine.UI.Text>().text);
+		NoErrors();
+	}
+
+	[Fact]
+	public void An_upgrade_finished_for_dilithium_is_kept_done_and_paid_when_the_game_is_quit_and_started_again()
+	{
+		Boot();
+		SpaceStation station = ShipCrewJobTests.Fleet();
+		ShipCrewJobTests.TapPlatform(station, 0);
+		Press(Hud.shipOptionpanel.transform.Find("UpgradeButton"));
+		EngineLoop.RunFrames(3);
+		Press(UpgradeCard(0));   // o197: 100 command, 60 minutes
+		EngineLoop.RunFrames(3);
+		FSShipStateMachine ship = station.allPlatformArray[0].GetComponent<FSShipStateMachine>();
+		ShipCrewJobTests.TapPlatform(station, 0);
+		ShipCrewJobTests.TapPlatform(station, 0);
+		Press(Hud.shipOptionpanel.transform.Find("UpgradeButton"));   // FINISH, for dilithium
+		EngineLoop.RunFrames(10);
+		Assert.True(ship.IsCurrentState<FSShipStateIdle>(), Errors());
+		var paid = Stock();
+		Assert.True(paid.Item4 < 100);
+
+		Restart();
+		Assert.Equal(paid, Stock());
+		ship = ShipCrewJobTests.Fleet().allPlatformArray[0].GetComponent<FSShipStateMachine>();
+		Assert.True(ship.IsCurrentState<FSShipStateIdle>(), Errors());
+		ShipSessionData saved = SessionShipSavedData.Instance().getShipData("o395");
+		Assert.Contains("o197", saved.usedUpgrades.Cast<object>().Select(o => o.ToString()));
+		Assert.Equal(("", false), (saved.recentShipUpgradeCode, saved.isShipUpgrading));
 		NoErrors();
 	}
 
 	// ---- a friend's ship ----
 
 	/// <summary>
-	/// A friend's ship: the friend (here the player's own account, its progress saved to the
-	/// server) chosen as a friends list's card does once it has looked the friend up (the scene to
-	/// return to, FriendSessionManager.SetUserDetails; Facebook stays signed out in this program,
-	/// so there is no list to press); the friend's session is downloaded and the friend's ship
-	/// view stands.
+	/// The social screen's Facebook sign-in, until the profile is read and (after its 5 s) the
+	/// session with the Facebook id is on the server; the friends list then shows the friends that
+	/// play on this server.
 	/// </summary>
-	static FriendShip VisitFriend()
+	internal static FacebookUI SignIn()
+	{
+		Meta.HudButton(Meta.Social).Press();
+		EngineLoop.RunFrames(3);
+		FacebookUI friends = Hud.socialActivityScreen.GetComponentInChildren<FacebookUI>();
+		Meta.Find(friends.gameObject, "Login").Press();
+		float signedIn = Time.time;
+		string zip = SessionManager.Instance().getSessionUploadFilePath();
+		Assert.True(TestWorld.RunUntil(() => !string.IsNullOrEmpty(FacebookManager.Instance.playerFBID) && Time.time > signedIn + 6f && !File.Exists(zip), 900), Errors());
+		return friends;
+	}
+
+	/// <summary>
+	/// The player at the level where the social screen is offered, as the game's level-ups bring it,
+	/// and another device with a copy of these saves: another persistent folder, its own device id
+	/// (another user on the same server), this machine's Facebook accounts.
+	/// </summary>
+	static string SecondDevice()
+	{
+		Meta.UpToSocial(Hud);
+		string folder = EngineSettings.PersistentDataPath, device = folder + "-second";
+		foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
+		{
+			string relative = Path.GetRelativePath(folder, file);
+			if (relative == "device-id.txt" || relative.StartsWith("server") || relative.StartsWith("facebook")) continue;
+			Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(device, relative)));
+			File.Copy(file, Path.Combine(device, relative));
+		}
+		return device;
+	}
+
+	/// <summary>
+	/// A friend's ship: the player (the friend) signs in to Facebook; on the second device the other
+	/// player signs in, finds the first in the social screen's friends list and presses Visit: the
+	/// friend's session is downloaded and the friend's ship view stands.
+	/// </summary>
+	static FriendShip VisitFriend(string device)
 	{
 		CloseOptions();
-		SessionRoomSavedData.Instance().saveData();
-		SessionManager.Instance().zipAndUploadFiles(SessionManager.UPLOAD_SESSION.UpdateResources);
-		string zip = SessionManager.Instance().getSessionUploadFilePath();
-		Assert.True(TestWorld.RunUntil(() => !File.Exists(zip), 300), Errors());   // the server has it
-		Hud.preveousScene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;   // where the visit returns to
-		FriendSessionManager.Instance().SetUserDetails(SessionManager.Instance().getUser(), "friend-fb-id");
+		SignIn();
+		string friend = FacebookManager.Instance.playerFBID, name = Path.GetFileName(EngineSettings.PersistentDataPath);
+
+		TestWorld.Restart(device);
+		Stand();
+		FacebookUI friends = SignIn();
+		Assert.NotEqual(friend, FacebookManager.Instance.playerFBID);
+		Assert.True(TestWorld.RunUntil(() => friends.allFriendList.Count > 0, 300), Errors());
+		FacebookFriendsInfo row = Assert.Single(friends.allFriendList);
+		Assert.Equal((friend, name), (row._profileInfo.id, row.transform.Find("PlayerName").GetComponent<UnityEngine.UI.Text>().text));
+		row.visitButton.Press();
 		// The friend's rooms placed (PlaceRoom, 3 s after the ship), and their crew.
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInFriendShipView() && FriendShip.Instance() != null
 			&& Object.FindObjectsOfType<FriendRoomStateMachine>().Any(r => !string.IsNullOrEmpty(r.code)), 900), Errors());
@@ -90,10 +187,11 @@ public class FleetUpgradeAndFriendTests
 	public void On_a_friends_ship_a_collect_and_two_taps_that_advance_the_work_use_the_three_actions_of_the_visit()
 	{
 		Boot();
+		string second = SecondDevice();
 		RoomStateMachine own = ShipRoomJobTests.CommandCenter();   // the friend's command center, with a crew member at work
 		ShipRoomJobTests.Assign(own);
 
-		VisitFriend();
+		VisitFriend(second);
 		FriendRoomStateMachine room = Object.FindObjectsOfType<FriendRoomStateMachine>().Single(r => r.code == "o1" && r.roomID == own.roomID);
 		Pass(room._timer, 3600);   // the friend's crew finish their work while the player looks
 		Transform icon = room.transform.Find("collectibleIcons");
@@ -114,7 +212,7 @@ public class FleetUpgradeAndFriendTests
 		// Back home (the side panel's abort button): the player's own ship, not the friend's copy.
 		Hud.Instance().go_SideButtonPanel.abortButtonObject.GetComponent<UnityEngine.UI.Button>().Press();
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInShipView() && Ship.Instance() != null, 600), Errors());
-		Assert.Equal(0, SessionRoomSavedData.Instance().getRoomSavedData("o1_" + own.roomID).advancedTime);
+		Assert.Null(SessionRoomSavedData.Instance().getRoomSavedData("o1_" + own.roomID));
 		NoErrors();
 	}
 }

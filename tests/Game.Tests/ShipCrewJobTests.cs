@@ -62,7 +62,7 @@ public class ShipCrewJobTests
 	/// </summary>
 	internal static RoomStateMachine Train(string officerCode)
 	{
-		RoomStateMachine room = Build("o20");
+		RoomStateMachine room = Build("o20", "OtherTab");
 		Assert.True(TestWorld.RunUntil(() => OptionsOpen, 300), Errors());
 		Press(Option("UpgradeButton"));   // FINISH
 		Assert.True(TestWorld.RunUntil(() => room.IsCurrentState<RoomStateIdle>() && room.assignedCharacters.Count == 0, 3000), Errors());
@@ -160,6 +160,7 @@ public class ShipCrewJobTests
 		ships.UpdateShipPurchaseStatus("o116", true);   // a ship bought earlier, in the fleet
 		ships.UpdateShipUnlockedStatus("o116", true);
 		ships.SaveShipPurchased("o116", true);
+		ships.SaveFleetShipData("o116");   // built, as its construction ends
 		SpaceStation station = Fleet();
 		Assert.Equal(("o395", "o116"), (station.allPlatformArray[0].shipCode, station.allPlatformArray[1].shipCode));
 
@@ -173,6 +174,31 @@ public class ShipCrewJobTests
 		Assert.False(ships.getShipData("o395").isFlagShip);
 		Assert.Equal(("o116", "o395"), (station.allPlatformArray[0].shipCode, station.allPlatformArray[1].shipCode));
 		Assert.Equal((0, 1), (ships.getShipData("o116").occupiedSpaceStationPlatformIndex, ships.getShipData("o395").occupiedSpaceStationPlatformIndex));
+		NoErrors();
+	}
+
+	[Fact]
+	public void A_scrapped_fleet_ship_pays_back_its_resale_value_and_leaves_the_fleet()
+	{
+		Boot();
+		SessionShipSavedData ships = SessionShipSavedData.Instance();
+		ships.UpdateShipPurchaseStatus("o116", true);   // a ship bought earlier, in the fleet
+		ships.UpdateShipUnlockedStatus("o116", true);
+		ships.SaveShipPurchased("o116", true);
+		ships.SaveFleetShipData("o116");   // built, as its construction ends
+		SpaceStation station = Fleet();
+		var before = Stock();
+
+		TapPlatform(station, 1);
+		Press(Hud.shipOptionpanel.transform.Find("ScrapShipButton"));
+		Press(Popup("Button1"));
+		EngineLoop.RunFrames(30);
+
+		// o116 cost 300 command, 200 research and 100 power; ShipScrapCostDivider (4) gives a quarter back.
+		Assert.Equal((before.Item1 + 75, before.Item2 + 50, before.Item3 + 25, before.Item4), Stock());
+		Assert.False(ships.IsShipPurchased("o116"));
+		Assert.DoesNotContain("o116", ships.fleetShipsSelected.Cast<string>());
+		Assert.DoesNotContain(station.allPlatformArray, p => p.shipCode == "o116");
 		NoErrors();
 	}
 }

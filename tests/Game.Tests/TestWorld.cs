@@ -32,6 +32,7 @@ public static class TestWorld
 		Directory.CreateDirectory(dir);
 		EngineSettings.PersistentDataPath = dir;
 		EngineSettings.DataDir = DataFolder();
+		EngineSettings.FacebookDir = Path.Combine(dir, "facebook");   // this machine's Facebook accounts
 		return dir;
 	}
 
@@ -98,13 +99,15 @@ public static class TestWorld
 		}
 	}
 
+	static string s_ServerDir;
+
 	public static string StartServer()
 	{
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
-		GameServer.Start(port, EngineSettings.DataDir, Path.Combine(EngineSettings.PersistentDataPath, "server"));
+		GameServer.Start(port, EngineSettings.DataDir, s_ServerDir = Path.Combine(EngineSettings.PersistentDataPath, "server"));
 		EngineSettings.ServerUrl = GameServer.BaseUrl;
 		return GameServer.BaseUrl;
 	}
@@ -125,15 +128,19 @@ public static class TestWorld
 	}
 
 	/// <summary>
-	/// The game started again as a new process on the device whose storage is folder (the same one
-	/// for a restart; a new one that keeps only the device id for a reinstall). Only the game
-	/// restarts: the server (which Fresh stops) answers again on its address with its users.
+	/// The game quit as the host quits it (EngineLoop.Quit), then started again as a new process on
+	/// the device whose storage is folder (the same one for a restart; a new one that keeps only the
+	/// device id for a reinstall). Only the game restarts: the server (which Fresh stops) answers
+	/// again on its address with its users.
 	/// </summary>
 	public static void Restart(string folder)
 	{
-		string server = Path.Combine(EngineSettings.PersistentDataPath, "server");   // as StartServer
+		EngineLoop.Quit();
+		StandInWeb.WaitIdle(2000);
+		string server = s_ServerDir, facebook = EngineSettings.FacebookDir;
 		int port = new Uri(GameServer.BaseUrl).Port;
 		Fresh();
+		EngineSettings.FacebookDir = facebook;
 		GameServer.Start(port, EngineSettings.DataDir, server);
 		EngineSettings.ServerUrl = GameServer.BaseUrl;
 		EngineSettings.PersistentDataPath = folder;
@@ -200,7 +207,7 @@ public static class TestWorld
 				Const.TUTORIAL_SYS_COMPLETED, Const.TUTORIAL_PVP_COMPLETED, Const.TUTORIAL_AM_COMPLETED, Const.TUTORIAL_AM_INTRO_DONE })
 				TutorialSessionSavedData.Instance().SaveTutorialData(done, true);
 			TutorialSessionSavedData.Instance().SaveTutorialData("NOOFTUTMAPFINISHED", 3);
-			SessionCommon.Instance().UpdateAllCommonDataToHash();    // the name and resources saved, as progress saves them
+			EngineLoop.Quit();                                       // the name and resources saved as the game saves them at its end
 			string folder = EngineSettings.PersistentDataPath;
 			GameServer.Stop();
 			EngineLoop.Reset();
