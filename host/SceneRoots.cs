@@ -272,6 +272,7 @@ public static partial class SceneRoots
 				am.playerDirectionalArrows = Enumerable.Range(0, 4).Select(i => Child(am.directionArrowObj, "Arrow" + i, typeof(SpriteRenderer), typeof(Animator))).ToArray();
 				am.directionAnimator = am.playerDirectionalArrows.Select(a => a.GetComponent<Animator>()).ToArray();
 				am.objectiveIcon.sprites = new Sprite[0];
+				am.attackHUD = canvas.transform.Find("AttackHUD").gameObject;   // the combat canvas' attack and end-turn buttons (the AM tutorial's)
 				Root("ScreenFade").tag = "Fade";
 				break;
 			}
@@ -590,6 +591,7 @@ public static partial class SceneRoots
 		"RoomStore._tabHolderObj", "RoomStore.nameSortButton", "RoomStore.jobSortButton", "RoomStore.skillSortButton",
 		"SVPlayerStateMachine._crewRoomParent", "SVPlayerStateMachine.associatedRoom", "SVPlayerStateMachine.associatedRoomParent",
 		"SVPlayerStateMachine._canvas", "SVPlayerStateMachine.roomObj", "TutorialStateMachine.introStoryPanel", "TutorialStateMachine.tutorialpanel",
+		"TutorialStateMachine.playerInfoHUD", "TutorialStateMachine.attackHUD", "TutorialStateMachine.skipTurnButton",
 		"AMManager.currentAMMapObject", "AMManager._combatCanvasGO", "AMManager.fowLayerRootObject", "AMManager.objectiveContent",
 		"PlayerStateMachine.playerCurrentTile", "PlayerStateMachine.healthBarGO", "PlayerStateMachine._healthBar", "PlayerStateMachine._battleEffectPS",
 		"EnemyStateMachine._healthBar", "EnemyStateMachine._actionPtBarGO", "EnemyStateMachine.tileRangeObj", "EnemyStateMachine.sightRangeObj",

@@ -15,14 +15,16 @@ public class TutorialPlayTests
 	static bool Saved(string flag) => (bool)TutorialSessionSavedData.Instance().GetTutorialData(flag);
 
 	/// <summary>
-	/// One move of the player: the button a tutorial hand is on, else the speech bubble's Continue,
+	/// One move of the player: the speech bubble's Continue, else the button a tutorial hand is on,
 	/// else a tap on the room the tutorial frames (its collect icon once it has one); false when
 	/// nothing is pointed at yet.
 	/// </summary>
 	internal static bool Follow()
 	{
 		Button pointed = Object.FindObjectsOfType<Animator>().Where(a => a.name == "HandGestures(Clone)" && a.gameObject.activeInHierarchy)
-			.Select(a => a.transform.parent?.GetComponentInParent<Button>()).FirstOrDefault(b => b != null && b.IsInteractable() && b.GetComponent<Image>()?.raycastTarget != false);
+			.Select(a => a.transform.parent == null ? null : a.transform.parent.GetComponentInParent<Button>()
+				?? a.transform.parent.GetComponentsInChildren<Button>().FirstOrDefault(b => b.enabled))   // the one arrow the tutorial leaves on
+			.FirstOrDefault(b => b != null && b.enabled && b.IsInteractable() && b.GetComponent<Image>()?.raycastTarget != false);
 		Button next = Tutorial.tutorialpanel != null && Tutorial.tutorialpanel.activeInHierarchy ? Tutorial.TutorialNextButton : null;
 		GameObject frame = GameObject.Find("TutorialStepThree(Clone)");
 		if (next != null && next.gameObject.activeInHierarchy && next.IsInteractable()) next.Press();
