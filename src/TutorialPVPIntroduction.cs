@@ -116,6 +116,8 @@ public class TutorialPVPIntroduction : State
             // Reparenting with worldPositionStays false keeps the hand's local offset, so it sits
             // on the rift button instead of keeping its old screen position.
             instance.TutorialHandTapGesture.transform.SetParent(riftButton.transform, false);
+            // Enter locked the rift with the planets; the hand now asks for it.
+            riftButton.GetComponent<Button>().interactable = true;
             HideInstruction();
             ShowHandGesture();
             MainDriver.Instance()._tutManager.isPVPstarted = true;

@@ -138,4 +138,54 @@ public class TutorialPlayTests
 		// The away mission it warps to starts the away mission's tutorial.
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInAwayMission() && Tutorial.IsCurrentState<AMTutorialIntroduction>(), 900), TestWorld.Logged());
 	}
+
+	[Fact]
+	public void The_pvp_tutorial_from_the_rift_finds_a_bot_and_plays_the_battle_s_moves_and_shots_up_to_the_second_ship_s_shot()
+	{
+		PastTheShipView(Const.TUTORIAL_FLEETSETUP_COMPLETED, Const.TUTORIAL_SYS_COMPLETED, Const.TUTORIAL_AM_INTRO_DONE, Const.TUTORIAL_AM_COMPLETED);
+		TutorialSessionSavedData.Instance().SaveTutorialData("NOOFTUTMAPFINISHED", 2);
+		// The fleet the fleet setup tutorial left: the two ships, each with an officer; level 5 for the rift.
+		SessionShipSavedData ships = SessionShipSavedData.Instance();
+		foreach (string code in new[] { "o395", "o116" })
+		{
+			if (!ships.fleetShipsSelected.Contains(code)) ships.SaveFleetShipData(code);
+			ships.saveShipAssignedOfficers(code, new System.Collections.ArrayList { "o3001" });
+		}
+		Hud.Instance()._currentLevel = 5;
+		Hud.Instance().hudBottomPanel.systemButton.GetComponent<Button>().Press();
+		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInSystem() && PSectorManager.Instance().SectorMap.activeInHierarchy, 900), TestWorld.Logged());
+		FleetBattleUIManager ui = FleetBattleUIManager.Instance();
+		Const.BOT_START_TIME = 1;                               // the game's 10 s for a player to answer
+		FleetBattleTests.Rift().Press();
+		Assert.True(TestWorld.RunUntil(() => Tutorial.IsCurrentState<TutorialPVPIntroduction>(), 60), TestWorld.Logged());
+
+		GameObject hand() => Object.FindObjectsOfType<Animator>().FirstOrDefault(a => a.name == "HandGestures(Clone)" && a.gameObject.activeInHierarchy)?.gameObject;
+		// Not yet to PVPCOMPLETED: after the second ship's shot its turn cannot end (End Turn hidden and
+		// the turn timer paused by the tutorial) unless both bots are down, which the master data's
+		// damage does not give.
+		string lastShot = LocalizationManager.Instance.GetText("PVP_TUTORIAL_GAMEPLAY7");
+		FollowUntil(() => Tutorial.IsCurrentState<TutorialPVPGamePlay>() && Tutorial.TutorialText.text == lastShot && !Tutorial.tutorialpanel.activeInHierarchy, () =>
+		{
+			if (MainDriver.Instance().IsInSystem())
+			{
+				// Engage pressed: the bot engages after a few seconds of the real clock.
+				if (Tutorial.IsCurrentState<TutorialPVPNewOpponents>() && !ui.readyforBattleButton.IsInteractable())
+					return FleetBattleTests.RunSeconds(15, () => MainDriver.Instance().IsInPvP()) || true;
+				// The search runs until the bot answers.
+				return ui.searchingPanel.activeInHierarchy && FBOnlineGameplayHandler.Instance().botStartTimer != null;
+			}
+			if (!MainDriver.Instance().IsInPvP() || FBGameplayHandler.Instance()._currentPlayerGo == null) return false;
+			// A ship on its way is waited for; a hand over a ship is a tap on that ship.
+			if (FBGameplayHandler.Instance()._currentPlayerGo.GetComponent<FBShipStateMachine>().IsCurrentState<FBShipStateMove>()) return true;
+			FBShipStateMachine ship = hand() == null ? null : Object.FindObjectsOfType<FBShipStateMachine>().FirstOrDefault(f => (f.transform.position - hand().transform.position).magnitude < 0.01f);
+			// With nothing pointed at, the player's ship fires at an enemy in its range (the battle goes on until it is won).
+			FBShipStateMachine current = FBGameplayHandler.Instance()._currentPlayerGo.GetComponent<FBShipStateMachine>();
+			if (ship == null && hand() == null && !Tutorial.tutorialpanel.activeInHierarchy && current._type == FBShipStateMachine.PlayerType.PLAYER
+				&& current.IsCurrentState<FBShipStateActive>() && current.inLR_Enemies != null && current.inLR_Enemies.Count > 0)
+				ship = current.inLR_Enemies[0].GetComponent<FBShipStateMachine>();
+			if (ship == null) return false;
+			TestWorld.Tap(ship.transform.position);
+			return true;
+		}, 400);
+	}
 }
