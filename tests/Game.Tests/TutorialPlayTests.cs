@@ -119,11 +119,11 @@ public class TutorialPlayTests
 		});
 
 		Assert.Equal("o116", SessionShipSavedData.Instance().currentFlagShipCode);
-		Assert.Contains("o3001", SessionShipSavedData.Instance().getShipData("o116").officersAssigned.ToArray());
+		Assert.Contains(SessionShipSavedData.Instance().getShipData("o116").officersAssigned.Cast<string>().Single(), new[] { "o3001", "o3003" });   // one of the two hired
 	}
 
-	[Fact]
-	public void The_system_tutorial_probes_its_planet_fills_the_mission_with_two_officers_and_engages()
+	/// <summary>The system tutorial played from the HUD's system button to its engage.</summary>
+	static void ThroughTheSystemTutorial()
 	{
 		PastTheShipView(Const.TUTORIAL_FLEETSETUP_COMPLETED);
 		Hud.Instance().hudBottomPanel.systemButton.GetComponent<Button>().Press();
@@ -133,10 +133,31 @@ public class TutorialPlayTests
 		GameObject mission = PSectorManager.Instance().AwayMissionSelectionPanel;
 		FollowUntil(() => Saved(Const.TUTORIAL_SYS_COMPLETED), () => Tutorial.IsCurrentState<TutorialSystemProbe>()
 			&& Tutorial.TutorialNextButton.gameObject.activeInHierarchy && !mission.activeInHierarchy);
+	}
+
+	[Fact]
+	public void The_system_tutorial_probes_its_planet_fills_the_mission_with_two_officers_and_engages()
+	{
+		ThroughTheSystemTutorial();
 
 		Assert.Equal(2, AwayMissionInfoManager.Instance().selectedOfficersCount);
 		// The away mission it warps to starts the away mission's tutorial.
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInAwayMission() && Tutorial.IsCurrentState<AMTutorialIntroduction>(), 900), TestWorld.Logged());
+	}
+
+	[Fact]
+	public void The_away_mission_tutorial_shows_the_objectives_and_hands_the_first_officer_its_first_move()
+	{
+		ThroughTheSystemTutorial();
+		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInAwayMission() && Tutorial.IsCurrentState<AMTutorialIntroduction>(), 900), TestWorld.Logged());
+
+		// The objectives button, its text, its close; then the map's first arrow. (Not yet to
+		// AMCOMPLETED: the scripted moves are the tutorial maps', which data/maps does not hold.)
+		Button arrow() => Tutorial.IsCurrentState<AMTutorialStateMap2>() ? Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.transform.parent?.name == "DirectionButtonPanel" && b.enabled) : null;
+		FollowUntil(() => arrow() != null && Object.FindObjectsOfType<Animator>().Any(a => a.name == "HandGestures(Clone)" && a.gameObject.activeInHierarchy
+			&& a.transform.parent == arrow().transform.parent));
+		Assert.Equal("NE", arrow().name);
+		Assert.Equal(0, int.Parse(TutorialSessionSavedData.Instance().GetTutorialData("NOOFTUTMAPFINISHED").ToString()));
 	}
 
 	[Fact]
