@@ -55,13 +55,13 @@ public class PlanetSessionSavedData
 	}
 
 	/// <summary>
-	/// The saved record of the planet; a planet without one gets a fresh record (not stored).
+	/// The saved record of the planet, or null while it is locked (no record).
 	/// </summary>
 	public PlanetSessionData getPlanetData(string code)
 	{
 		if (planetsData[code] is Hashtable)
 			return PListManager.FromHash<PlanetSessionData>(planetsData[code] as Hashtable);
-		return GetDefaultData(code);
+		return null;
 	}
 
 	public void UpdatePlanetData(PlanetSessionData data)
@@ -99,7 +99,7 @@ public class PlanetSessionSavedData
 	/// </summary>
 	public void SetPlanetDataToStateMachine(PSectorStateMachine psm)
 	{
-		PlanetSessionData data = getPlanetData(psm.planetCode);
+		PlanetSessionData data = getPlanetData(psm.planetCode) ?? GetDefaultData(psm.planetCode);
 		if (psm.planetDataStruct != null) {
 			psm.unlockType = psm.planetDataStruct.unlocktype;
 			psm.unlockValue = psm.planetDataStruct.unlockvalue;

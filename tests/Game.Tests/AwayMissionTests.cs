@@ -75,6 +75,29 @@ public class AwayMissionTests
 	}
 
 	[Fact]
+	public void A_planet_above_the_players_level_stays_locked_and_refuses_the_probe()
+	{
+		StarSystem();
+		Assert.Equal(1, Hud.Instance()._currentLevel);
+		PSectorStateMachine planet = Planet("o402");           // unlocked at level 3
+		Assert.True(planet.IsCurrentState<PSectorLockedState>());
+		Assert.False(PlanetSessionSavedData.Instance().IsPlanetunlocked("o402"));
+		int probes = Hud.Instance()._probeCount;
+
+		// Tapped, it tells the level it needs; no probe is spent, nothing is saved.
+		Tap(planet);
+		Transform alert = PopUp.Instance()._popupObject.transform;
+		Assert.Contains(" 3 ", alert.Find("Panel/descText").GetComponent<Text>().text);
+		alert.Find("Panel/Button1").GetComponent<Button>().Press();
+		EngineLoop.RunFrames(5);
+		Assert.True(planet.IsCurrentState<PSectorLockedState>());
+		Assert.Equal(probes, Hud.Instance()._probeCount);
+		PlanetSessionSavedData.Instance().loadData();
+		Assert.False(PlanetSessionSavedData.Instance().IsPlanetunlocked("o402"));
+		Assert.True(PlanetSessionSavedData.Instance().IsPlanetunlocked("o401"));
+	}
+
+	[Fact]
 	public void Officer_slots_open_with_the_maps_played_and_engage_needs_an_officer()
 	{
 		PSectorManager sectors = StarSystem();
