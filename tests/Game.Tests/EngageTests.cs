@@ -18,12 +18,15 @@ public class EngageTests
 	/// AwayMission scene loads its packs and the officers beam in. Returns once it is the first
 	/// officer's turn.
 	/// </summary>
-	internal static AMManager Engage(params string[] officers)
+	internal static AMManager Engage(params string[] officers) => EngageOn("o401", officers);
+
+	/// <summary>Engage, on the planet given.</summary>
+	internal static AMManager EngageOn(string planet, params string[] officers)
 	{
 		PSectorManager sectors = AwayMissionTests.StarSystem();
 		foreach (string officer in officers)
 			SessionOfficerSavedData.Instance().SaveOfficerPurchased(officer);
-		AwayMissionTests.Probe(AwayMissionTests.Planet("o401"));
+		AwayMissionTests.Probe(AwayMissionTests.Planet(planet));
 		foreach (string officer in officers)
 			AwayMissionTests.Assign(officer);
 		sectors.AwayMissionSelectionPanel.transform.Find("AwayMission/NextButton").GetComponent<Button>().Press();
@@ -47,5 +50,14 @@ public class EngageTests
 		SessionCommon.Instance().LoadDataToHashtable();
 		ArrayList assigned = SessionCommon.Instance().GetOfficersAssignedToAM();
 		Assert.Equal(new object[] { "o3001", "o3002" }, assigned.ToArray());
+	}
+
+	[Fact]
+	public void The_mission_of_planet_o74_loads_its_map_from_the_planets_bundle()
+	{
+		AMManager am = EngageOn("o74", "o3001");
+		Assert.Equal("o501", am.mapCode);
+		Assert.Equal("MAP_o501", am.currentAMMapObject.name.Replace("(Clone)", ""));
+		Assert.Equal((int)PSectorManager.SECTOR_STATE_SAVE.SECTOR_MISSION_ACTIVE, PlanetSessionSavedData.Instance().getPlanetData("o74").planetState);
 	}
 }
