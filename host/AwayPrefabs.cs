@@ -140,7 +140,9 @@ public static partial class SceneRoots
 		{
 			go.tag = "Player";
 			CircleCollider2D feet = go.GetComponent<CircleCollider2D>();
-			feet.radius = 0.1f;
+			// 0.1 on the map (y -0.4..-0.2 of the officer), which STGameManager.createCharacter
+			// scales by 1.2: the feet touch the next tile's edge and stay on their own.
+			feet.radius = 0.1f / 1.2f;
 			feet.offset = new Vector2(0, -0.25f);
 			Diamond(go.transform.Find("SightRange").gameObject, 3.5f);
 		}, ". : SpriteRenderer, SortingOrderAutoCalculator, Animator, PlayerStateMachine, CircleCollider2D, Rigidbody2D",

@@ -469,4 +469,17 @@ public class AwayMissionPlayTests
 		Assert.True(Run(() => psm.GetHealthPoints() < health, 15), StateOf(spikes) + " " + spikes.state + Logged());
 		Assert.InRange(health - psm.GetHealthPoints(), 5, 9);
 	}
+
+	[Fact]
+	public void The_spike_floor_leaves_an_officer_on_the_next_tile_alone()
+	{
+		Mission();
+		FloorHazardStateMachine spikes = FloorHazardManager.Instance().floorHazardList[0];
+		PlayerStateMachine psm = Current();
+		// On [2, 3] the officer's feet only touch the trigger of the spikes on [3, 4], edge to edge.
+		Press("SW");
+		int health = psm.GetHealthPoints();
+		Assert.False(Run(() => spikes.IsCurrentState<FloorHazardActiveState>() || psm.GetHealthPoints() < health, 5), StateOf(spikes) + Logged());
+		Assert.Equal("2,3", TileOf(psm));
+	}
 }

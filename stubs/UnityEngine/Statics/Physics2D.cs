@@ -209,7 +209,7 @@ namespace UnityEngine
         static bool CircleOverlaps(Collider2D c, Vector2 center, float r)
         {
             var outline = WorldOutline(c, out Vector2 cc, out float cr);
-            if (outline == null) return (center - cc).magnitude <= r + cr;
+            if (outline == null) return (center - cc).magnitude < r + cr - Touch;
             return PolygonsCircleOverlap(outline, center, r);
         }
 
@@ -218,7 +218,25 @@ namespace UnityEngine
             if (PolygonsContain(paths, center)) return true;
             foreach (Vector2[] poly in paths)
                 for (int i = 0, j = poly.Length - 1; i < poly.Length; j = i++)
-                    if (DistanceToSegment(center, poly[j], poly[i]) <= r) return true;
+                    if (DistanceToSegment(center, poly[j], poly[i]) < r - Touch) return true;
+            return false;
+        }
+
+        // Shapes that only touch (edge to edge, within this distance) do not overlap, as in the engine.
+        const float Touch = 1e-4f;
+
+        /// <summary>Whether a line along one of the two outlines' edges parts them, or they only touch there.</summary>
+        static bool Separated(Vector2[] pa, Vector2[] pb)
+        {
+            foreach (Vector2[] p in new[] { pa, pb })
+                for (int i = 0, j = p.Length - 1; i < p.Length; j = i++)
+                {
+                    Vector2 n = new Vector2(p[j].y - p[i].y, p[i].x - p[j].x).normalized;
+                    if (n == Vector2.zero) continue;
+                    float minA = pa.Min(v => Vector2.Dot(v, n)), maxA = pa.Max(v => Vector2.Dot(v, n));
+                    float minB = pb.Min(v => Vector2.Dot(v, n)), maxB = pb.Max(v => Vector2.Dot(v, n));
+                    if (maxA < minB + Touch || maxB < minA + Touch) return true;
+                }
             return false;
         }
 
@@ -226,9 +244,10 @@ namespace UnityEngine
         {
             var oa = WorldOutline(a, out Vector2 ca, out float ra);
             var ob = WorldOutline(b, out Vector2 cb, out float rb);
-            if (oa == null && ob == null) return (ca - cb).magnitude <= ra + rb;
+            if (oa == null && ob == null) return (ca - cb).magnitude < ra + rb - Touch;
             if (oa == null) return PolygonsCircleOverlap(ob, ca, ra);
             if (ob == null) return PolygonsCircleOverlap(oa, cb, rb);
+            if (oa.All(pa => ob.All(pb => Separated(pa, pb)))) return false;
             foreach (Vector2[] pa in oa)
                 foreach (Vector2[] pb in ob)
                 {
