@@ -464,6 +464,8 @@ public class ShipView:MonoBehaviour
 		shipOfficerManager = Instance().gameObject.AddComponent<OfficerInShipManager>(); // added to initialize every Time while ship Loads.
 		shipOfficerManager.initOfficers(true);
 		CreateRoomStore();
+		// The storage caps at once: a player who leaves within the second below keeps them.
+		UpdateStorageCapacityOfRooms();
 
 		// Characters are assigned one second later so the rooms placed above can finish their
 		// setup first.
@@ -2274,16 +2276,12 @@ public class ShipView:MonoBehaviour
 		RoomStore.Instance.createRoomsFor_RoomShopPanel();
 	}
 
-	private void AssignCharactersToRooms()
+	private void UpdateStorageCapacityOfRooms()
 	{
 		List<GameObject> placedrooms = Ship.Instance().placedRoomsList;
 		for(int i = 0; i < placedrooms.Count; i++)
 		{
 			RoomStateMachine rsm = placedrooms[i].GetComponent<RoomStateMachine>();
-			rsm.AssignCharacterToRoomWhenLoading();
-
-			CreateRoomAnimationOnLoad(rsm);
-
 			// Storage capacity is added once per room, on its parent tile.
 			if(rsm.getMultiRoomParentRowCol() == string.Format( "{0},{1}", rsm._row , rsm._col ))
 			{
@@ -2295,6 +2293,18 @@ public class ShipView:MonoBehaviour
 		Hud.Instance().bUpdateStorageValues = true;
 		Hud.Instance().UpdateResourceStorageBaseValues();
 		Hud.Instance().UpdateAllResourceCapacityOfShipInHUD();
+	}
+
+	private void AssignCharactersToRooms()
+	{
+		List<GameObject> placedrooms = Ship.Instance().placedRoomsList;
+		for(int i = 0; i < placedrooms.Count; i++)
+		{
+			RoomStateMachine rsm = placedrooms[i].GetComponent<RoomStateMachine>();
+			rsm.AssignCharacterToRoomWhenLoading();
+
+			CreateRoomAnimationOnLoad(rsm);
+		}
 
 		//added check to make sure collider are not enabled inorder to open up the room , during tutorial. 
 		if(MainDriver.Instance()._tutManager._tutorialGO != null && !(bool)TutorialSessionSavedData.Instance().GetTutorialData("SHIPVIEWCOMPLETED"))

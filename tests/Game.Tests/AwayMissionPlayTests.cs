@@ -232,10 +232,13 @@ public class AwayMissionPlayTests
 		Assert.Equal(2, second.GetPlayerStepCount());
 		Assert.False(AMObjective.Instance().isAllObjectivesComplete());
 
-		// Two tiles south-east lies the command pick-up: collected, the last objective is done.
+		// Two tiles south-east lies the command pick-up: collected, the last objective is done
+		// and the command is the player's.
+		int command = Hud.Instance()._CollectibleCommand;
 		Press("SE");
 		Press("SE");
 		Assert.Equal(20, am.commandColletedInAMBattle);
+		Assert.Equal(command + 20, Hud.Instance()._CollectibleCommand);
 		Assert.True(Run(() => AMObjective.Instance().isAllObjectivesComplete()), Logged());
 
 		// The beam-out question comes up; continuing shows the result screen with the rewards.

@@ -21,6 +21,8 @@ public class AwayMissionTests
 	internal static PSectorManager StarSystem()
 	{
 		TestWorld.Player();
+		// The player presses once the ship view's loading screen is gone.
+		Assert.True(TestWorld.RunUntil(() => !MainDriver.Instance().LoadingGO.transform.Find("Panel").gameObject.activeSelf, 300), TestWorld.Logged());
 		Hud.Instance().hudBottomPanel.systemButton.GetComponent<Button>().Press();
 		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.System)
 			&& GameObject.Find("Canvas") != null && PSectorManager.Instance().planetsPanel != null && Planet("o402") != null, 300), TestWorld.Logged());
