@@ -116,9 +116,12 @@ public static partial class SceneRoots
 					"{go_SideButtonPanel}/Build Button : Image, Button => Hud.BuildButtonAction(0)", "{go_SideButtonPanel}/Build Button/Frame : Image",
 					"{go_SideButtonPanel}/Build Button/CounterBg : Image", "{go_SideButtonPanel}/Abort Button",
 					"{go_SideButtonPanel}/Ship Button : Image, Button => Hud.BuildButtonAction(2)", "{go_SideButtonPanel}/Ship Button/Frame : Image",
-					"{go_SideButtonPanel}/Settings Button  : Animator", "{go_SideButtonPanel}/Officer Button : Animator",
-					"{go_SideButtonPanel}/Build Button : Animator", "{go_SideButtonPanel}/Abort Button : Animator, Button",
-					"{go_SideButtonPanel}/Ship Button : Animator",
+					// Each button's opening clip ends in the event that opens the next one.
+					"{go_SideButtonPanel}/Settings Button  : Animator, SideButtonAnimationEvent @ Open entry: OnButtonAnimationCompleted",
+					"{go_SideButtonPanel}/Officer Button : Animator, SideButtonAnimationEvent @ Open entry: OnButtonAnimationCompleted",
+					"{go_SideButtonPanel}/Build Button : Animator, SideButtonAnimationEvent @ Open entry: OnButtonAnimationCompleted",
+					"{go_SideButtonPanel}/Abort Button : Animator, Button, SideButtonAnimationEvent @ Open entry: OnButtonAnimationCompleted",
+					"{go_SideButtonPanel}/Ship Button : Animator, SideButtonAnimationEvent @ Open entry: OnButtonAnimationCompleted",
 					"StorePanelRoot/StorePanel : Animator",
 					"StorePanelRoot/StorePanel/CloseButton/CloseButton (1) : Button",
 					"StorePanelRoot/StorePanel/TabHolder/CommandTab/CommandCounter/Text : Text",
@@ -379,7 +382,8 @@ public static partial class SceneRoots
 	///   " -> Comp.field"       the object (its component of the field's type) set in that field of the
 	///                          first Comp under the root, or added to it when the field is an array or list;
 	///   " => Comp.Method(arg)" the editor's wiring: the object's button (onClick) or other control
-	///                          (onValueChanged) calls Method of the first Comp under the root (or, for
+	///                          (onValueChanged), else a component's own event (a plug-in's), calls
+	///                          Method of the first Comp under the root (or, for
 	///                          a scene object, in the scene), with the fixed argument when one is given;
 	///   " @ State[ entry][ on Param][ after Seconds][ then Next]: Event, Event"  a state of the object's
 	///                          animator controller: it plays on enable (entry), when the trigger or bool
@@ -501,16 +505,19 @@ public static partial class SceneRoots
 			argument = int.TryParse(text, out int n) ? n : bool.TryParse(text, out bool b) ? b : (object)text;
 		}
 		Component target = Target(root, at, handler, out string method);
-		foreach (Component c in at.GetComponents<Component>())
-		{
-			PropertyInfo p = c.GetType().GetProperty("onClick") ?? c.GetType().GetProperty("onValueChanged");
-			FieldInfo f = p == null ? c.GetType().GetField("onValueChanged") : null;
-			if ((p?.GetValue(c) ?? f?.GetValue(c)) is UnityEngine.Events.UnityEventBase e)
+		// A button's or control's event; else (a plug-in's component) its own event field.
+		foreach (bool control in new[] { true, false })
+			foreach (Component c in at.GetComponents<Component>())
 			{
-				e.AddPersistentListener(target, method, argument, hasArgument);
-				return;
+				PropertyInfo p = control ? c.GetType().GetProperty("onClick") ?? c.GetType().GetProperty("onValueChanged") : null;
+				FieldInfo f = p != null ? null : control ? c.GetType().GetField("onValueChanged")
+					: c.GetType().GetFields().FirstOrDefault(x => typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(x.FieldType));
+				if ((p?.GetValue(c) ?? f?.GetValue(c)) is UnityEngine.Events.UnityEventBase e)
+				{
+					e.AddPersistentListener(target, method, argument, hasArgument);
+					return;
+				}
 			}
-		}
 		throw new ArgumentException("no button or control at " + at.name + " for " + handler);
 	}
 
