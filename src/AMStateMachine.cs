@@ -83,16 +83,12 @@ public class AMStateMachine : MachineBehaviour
 	/// <summary>
 	/// True while the turn order (AMManager._combatCharsList, filled by AMManager.InIt) is at an
 	/// officer, the first officer's turn included (AMManager.isplayerChance is set only from the
-	/// second turn on, by SwitchChars). An index past the end, as after an enemy before it died,
-	/// stands for the last entry, as SwitchChars takes it.
+	/// second turn on, by SwitchChars).
 	/// </summary>
 	public bool IsOfficersTurn()
 	{
 		AMManager am = AMManager.Instance();
-		if (am._combatCharsList == null || am._combatCharsList.Count == 0)
-			return false;
-		int index = Mathf.Min(am.getCurrentCharIndex(), am._combatCharsList.Count - 1);
-		return am._combatCharsList[index].GetComponent<PlayerStateMachine>() != null;
+		return am._combatCharsList != null && am.getCurrentCharIndex() < am._combatCharsList.Count && am.isPlayerChance();
 	}
 
 	/// <summary>
