@@ -31,10 +31,12 @@ public class AMStateQuit : State
 		am.StopReattackTimer(true);
 		if (am._combatCharsList != null)
 		{
-			// The map (its aliens and their sight) goes first, so that no trigger of it reaches the
-			// torn-down managers while the System scene loads.
+			// The map (its aliens and their sight) and the officers (theirs) go first, so that no
+			// trigger between them reaches the torn-down managers while the System scene loads.
 			if (am.currentAMMapObject != null)
 				am.currentAMMapObject.SetActive(false);
+			foreach (GameObject officer in PlayerManager.Instance()._playerList)
+				officer.SetActive(false);
 			am.Destroy();
 		}
 

@@ -307,6 +307,22 @@ public class AwayMissionPlayTests
 		Assert.Equal(xp, Hud.Instance()._currentXP);
 	}
 
+	[Fact]
+	public void Aborting_the_mission_from_the_side_panel_beams_back_to_the_system()
+	{
+		Mission();
+		Button abort = Hud.Instance().go_SideButtonPanel.abortButtonObject.GetComponent<Button>();
+		Assert.True(Run(() => abort.gameObject.activeInHierarchy && abort.IsInteractable()), Logged());
+		abort.Press();
+		// The question's continue (Button2) beams the officers out.
+		PopUp.Instance()._popupObject.transform.Find("Panel/Button2").GetComponent<Button>().Press();
+		Assert.True(Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == nameof(Const.SCENE.System)
+			&& PSectorManager.Instance() != null, 15), Logged());
+		EngineLoop.RunFrames(5);
+		Assert.True(EngineLoop.LoggedExceptions.Count == 0, Logged());
+		Assert.Equal((int)PSectorManager.SECTOR_STATE_SAVE.SECTOR_MISSION_ACTIVE, PlanetSessionSavedData.Instance().getPlanetData("o401").planetState);
+	}
+
 	// ---- interactables ----
 
 	/// <summary>Taps the bulb over an interactable and presses the action's button in the popup.</summary>
