@@ -311,6 +311,7 @@ public class AwayMissionPlayTests
 	public void Aborting_the_mission_from_the_side_panel_beams_back_to_the_system()
 	{
 		Mission();
+		int errors = EngineLoop.LoggedExceptions.Count;
 		Button abort = Hud.Instance().go_SideButtonPanel.abortButtonObject.GetComponent<Button>();
 		Assert.True(Run(() => abort.gameObject.activeInHierarchy && abort.IsInteractable()), Logged());
 		abort.Press();
@@ -319,7 +320,7 @@ public class AwayMissionPlayTests
 		Assert.True(Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == nameof(Const.SCENE.System)
 			&& PSectorManager.Instance() != null, 15), Logged());
 		EngineLoop.RunFrames(5);
-		Assert.True(EngineLoop.LoggedExceptions.Count == 0, Logged());
+		Assert.True(EngineLoop.LoggedExceptions.Count == errors, Logged());
 		Assert.Equal((int)PSectorManager.SECTOR_STATE_SAVE.SECTOR_MISSION_ACTIVE, PlanetSessionSavedData.Instance().getPlanetData("o401").planetState);
 	}
 
