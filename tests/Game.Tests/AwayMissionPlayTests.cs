@@ -234,10 +234,13 @@ public class AwayMissionPlayTests
 		Assert.Equal(2, second.GetPlayerStepCount());
 		Assert.False(AMObjective.Instance().isAllObjectivesComplete());
 
-		// Two tiles south-east lies the command pick-up: collected, the last objective is done.
+		// Two tiles south-east lies the command pick-up: collected, the last objective is done
+		// and the command is the player's.
+		int command = Hud.Instance()._CollectibleCommand;
 		Press("SE");
 		Press("SE");
 		Assert.Equal(20, am.commandColletedInAMBattle);
+		Assert.Equal(command + 20, Hud.Instance()._CollectibleCommand);
 		Assert.True(Run(() => AMObjective.Instance().isAllObjectivesComplete()), Logged());
 
 		// The beam-out question comes up; continuing shows the result screen with the rewards.
@@ -309,6 +312,23 @@ public class AwayMissionPlayTests
 		result.transform.Find("PopUpBG/DoubleFrame/BeamOut").GetComponent<Button>().Press();
 		Assert.True(Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == nameof(Const.SCENE.System), 10), Logged());
 		Assert.Equal(xp, Hud.Instance()._currentXP);
+	}
+
+	[Fact]
+	public void Aborting_the_mission_from_the_side_panel_beams_back_to_the_system()
+	{
+		Mission();
+		int errors = EngineLoop.LoggedExceptions.Count;
+		Button abort = Hud.Instance().go_SideButtonPanel.abortButtonObject.GetComponent<Button>();
+		Assert.True(Run(() => abort.gameObject.activeInHierarchy && abort.IsInteractable()), Logged());
+		abort.Press();
+		// The question's continue (Button2) beams the officers out.
+		PopUp.Instance()._popupObject.transform.Find("Panel/Button2").GetComponent<Button>().Press();
+		Assert.True(Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == nameof(Const.SCENE.System)
+			&& PSectorManager.Instance() != null, 15), Logged());
+		EngineLoop.RunFrames(5);
+		Assert.True(EngineLoop.LoggedExceptions.Count == errors, Logged());
+		Assert.Equal((int)PSectorManager.SECTOR_STATE_SAVE.SECTOR_MISSION_ACTIVE, PlanetSessionSavedData.Instance().getPlanetData("o401").planetState);
 	}
 
 	[Fact]
@@ -504,5 +524,18 @@ public class AwayMissionPlayTests
 		// seconds and its "damageInterval" 5,10 as the damage (FloorHazardData).
 		Assert.True(Run(() => psm.GetHealthPoints() < health, 15), StateOf(spikes) + " " + spikes.state + Logged());
 		Assert.InRange(health - psm.GetHealthPoints(), 5, 9);
+	}
+
+	[Fact]
+	public void The_spike_floor_leaves_an_officer_on_the_next_tile_alone()
+	{
+		Mission();
+		FloorHazardStateMachine spikes = FloorHazardManager.Instance().floorHazardList[0];
+		PlayerStateMachine psm = Current();
+		// On [2, 3] the officer's feet only touch the trigger of the spikes on [3, 4], edge to edge.
+		Press("SW");
+		int health = psm.GetHealthPoints();
+		Assert.False(Run(() => spikes.IsCurrentState<FloorHazardActiveState>() || psm.GetHealthPoints() < health, 5), StateOf(spikes) + Logged());
+		Assert.Equal("2,3", TileOf(psm));
 	}
 }

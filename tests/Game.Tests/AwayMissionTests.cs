@@ -21,6 +21,8 @@ public class AwayMissionTests
 	internal static PSectorManager StarSystem()
 	{
 		TestWorld.Player();
+		// The player presses once the ship view's loading screen is gone.
+		Assert.True(TestWorld.RunUntil(() => !MainDriver.Instance().LoadingGO.transform.Find("Panel").gameObject.activeSelf, 300), TestWorld.Logged());
 		Hud.Instance().hudBottomPanel.systemButton.GetComponent<Button>().Press();
 		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.System)
 			&& GameObject.Find("Canvas") != null && PSectorManager.Instance().planetsPanel != null && Planet("o402") != null, 300), TestWorld.Logged());
@@ -72,6 +74,29 @@ public class AwayMissionTests
 		PlanetSessionData saved = PlanetSessionSavedData.Instance().getPlanetData("o401");
 		Assert.Equal((int)PSectorManager.SECTOR_STATE_SAVE.SECTOR_PROBE_COMPLETE, saved.planetState);
 		Assert.Equal("o501", saved.currentActiveMission);
+	}
+
+	[Fact]
+	public void A_planet_above_the_players_level_stays_locked_and_refuses_the_probe()
+	{
+		StarSystem();
+		Assert.Equal(1, Hud.Instance()._currentLevel);
+		PSectorStateMachine planet = Planet("o402");           // unlocked at level 3
+		Assert.True(planet.IsCurrentState<PSectorLockedState>());
+		Assert.False(PlanetSessionSavedData.Instance().IsPlanetunlocked("o402"));
+		int probes = Hud.Instance()._probeCount;
+
+		// Tapped, it tells the level it needs; no probe is spent, nothing is saved.
+		Tap(planet);
+		Transform alert = PopUp.Instance()._popupObject.transform;
+		Assert.Contains(" 3 ", alert.Find("Panel/descText").GetComponent<Text>().text);
+		alert.Find("Panel/Button1").GetComponent<Button>().Press();
+		EngineLoop.RunFrames(5);
+		Assert.True(planet.IsCurrentState<PSectorLockedState>());
+		Assert.Equal(probes, Hud.Instance()._probeCount);
+		PlanetSessionSavedData.Instance().loadData();
+		Assert.False(PlanetSessionSavedData.Instance().IsPlanetunlocked("o402"));
+		Assert.True(PlanetSessionSavedData.Instance().IsPlanetunlocked("o401"));
 	}
 
 	[Fact]
