@@ -95,7 +95,11 @@ public static partial class SceneRoots
 	}
 
 	/// <summary>The player object that the network manager spawns for each player of an online match.</summary>
-	static void FleetLobbyLinks(FBNetworkManager manager) =>
+	static void FleetLobbyLinks(FBNetworkManager manager)
+	{
+		// The player prefab the manager spawns, also its playerPrefab (which a joining game spawns).
+		manager.playerPrefab = MakePrefab("FBNetworkPlayer", null, [". : NetworkIdentity, FBNetworkPlayer"]);
 		typeof(FBNetworkManager).GetField("m_NetworkPlayerPrefab", BindingFlags.Instance | BindingFlags.NonPublic)
-			.SetValue(manager, MakePrefab("FBNetworkPlayer", null, [". : NetworkIdentity, FBNetworkPlayer"]).GetComponent<FBNetworkPlayer>());
+			.SetValue(manager, manager.playerPrefab.GetComponent<FBNetworkPlayer>());
+	}
 }

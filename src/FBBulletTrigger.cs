@@ -19,15 +19,15 @@ public class FBBulletTrigger : MonoBehaviour
 
 		FBShipStateMachine targetfbpsm = 	coll.GetComponent<FBShipStateMachine>();
 
-		// A hit registers only across sides, player on bot or bot on player. The PLAYER shooter
-		// branch also fires the tutorial event until PVP is completed. Types not listed are
-		// ignored.
+		// A hit registers only across sides: the player on a bot or the online opponent, and back.
+		// The PLAYER shooter branch also fires the tutorial event until PVP is completed.
 		switch (fbpsm._type) {
 
 		case FBShipStateMachine.PlayerType.PLAYER:{
 					switch(targetfbpsm._type){
 				case FBShipStateMachine.PlayerType.PLAYER:	
 					break;
+				case FBShipStateMachine.PlayerType.OPPONENT:
 				case FBShipStateMachine.PlayerType.BOTS:
 					FBGameplayHandler.Instance()._bulletHit = true;
 					
@@ -40,6 +40,7 @@ public class FBBulletTrigger : MonoBehaviour
 		}
 			break;
 
+		case FBShipStateMachine.PlayerType.OPPONENT:
 		case FBShipStateMachine.PlayerType.BOTS:{
 				switch(targetfbpsm._type){
 				case FBShipStateMachine.PlayerType.PLAYER:	

@@ -9,27 +9,23 @@ using UnityEngine.Networking;
 /// joining side sends commands to the host (CallCmdX), and the two "battle started" values are
 /// synchronised fields.
 ///
-/// Messages over the engine stand-in (one process, see stubs/UnityEngine/Networking/UNet.cs). The
-/// game's scripts were built through the UNet code generator and call its generated names; here
-/// they are plain methods that deliver the message by a direct call:
+/// The game's scripts were built through the UNet code generator and call its generated names; here
+/// they are plain methods in the form the engine stand-in takes (see
+/// stubs/UnityEngine/Networking/UNet.cs), and each game runs its own part:
 /// - CallCmdX(...) is a command of the joining player: it runs CmdX(...) on the host's copy of this
-///   object. The stand-in keeps one object for both sides, so that is this object, and the host's
-///   game is this process's game when the object is seen from the host (isServer). When this
-///   process's game is the joining player, the host is another party of the process (a test) and
-///   the game does not run the host's part.
-/// - CallRpcX(...) is a call to the clients: it runs RpcX(...) on each client's copy, that is on
-///   this object. The host is a client too; RpcX does nothing there (the host has already done
-///   the work itself), so only a joining player's game reacts.
-/// - NetworkserverBattleStarted / NetworkclientBattleStarted set the synchronised value (on the
-///   one object both sides share) and call FleetBattleUIManager's hook for it.
-/// The stand-in sets the flags of a spawned object from the host's point of view. When this
-/// process's game is the joining player (its manager's connection is not the host's local one),
-/// the object is turned to the game's point of view when it starts: not the server, and the local
-/// player only if it belongs to the game's own connection.
+///   object, sent there through the connection (on the host itself, a direct call).
+/// - CallRpcX(...) is a call to the clients: it runs RpcX(...) on each client's copy, the host's own
+///   included; RpcX does nothing on the host (it has already done the work itself), so only a
+///   joining player's game reacts.
+/// - serverBattleStarted / clientBattleStarted are synchronised values (from the host to the joining
+///   player); setting them through NetworkserverBattleStarted / NetworkclientBattleStarted calls
+///   FleetBattleUIManager's hook for them.
 /// </summary>
 public class FBNetworkPlayer : NetworkBehaviour
 {
+	[SyncVar]
 	public bool serverBattleStarted;
+	[SyncVar]
 	public bool clientBattleStarted;
 
 	public bool NetworkserverBattleStarted
@@ -59,7 +55,6 @@ public class FBNetworkPlayer : NetworkBehaviour
 	public override void OnStartClient()
 	{
 		base.OnStartClient();
-		LookFromThisGame();
 
 		// The joining player's object carries the match: the host sees it as a remote player, the
 		// joining device as its own.
@@ -82,29 +77,18 @@ public class FBNetworkPlayer : NetworkBehaviour
 		}
 	}
 
-	// See the class comment: the object as this process's game sees it.
-	private void LookFromThisGame()
-	{
-		FBNetworkManager manager = FBNetworkManager.Instance;
-		if (manager == null || manager.client == null || manager.client.connection == null)
-			return;
-		// The host's own client has the local connection (host id -1).
-		if (manager.client.connection.hostId == -1)
-			return;
-		bool ownPlayer = connectionToServer == manager.client.connection;
-		netIdentity.StandInSetFlags(false, true, ownPlayer, ownPlayer);
-	}
-
 	// ---- the data of the two players ----
 
 	public void CallCmdClientData(string payload)
 	{
 		if (isServer) CmdClientData(payload);
+		else SendCommand("CmdClientData", payload);
 	}
 
 	public void CallRpcServerData(string payload)
 	{
 		RpcServerData(payload);
+		SendRpc("RpcServerData", payload);
 	}
 
 	private void CmdClientData(string payload)
@@ -123,11 +107,13 @@ public class FBNetworkPlayer : NetworkBehaviour
 	public void CallCmdClientReady()
 	{
 		if (isServer) CmdClientReady();
+		else SendCommand("CmdClientReady");
 	}
 
 	public void CallRpcServerReady()
 	{
 		RpcServerReady();
+		SendRpc("RpcServerReady");
 	}
 
 	private void CmdClientReady()
@@ -148,11 +134,13 @@ public class FBNetworkPlayer : NetworkBehaviour
 	public void CallCmdPlayerLeft()
 	{
 		if (isServer) CmdPlayerLeft();
+		else SendCommand("CmdPlayerLeft");
 	}
 
 	public void CallRpcPlayerLeft()
 	{
 		RpcPlayerLeft();
+		SendRpc("RpcPlayerLeft");
 	}
 
 	private void CmdPlayerLeft()
@@ -179,11 +167,13 @@ public class FBNetworkPlayer : NetworkBehaviour
 	public void CallCmdAttack(string targetShipCode, string selectedShipCode)
 	{
 		if (isServer) CmdAttack(targetShipCode, selectedShipCode);
+		else SendCommand("CmdAttack", targetShipCode, selectedShipCode);
 	}
 
 	public void CallRpcAttack(string targetShipCode, string selectedShipCode)
 	{
 		RpcAttack(targetShipCode, selectedShipCode);
+		SendRpc("RpcAttack", targetShipCode, selectedShipCode);
 	}
 
 	private void CmdAttack(string targetShipCode, string selectedShipCode)
@@ -215,11 +205,13 @@ public class FBNetworkPlayer : NetworkBehaviour
 	public void CallCmdApplyAbilityOnButtonClick(string shipCode, ShipAbility shipAbility, int actionPoints)
 	{
 		if (isServer) CmdApplyAbilityOnButtonClick(shipCode, shipAbility, actionPoints);
+		else SendCommand("CmdApplyAbilityOnButtonClick", shipCode, shipAbility, actionPoints);
 	}
 
 	public void CallRpcApplyAbilityOnButtonClick(string shipCode, ShipAbility shipAbility, int actionPoints)
 	{
 		RpcApplyAbilityOnButtonClick(shipCode, shipAbility, actionPoints);
+		SendRpc("RpcApplyAbilityOnButtonClick", shipCode, shipAbility, actionPoints);
 	}
 
 	private void CmdApplyAbilityOnButtonClick(string shipCode, ShipAbility shipAbility, int actionPoints)
@@ -242,11 +234,13 @@ public class FBNetworkPlayer : NetworkBehaviour
 	public void CallCmdApplyOfficerAbilityOnButtonClick(string abilityCode, string shipCode, int actionPoints)
 	{
 		if (isServer) CmdApplyOfficerAbilityOnButtonClick(abilityCode, shipCode, actionPoints);
+		else SendCommand("CmdApplyOfficerAbilityOnButtonClick", abilityCode, shipCode, actionPoints);
 	}
 
 	public void CallRpcApplyOfficerAbilityOnButtonClick(string abilityCode, string shipCode, int actionPoints)
 	{
 		RpcApplyOfficerAbilityOnButtonClick(abilityCode, shipCode, actionPoints);
+		SendRpc("RpcApplyOfficerAbilityOnButtonClick", abilityCode, shipCode, actionPoints);
 	}
 
 	private void CmdApplyOfficerAbilityOnButtonClick(string abilityCode, string shipCode, int actionPoints)

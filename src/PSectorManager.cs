@@ -814,6 +814,8 @@ public class PSectorManager : MonoBehaviour
     }
 
     public void OnRiftButtonClickUNET() {
+        // FleetBattleUIManager.FindMatch, on the rift before this, opened the search or refused it.
+        if (!FleetBattleUIManager.Instance().searchingPanel.activeSelf) return;
         if (STGameManager.Instance().getAvailableShipsforBattle().Count == 0)
         {
             PopUp.Instance().CreateAlertWithOneButton("ALERT_TITLE", "AM_START_FAILURE", "OK");

@@ -23,6 +23,7 @@
 //   users/checkuserstatus.json, users/globalleaderboard.json, users/savescore.json,
 //   users/getUserCountry.json, users/getUserGlobalRank.json, users/delete.json,
 //   users/findOpponent.json, support/send.json, analytics/events.json (POST)
+//   match/<call>                   the matchmaker (Matchmaker.cs)
 // setAdId answers the count kept as "ad_id" on the user's record (set there by hand, as manuallyModified;
 // "0" when none is kept), getUserCountry the country of this machine's region setting, findOpponent
 // records a battle of the two players it is sent (username, opUsername) under battles/ and answers its
@@ -170,6 +171,7 @@ public static class GameServer
 		}
 		if (path.StartsWith("bundles/")) return Bundle(path.Substring("bundles/".Length));
 		if (path.StartsWith("data/")) return DataFile(path.Substring("data/".Length));
+		if (path.StartsWith("match/")) return Answer.Json(Matchmaker.Answer(path.Substring("match/".Length), query));
 		return Answer.NotFound();
 	}
 

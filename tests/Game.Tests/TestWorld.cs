@@ -184,8 +184,11 @@ public static class TestWorld
 
 	static string s_PlayerTemplate;
 
+	/// <summary>The returning player's name (another for a second game in its own load context).</summary>
+	public static string PlayerName = "Kira";
+
 	/// <summary>
-	/// A returning player: "Kira", flagship o395 with its captain, every tutorial finished, booted
+	/// A returning player: PlayerName, flagship o395 with its captain, every tutorial finished, booted
 	/// from PermissionCheck on the same device until the ship view stands loaded. The first call
 	/// plays the first minutes and keeps the device folder (saves, PlayerPrefs, the server's users)
 	/// as a template; later calls start from a copy of it.
@@ -195,7 +198,7 @@ public static class TestWorld
 		if (s_PlayerTemplate == null)
 		{
 			NewPlayer();
-			FirstMinutes("Kira");
+			FirstMinutes(PlayerName);
 			foreach (string done in new[] { Const.TUTORIAL_SHIPVIEW_COMPLETED, "SVENDED", Const.TUTORIAL_FLEETSETUP_COMPLETED,
 				Const.TUTORIAL_SYS_COMPLETED, Const.TUTORIAL_PVP_COMPLETED, Const.TUTORIAL_AM_COMPLETED, Const.TUTORIAL_AM_INTRO_DONE })
 				TutorialSessionSavedData.Instance().SaveTutorialData(done, true);

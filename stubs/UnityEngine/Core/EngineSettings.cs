@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: the settings the engine would take from the device and the build,
 // read from environment variables (GAME_PERSISTENT_PATH, GAME_DATA_DIR, GAME_SERVER_URL,
-// GAME_APP_VERSION); the host and tests may also set them directly.
+// GAME_MATCHMAKER_URL, GAME_APP_VERSION); the host and tests may also set them directly.
 using System;
 using System.IO;
 
@@ -8,7 +8,7 @@ namespace UnityEngine
 {
 	public static class EngineSettings
 	{
-		static string s_Persistent, s_DataDir, s_ServerUrl, s_Version;
+		static string s_Persistent, s_DataDir, s_ServerUrl, s_MatchmakerUrl, s_Version;
 
 		// Application.persistentDataPath; the folder is created when asked for.
 		public static string PersistentDataPath
@@ -43,6 +43,18 @@ namespace UnityEngine
 				return s_ServerUrl;
 			}
 			set { s_ServerUrl = value; }
+		}
+
+		// Base URL of the matchmaker of online matches (UNet's NetworkMatch; ends with '/'): the
+		// game server's unless set.
+		public static string MatchmakerUrl
+		{
+			get
+			{
+				string url = s_MatchmakerUrl ?? Env("GAME_MATCHMAKER_URL") ?? ServerUrl;
+				return url.EndsWith("/") ? url : url + "/";
+			}
+			set { s_MatchmakerUrl = value; }
 		}
 
 		// Application.version.

@@ -60,7 +60,8 @@ namespace UnityEngine
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask) => RaycastAll(origin, direction, distance, layerMask, float.NegativeInfinity, float.PositiveInfinity);
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask, float minDepth) => RaycastAll(origin, direction, distance, layerMask, minDepth, float.PositiveInfinity);
 
-        /// <summary>Hits sorted by distance; at equal distance the collider nearer the camera (lower z) comes first.
+        /// <summary>Hits sorted by distance; at equal distance the collider nearer the camera (lower z) comes first,
+        /// then a solid collider before a trigger (a body before the trigger area it stands in).
         /// A zero direction tests the origin point only.</summary>
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance, int layerMask, float minDepth, float maxDepth)
         {
@@ -78,7 +79,7 @@ namespace UnityEngine
                 var h = new RaycastHit2D { collider = c, point = point, normal = normal, centroid = point, distance = length * t, fraction = t };
                 hits.Add((h, c.transform.position.z, order));
             }
-            return hits.OrderBy(h => h.hit.distance).ThenBy(h => h.z).ThenBy(h => h.order).Select(h => h.hit).ToArray();
+            return hits.OrderBy(h => h.hit.distance).ThenBy(h => h.z).ThenBy(h => h.hit.collider.isTrigger).ThenBy(h => h.order).Select(h => h.hit).ToArray();
         }
 
         public static Collider2D OverlapPoint(Vector2 point) => OverlapPoint(point, DefaultRaycastLayers);
