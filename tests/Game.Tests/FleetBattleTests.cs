@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -60,54 +59,7 @@ public class FleetBattleTests
 		return until();
 	}
 
-	// ---- J16: find an opponent ----
-
-	[Fact]
-	public void Rift_search_meets_a_player_who_joins_the_match_the_two_exchange_their_fleets_and_engage_starts_the_battle()
-	{
-		FleetBattleUIManager ui = InTheSystem(Fleet);
-		FBOnlineGameplayHandler match = FBOnlineGameplayHandler.Instance();
-		Const.BOT_START_TIME = 60;                              // no bot while the other player comes
-
-		// The search finds no match open and opens one, which this device hosts.
-		Rift().Press();
-		Assert.True(ui.searchingPanel.activeSelf);
-		Assert.True(TestWorld.RunUntil(() => FBNetworkManager.Instance.matchInfo != null && FBNetworkManager.Instance.connectedPlayers.Count == 1, 100), TestWorld.Logged());
-		Assert.True(PSectorManager.isOnlineBattleMode);
-
-		// The other player's device (the other party of this process) lists the match and joins it;
-		// the host spawns its player object, through which the two devices talk.
-		NetworkManager other = new GameObject("OtherDevice").AddComponent<NetworkManager>();
-		other.StartMatchMaker();
-		other.matchMaker.ListMatches(0, 10, string.Empty, false, 0, 0, (ok, info, list) =>
-			other.matchMaker.JoinMatch(list[0].networkId, string.Empty, string.Empty, string.Empty, 0, 0, other.OnMatchJoined));
-		Assert.True(TestWorld.RunUntil(() => FBNetworkManager.Instance.m_NetPlayer != null, 100), TestWorld.Logged());
-		FBNetworkPlayer opponent = FBNetworkManager.Instance.m_NetPlayer;
-
-		// Its game sends its player's data (a player "Worf" with the same fleet): the lobby shows
-		// the two, and the opponent's user name is kept for the server's record of the battle.
-		FBPlayerData worf = JsonUtility.FromJson<FBPlayerData>(match.GetPayloadStr(null, true));
-		worf.playerName = "Worf";
-		worf.userName = "worf-1701";
-		opponent.CallCmdClientData(JsonUtility.ToJson(worf));
-		Assert.True(ui.lobbyPanel.activeSelf);
-		Assert.False(ui.searchingPanel.activeSelf);
-		Assert.Equal("Worf", ui.lobbyPanel.transform.Find("OpponentProfile/ProfileName").GetComponent<Text>().text);
-		Assert.Equal("worf-1701", match.opponentSKUserName);
-		Assert.Equal(Fleet.Length, match.clientPlayerData.shipsList.Count);
-
-		// Both engage: the battle scene loads with the two fleets, this device playing the host's.
-		ui.readyforBattleButton.Press();
-		Assert.True(ui.waitingPanelUNET.activeSelf);
-		opponent.CallCmdClientReady();
-		Assert.True(RunSeconds(30, () => SceneManager.GetActiveScene().name == nameof(Const.SCENE.PvP)
-			&& FBGameplayHandler.Instance() != null && FBGameplayHandler.Instance()._currentPlayerGo != null), TestWorld.Logged());
-		FBGameplayHandler battle = FBGameplayHandler.Instance();
-		Assert.Equal(FBGameplayHandler.BattleMode.ONLINE_MODE, battle._battleMode);
-		Assert.Equal(2 * Fleet.Length, battle._battleTurnOrderList.Count);
-		Assert.Equal(FBShipStateMachine.OnlinePlayerType.PLAYER1, battle._currentPlayerGo.GetComponent<FBShipStateMachine>()._onlinetype);
-		Assert.True(EngineLoop.LoggedExceptions.Count == 0, TestWorld.Logged());
-	}
+	// ---- J16: find an opponent (a player: OnlineBattleTests) ----
 
 	[Fact]
 	public void Rift_search_without_a_player_gives_a_bot_opponent_in_the_lobby_and_engage_loads_the_battle()
@@ -156,6 +108,8 @@ public class FleetBattleTests
 		Rift().Press();
 		Assert.Equal(LocalizationManager.Instance.GetText("DISABLE_PVP_MESSAGE"), Alert());
 		Assert.Null(FBOnlineGameplayHandler.Instance().botStartTimer);
+		Assert.Null(FBNetworkManager.Instance.matchMaker);      // nor an online search
+		Assert.False(ui.searchingPanel.activeSelf);
 
 		// Below the level that opens them.
 		ui = InTheSystem(Fleet);
@@ -163,6 +117,9 @@ public class FleetBattleTests
 		Rift().Press();
 		Assert.Equal(LocalizationManager.Instance.GetText("YOU_NEED_REACH") + " " + Hud.Instance().MIN_LVL_FOR_PVP, Alert());
 		Assert.Null(FBOnlineGameplayHandler.Instance().botStartTimer);
+		Assert.Null(FBNetworkManager.Instance.matchMaker);
+		Assert.False(ui.searchingPanel.activeSelf);
+		Assert.False(PSectorManager.isOnlineBattleMode);
 		Assert.False(ui.lobbyPanel.activeSelf);
 	}
 

@@ -89,6 +89,7 @@ public class OnlineBattleTests
 		Assert.True(FleetBattleTests.RunSeconds(60, () => FBUIManager.Instance().looseScreen.activeSelf), TestWorld.Logged());
 		Assert.False(FBUIManager.Instance().winScreen.activeSelf);
 		Assert.True(EngineLoop.LoggedExceptions.Count == 0, TestWorld.Logged());
+		GameServer.Stop();
 		send("Worf lost");
 	}
 }
