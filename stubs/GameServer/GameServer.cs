@@ -66,6 +66,7 @@ public static class GameServer
 		s_DataDir = Path.GetFullPath(dataDir);
 		s_StorageDir = Path.GetFullPath(storageDir);
 		Directory.CreateDirectory(s_StorageDir);
+		lock (s_Lock) Matchmaker.Clear();
 		BaseUrl = "http://127.0.0.1:" + port + "/";
 		s_Listener = new HttpListener();
 		s_Listener.Prefixes.Add(BaseUrl);

@@ -27,7 +27,9 @@ static class Matchmaker
 	static readonly List<Match> s_Matches = new List<Match>();
 	static long s_NextId = 1, s_NextNode = 1;
 
-	// Called under the server's lock.
+	// A new start of the server: no match yet. This and Answer are called under the server's lock.
+	public static void Clear() => s_Matches.Clear();
+
 	public static JsonObject Answer(string call, Dictionary<string, string> q)
 	{
 		Match m = s_Matches.FirstOrDefault(x => x.id == Long(q, "id"));
