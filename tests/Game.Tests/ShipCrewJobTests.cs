@@ -152,8 +152,8 @@ public class ShipCrewJobTests
 		NoErrors();
 	}
 
-	[Fact]
-	public void Making_a_fleet_ship_the_flagship_swaps_the_two_platforms_and_saves_the_flagship()
+	/// <summary>The returning player (Boot) with o116 bought and built earlier: it stands in the fleet.</summary>
+	internal static SessionShipSavedData BootWithFleetShip()
 	{
 		Boot();
 		SessionShipSavedData ships = SessionShipSavedData.Instance();
@@ -161,6 +161,13 @@ public class ShipCrewJobTests
 		ships.UpdateShipUnlockedStatus("o116", true);
 		ships.SaveShipPurchased("o116", true);
 		ships.SaveFleetShipData("o116");   // built, as its construction ends
+		return ships;
+	}
+
+	[Fact]
+	public void Making_a_fleet_ship_the_flagship_swaps_the_two_platforms_and_saves_the_flagship()
+	{
+		SessionShipSavedData ships = BootWithFleetShip();
 		SpaceStation station = Fleet();
 		Assert.Equal(("o395", "o116"), (station.allPlatformArray[0].shipCode, station.allPlatformArray[1].shipCode));
 
@@ -180,12 +187,7 @@ public class ShipCrewJobTests
 	[Fact]
 	public void A_scrapped_fleet_ship_pays_back_its_resale_value_and_leaves_the_fleet()
 	{
-		Boot();
-		SessionShipSavedData ships = SessionShipSavedData.Instance();
-		ships.UpdateShipPurchaseStatus("o116", true);   // a ship bought earlier, in the fleet
-		ships.UpdateShipUnlockedStatus("o116", true);
-		ships.SaveShipPurchased("o116", true);
-		ships.SaveFleetShipData("o116");   // built, as its construction ends
+		SessionShipSavedData ships = BootWithFleetShip();
 		SpaceStation station = Fleet();
 		var before = Stock();
 

@@ -127,12 +127,7 @@ public class ShipViewTests
 	[Fact]
 	public void The_chosen_flagship_is_the_ship_the_ship_view_loads_after_a_restart()
 	{
-		ShipJobTests.Boot();
-		SessionShipSavedData ships = SessionShipSavedData.Instance();
-		ships.UpdateShipPurchaseStatus("o116", true);   // a ship bought earlier, in the fleet
-		ships.UpdateShipUnlockedStatus("o116", true);
-		ships.SaveShipPurchased("o116", true);
-		ships.SaveFleetShipData("o116");   // built, as its construction ends
+		SessionShipSavedData ships = ShipCrewJobTests.BootWithFleetShip();
 		SpaceStation station = ShipCrewJobTests.Fleet();
 		ShipCrewJobTests.TapPlatform(station, 1);
 		ShipJobTests.Press(Hud.Instance().shipOptionpanel.transform.Find("FlagShipButton"));
