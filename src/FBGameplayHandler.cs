@@ -171,7 +171,8 @@ public class FBGameplayHandler : MonoBehaviour
 		for (int i = 0; i < _battleTurnOrderList.Count; i++)
 		{
 			FBShipStateMachine fbsm = _battleTurnOrderList[i].GetComponent<FBShipStateMachine>();
-			fbsm.index = i;
+			// The ship's place in its own side (the PvP tutorial tells the player's first and second ship by it).
+			fbsm.index = ownShips.Contains(_battleTurnOrderList[i]) ? ownShips.IndexOf(_battleTurnOrderList[i]) : otherShips.IndexOf(_battleTurnOrderList[i]);
 			if (fbsm.turnOrderText != null)
 			{
 				fbsm.turnOrderText.text = (i + 1).ToString();

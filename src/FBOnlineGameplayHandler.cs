@@ -353,6 +353,15 @@ public class FBOnlineGameplayHandler : MonoBehaviour
 			if (ship == null)
 				continue;
 			FBShipInfo shipInfo = BuildShipInfo(ship, null, false);
+			// The tutorial's bots fall to its scripted shots (TutorialPVPGamePlay): the first ship's
+			// long-range shot takes a bot's shield and its short-range shot the hull; the second ship's
+			// long-range shot takes the other bot, whose shield the tutorial strips. So a tutorial bot
+			// holds one long-range volley of shield and of hull.
+			if (!(bool)TutorialSessionSavedData.Instance().GetTutorialData("PVPCOMPLETED"))
+			{
+				shipInfo.maxShieldPoints = shipInfo._longRangeVolleyShieldDamage;
+				shipInfo.maxHealthPoints = shipInfo._longRangeVolleyHullDamage;
+			}
 			shipInfo.healthPoints = shipInfo.maxHealthPoints;
 			shipInfo.shieldPoints = shipInfo.maxShieldPoints;
 			shipInfo.shipAbilityCodeList.Clear();

@@ -161,7 +161,7 @@ public class TutorialPlayTests
 	}
 
 	[Fact]
-	public void The_pvp_tutorial_from_the_rift_finds_a_bot_and_plays_the_battle_s_moves_and_shots_up_to_the_second_ship_s_shot()
+	public void The_pvp_tutorial_from_the_rift_finds_a_bot_and_wins_the_battle_by_the_moves_and_shots_it_points_at()
 	{
 		PastTheShipView(Const.TUTORIAL_FLEETSETUP_COMPLETED, Const.TUTORIAL_SYS_COMPLETED, Const.TUTORIAL_AM_INTRO_DONE, Const.TUTORIAL_AM_COMPLETED);
 		TutorialSessionSavedData.Instance().SaveTutorialData("NOOFTUTMAPFINISHED", 2);
@@ -181,11 +181,9 @@ public class TutorialPlayTests
 		Assert.True(TestWorld.RunUntil(() => Tutorial.IsCurrentState<TutorialPVPIntroduction>(), 60), TestWorld.Logged());
 
 		GameObject hand() => Object.FindObjectsOfType<Animator>().FirstOrDefault(a => a.name == "HandGestures(Clone)" && a.gameObject.activeInHierarchy)?.gameObject;
-		// Not yet to PVPCOMPLETED: after the second ship's shot its turn cannot end (End Turn hidden and
-		// the turn timer paused by the tutorial) unless both bots are down, which the master data's
-		// damage does not give.
-		string lastShot = LocalizationManager.Instance.GetText("PVP_TUTORIAL_GAMEPLAY7");
-		FollowUntil(() => Tutorial.IsCurrentState<TutorialPVPGamePlay>() && Tutorial.TutorialText.text == lastShot && !Tutorial.tutorialpanel.activeInHierarchy, () =>
+		// The first ship's shots, its move and the second ship's officer ability and shot, as the
+		// tutorial points at them; then its Continue on the won battle.
+		FollowUntil(() => Saved(Const.TUTORIAL_PVP_COMPLETED), () =>
 		{
 			if (MainDriver.Instance().IsInSystem())
 			{
@@ -199,14 +197,13 @@ public class TutorialPlayTests
 			// A ship on its way is waited for; a hand over a ship is a tap on that ship.
 			if (FBGameplayHandler.Instance()._currentPlayerGo.GetComponent<FBShipStateMachine>().IsCurrentState<FBShipStateMove>()) return true;
 			FBShipStateMachine ship = hand() == null ? null : Object.FindObjectsOfType<FBShipStateMachine>().FirstOrDefault(f => (f.transform.position - hand().transform.position).magnitude < 0.01f);
-			// With nothing pointed at, the player's ship fires at an enemy in its range (the battle goes on until it is won).
-			FBShipStateMachine current = FBGameplayHandler.Instance()._currentPlayerGo.GetComponent<FBShipStateMachine>();
-			if (ship == null && hand() == null && !Tutorial.tutorialpanel.activeInHierarchy && current._type == FBShipStateMachine.PlayerType.PLAYER
-				&& current.IsCurrentState<FBShipStateActive>() && current.inLR_Enemies != null && current.inLR_Enemies.Count > 0)
-				ship = current.inLR_Enemies[0].GetComponent<FBShipStateMachine>();
 			if (ship == null) return false;
 			TestWorld.Tap(ship.transform.position);
 			return true;
 		}, 400);
+
+		// Both bots down, the player's two ships still in the battle.
+		Assert.Equal(0, FBGameplayHandler.Instance()._opponentCount);
+		Assert.Equal(2, Object.FindObjectsOfType<FBShipStateMachine>().Count(f => f._type == FBShipStateMachine.PlayerType.PLAYER && f.GetHealthPoints() > 0));
 	}
 }
