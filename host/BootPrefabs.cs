@@ -20,10 +20,16 @@ public static partial class SceneRoots
 			go.GetComponent<SoundManager>().musicClips = clips;
 		}, ". : SoundManager, DontDestroyOnLoad");
 		// The tutorial's root (TutorialManager): its background and the state machine, with the intro
-		// screens' backgrounds.
-		Prefab("TutorialSM", go => go.GetComponent<TutorialStateMachine>().introBackgrounds =
-			Enumerable.Range(1, 3).Select(i => Sprite.Placeholder("IntroBackground" + i)).ToArray(),
-			". : RectTransform, Image, TutorialStateMachine");
+		// screens' backgrounds and the seconds after which each away mission map's timed line goes on
+		// by itself (10, as the away mission's intro).
+		Prefab("TutorialSM", go =>
+		{
+			TutorialStateMachine tutorial = go.GetComponent<TutorialStateMachine>();
+			tutorial.introBackgrounds = Enumerable.Range(1, 3).Select(i => Sprite.Placeholder("IntroBackground" + i)).ToArray();
+			tutorial.AMMap1SkipTimer = new[] { 10, 10, 10, 10 };
+			tutorial.AMMap2SkipTimer = new[] { 10, 10, 10, 10, 10 };
+			tutorial.AMMap3SkipTimer = new[] { 10, 10 };
+		}, ". : RectTransform, Image, TutorialStateMachine");
 		// The hidden key holder LocalizationManager.AddText puts under each translated label.
 		Prefab("LocalizeText");
 

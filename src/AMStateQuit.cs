@@ -15,6 +15,7 @@ public class AMStateQuit : State
 		base.Enter();
 
 		AMManager am = AMManager.Instance();
+		bool won = am.isMissionCompletedSuccessfully;
 		SessionAwayMissionData sessionData = SessionAwayMissionData.getSessionAwayMissionData();
 		// A finished mission was reset by the result screen and is not saved again.
 		if (!am.showWinLoosePopup && !am.isMissionFailed && am._combatCharsList != null)
@@ -43,6 +44,21 @@ public class AMStateQuit : State
 		Hud.Instance().enableCommonHudCanvas(true);
 		MainDriver.Instance().setLoadingHint(0);
 		MainDriver.Instance().systemAssetDownloader.LoadAssetBundle(new Dictionary<int, object>());
+
+		// Out of a map of the away mission's tutorial its state goes idle; a map won counts as
+		// played (the planet's next visit loads the next one), the last (master value
+		// TutorialMapsTotalCount) completes the tutorial.
+		if (!MainDriver.Instance().IsAwayMissionTutorialCompleted())
+		{
+			MainDriver.Instance()._tutManager.FireEvent("LOADSYSTEM");
+			if (won)
+			{
+				int maps = int.Parse(TutorialSessionSavedData.Instance().GetTutorialData(Const.TUTORIAL_STEP_NO_OF_TUTMAP_FINISHED).ToString()) + 1;
+				TutorialSessionSavedData.Instance().SaveTutorialData(Const.TUTORIAL_STEP_NO_OF_TUTMAP_FINISHED, maps);
+				if (maps >= MVController.Instance().getMasterValueBasedOnKey(MVController.TUTORLAL_MAPS_TOTAL_COUNT))
+					TutorialSessionSavedData.Instance().SaveTutorialData(Const.TUTORIAL_AM_COMPLETED, true);
+			}
+		}
 	}
 
 	public override void Execute()

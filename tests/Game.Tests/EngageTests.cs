@@ -56,8 +56,8 @@ public class EngageTests
 	public void The_mission_of_planet_o74_loads_its_map_from_the_planets_bundle()
 	{
 		AMManager am = EngageOn("o74", "o3001");
-		Assert.Equal("o501", am.mapCode);
-		Assert.Equal("MAP_o501", am.currentAMMapObject.name.Replace("(Clone)", ""));
+		Assert.Equal("o504", am.mapCode);
+		Assert.Equal("MAP_o504", am.currentAMMapObject.name.Replace("(Clone)", ""));
 		Assert.Equal((int)PSectorManager.SECTOR_STATE_SAVE.SECTOR_MISSION_ACTIVE, PlanetSessionSavedData.Instance().getPlanetData("o74").planetState);
 	}
 }
