@@ -146,18 +146,77 @@ public class TutorialPlayTests
 	}
 
 	[Fact]
-	public void The_away_mission_tutorial_shows_the_objectives_and_hands_the_first_officer_its_first_move()
+	public void The_away_mission_tutorial_plays_its_two_maps_from_the_objectives_to_its_completion()
 	{
 		ThroughTheSystemTutorial();
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInAwayMission() && Tutorial.IsCurrentState<AMTutorialIntroduction>(), 900), TestWorld.Logged());
+		Assert.Equal("o504", AMManager.Instance().mapCode);
 
-		// The objectives button, its text, its close; then the map's first arrow. (Not yet to
-		// AMCOMPLETED: the scripted moves are the tutorial maps', which data/maps does not hold.)
-		Button arrow() => Tutorial.IsCurrentState<AMTutorialStateMap2>() ? Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.transform.parent?.name == "DirectionButtonPanel" && b.enabled) : null;
-		FollowUntil(() => arrow() != null && Object.FindObjectsOfType<Animator>().Any(a => a.name == "HandGestures(Clone)" && a.gameObject.activeInHierarchy
-			&& a.transform.parent == arrow().transform.parent));
-		Assert.Equal("NE", arrow().name);
-		Assert.Equal(0, int.Parse(TutorialSessionSavedData.Instance().GetTutorialData("NOOFTUTMAPFINISHED").ToString()));
+		// The objectives; the first map's moves, its two Klingons shot, the outcrop cropped; the
+		// beam-out and the result screen's: back in the system, one map played.
+		FollowUntil(() => MainDriver.Instance().IsInSystem() && PSectorManager.Instance()?.planetsPanel != null && AwayMissionTests.Planet("o74") != null, AwayMove, 300);
+		Assert.Equal(1, int.Parse(TutorialSessionSavedData.Instance().GetTutorialData("NOOFTUTMAPFINISHED").ToString()));
+		Assert.False(Saved(Const.TUTORIAL_AM_COMPLETED));
+
+		// The planet probed again; its mission panel holds the two officers of the first: engage.
+		AwayMissionTests.Probe(AwayMissionTests.Planet("o74"));
+		PSectorManager.Instance().AwayMissionSelectionPanel.transform.Find("AwayMission/NextButton").GetComponent<Button>().Press();
+		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInAwayMission() && Tutorial.IsCurrentState<AMTutorialStateMap1>(), 900), TestWorld.Logged());
+		Assert.Equal("o505", AMManager.Instance().mapCode);
+
+		// The second map: each officer to its alien device, hacked in order; the beam-out.
+		FollowUntil(() => Saved(Const.TUTORIAL_AM_COMPLETED), AwayMove, 300);
+		Assert.Equal(2, int.Parse(TutorialSessionSavedData.Instance().GetTutorialData("NOOFTUTMAPFINISHED").ToString()));
+		Assert.True(MainDriver.Instance().IsAwayMissionTutorialCompleted());
+		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInSystem(), 900), TestWorld.Logged());
+	}
+
+	/// <summary>
+	/// A move of the away mission's tutorial that Follow does not make: an officer's interaction
+	/// waited for (its seconds run on the wall clock), the result screen's beam-out, with no hand and
+	/// no line up the action the interactable's popup leaves on or the question's continue; a hand
+	/// over the HUD points at the bulb that is on, a hand over the combat canvas at the enemy in the
+	/// officer's range.
+	/// </summary>
+	static bool AwayMove()
+	{
+		if (!MainDriver.Instance().IsInAwayMission() || PlayerManager.Instance()?.currentPlayerGO == null) return false;
+		GameObject hand = Object.FindObjectsOfType<Animator>().FirstOrDefault(a => a.name == "HandGestures(Clone)" && a.gameObject.activeInHierarchy)?.gameObject;
+		PlayerStateMachine current = PlayerManager.Instance().currentPlayerGO.GetComponent<PlayerStateMachine>();
+		for (var clock = System.Diagnostics.Stopwatch.StartNew(); current.IsCurrentState<PlayerStateInteracting>() && clock.Elapsed.TotalSeconds < 10; System.Threading.Thread.Sleep(20))
+			EngineLoop.RunFrames(2);
+		if (!current.IsCurrentState<PlayerStateIdle>() && !current.IsCurrentState<PlayerStateAttack>()) return true;
+		bool speaking = Tutorial.tutorialpanel != null && Tutorial.tutorialpanel.activeInHierarchy && Tutorial.TutorialNextButton.gameObject.activeInHierarchy;
+		WinLoosePopUp result = Object.FindObjectOfType<WinLoosePopUp>();
+		if (result != null)
+		{
+			result.transform.Find("PopUpBG/DoubleFrame/BeamOut").GetComponent<Button>().Press();
+			return true;
+		}
+		if (hand == null && !speaking && PopUp.IsPopupExists() && PopUp.Instance()._popupObject != null)
+		{
+			Button choice = PopUp.Instance()._popupObject.GetComponentsInChildren<Button>().FirstOrDefault(b => b.name == "InitiateButton" && b.IsInteractable())
+				?? PopUp.Instance()._popupObject.transform.Find("Panel/Button2")?.GetComponent<Button>();
+			if (choice == null || !choice.IsInteractable()) return false;
+			choice.Press();
+			return true;
+		}
+		if (hand == null || hand.transform.parent == null) return false;
+		if (hand.transform.parent == Hud.Instance().transform)
+		{
+			GameObject bulb = Object.FindObjectsOfType<BoxCollider2D>().Select(b => b.gameObject).FirstOrDefault(b => b.name == "popupAction" && b.activeInHierarchy);
+			if (bulb == null) return false;
+			TestWorld.Tap(bulb.transform.position);
+			return true;
+		}
+		if (hand.transform.parent.name == "CombatCanvas")
+		{
+			EnemyStateMachine enemy = current.inRangeEnemies.FirstOrDefault(e => e.IsEnemyAlive());
+			if (enemy == null) return false;
+			TestWorld.Tap(enemy.transform.position);
+			return true;
+		}
+		return false;
 	}
 
 	[Fact]
