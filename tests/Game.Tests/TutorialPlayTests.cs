@@ -173,7 +173,7 @@ public class TutorialPlayTests
 
 	/// <summary>
 	/// A move of the away mission's tutorial that Follow does not make: an officer's interaction
-	/// waited for (its seconds run on the wall clock), the result screen's beam-out, with no hand and
+	/// waited for (its clock's seconds passed with the frames), the result screen's beam-out, with no hand and
 	/// no line up the action the interactable's popup leaves on or the question's continue; a hand
 	/// over the HUD points at the bulb that is on, a hand over the combat canvas at the enemy in the
 	/// officer's range.
@@ -183,8 +183,11 @@ public class TutorialPlayTests
 		if (!MainDriver.Instance().IsInAwayMission() || PlayerManager.Instance()?.currentPlayerGO == null) return false;
 		GameObject hand = Object.FindObjectsOfType<Animator>().FirstOrDefault(a => a.name == "HandGestures(Clone)" && a.gameObject.activeInHierarchy)?.gameObject;
 		PlayerStateMachine current = PlayerManager.Instance().currentPlayerGO.GetComponent<PlayerStateMachine>();
-		for (var clock = System.Diagnostics.Stopwatch.StartNew(); current.IsCurrentState<PlayerStateInteracting>() && clock.Elapsed.TotalSeconds < 10; System.Threading.Thread.Sleep(20))
-			EngineLoop.RunFrames(2);
+		for (int second = 0; current.IsCurrentState<PlayerStateInteracting>() && second < 10; second++)
+		{
+			foreach (Timer t in TimerManager.Instance().m_timerList.ToArray()) t.updateTimer(1);   // a second of the clock the timers read
+			EngineLoop.RunFrames(60);
+		}
 		if (!current.IsCurrentState<PlayerStateIdle>() && !current.IsCurrentState<PlayerStateAttack>()) return true;
 		bool speaking = Tutorial.tutorialpanel != null && Tutorial.tutorialpanel.activeInHierarchy && Tutorial.TutorialNextButton.gameObject.activeInHierarchy;
 		WinLoosePopUp result = Object.FindObjectOfType<WinLoosePopUp>();
