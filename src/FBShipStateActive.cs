@@ -115,8 +115,8 @@ public class FBShipStateActive : State
                                 }
                                 _instance.StartAttack(_enemyHit.collider.gameObject, t);
                                 // The PvP tutorial waits for a shot at a short-range enemy as well as a long-range one.
-                                if (_enemyHit.collider.gameObject.GetComponent<FBShipStateMachine>()._rangeType == FBShipStateMachine.InRangeType.LONG_RANGE
-                                    || _enemyHit.collider.gameObject.GetComponent<FBShipStateMachine>()._rangeType == FBShipStateMachine.InRangeType.SHORT_RANGE)
+                                FBShipStateMachine.InRangeType range = _enemyHit.collider.gameObject.GetComponent<FBShipStateMachine>()._rangeType;
+                                if (range == FBShipStateMachine.InRangeType.LONG_RANGE || range == FBShipStateMachine.InRangeType.SHORT_RANGE)
                                 {
                                     if ((MainDriver.Instance().IsInPvP() && (!MainDriver.Instance().IsPvPTutorialCompleted())))
                                         MainDriver.Instance()._tutManager.FireEvent("ENEMYSHOOT_PVP");

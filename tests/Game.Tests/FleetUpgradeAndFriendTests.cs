@@ -147,13 +147,7 @@ public class FleetUpgradeAndFriendTests
 	{
 		Meta.UpToSocial(Hud);
 		string folder = EngineSettings.PersistentDataPath, device = folder + "-second";
-		foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
-		{
-			string relative = Path.GetRelativePath(folder, file);
-			if (relative == "device-id.txt" || relative.StartsWith("server") || relative.StartsWith("facebook")) continue;
-			Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(device, relative)));
-			File.Copy(file, Path.Combine(device, relative));
-		}
+		TestWorld.CopyFolder(folder, device, "device-id.txt", "server", "facebook");
 		return device;
 	}
 

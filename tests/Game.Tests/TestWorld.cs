@@ -225,12 +225,15 @@ public static class TestWorld
 			&& MainDriver.Instance().sceneLoading == nameof(Const.SCENE.ShipView) && Ship.Instance() != null, 900), Logged());
 	}
 
-	static void CopyFolder(string from, string to)
+	/// <summary>Copies the folder's files, less those whose path in it starts with one of leaveOut.</summary>
+	internal static void CopyFolder(string from, string to, params string[] leaveOut)
 	{
 		Directory.CreateDirectory(to);
 		foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
 		{
-			string target = Path.Combine(to, Path.GetRelativePath(from, file));
+			string relative = Path.GetRelativePath(from, file);
+			if (Array.Exists(leaveOut, relative.StartsWith)) continue;
+			string target = Path.Combine(to, relative);
 			Directory.CreateDirectory(Path.GetDirectoryName(target));
 			File.Copy(file, target, true);
 		}
