@@ -442,6 +442,8 @@ public class SVPlayerManager : MonoBehaviour
 				if (sourceRSM.assignedCharacters.Contains (crew))
 					sourceRSM.assignedCharacters.Remove (crew);
 				var room = crew._crewRoomParent.GetComponent <RoomStateMachine> ();
+				// The builder's change to work after its spawn (updateCharacter) is cancelled, or it would work at home.
+				crew.CancelInvoke ("ChangeStateWhileSpawning");
 				MovePlayerDirectlyToRoom (room, crew);
 				if (!room.assignedCharacters.Contains (crew))
 					room.assignedCharacters.Add (crew);

@@ -69,6 +69,23 @@ public class ShipRoomJobTests
 	}
 
 	[Fact]
+	public void Builders_of_rooms_finished_at_once_go_home_free_and_a_third_room_is_built()
+	{
+		Boot();
+		Finish(Build("o2"));
+		EngineLoop.RunFrames(30);   // past the builder's spawn delay
+		Finish(Build("o1"));
+		EngineLoop.RunFrames(30);
+
+		Assert.All(SVPlayerManager.Instance()._crewList, c => Assert.True(c.GetComponent<SVPlayerStateMachine>().IsCurrentState<SVPlayerStateIdle>(), c.name));
+		int placed = Ship.Instance().placedRoomsList.Count;
+		RoomStateMachine third = Build("o1");
+		Assert.Equal(placed + 1, Ship.Instance().placedRoomsList.Count);
+		Assert.True(third.IsCurrentState<RoomStateConstructing>(), Errors());
+		NoErrors();
+	}
+
+	[Fact]
 	public void A_room_is_not_upgraded_before_the_player_level_that_unlocks_it()
 	{
 		Boot(level: 1);
