@@ -122,7 +122,10 @@ public static partial class SceneRoots
 					"{go_SideButtonPanel}/Build Button : Animator, SideButtonAnimationEvent @ Open entry: OnButtonAnimationCompleted",
 					"{go_SideButtonPanel}/Abort Button : Animator, Button, SideButtonAnimationEvent @ Open entry: OnButtonAnimationCompleted",
 					"{go_SideButtonPanel}/Ship Button : Animator, SideButtonAnimationEvent @ Open entry: OnButtonAnimationCompleted",
-					"StorePanelRoot/StorePanel : Animator",
+					// Its clips: open, and close, which ends in the store's storeClosed (before the 0.75 s
+					// that Hud.BuildButtonAction waits for it).
+					"StorePanelRoot/StorePanel : Animator @ Open on storeAnimState=1",
+					"StorePanelRoot/StorePanel @ Close on storeAnimState=-1 after 0.5: storeClosed",
 					"StorePanelRoot/StorePanel/CloseButton/CloseButton (1) : Button",
 					"StorePanelRoot/StorePanel/TabHolder/CommandTab/CommandCounter/Text : Text",
 					"StorePanelRoot/StorePanel/TabHolder/ResearchTab/ResearchCounter/Text : Text",
@@ -388,7 +391,8 @@ public static partial class SceneRoots
 	///                          a scene object, in the scene), with the fixed argument when one is given;
 	///   " @ State[ entry][ on Param][ after Seconds][ then Next]: Event, Event"  a state of the object's
 	///                          animator controller: it plays on enable (entry), when the trigger or bool
-	///                          Param is set, or when asked for; its events are sent when it has played
+	///                          Param is set (Param=Value: the integer set to Value), or when asked for;
+	///                          its events are sent when it has played
 	///                          (Seconds, else Animator.DefaultStateLength), then Next plays;
 	///   " [hidden]"            a panel kept inactive until it is opened.
 	/// A path starting "{field}/" is under the object that serialized field of a root component links

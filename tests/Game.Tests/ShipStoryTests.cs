@@ -33,12 +33,15 @@ public class ShipStoryTests
 
 	// ---- J11 heal an officer in the sick bay ----
 
-	/// <summary>Kira (o3001) joins the crew with the given health (back from a mission), and the game starts again.</summary>
-	static SVPlayerStateMachine Wounded(int health)
+	/// <summary>Kira (o3001) and the other officers join the crew with the given health (back from a mission), and the game starts again.</summary>
+	static SVPlayerStateMachine Wounded(int health, params string[] others)
 	{
 		Boot();
-		SessionOfficerSavedData.Instance().SaveOfficerPurchased("o3001");
-		SessionOfficerSavedData.Instance().saveOfficerHealth("o3001", health);
+		foreach (string code in others.Append("o3001"))
+		{
+			SessionOfficerSavedData.Instance().SaveOfficerPurchased(code);
+			SessionOfficerSavedData.Instance().saveOfficerHealth(code, health);
+		}
 		Restart();
 		return SVPlayerManager.Instance().getPlayer("o3001");
 	}
@@ -46,10 +49,26 @@ public class ShipStoryTests
 	[Fact]
 	public void A_wounded_officer_pays_the_healing_cost_lies_in_a_sick_bed_and_is_saved_healthy_when_the_time_is_up()
 	{
-		SVPlayerStateMachine kira = Wounded(0);
+		string[] others = { "o3003", "o3004", "o3005", "o3006" };
+		SVPlayerStateMachine kira = Wounded(0, others);
 		GameObject sickBay = ShipView.Instance().GetStaticRoomWithType(ShipView.RoomType.SickBayRoom);
 		Assert.Equal(Const.SICKBAY_MAX_CAP, sickBay.GetComponentsInChildren<SickBed>().Length);
 		int command = Hud._CollectibleCommand;
+		// Each officer stands in a room of the ship (bridge, transporter or engineering); the list,
+		// opened again for each, shows its HEAL, which asks the cost (no, and the list closed).
+		foreach (string code in others.Append("o3001"))
+		{
+			SVPlayerStateMachine officer = SVPlayerManager.Instance().getPlayer(code);
+			Assert.True(officer != null, code + " is not aboard");
+			Assert.InRange((int)officer.associatedRoom.GetComponent<RoomStateMachine>().roomType, 19, 21);
+		}
+		foreach (string code in others)
+		{
+			CardButton(code);
+			Press(Popup("Button2"));
+			Press(Hud.storeCloseButton.transform);
+			EngineLoop.RunFrames(30);
+		}
 
 		CardButton("o3001");   // HEAL
 		Press(Popup("Button1"));

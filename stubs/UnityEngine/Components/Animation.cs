@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: Animator (no clips are played: it remembers the state last asked for, when,
 // and the parameters), AnimatorStateInfo and RuntimeAnimatorController. The states that the host gives an
 // animator with its object (AddStandInState: what its controller held) play as the engine plays them: the
-// entry state when the animator is enabled, a state when its trigger or bool parameter is set, the next
+// entry state when the animator is enabled, a state when its trigger or bool parameter is set (or its integer
+// parameter is set to the state's value, "Param=Value"), the next
 // state when one ends; when a state has played for its length its animation events are sent, by the
 // engine's rule, to the methods of that name on the object's scripts.
 using System;
@@ -123,7 +124,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Stand-in only: a state of this animator's controller. The entry state plays when the animator
-        /// is enabled; a state with a parameter plays when that trigger or bool is set; after length
+        /// is enabled; a state with a parameter plays when that trigger or bool is set (a parameter
+        /// "Name=Value": when that integer is set to Value); after length
         /// seconds (DefaultStateLength when 0) its events ("Method" or "Method(argument)") are sent to
         /// the object's scripts and the next state, if any, plays.
         /// </summary>
@@ -179,7 +181,7 @@ namespace UnityEngine
         public void SetBool(int id, bool value) => SetBool(Name(id), value);
         public bool GetBool(string name) => Get<bool>(name);
         public bool GetBool(int id) => GetBool(Name(id));
-        public void SetInteger(string name, int value) { parameters[name] = value; }
+        public void SetInteger(string name, int value) { parameters[name] = value; PlayOn(name + "=" + value); }
         public void SetInteger(int id, int value) => SetInteger(Name(id), value);
         public int GetInteger(string name) => Get<int>(name);
         public int GetInteger(int id) => GetInteger(Name(id));
