@@ -26,6 +26,7 @@ public class FacebookFriendsInfo : MonoBehaviour
             OnclickVisit();
         });
         visitButton.gameObject.SetActive(true);
+        challengeButton.onClick.AddListener(() => FacebookManager.Instance.ChallengeFriend(id, Facebook.Unity.OGActionType.SEND));
 
         id = profile.id;
     }

@@ -208,8 +208,8 @@ namespace Facebook.Unity
 		/// <summary>A request to accounts of this machine, while signed in.</summary>
 		public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
 		{
-			Record("AppRequest");
 			List<string> recipients = (to ?? new string[0]).ToList();
+			Record("AppRequest " + string.Join(",", recipients));
 			if (!IsLoggedIn) Answer(callback, Result.NotLoggedIn());
 			else if (recipients.Count == 0 || recipients.Any(id => Account(id) == null))
 				Answer(callback, Result.Failed("No such recipient: " + string.Join(",", recipients)));

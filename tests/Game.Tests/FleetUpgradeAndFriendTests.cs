@@ -153,7 +153,7 @@ public class FleetUpgradeAndFriendTests
 
 	/// <summary>
 	/// A friend's ship: the player (the friend) signs in to Facebook; on the second device the other
-	/// player signs in, finds the first in the social screen's friends list and presses Visit: the
+	/// player signs in, finds the first in the social screen's friends list, challenges it and presses Visit: the
 	/// friend's session is downloaded and the friend's ship view stands.
 	/// </summary>
 	static FriendShip VisitFriend(string device)
@@ -169,6 +169,8 @@ public class FleetUpgradeAndFriendTests
 		Assert.True(TestWorld.RunUntil(() => friends.allFriendList.Count > 0, 300), Errors());
 		FacebookFriendsInfo row = Assert.Single(friends.allFriendList);
 		Assert.Equal((friend, name), (row._profileInfo.id, row.transform.Find("PlayerName").GetComponent<UnityEngine.UI.Text>().text));
+		row.challengeButton.Press();   // an app request to that friend
+		Assert.Contains("AppRequest " + friend, Facebook.Unity.FB.Calls);
 		row.visitButton.Press();
 		// The friend's rooms placed (PlaceRoom, 3 s after the ship), and their crew.
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInFriendShipView() && FriendShip.Instance() != null
