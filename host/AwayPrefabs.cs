@@ -105,14 +105,15 @@ public static partial class SceneRoots
 			"LaserBeam : LineRenderer", "Start : ParticleSystemRenderer", "End : ParticleSystemRenderer");
 		// The result of the mission: its title and rewards, the double-reward video, the injured
 		// officers (a row copied from the hidden first one) with the button that heals them for
-		// dilithium; Continue stays on the map, Beam Out leaves it (the tween closes child 1).
+		// dilithium, the officer found (shown when one was); Continue stays on the map, Beam Out
+		// leaves it (the tween closes child 1).
 		Prefab("Prefabs/AwayMission/WinLoosePopUp", ". : RectTransform, WinLoosePopUp", "Shade",
 			"PopUpBG/DoubleFrame/Title : Text", "PopUpBG/DoubleFrame/DoubleRewardsText : Text",
 			"PopUpBG/DoubleFrame/Scroll View/Viewport/Content/MissionCompletionText : Text",
 			"PopUpBG/DoubleFrame/videoButton : Image, Button", "PopUpBG/DoubleFrame/videoButton/Text : Text",
 			"PopUpBG/DoubleFrame/Continue : Image, Button => WinLoosePopUp.OnClickContinueButton", "PopUpBG/DoubleFrame/Continue/Text : Text",
 			"PopUpBG/DoubleFrame/BeamOut : Image, Button => WinLoosePopUp.OnClickExit", "PopUpBG/DoubleFrame/BeamOut/Text : Text",
-			"{officerGO}/OfficerImage : Image", "{officerFound} : Image",
+			"{officerGO}/OfficerImage : Image", "{officerGO} [hidden]", "{officerFound} : Image",
 			"{injuredPanel}/Officer : Image, Animator -> WinLoosePopUp.injuredOfficerGO", "{injuredPanel}/Officer/OfficerImage : Image",
 			"{injuredPanel}/Officer [hidden]", "{injuredPanel} [hidden]", "{healButton} : Image, Button", "{healButton}/Image/Cost : Text", "{healButton} [hidden]");
 		// The offer to revive a fallen officer (dilithium, video) or let it go.

@@ -249,6 +249,7 @@ public class AwayMissionPlayTests
 		Assert.True(am.amsm.IsCurrentState<AMStateMissionSuccess>(), PopUp.Instance()._popupObject?.name + " " + am.showWinLoosePopup + am.isRewardsPopupShown + StateOf(am.amsm) + Logged());
 		WinLoosePopUp result = UnityEngine.Object.FindObjectOfType<WinLoosePopUp>();
 		Assert.Equal("+20", result.commandTxt.text);
+		Assert.False(result.officerGO.activeInHierarchy);   // no officer found here: its box stays hidden
 		int points = int.Parse(result.pointsTxt.text.Substring(1));
 		Assert.True(points > 0);
 		int xp = Hud.Instance()._currentXP;
