@@ -289,13 +289,13 @@ public static partial class SceneRoots
 				// The battle's UI, found by path by FBMapManager and FleetBattleHudUI and linked to
 				// FBUIManager; the ability preview is placed through the canvas' camera. The arrows
 				// move the active ship, skip ends its turn, the input switch gives the arrows to the
-				// ship's own panel; the win screen's animation brings the exit button at its end.
+				// ship's own panel, abort quits the battle; the win screen's animation brings the exit button at its end.
 				Contents(canvas,
 					"DirectionButtonPanel -> FleetBattleHudUI.moveDirectionPanel",
 					"DirectionButtonPanel/NE => FBGameplayHandler.NorthEast", "DirectionButtonPanel/SE => FBGameplayHandler.SouthEast",
 					"DirectionButtonPanel/SW => FBGameplayHandler.SouthWest", "DirectionButtonPanel/NW => FBGameplayHandler.NorthWest",
 					"Banner/Text : Text", "Banner/Image : Image",
-					"EndTurnButton : Button => FBGameplayHandler.EndTurn", "AbortButton : Button", "ExitButton : Button -> FBUIManager.exitButton",
+					"EndTurnButton : Button => FBGameplayHandler.EndTurn", "AbortButton : Button => FleetBattleHudUI.Quit", "ExitButton : Button -> FBUIManager.exitButton",
 					"ChangeInputButton : Button => FleetBattleHudUI.ChangeInputMode", "ChangeInputButton/Text : Text", "inputModeText : Text",
 					". -> FBUIManager._canvasObj", "ShipAbilityPanel/Viewport -> FBUIManager._shipAbilityIconsViewport",
 					"OfficerAbilityPanel/Viewport -> FBUIManager._officerAbilityIconsViewport", "AbilityPreviewHolder -> FBUIManager.abilityPreviewHolder",

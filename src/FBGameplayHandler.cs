@@ -18,7 +18,8 @@ using System.Collections.Generic;
 /// Modes: BOTS_MODE (a battle against bots) is played as OFFLINE_MODE: the ships' code knows the
 /// player's ships (PlayerType.PLAYER) and the bots (PlayerType.BOTS) in that mode. ONLINE_MODE is
 /// the networked battle, where this device controls the host's ships (PLAYER1) when it is the host
-/// and the client's ships (PLAYER2) when it is the client. The mode is set when the handler starts,
+/// and the client's ships (PLAYER2) when it is the client; the other game makes the same moves,
+/// shots and ends of turn (FBNetworkPlayer). The mode is set when the handler starts,
 /// from PSectorManager.isOnlineBattleMode, because the ships are spawned before Init.
 /// </summary>
 public class FBGameplayHandler : MonoBehaviour
@@ -223,14 +224,27 @@ public class FBGameplayHandler : MonoBehaviour
 	/// <summary>
 	/// Passes the turn from the active ship to the next ship in the turn order. The turn passes at
 	/// most once per frame, so the several callers that notice the end of a turn in the same frame
-	/// do not skip a ship.
+	/// do not skip a ship. Online, the game that plays the active ship ends its turn (End Turn, no
+	/// action points left, its turn timer) and tells the other game, which passes the turn when it
+	/// hears of it (fromOtherGame, FBNetworkPlayer), not on its own.
 	/// </summary>
-	public void ChangeBattlePlayerTurn()
+	public void ChangeBattlePlayerTurn(bool fromOtherGame = false)
 	{
 		if (!isInitialised || isGameOver)
 			return;
 		if (lastTurnChangeFrame == Time.frameCount)
 			return;
+		if (_battleMode == BattleMode.ONLINE_MODE && _currentPlayerGo != null && !fromOtherGame)
+		{
+			FBShipStateMachine ship = _currentPlayerGo.GetComponent<FBShipStateMachine>();
+			if (!IsControlledHere(ship))
+				return;
+			FBNetworkPlayer netPlayer = FBNetworkManager.Instance.m_NetPlayer;
+			if (netPlayer.isServer)
+				netPlayer.CallRpcEndTurn(ship._onlinetype, ship.index);
+			else
+				netPlayer.CallCmdEndTurn(ship._onlinetype, ship.index);
+		}
 		lastTurnChangeFrame = Time.frameCount;
 
 		if (_currentPlayerGo != null)
@@ -585,16 +599,28 @@ public class FBGameplayHandler : MonoBehaviour
 		MoveCurrentShip(6);
 	}
 
+	// Online the player moves the ships of the own side, and the other game makes the same move.
 	private void MoveCurrentShip(int direction)
 	{
 		if (isGameOver || _currentPlayerGo == null)
 			return;
 		FBShipStateMachine fbsm = _currentPlayerGo.GetComponent<FBShipStateMachine>();
+		bool online = _battleMode == BattleMode.ONLINE_MODE;
+		if (online && !IsControlledHere(fbsm))
+			return;
 		if (fbsm._type != FBShipStateMachine.PlayerType.BOTS)
 		{
 			SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_TAP_MOVE_CHARACTER);
 		}
 		fbsm._inputDirection = direction;
 		fbsm.MovePlayer();
+		if (online && fbsm.IsCurrentState<FBShipStateMove>())
+		{
+			FBNetworkPlayer netPlayer = FBNetworkManager.Instance.m_NetPlayer;
+			if (netPlayer.isServer)
+				netPlayer.CallRpcMove(fbsm._onlinetype, fbsm.index, direction);
+			else
+				netPlayer.CallCmdMove(fbsm._onlinetype, fbsm.index, direction);
+		}
 	}
 }

@@ -94,6 +94,10 @@ public class FBMapManager : MonoBehaviour {
 		_directionBtnnPanel	=	_fbCanvasGO.transform.Find("DirectionButtonPanel").gameObject;
 		skipTurnBtn 		= 	_fbCanvasGO.transform.Find("EndTurnButton").GetComponent<Button>();
 		abortBtn 			= 	_fbCanvasGO.transform.Find("AbortButton").GetComponent<Button>();
+		// The HUD's side Abort (shown in the battle) quits the battle as the canvas' Abort does.
+		Button sideAbort = Hud.Instance().go_SideButtonPanel.abortButtonObject.GetComponent<Button>();
+		sideAbort.onClick.RemoveAllListeners();
+		sideAbort.onClick.AddListener(FleetBattleHudUI.Instance().Quit);
 
 		InitCurrentMap();
 		FleetBattleHudUI.Instance()._screenInputMode=true;

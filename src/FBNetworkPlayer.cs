@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.Networking;
+using System.Collections.Generic;
 
 /// <summary>
 /// The networked player of an online fleet battle: one per connected player, spawned by
@@ -162,44 +163,126 @@ public class FBNetworkPlayer : NetworkBehaviour
 		}
 	}
 
-	// ---- the battle: the other player's attacks and abilities ----
+	// ---- the battle: the other player's moves, ends of turn, attacks and abilities ----
+	// A ship is told by its side (_onlinetype) and its place in that side (index), the same in both
+	// games (both fleets may hold ships of one code). Each game sends what its player does with the
+	// own side's ships; the other game plays it in the order sent, each once its copy of the ship
+	// has come as far (its turn started, its last move or shot played out), as the two games run a
+	// few frames apart.
 
-	public void CallCmdAttack(string targetShipCode, string selectedShipCode)
+	private readonly Queue<KeyValuePair<FBShipStateMachine, System.Action<FBShipStateMachine>>> received = new Queue<KeyValuePair<FBShipStateMachine, System.Action<FBShipStateMachine>>>();
+
+	void Update()
 	{
-		if (isServer) CmdAttack(targetShipCode, selectedShipCode);
-		else SendCommand("CmdAttack", targetShipCode, selectedShipCode);
+		while (received.Count > 0)
+		{
+			FBShipStateMachine ship = received.Peek().Key;
+			if (ship != null && !ship._isDead)
+			{
+				FBGameplayHandler handler = FBGameplayHandler.Instance();
+				bool ready = ship.IsCurrentState<FBShipStateActive>() || (ship.IsCurrentState<FBShipStateMove>() && ship._playerPathFinder.solvedPath.Count == 0);
+				if (handler == null || handler._currentPlayerGo != ship.gameObject || !ready)
+					return;
+				received.Peek().Value(ship);
+			}
+			received.Dequeue();
+		}
 	}
 
-	public void CallRpcAttack(string targetShipCode, string selectedShipCode)
+	private void Receive(FBShipStateMachine.OnlinePlayerType side, int index, System.Action<FBShipStateMachine> action)
 	{
-		RpcAttack(targetShipCode, selectedShipCode);
-		SendRpc("RpcAttack", targetShipCode, selectedShipCode);
+		received.Enqueue(new KeyValuePair<FBShipStateMachine, System.Action<FBShipStateMachine>>(FindShip(side, index), action));
 	}
 
-	private void CmdAttack(string targetShipCode, string selectedShipCode)
+	public void CallCmdMove(FBShipStateMachine.OnlinePlayerType side, int index, int direction)
 	{
-		Attack(targetShipCode, selectedShipCode);
+		if (isServer) CmdMove(side, index, direction);
+		else SendCommand("CmdMove", side, index, direction);
 	}
 
-	private void RpcAttack(string targetShipCode, string selectedShipCode)
+	public void CallRpcMove(FBShipStateMachine.OnlinePlayerType side, int index, int direction)
+	{
+		RpcMove(side, index, direction);
+		SendRpc("RpcMove", side, index, direction);
+	}
+
+	private void CmdMove(FBShipStateMachine.OnlinePlayerType side, int index, int direction)
+	{
+		Move(side, index, direction);
+	}
+
+	private void RpcMove(FBShipStateMachine.OnlinePlayerType side, int index, int direction)
 	{
 		if (isServer) return;
-		Attack(targetShipCode, selectedShipCode);
+		Move(side, index, direction);
 	}
 
-	// The active ship (the other player's) fires at the ship it selected; the shot hits the target
-	// its line of sight gave on the other device.
-	private void Attack(string targetShipCode, string selectedShipCode)
+	private void Move(FBShipStateMachine.OnlinePlayerType side, int index, int direction)
 	{
-		FBGameplayHandler handler = FBGameplayHandler.Instance();
-		if (handler == null || handler._currentPlayerGo == null)
-			return;
-		FBShipStateMachine attacker = handler._currentPlayerGo.GetComponent<FBShipStateMachine>();
-		FBShipStateMachine target = FindShip(targetShipCode, attacker._onlinetype, false);
-		FBShipStateMachine selected = FindShip(selectedShipCode, attacker._onlinetype, false);
-		if (target == null || selected == null)
-			return;
-		attacker.StartAttack(selected.gameObject, target.gameObject);
+		Receive(side, index, ship => { ship._inputDirection = direction; ship.MovePlayer(); });
+	}
+
+	public void CallCmdEndTurn(FBShipStateMachine.OnlinePlayerType side, int index)
+	{
+		if (isServer) CmdEndTurn(side, index);
+		else SendCommand("CmdEndTurn", side, index);
+	}
+
+	public void CallRpcEndTurn(FBShipStateMachine.OnlinePlayerType side, int index)
+	{
+		RpcEndTurn(side, index);
+		SendRpc("RpcEndTurn", side, index);
+	}
+
+	private void CmdEndTurn(FBShipStateMachine.OnlinePlayerType side, int index)
+	{
+		EndTurn(side, index);
+	}
+
+	private void RpcEndTurn(FBShipStateMachine.OnlinePlayerType side, int index)
+	{
+		if (isServer) return;
+		EndTurn(side, index);
+	}
+
+	private void EndTurn(FBShipStateMachine.OnlinePlayerType side, int index)
+	{
+		Receive(side, index, ship => FBGameplayHandler.Instance().ChangeBattlePlayerTurn(true));
+	}
+
+	// The attacker fires at the ship the player tapped (selected), and the shot hits the target that
+	// the line of sight gave in the attacker's game; both of the target's side.
+	public void CallCmdAttack(FBShipStateMachine.OnlinePlayerType side, int index, FBShipStateMachine.OnlinePlayerType targetSide, int target, int selected)
+	{
+		if (isServer) CmdAttack(side, index, targetSide, target, selected);
+		else SendCommand("CmdAttack", side, index, targetSide, target, selected);
+	}
+
+	public void CallRpcAttack(FBShipStateMachine.OnlinePlayerType side, int index, FBShipStateMachine.OnlinePlayerType targetSide, int target, int selected)
+	{
+		RpcAttack(side, index, targetSide, target, selected);
+		SendRpc("RpcAttack", side, index, targetSide, target, selected);
+	}
+
+	private void CmdAttack(FBShipStateMachine.OnlinePlayerType side, int index, FBShipStateMachine.OnlinePlayerType targetSide, int target, int selected)
+	{
+		Attack(side, index, targetSide, target, selected);
+	}
+
+	private void RpcAttack(FBShipStateMachine.OnlinePlayerType side, int index, FBShipStateMachine.OnlinePlayerType targetSide, int target, int selected)
+	{
+		if (isServer) return;
+		Attack(side, index, targetSide, target, selected);
+	}
+
+	private void Attack(FBShipStateMachine.OnlinePlayerType side, int index, FBShipStateMachine.OnlinePlayerType targetSide, int target, int selected)
+	{
+		Receive(side, index, ship =>
+		{
+			FBShipStateMachine targetShip = FindShip(targetSide, target), selectedShip = FindShip(targetSide, selected);
+			if (targetShip != null && selectedShip != null)
+				ship.StartAttack(selectedShip.gameObject, targetShip.gameObject);
+		});
 	}
 
 	public void CallCmdApplyAbilityOnButtonClick(string shipCode, ShipAbility shipAbility, int actionPoints)
@@ -256,6 +339,15 @@ public class FBNetworkPlayer : NetworkBehaviour
 		FBShipStateMachine fbsm = FindShip(shipCode, FBShipStateMachine.OnlinePlayerType.PLAYER1, true);
 		if (fbsm != null)
 			FBShipManager.Instance().ApplyOfficerAbility(abilityCode, fbsm, actionPoints);
+	}
+
+	// A ship of the battle by its side and its place in that side.
+	private static FBShipStateMachine FindShip(FBShipStateMachine.OnlinePlayerType side, int index)
+	{
+		if (FBShipManager.Instance()._playerList == null)
+			return null;
+		GameObject ship = FBShipManager.Instance()._playerList.Find(s => s.GetComponent<FBShipStateMachine>()._onlinetype == side && s.GetComponent<FBShipStateMachine>().index == index);
+		return ship != null ? ship.GetComponent<FBShipStateMachine>() : null;
 	}
 
 	// A living ship of the battle by its code, of the given side (sameSide) or of the other side.

@@ -110,7 +110,8 @@ public class FBShipStateActive : State
                                 {
                                     if (FBNetworkManager.Instance.m_NetPlayer.isServer && !FBNetworkManager.Instance.m_NetPlayer.isLocalPlayer)
                                     {
-                                        FBNetworkManager.Instance.m_NetPlayer.CallRpcAttack(t.GetComponent<FBShipStateMachine>()._code, _enemyHit.collider.gameObject.GetComponent<FBShipStateMachine>()._code);
+                                        FBShipStateMachine target = t.GetComponent<FBShipStateMachine>();
+                                        FBNetworkManager.Instance.m_NetPlayer.CallRpcAttack(_instance._onlinetype, _instance.index, target._onlinetype, target.index, _enemyHit.collider.gameObject.GetComponent<FBShipStateMachine>().index);
                                     }
                                 }
                                 _instance.StartAttack(_enemyHit.collider.gameObject, t);
@@ -149,7 +150,8 @@ public class FBShipStateActive : State
                                     // mirroring the server's RPC in the PLAYER branch.
                                     if (!FBNetworkManager.Instance.m_NetPlayer.isServer && FBNetworkManager.Instance.m_NetPlayer.isLocalPlayer)
                                     {
-                                        FBNetworkManager.Instance.m_NetPlayer.CallCmdAttack(t.GetComponent<FBShipStateMachine>()._code, hit.collider.gameObject.GetComponent<FBShipStateMachine>()._code);
+                                        FBShipStateMachine target = t.GetComponent<FBShipStateMachine>();
+                                        FBNetworkManager.Instance.m_NetPlayer.CallCmdAttack(_instance._onlinetype, _instance.index, target._onlinetype, target.index, hit.collider.gameObject.GetComponent<FBShipStateMachine>().index);
                                     }
                                 }
                                 _instance.StartAttack(hit.collider.gameObject, t);

@@ -82,6 +82,9 @@ public class FleetBattleHudUI : MonoBehaviour
 
         // sound
         SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_POPUP_CLOSE, false, false, 1F,false);
+        // The player leaves the battle as a loss: the loss screen, whose exit leads back to the star
+        // system (online it disconnects, and the other game wins).
+        FBUIManager.Instance().LooseScreen();
     }
 
     /// <summary>

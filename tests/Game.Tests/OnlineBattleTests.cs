@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Loader;
@@ -12,85 +14,93 @@ using Xunit;
 /// <summary>
 /// The online fleet battle (job J16) between two games on this machine: the test's game and a second
 /// game in its own load context (SecondGame), each with its own device folder and game server, both
-/// on the first one's matchmaker, each pressing what its player presses.
+/// on the first one's matchmaker, each pressing what its player presses. Kira hosts with two ships,
+/// Worf joins with one of the same kind as her first.
 /// </summary>
 [Collection("Game")]
 public class OnlineBattleTests
 {
 	[Fact]
-	public void Two_games_meet_at_the_rift_in_one_online_match_fight_and_one_wins_while_the_other_loses()
+	public void Two_games_play_one_online_battle_to_its_end_where_one_wins_and_the_other_loses()
 	{
-		using (SecondGame worf = SecondGame.Start(nameof(SecondPlayer)))
+		using (SecondGame worf = SecondGame.Start(nameof(SecondPlayerPlays)))
 		{
-			// Kira (two ships) goes to the star system while Worf's game (one ship) does the same.
-			FleetBattleUIManager ui = FleetBattleTests.InTheSystem("o395", "o116");
-			Const.BOT_START_TIME = 120;                             // no bot while the other player comes
-			worf.Send(GameServer.BaseUrl);
-			Assert.Equal("in the system", worf.Next());
-
-			// Kira's search finds no match open and opens one, which her game hosts; then Worf's
-			// search lists it and joins.
-			FleetBattleTests.Rift().Press();
-			Assert.True(FleetBattleTests.RunSeconds(10, () => FBNetworkManager.Instance.matchInfo != null && FBNetworkManager.Instance.connectedPlayers.Count == 1), TestWorld.Logged());
-			worf.Send("hosting");
-			Assert.True(FleetBattleTests.RunSeconds(60, () => ui.lobbyPanel.activeSelf), TestWorld.Logged() + worf.Log());
-			Assert.Equal("Worf", ui.lobbyPanel.transform.Find("OpponentProfile/ProfileName").GetComponent<Text>().text);
-			Assert.Single(FBOnlineGameplayHandler.Instance().clientPlayerData.shipsList);
-
-			// Both engage: the battle, Kira's first ship (hosting, she plays first) against Worf's.
-			ui.readyforBattleButton.Press();
-			FBGameplayHandler battle = SecondGame.InTheBattle();
-			Assert.Equal(FBGameplayHandler.BattleMode.ONLINE_MODE, battle._battleMode);
-			FBShipStateMachine kira = SecondGame.Ship(FBShipStateMachine.OnlinePlayerType.PLAYER1), enemy = SecondGame.Ship(FBShipStateMachine.OnlinePlayerType.PLAYER2);
-			Assert.Equal(3, battle._battleTurnOrderList.Count);
-
-			// Her turn: a move toward Worf's ship. His turn: his ship moves toward hers and fires.
-			SecondGame.Move(kira, "NE");
-			int shield = kira.GetShieldPoints();
-			Assert.True(FleetBattleTests.RunSeconds(60, () => kira.GetShieldPoints() < shield), TestWorld.Logged() + worf.Log());
-
-			// Her next turn: she fires at his ship, which his game has worn down as hers has: she wins.
-			SecondGame.Turn(kira);
-			enemy.setShield(0);
-			enemy.SetHealthPoints(1);
-			SecondGame.Fire(kira, enemy);
-			Assert.True(FleetBattleTests.RunSeconds(30, () => FBUIManager.Instance().winScreen.activeSelf), TestWorld.Logged() + worf.Log());
+			Meet(worf);
+			int rank = Hud.Instance()._rankPoints;
+			SecondGame.PlayToTheEnd(FBShipStateMachine.OnlinePlayerType.PLAYER1, worf.Next, worf.Send);
+			Assert.True(FleetBattleTests.RunSeconds(15, () => FBUIManager.Instance().winScreen.activeSelf), TestWorld.Logged() + worf.Log());
 			Assert.False(FBUIManager.Instance().looseScreen.activeSelf);
+			Assert.True(Hud.Instance()._rankPoints > rank);
 			Assert.Equal("Worf lost", worf.Next());
 			Assert.True(EngineLoop.LoggedExceptions.Count == 0, TestWorld.Logged());
 		}
 	}
 
-	/// <summary>Worf's game, in its own load context: the messages are the first game's.</summary>
-	public static void SecondPlayer(Func<string> next, Action<string> send)
+	public static void SecondPlayerPlays(Func<string> next, Action<string> send)
 	{
-		TestWorld.PlayerName = "Worf";
-		FleetBattleUIManager ui = FleetBattleTests.InTheSystem("o395");
-		Const.BOT_START_TIME = 120;
-		EngineSettings.MatchmakerUrl = next();                  // the first game's server
-		send("in the system");
-		Assert.Equal("hosting", next());
-
-		FleetBattleTests.Rift().Press();
-		Assert.True(FleetBattleTests.RunSeconds(60, () => ui.lobbyPanel.activeSelf), TestWorld.Logged());
-		Assert.Equal("Kira", ui.lobbyPanel.transform.Find("OpponentProfile/ProfileName").GetComponent<Text>().text);
-		Assert.Equal(2, FBOnlineGameplayHandler.Instance().serverPlayerData.shipsList.Count);
-		ui.readyforBattleButton.Press();
-		FBGameplayHandler battle = SecondGame.InTheBattle();
-		Assert.Equal(2, battle._battleTurnOrderList.FindAll(s => s.GetComponent<FBShipStateMachine>()._onlinetype == FBShipStateMachine.OnlinePlayerType.PLAYER1).Count);
-
-		// Kira's move is hers alone; Worf's turn: a move toward her ship, and he fires.
-		FBShipStateMachine worf = SecondGame.Ship(FBShipStateMachine.OnlinePlayerType.PLAYER2), kira = SecondGame.Ship(FBShipStateMachine.OnlinePlayerType.PLAYER1);
-		SecondGame.Move(worf, "SW");
-		SecondGame.Fire(worf, kira);
-		// (Her shot that ends it, at the ship worn down as in her game.)
-		worf.setShield(0);
-		worf.SetHealthPoints(1);
-		Assert.True(FleetBattleTests.RunSeconds(60, () => FBUIManager.Instance().looseScreen.activeSelf), TestWorld.Logged());
+		SecondGame.MeetAsSecond(next, send);
+		int rank = Hud.Instance()._rankPoints;
+		SecondGame.PlayToTheEnd(FBShipStateMachine.OnlinePlayerType.PLAYER2, next, send);
+		Assert.True(FleetBattleTests.RunSeconds(15, () => FBUIManager.Instance().looseScreen.activeSelf), TestWorld.Logged());
 		Assert.False(FBUIManager.Instance().winScreen.activeSelf);
+		Assert.True(Hud.Instance()._rankPoints <= rank);
 		Assert.True(EngineLoop.LoggedExceptions.Count == 0, TestWorld.Logged());
 		GameServer.Stop();
 		send("Worf lost");
+	}
+
+	[Fact]
+	public void Aborting_an_online_battle_loses_it_and_the_other_game_wins_when_the_aborting_one_leaves()
+	{
+		using (SecondGame worf = SecondGame.Start(nameof(SecondPlayerAborts)))
+		{
+			Meet(worf);
+			int rank = Hud.Instance()._rankPoints;
+			Assert.Equal("Worf aborted", worf.Next());
+			Assert.True(FleetBattleTests.RunSeconds(30, () => FBUIManager.Instance().winScreen.activeSelf), TestWorld.Logged() + worf.Log());
+			Assert.True(Hud.Instance()._rankPoints > rank);
+			Assert.True(EngineLoop.LoggedExceptions.Count == 0, TestWorld.Logged());
+		}
+	}
+
+	// Worf aborts by the HUD's side Abort: his loss screen, whose exit takes him back to the star system.
+	public static void SecondPlayerAborts(Func<string> next, Action<string> send)
+	{
+		SecondGame.MeetAsSecond(next, send);
+		int rank = Hud.Instance()._rankPoints;
+		Button abort = Hud.Instance().go_SideButtonPanel.abortButtonObject.GetComponent<Button>();
+		Assert.True(FleetBattleTests.RunSeconds(10, () => abort.gameObject.activeInHierarchy && abort.IsInteractable()), TestWorld.Logged());
+		abort.Press();
+		FBUIManager ui = FBUIManager.Instance();
+		Assert.True(ui.looseScreen.activeSelf && !ui.winScreen.activeSelf);
+		Assert.True(Hud.Instance()._rankPoints <= rank);
+		Assert.True(FleetBattleTests.RunSeconds(10, () => ui.exitButton.gameObject.activeSelf), TestWorld.Logged());
+		ui.exitButton.Press();
+		Assert.True(FleetBattleTests.RunSeconds(60, () => SceneManager.GetActiveScene().name == nameof(Const.SCENE.System)), TestWorld.Logged());
+		Assert.True(EngineLoop.LoggedExceptions.Count == 0, TestWorld.Logged());
+		GameServer.Stop();
+		send("Worf aborted");
+	}
+
+	// Kira (two ships) goes to the star system while Worf's game (one ship) does the same; her
+	// search finds no match open and opens one, which her game hosts; then Worf's search lists it and
+	// joins; both engage: the battle.
+	static void Meet(SecondGame worf)
+	{
+		FleetBattleUIManager ui = FleetBattleTests.InTheSystem("o395", "o116");
+		Const.BOT_START_TIME = 120;                             // no bot while the other player comes
+		worf.Send(GameServer.BaseUrl);
+		Assert.Equal("in the system", worf.Next());
+
+		FleetBattleTests.Rift().Press();
+		Assert.True(FleetBattleTests.RunSeconds(10, () => FBNetworkManager.Instance.matchInfo != null && FBNetworkManager.Instance.connectedPlayers.Count == 1), TestWorld.Logged());
+		worf.Send("hosting");
+		Assert.True(FleetBattleTests.RunSeconds(60, () => ui.lobbyPanel.activeSelf), TestWorld.Logged() + worf.Log());
+		Assert.Equal("Worf", ui.lobbyPanel.transform.Find("OpponentProfile/ProfileName").GetComponent<Text>().text);
+		Assert.Single(FBOnlineGameplayHandler.Instance().clientPlayerData.shipsList);
+
+		ui.readyforBattleButton.Press();
+		SecondGame.InTheBattle();
 	}
 }
 
@@ -147,43 +157,117 @@ public sealed class SecondGame : AssemblyLoadContext, IDisposable
 
 	// ---- what both players do ----
 
+	/// <summary>Worf's game (one ship) meets Kira's at the rift (the messages are the first game's).</summary>
+	public static void MeetAsSecond(Func<string> next, Action<string> send)
+	{
+		TestWorld.PlayerName = "Worf";
+		FleetBattleUIManager ui = FleetBattleTests.InTheSystem("o395");
+		Const.BOT_START_TIME = 120;
+		EngineSettings.MatchmakerUrl = next();                  // the first game's server
+		send("in the system");
+		Assert.Equal("hosting", next());
+
+		FleetBattleTests.Rift().Press();
+		Assert.True(FleetBattleTests.RunSeconds(60, () => ui.lobbyPanel.activeSelf), TestWorld.Logged());
+		Assert.Equal("Kira", ui.lobbyPanel.transform.Find("OpponentProfile/ProfileName").GetComponent<Text>().text);
+		Assert.Equal(2, FBOnlineGameplayHandler.Instance().serverPlayerData.shipsList.Count);
+		ui.readyforBattleButton.Press();
+		InTheBattle();
+	}
+
 	/// <summary>
 	/// After engage: the battle scene with the two players' names (the host's first on both devices)
-	/// and its turns started, shorter than the game's 30 s.
+	/// and its turns started, the host's first ship first.
 	/// </summary>
-	public static FBGameplayHandler InTheBattle()
+	public static void InTheBattle()
 	{
-		Assert.True(FleetBattleTests.RunSeconds(60, () =>
-		{
-			FBGameplayHandler handler = FBGameplayHandler.Instance();
-			if (handler != null && handler._currentPlayerGo == null) handler.TURN_TIME = 8;
-			return SceneManager.GetActiveScene().name == nameof(Const.SCENE.PvP) && handler != null && handler._currentPlayerGo != null;
-		}), TestWorld.Logged());
+		Assert.True(FleetBattleTests.RunSeconds(60, () => SceneManager.GetActiveScene().name == nameof(Const.SCENE.PvP)
+			&& FBGameplayHandler.Instance() != null && FBGameplayHandler.Instance()._currentPlayerGo != null), TestWorld.Logged());
+		Assert.Equal(FBGameplayHandler.BattleMode.ONLINE_MODE, FBGameplayHandler.Instance()._battleMode);
 		Assert.Equal("Kira", FBUIManager.Instance().playerNameText.text);
 		Assert.Equal("Worf", FBUIManager.Instance().opponentNameText.text);
-		return FBGameplayHandler.Instance();
+		Assert.Equal("PLAYER1 0", Turn());
 	}
 
-	/// <summary>The side's first ship in the turn order.</summary>
-	public static FBShipStateMachine Ship(FBShipStateMachine.OnlinePlayerType side) =>
-		FBGameplayHandler.Instance()._battleTurnOrderList.Find(s => s.GetComponent<FBShipStateMachine>()._onlinetype == side).GetComponent<FBShipStateMachine>();
+	/// <summary>What the game shows: whose turn it is, and each ship's tile, shield and hull.</summary>
+	static string Seen() => Turn() + string.Concat(FBShipManager.Instance()._playerList.Select(s => s.GetComponent<FBShipStateMachine>())
+		.OrderBy(s => s._onlinetype).ThenBy(s => s.index).Select(s => " | " + s._onlinetype + " " + s.index + " " + s._currentTile.name + " " + s.GetShieldPoints() + "/" + s.GetHealthPoints()));
 
-	/// <summary>Waits for the ship's turn.</summary>
-	public static void Turn(FBShipStateMachine ship) =>
-		Assert.True(FleetBattleTests.RunSeconds(60, () => FBGameplayHandler.Instance()._currentPlayerGo == ship.gameObject && ship.IsCurrentState<FBShipStateActive>()), TestWorld.Logged());
-
-	/// <summary>In the ship's turn, a move one tile (the canvas's direction button), until another ship is in its long range.</summary>
-	public static void Move(FBShipStateMachine ship, string direction)
+	static string Turn()
 	{
-		Turn(ship);
-		FBUIManager.Instance()._canvasObj.transform.Find("DirectionButtonPanel/" + direction).GetComponent<Button>().Press();
-		Assert.True(FleetBattleTests.RunSeconds(5, () => ship.inLR_Enemies.Count > 0 && ship.IsCurrentState<FBShipStateActive>()), TestWorld.Logged());
+		GameObject ship = FBGameplayHandler.Instance()._currentPlayerGo;
+		return ship == null ? "none" : ship.GetComponent<FBShipStateMachine>()._onlinetype + " " + ship.GetComponent<FBShipStateMachine>().index;
 	}
 
-	/// <summary>The player's tap on the target, in long range of the ship that has the turn: it fires.</summary>
-	public static void Fire(FBShipStateMachine ship, FBShipStateMachine target)
+	/// <summary>
+	/// Both games play the battle until one side's ships are destroyed, each the turns of its own
+	/// side (me): the ship fires at an enemy in short range, else moves (a direction button) toward
+	/// the nearest enemy, else fires at long range, else ends its turn (End Turn). After each move,
+	/// shot and end of turn the other game shows the same (Seen), and the turn passes on both.
+	/// </summary>
+	public static void PlayToTheEnd(FBShipStateMachine.OnlinePlayerType me, Func<string> next, Action<string> send)
 	{
-		Assert.Contains(target.gameObject, ship.inLR_Enemies);
+		FBGameplayHandler battle = FBGameplayHandler.Instance();
+		List<FBShipStateMachine> ships = FBShipManager.Instance()._playerList.ConvertAll(s => s.GetComponent<FBShipStateMachine>());
+		Func<bool> over = () => ships.Exists(s => ships.TrueForAll(o => o._onlinetype != s._onlinetype || o.GetHealthPoints() <= 0));
+		Func<FBShipStateMachine> turn = () => battle._currentPlayerGo != null ? battle._currentPlayerGo.GetComponent<FBShipStateMachine>() : null;
+		while (true)
+		{
+			Assert.True(FleetBattleTests.RunSeconds(30, () => over() || (turn() != null && turn().IsCurrentState<FBShipStateActive>())), TestWorld.Logged());
+			if (over())
+				return;
+			FBShipStateMachine ship = turn();
+			if (ship._onlinetype != me)
+			{
+				string seen = next();
+				Assert.True(FleetBattleTests.RunSeconds(30, () => Seen() == seen), seen + "\n" + Seen() + TestWorld.Logged());
+				send(Seen());
+				continue;
+			}
+			Act(ship, ships.FindAll(s => s._onlinetype != me && s.GetHealthPoints() > 0));
+			// Played out: the ship is back in its turn with points left, or the turn has passed.
+			Assert.True(FleetBattleTests.RunSeconds(30, () => turn() != ship || (ship.IsCurrentState<FBShipStateActive>() && ship.GetPlayerStepCount() < ship.GetMaxStepCount())), TestWorld.Logged());
+			send(Seen());
+			Assert.Equal(Seen(), next());
+		}
+	}
+
+	static void Act(FBShipStateMachine ship, List<FBShipStateMachine> enemies)
+	{
+		int left = ship.GetMaxStepCount() - ship.GetPlayerStepCount();
+		FBShipStateMachine close = enemies.Find(e => ship.inSR_Enemies.Contains(e.gameObject)), far = enemies.Find(e => ship.inLR_Enemies.Contains(e.gameObject));
+		FBShipStateMachine nearest = enemies.OrderBy(e => Vector3.Distance(e.transform.position, ship.transform.position)).First();
+		// The direction buttons: north-east moves a ship north on the grid, south-east east, south-west south, north-west west.
+		string button = null;
+		float distance = Vector3.Distance(ship._currentTile.transform.position, nearest._currentTile.transform.position);
+		foreach (var (name, direction) in new[] { ("NE", Const.DIRECTIONS.NORTH), ("SE", Const.DIRECTIONS.EAST), ("SW", Const.DIRECTIONS.SOUTH), ("NW", Const.DIRECTIONS.WEST) })
+		{
+			PathNode node = FBMapManager.Instance().getAdjacentNode(ship._currentTile.GetComponent<PathNode>(), direction);
+			if (node != null && node.tag == Const.WALKABLE && Vector3.Distance(node.transform.position, nearest._currentTile.transform.position) < distance)
+			{
+				button = name;
+				distance = Vector3.Distance(node.transform.position, nearest._currentTile.transform.position);
+			}
+		}
+		GameObject tile = ship._currentTile;
+		Button endTurn = FBUIManager.Instance()._canvasObj.transform.Find("EndTurnButton").GetComponent<Button>();
+		if (left >= 2 && (close ?? far) != null && (close != null || button == null))
+			Fire(ship, close ?? far);
+		else if (left >= 1 && close == null && button != null)
+		{
+			FBUIManager.Instance()._canvasObj.transform.Find("DirectionButtonPanel/" + button).GetComponent<Button>().Press();
+			Assert.True(FleetBattleTests.RunSeconds(10, () => ship._currentTile != tile), TestWorld.Logged());
+		}
+		else
+		{
+			Assert.True(FleetBattleTests.RunSeconds(5, () => endTurn.IsInteractable()), TestWorld.Logged());
+			endTurn.Press();
+		}
+	}
+
+	/// <summary>The player's tap on the target, in range of the ship that has the turn: it fires.</summary>
+	static void Fire(FBShipStateMachine ship, FBShipStateMachine target)
+	{
 		TestWorld.Tap(target.transform.position);
 		Assert.True(ship.IsCurrentState<FBShipStateAttack>(), TestWorld.Logged());
 	}
