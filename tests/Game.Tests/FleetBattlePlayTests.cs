@@ -8,7 +8,7 @@ using Xunit;
 /// <summary>
 /// The fleet battle against a bot (job J17) as the player plays it: from the star system's lobby
 /// into the PvP scene that the game loads, a move, an attack, a ship and an officer ability, the
-/// end of the battle and the way back to the star system; and the rules of the turn order and of
+/// end of the battle (or its abort) and the way back to the star system; and the rules of the turn order and of
 /// the end of the game. Everything comes from SceneRoots (the scenes and the prefabs of the
 /// battle's bundle and Resources); the test presses what the player presses.
 /// </summary>
@@ -132,6 +132,22 @@ public class FleetBattlePlayTests
 		ui.exitButton.Press();
 		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.System)
 			&& PSectorManager.Instance().SectorMap.activeInHierarchy, 600), TestWorld.Logged());
+		Assert.True(EngineLoop.LoggedExceptions.Count == 0, TestWorld.Logged());
+	}
+
+	[Fact]
+	public void Abort_leaves_the_battle_against_a_bot_as_a_loss_and_returns_to_the_system()
+	{
+		Hud hud = null;
+		FBGameplayHandler handler = Battle(h => { hud = h; h._rankPoints = 20; }, "o395");
+		Assert.True(TestWorld.RunUntil(() => Active(Side(handler, FBShipStateMachine.PlayerType.PLAYER)), 10));
+		CanvasButton("AbortButton").Press();
+		FBUIManager ui = FBUIManager.Instance();
+		Assert.True(ui.looseScreen.activeSelf && !ui.winScreen.activeSelf && handler.isGameOver);
+		Assert.Equal(20 - hud.PVP_RANKPOINTS_PENALTY, hud._rankPoints);
+		Assert.True(TestWorld.RunUntil(() => ui.exitButton.gameObject.activeSelf, 200));
+		ui.exitButton.Press();
+		Assert.True(TestWorld.RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.System), 600), TestWorld.Logged());
 		Assert.True(EngineLoop.LoggedExceptions.Count == 0, TestWorld.Logged());
 	}
 
