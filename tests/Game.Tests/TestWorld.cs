@@ -210,15 +210,30 @@ public static class TestWorld
 				Const.TUTORIAL_SYS_COMPLETED, Const.TUTORIAL_PVP_COMPLETED, Const.TUTORIAL_AM_COMPLETED, Const.TUTORIAL_AM_INTRO_DONE })
 				TutorialSessionSavedData.Instance().SaveTutorialData(done, true);
 			TutorialSessionSavedData.Instance().SaveTutorialData("NOOFTUTMAPFINISHED", 3);
-			EngineLoop.Quit();                                       // the name and resources saved as the game saves them at its end
-			string folder = EngineSettings.PersistentDataPath;
-			GameServer.Stop();
-			EngineLoop.Reset();
-			s_PlayerTemplate = folder + "-player";
-			CopyFolder(folder, s_PlayerTemplate);
+			s_PlayerTemplate = Keep();
 		}
+		Resume(s_PlayerTemplate);
+	}
+
+	/// <summary>
+	/// The game quit (the name and resources saved as the game saves them at its end) and a copy of
+	/// its device folder (saves, PlayerPrefs, the server's users) kept for Resume.
+	/// </summary>
+	public static string Keep()
+	{
+		EngineLoop.Quit();
+		string folder = EngineSettings.PersistentDataPath;
+		GameServer.Stop();
+		EngineLoop.Reset();
+		CopyFolder(folder, folder + "-kept");
+		return folder + "-kept";
+	}
+
+	/// <summary>The game started on a copy of a kept device folder, booted until the ship view stands loaded.</summary>
+	public static void Resume(string kept)
+	{
 		string dir = Fresh();
-		CopyFolder(s_PlayerTemplate, dir);
+		CopyFolder(kept, dir);
 		StartServer();
 		Boot();
 		Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == nameof(Const.SCENE.ShipView)

@@ -51,7 +51,7 @@ public class TutorialPlayTests
 			if (own == null || !own()) Follow();
 			EngineLoop.RunFrames(20);
 		}
-		Assert.True(done(), TestWorld.Logged());
+		Assert.True(done(), typeof(Framework.StateMachine.MachineBehaviour).GetField("currentState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(Tutorial) + " " + ShipJobTests.Stock() + TestWorld.Logged());
 	}
 
 	// ---- the ship view tutorial ----
@@ -75,37 +75,63 @@ public class TutorialPlayTests
 
 		RoomStateMachine lab = Ship.Instance().getRoomObjectUsingRowAndCol(3, 1).GetComponent<RoomStateMachine>();
 		Assert.Equal("o2", lab.code);
-		Assert.Equal(2, Ship.Instance()._roomsList.Count(r => r.GetComponent<RoomStateMachine>().code == "o16" && r.GetComponent<RoomStateMachine>().IsParentRoom()));
+		Assert.Equal(2, Ship.Instance()._roomsList.Count(r => r.GetComponent<RoomStateMachine>().code == "o16" && r.GetComponent<RoomStateMachine>().IsParentRoom()));		s_ShipView = TestWorld.Keep();
 	}
 
-	// ---- the later tutorials, each from where the player reaches it ----
+	// ---- the later tutorials, each reached by play from where the one before left the player ----
+
+	static string s_ShipView, s_Fleet, s_AwayMission;
 
 	/// <summary>
-	/// The returning player as the ship view tutorial leaves a player: only that tutorial done (its
-	/// flag saved last, as the tutorial saves it), started again; level 2 with a stock that has grown
-	/// since, and two officers free (hired since).
+	/// The game started again on the device folder that the tutorial before left (that tutorial's
+	/// test played first when none has yet), until the ship view stands.
 	/// </summary>
-	internal static void PastTheShipView(params string[] done)
+	static void After(ref string kept, System.Action before)
 	{
-		TestWorld.Player();
-		foreach (string flag in new[] { Const.TUTORIAL_FLEETSETUP_COMPLETED, Const.TUTORIAL_SYS_COMPLETED, Const.TUTORIAL_PVP_COMPLETED,
-			Const.TUTORIAL_AM_COMPLETED, Const.TUTORIAL_AM_INTRO_DONE })
-			TutorialSessionSavedData.Instance().SaveTutorialData(flag, false);
-		TutorialSessionSavedData.Instance().SaveTutorialData("NOOFTUTMAPFINISHED", 0);
-		foreach (string flag in new[] { Const.TUTORIAL_SHIPVIEW_COMPLETED }.Concat(done))
-			TutorialSessionSavedData.Instance().SaveTutorialData(flag, true);
-		SessionOfficerSavedData.Instance().SaveOfficerPurchased("o3001");
-		SessionOfficerSavedData.Instance().SaveOfficerPurchased("o3003");
-		ShipJobTests.Restart();
-		Hud.Instance()._currentLevel = 2;
-		ShipJobTests.Give(400, 400, 400, 100);
+		if (kept == null) before();
+		TestWorld.Resume(kept);
+		ShipJobTests.Stand();
+	}
+
+	/// <summary>Runs until the level-up window shows, and closes it (and the rating prompt of some levels).</summary>
+	static void LevelUp(int level)
+	{
+		Hud hud = Hud.Instance();
+		Assert.True(TestWorld.RunUntil(() => hud.GetComponent<LevelUpUI>().levelUpPopup != null && hud.GetComponent<LevelUpUI>().levelUpPopup.activeInHierarchy, 300), hud._currentLevel + " " + hud._currentXP + "/" + hud._currentXPTotal + TestWorld.Logged());
+		Assert.Equal(level, hud._currentLevel);
+		hud.GetComponent<LevelUpUI>().levelUpPopup.GetComponent<Button>().Press();
+		EngineLoop.RunFrames(30);
+		if (hud.rateMePopup != null) Meta.Find(hud.rateMePopup, "Panel/Button5").Press();
+		EngineLoop.RunFrames(30);
 	}
 
 	[Fact]
 	public void The_fleet_setup_tutorial_buys_and_finishes_a_ship_gives_it_an_officer_and_makes_it_the_flagship()
 	{
-		PastTheShipView();
-		Hud.Instance().hudBottomPanel.fleetButton.GetComponent<Button>().Press();
+		After(ref s_ShipView, A_new_player_plays_the_ship_view_tutorial_from_the_name_to_its_end);
+		Hud hud = Hud.Instance();
+		// Level 2, the fleet's: the quest that the ship view tutorial finished claimed, a command
+		// center built with its reward, its construction's time passed.
+		Meta.HudButton(Meta.Quests).Press();
+		EngineLoop.RunFrames(30);
+		Meta.Find(QuestManager.Instance().questPanel, "Scroll View/Viewport/Content/o1101/ClaimButton").Press();
+		EngineLoop.RunFrames(30);
+		Meta.Find(QuestManager.Instance().questPanel, "CloseButton").Press();
+		EngineLoop.RunFrames(30);
+		ShipJobTests.Pass(ShipJobTests.Build("o1")._timer, 600);   // its ten minutes
+		LevelUp(2);
+
+		// The free officer pack that level 2 offers: claimed, its officers shown, the store closed.
+		ShopTests.OpenStoreAt("Offers", "o708").claimButton.Press();
+		Transform opening = hud.purchaseContent.transform.Find("purchaseContent");
+		Assert.True(TestWorld.RunUntil(() => opening.GetComponentInChildren<PackOpen>()?.skipAnimationButton.gameObject.activeInHierarchy == true, 900), TestWorld.Logged());
+		opening.GetComponentInChildren<PackOpen>().skipAnimationButton.Press();
+		Assert.True(TestWorld.RunUntil(() => hud.go_Shop.transform.Find("Parent/Panel/TitleTab/CloseButton").GetComponent<Button>().IsInteractable(), 600), TestWorld.Logged());
+		hud.go_Shop.transform.Find("Parent/Panel/TitleTab/CloseButton").GetComponent<Button>().Press();
+		EngineLoop.RunFrames(60);
+		Assert.Equal(4, GameInfoController.Instance().GetOfficerDataDict().Keys.Count(SessionOfficerSavedData.Instance().IsPurchased));
+
+		hud.hudBottomPanel.fleetButton.GetComponent<Button>().Press();
 		Assert.True(TestWorld.RunUntil(() => Tutorial.IsCurrentState<TutorialFleetIntroduction>(), 900), TestWorld.Logged());
 
 		// The hand on the ship options' flagship button points at the finish button above it.
@@ -119,13 +145,14 @@ public class TutorialPlayTests
 		});
 
 		Assert.Equal("o116", SessionShipSavedData.Instance().currentFlagShipCode);
-		Assert.Contains(SessionShipSavedData.Instance().getShipData("o116").officersAssigned.Cast<string>().Single(), new[] { "o3001", "o3003" });   // one of the two hired
+		Assert.NotEqual("o3002", SessionShipSavedData.Instance().getShipData("o116").officersAssigned.Cast<string>().Single());   // one of the pack's
+		s_Fleet = TestWorld.Keep();
 	}
 
 	/// <summary>The system tutorial played from the HUD's system button to its engage.</summary>
 	static void ThroughTheSystemTutorial()
 	{
-		PastTheShipView(Const.TUTORIAL_FLEETSETUP_COMPLETED);
+		After(ref s_Fleet, new TutorialPlayTests().The_fleet_setup_tutorial_buys_and_finishes_a_ship_gives_it_an_officer_and_makes_it_the_flagship);
 		Hud.Instance().hudBottomPanel.systemButton.GetComponent<Button>().Press();
 		Assert.True(TestWorld.RunUntil(() => Tutorial.IsCurrentState<TutorialSystemIntroduction>(), 900), TestWorld.Logged());
 
@@ -169,6 +196,7 @@ public class TutorialPlayTests
 		Assert.Equal(2, int.Parse(TutorialSessionSavedData.Instance().GetTutorialData("NOOFTUTMAPFINISHED").ToString()));
 		Assert.True(MainDriver.Instance().IsAwayMissionTutorialCompleted());
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInSystem(), 900), TestWorld.Logged());
+		s_AwayMission = TestWorld.Keep();
 	}
 
 	/// <summary>
@@ -225,16 +253,7 @@ public class TutorialPlayTests
 	[Fact]
 	public void The_pvp_tutorial_from_the_rift_finds_a_bot_and_wins_the_battle_by_the_moves_and_shots_it_points_at()
 	{
-		PastTheShipView(Const.TUTORIAL_FLEETSETUP_COMPLETED, Const.TUTORIAL_SYS_COMPLETED, Const.TUTORIAL_AM_INTRO_DONE, Const.TUTORIAL_AM_COMPLETED);
-		TutorialSessionSavedData.Instance().SaveTutorialData("NOOFTUTMAPFINISHED", 2);
-		// The fleet the fleet setup tutorial left: the two ships, each with an officer; level 5 for the rift.
-		SessionShipSavedData ships = SessionShipSavedData.Instance();
-		foreach (string code in new[] { "o395", "o116" })
-		{
-			if (!ships.fleetShipsSelected.Contains(code)) ships.SaveFleetShipData(code);
-			ships.saveShipAssignedOfficers(code, new System.Collections.ArrayList { "o3001" });
-		}
-		Hud.Instance()._currentLevel = 5;
+		After(ref s_AwayMission, The_away_mission_tutorial_plays_its_two_maps_from_the_objectives_to_its_completion);
 		Hud.Instance().hudBottomPanel.systemButton.GetComponent<Button>().Press();
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInSystem() && PSectorManager.Instance().SectorMap.activeInHierarchy, 900), TestWorld.Logged());
 		FleetBattleUIManager ui = FleetBattleUIManager.Instance();
