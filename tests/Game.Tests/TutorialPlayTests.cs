@@ -254,6 +254,17 @@ public class TutorialPlayTests
 	public void The_pvp_tutorial_from_the_rift_finds_a_bot_and_wins_the_battle_by_the_moves_and_shots_it_points_at()
 	{
 		After(ref s_AwayMission, The_away_mission_tutorial_plays_its_two_maps_from_the_objectives_to_its_completion);
+		// Level 3, the rift's: the daily reward claimed from Quark's calendar, a training room built
+		// with it, its construction's time passed.
+		Meta.HudButton(Meta.Quark).Press();
+		EngineLoop.RunFrames(30);
+		Meta.Find(Hud.Instance().quarkPrefab, "Calendar").Press();
+		Meta.Find(DailyRewardManager.Instance().dailyRewardPopup, "ClaimButton").Press();
+		EngineLoop.RunFrames(30);
+		Hud.Instance().hudBottomPanel.shipButton.GetComponent<Button>().Press();
+		EngineLoop.RunFrames(30);
+		ShipJobTests.Pass(ShipJobTests.Build("o20", "OtherTab")._timer, 600);
+		LevelUp(3);
 		Hud.Instance().hudBottomPanel.systemButton.GetComponent<Button>().Press();
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInSystem() && PSectorManager.Instance().SectorMap.activeInHierarchy, 900), TestWorld.Logged());
 		FleetBattleUIManager ui = FleetBattleUIManager.Instance();
