@@ -51,7 +51,7 @@ public class TutorialPlayTests
 			if (own == null || !own()) Follow();
 			EngineLoop.RunFrames(20);
 		}
-		Assert.True(done(), typeof(Framework.StateMachine.MachineBehaviour).GetField("currentState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(Tutorial) + " " + ShipJobTests.Stock() + TestWorld.Logged());
+		Assert.True(done(), TestWorld.Logged());
 	}
 
 	// ---- the ship view tutorial ----
@@ -75,7 +75,8 @@ public class TutorialPlayTests
 
 		RoomStateMachine lab = Ship.Instance().getRoomObjectUsingRowAndCol(3, 1).GetComponent<RoomStateMachine>();
 		Assert.Equal("o2", lab.code);
-		Assert.Equal(2, Ship.Instance()._roomsList.Count(r => r.GetComponent<RoomStateMachine>().code == "o16" && r.GetComponent<RoomStateMachine>().IsParentRoom()));		s_ShipView = TestWorld.Keep();
+		Assert.Equal(2, Ship.Instance()._roomsList.Count(r => r.GetComponent<RoomStateMachine>().code == "o16" && r.GetComponent<RoomStateMachine>().IsParentRoom()));
+		s_ShipView = TestWorld.Keep();
 	}
 
 	// ---- the later tutorials, each reached by play from where the one before left the player ----
@@ -97,7 +98,7 @@ public class TutorialPlayTests
 	static void LevelUp(int level)
 	{
 		Hud hud = Hud.Instance();
-		Assert.True(TestWorld.RunUntil(() => hud.GetComponent<LevelUpUI>().levelUpPopup != null && hud.GetComponent<LevelUpUI>().levelUpPopup.activeInHierarchy, 300), hud._currentLevel + " " + hud._currentXP + "/" + hud._currentXPTotal + TestWorld.Logged());
+		Assert.True(TestWorld.RunUntil(() => hud.GetComponent<LevelUpUI>().levelUpPopup != null && hud.GetComponent<LevelUpUI>().levelUpPopup.activeInHierarchy, 300), hud._currentXP + "/" + hud._currentXPTotal + TestWorld.Logged());
 		Assert.Equal(level, hud._currentLevel);
 		hud.GetComponent<LevelUpUI>().levelUpPopup.GetComponent<Button>().Press();
 		EngineLoop.RunFrames(30);
@@ -122,7 +123,9 @@ public class TutorialPlayTests
 		LevelUp(2);
 
 		// The free officer pack that level 2 offers: claimed, its officers shown, the store closed.
-		ShopTests.OpenStoreAt("Offers", "o708").claimButton.Press();
+		ShopItem free = ShopTests.OpenStoreAt("Offers", "o708");
+		free.claimButton.Press();
+		Assert.False(free.claimButton.IsInteractable());   // claimed: not again before the next level that offers it
 		Transform opening = hud.purchaseContent.transform.Find("purchaseContent");
 		Assert.True(TestWorld.RunUntil(() => opening.GetComponentInChildren<PackOpen>()?.skipAnimationButton.gameObject.activeInHierarchy == true, 900), TestWorld.Logged());
 		opening.GetComponentInChildren<PackOpen>().skipAnimationButton.Press();
@@ -263,12 +266,11 @@ public class TutorialPlayTests
 		EngineLoop.RunFrames(30);
 		Hud.Instance().hudBottomPanel.shipButton.GetComponent<Button>().Press();
 		EngineLoop.RunFrames(30);
-		ShipJobTests.Pass(ShipJobTests.Build("o20", "OtherTab")._timer, 600);
+		ShipJobTests.Pass(ShipJobTests.Build("o20", "OtherTab")._timer, 600);   // its ten minutes
 		LevelUp(3);
 		Hud.Instance().hudBottomPanel.systemButton.GetComponent<Button>().Press();
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInSystem() && PSectorManager.Instance().SectorMap.activeInHierarchy, 900), TestWorld.Logged());
 		FleetBattleUIManager ui = FleetBattleUIManager.Instance();
-		Const.BOT_START_TIME = 1;                               // the game's 10 s for a player to answer
 		FleetBattleTests.Rift().Press();
 		Assert.True(TestWorld.RunUntil(() => Tutorial.IsCurrentState<TutorialPVPIntroduction>(), 60), TestWorld.Logged());
 
@@ -282,8 +284,10 @@ public class TutorialPlayTests
 				// Engage pressed: the bot engages after a few seconds of the real clock.
 				if (Tutorial.IsCurrentState<TutorialPVPNewOpponents>() && !ui.readyforBattleButton.IsInteractable())
 					return FleetBattleTests.RunSeconds(15, () => MainDriver.Instance().IsInPvP()) || true;
-				// The search runs until the bot answers.
-				return ui.searchingPanel.activeInHierarchy && FBOnlineGameplayHandler.Instance().botStartTimer != null;
+				// The search runs until the bot answers: the game's 10 s for a player to answer pass on its timer.
+				Timer bot = FBOnlineGameplayHandler.Instance().botStartTimer;
+				if (ui.searchingPanel.activeInHierarchy && bot != null) bot.updateTimer(1);
+				return ui.searchingPanel.activeInHierarchy && bot != null;
 			}
 			if (!MainDriver.Instance().IsInPvP() || FBGameplayHandler.Instance()._currentPlayerGo == null) return false;
 			// A ship on its way is waited for; a hand over a ship is a tap on that ship.
