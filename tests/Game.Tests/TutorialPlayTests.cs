@@ -113,6 +113,11 @@ public class TutorialPlayTests
 		Hud hud = Hud.Instance();
 		// Level 2, the fleet's: the quest that the ship view tutorial finished claimed, a command
 		// center built with its reward, its construction's time passed.
+		Button close = hud.go_Shop.transform.Find("Parent/Panel/TitleTab/CloseButton").GetComponent<Button>();
+		Assert.False(ShopTests.OpenStoreAt("Offers", "o708").claimButton.IsInteractable());   // the free officer pack: not yet
+		Assert.True(TestWorld.RunUntil(close.IsInteractable, 600), TestWorld.Logged());
+		close.Press();
+		EngineLoop.RunFrames(60);
 		Meta.HudButton(Meta.Quests).Press();
 		EngineLoop.RunFrames(30);
 		Meta.Find(QuestManager.Instance().questPanel, "Scroll View/Viewport/Content/o1101/ClaimButton").Press();
@@ -129,8 +134,8 @@ public class TutorialPlayTests
 		Transform opening = hud.purchaseContent.transform.Find("purchaseContent");
 		Assert.True(TestWorld.RunUntil(() => opening.GetComponentInChildren<PackOpen>()?.skipAnimationButton.gameObject.activeInHierarchy == true, 900), TestWorld.Logged());
 		opening.GetComponentInChildren<PackOpen>().skipAnimationButton.Press();
-		Assert.True(TestWorld.RunUntil(() => hud.go_Shop.transform.Find("Parent/Panel/TitleTab/CloseButton").GetComponent<Button>().IsInteractable(), 600), TestWorld.Logged());
-		hud.go_Shop.transform.Find("Parent/Panel/TitleTab/CloseButton").GetComponent<Button>().Press();
+		Assert.True(TestWorld.RunUntil(close.IsInteractable, 600), TestWorld.Logged());
+		close.Press();
 		EngineLoop.RunFrames(60);
 		Assert.Equal(4, GameInfoController.Instance().GetOfficerDataDict().Keys.Count(SessionOfficerSavedData.Instance().IsPurchased));
 
