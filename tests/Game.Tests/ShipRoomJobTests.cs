@@ -157,7 +157,7 @@ public class ShipRoomJobTests
 	// ---- J7 rush, fire and repair ----
 
 	/// <summary>RUSH on a working room once its hurry has recharged, and RUSH in the popup; the outcome shows after the rush time.</summary>
-	static void Rush(RoomStateMachine room)
+	internal static void Rush(RoomStateMachine room)
 	{
 		if (room._hurryTimer != null) room._hurryTimer.updateTimer(3600);
 		Tap(room);

@@ -112,7 +112,7 @@ public class TutorialPlayTests
 		After(ref s_ShipView, A_new_player_plays_the_ship_view_tutorial_from_the_name_to_its_end);
 		Hud hud = Hud.Instance();
 		// Level 2, the fleet's: the quest that the ship view tutorial finished claimed, a command
-		// center built with its reward, its construction's time passed.
+		// center built with its reward, its construction's time passed, its crew's work rushed.
 		Button close = hud.go_Shop.transform.Find("Parent/Panel/TitleTab/CloseButton").GetComponent<Button>();
 		Assert.False(ShopTests.OpenStoreAt("Offers", "o708").claimButton.IsInteractable());   // the free officer pack: not yet
 		Assert.True(TestWorld.RunUntil(close.IsInteractable, 600), TestWorld.Logged());
@@ -124,7 +124,11 @@ public class TutorialPlayTests
 		EngineLoop.RunFrames(30);
 		Meta.Find(QuestManager.Instance().questPanel, "CloseButton").Press();
 		EngineLoop.RunFrames(30);
-		ShipJobTests.Pass(ShipJobTests.Build("o1")._timer, 600);   // its ten minutes
+		RoomStateMachine center = ShipJobTests.Build("o1");
+		ShipJobTests.Pass(center._timer, 600);   // its ten minutes
+		Assert.True(TestWorld.RunUntil(() => center.IsCurrentState<RoomStateIdle>() && center.assignedCharacters.Count == 0, 3000), TestWorld.Logged());
+		ShipRoomJobTests.Assign(center);
+		ShipRoomJobTests.Rush(center);   // the first rush: full chance
 		LevelUp(2);
 
 		// The free officer pack that level 2 offers: claimed, its officers shown, the store closed.
