@@ -111,13 +111,14 @@ public class TutorialPlayTests
 	{
 		After(ref s_ShipView, A_new_player_plays_the_ship_view_tutorial_from_the_name_to_its_end);
 		Hud hud = Hud.Instance();
-		// Level 2, the fleet's: the quest that the ship view tutorial finished claimed, a command
-		// center built with its reward, its construction's time passed, its crew's work rushed.
+		// The store's free officer pack: not at level 1.
 		Button close = hud.go_Shop.transform.Find("Parent/Panel/TitleTab/CloseButton").GetComponent<Button>();
-		Assert.False(ShopTests.OpenStoreAt("Offers", "o708").claimButton.IsInteractable());   // the free officer pack: not yet
+		Assert.False(ShopTests.OpenStoreAt("Offers", "o708").claimButton.IsInteractable());
 		Assert.True(TestWorld.RunUntil(close.IsInteractable, 600), TestWorld.Logged());
 		close.Press();
 		EngineLoop.RunFrames(60);
+		// Level 2, the fleet's: the quest that the ship view tutorial finished claimed, a command
+		// center built with its reward, its construction's time passed, its crew's work rushed.
 		Meta.HudButton(Meta.Quests).Press();
 		EngineLoop.RunFrames(30);
 		Meta.Find(QuestManager.Instance().questPanel, "Scroll View/Viewport/Content/o1101/ClaimButton").Press();
