@@ -285,21 +285,78 @@ public class AwayMissionPlayTests
 		Assert.Equal(healed.maxHealth, healed.health);
 	}
 
+	/// <summary>
+	/// Presses End Turn at each officer's turn until an officer falls to the Klingon's shots; its
+	/// revive offer is declined. Returns the fallen officer.
+	/// </summary>
+	static PlayerStateMachine EndTurnsUntilAnOfficerFalls()
+	{
+		AMManager am = AMManager.Instance();
+		Button end = GameObject.Find("CombatCanvas/AttackHUD/EndTurnButton").GetComponent<Button>();
+		Transform offer;
+		// At each new turn of an officer (its steps unspent, End Turn free to press) End Turn.
+		while ((offer = PopUp.Instance().transform.Find("RevivePopUp(Clone)")) == null)
+		{
+			Assert.True(Run(() => PopUp.Instance().transform.Find("RevivePopUp(Clone)") != null || (am.isplayerChance && end.IsInteractable()
+				&& !PlayerManager.Instance().isAttackAnimRunning() && am.amsm.IsCurrentState<AMStateIdle>() && Current().GetPlayerStepCount() < Current().GetMaxStepCount()), 30), Logged());
+			if (PopUp.Instance().transform.Find("RevivePopUp(Clone)") == null)
+				end.Press();
+		}
+		PlayerStateMachine fallen = PlayerManager.Instance()._playerList.ConvertAll(p => p.GetComponent<PlayerStateMachine>()).Find(p => p.IsCurrentState<PlayerStateRevive>());
+		offer.Find("Panel/Button2").GetComponent<Button>().Press();
+		Assert.True(Run(() => !fallen.gameObject.activeSelf), Logged());
+		return fallen;
+	}
+
 	[Fact]
-	public void Losing_every_officer_fails_the_mission_and_beams_back_to_the_system()
+	public void An_officer_shot_down_leaves_the_turns_and_the_other_wins_the_mission()
 	{
 		AMManager am = Mission();
-		foreach (GameObject officer in PlayerManager.Instance()._playerList.ToArray())
-		{
-			// Shot down (the enemy's shot takes the health the same way).
-			PlayerStateMachine psm = officer.GetComponent<PlayerStateMachine>();
-			psm.reduceHealth(psm.GetHealthPoints());
-			Assert.True(Run(() => psm.IsCurrentState<PlayerStateRevive>()), Logged());
-			// Not revived: the offer is closed.
-			GameObject offer = PopUp.Instance().transform.Find("RevivePopUp(Clone)").gameObject;
-			offer.transform.Find("Panel/Button2").GetComponent<Button>().Press();
-			Assert.True(Run(() => !psm.IsPlayerAlive() && !psm.IsCurrentState<PlayerStateRevive>()), Logged());
-		}
+		int errors = EngineLoop.LoggedExceptions.Count;
+		EnemyStateMachine klingon = EnemyManager.Instance()._enemyList[0].GetComponent<EnemyStateMachine>();
+		PlayerStateMachine first = Current();
+		PlayerStateMachine second = PlayerManager.Instance()._playerList[1].GetComponent<PlayerStateMachine>();
+		// The first officer stands within the Klingon's sight, the second walks out of it.
+		Press("SW");
+		Press("SE");
+		GameObject.Find("CombatCanvas/AttackHUD/EndTurnButton").GetComponent<Button>().Press();
+		Assert.True(Run(() => Current() == second && second.GetPlayerStepCount() == 0 && am.amsm.IsCurrentState<AMStateIdle>(), 30), Logged());
+		Press("NE");
+		Press("NE");
+		Assert.Same(first, EndTurnsUntilAnOfficerFalls());
+
+		// The turns go on with the second officer alone: back within sight, it shoots the Klingon
+		// dead, collects the command and wins.
+		Assert.Equal(new[] { second.gameObject }, am._combatCharsList.ToArray());
+		Assert.True(Run(() => Current() == second && second.GetPlayerStepCount() == 0, 30), Logged());
+		Press("SW");
+		Press("SW");
+		Attack();
+		Tap(klingon.gameObject);
+		Shoot(second, klingon);
+		EnemyTurn();
+		Attack();
+		Tap(klingon.gameObject);
+		Shoot(second, klingon);
+		Assert.True(Run(() => !klingon.gameObject.activeSelf && am.amsm.IsCurrentState<AMStateIdle>(), 15), Logged());
+		Press("SE");
+		Press("SE");
+		Assert.True(Run(() => PopUp.IsPopupExists()), Logged());
+		PopUp.Instance()._popupObject.transform.Find("Panel/Button2").GetComponent<Button>().Press();
+		Assert.True(am.amsm.IsCurrentState<AMStateMissionSuccess>(), StateOf(am.amsm) + Logged());
+		Assert.True(EngineLoop.LoggedExceptions.Count == errors, Logged());
+	}
+
+	[Fact]
+	public void Losing_every_officer_to_the_klingon_fails_the_mission_and_beams_back_to_the_system()
+	{
+		AMManager am = Mission();
+		int errors = EngineLoop.LoggedExceptions.Count;
+		// Both officers within the Klingon's sight.
+		Press("SW");
+		Press("SE");
+		EndTurnsUntilAnOfficerFalls();
+		EndTurnsUntilAnOfficerFalls();
 
 		Assert.True(Run(() => am.amsm.IsCurrentState<AMStateMissionFailed>()), Logged());
 		Assert.Equal(0, PlayerManager.Instance()._alivePlayersCount);
@@ -312,6 +369,7 @@ public class AwayMissionPlayTests
 		result.transform.Find("PopUpBG/DoubleFrame/BeamOut").GetComponent<Button>().Press();
 		Assert.True(Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == nameof(Const.SCENE.System), 10), Logged());
 		Assert.Equal(xp, Hud.Instance()._currentXP);
+		Assert.True(EngineLoop.LoggedExceptions.Count == errors, Logged());
 	}
 
 	[Fact]
@@ -538,4 +596,5 @@ public class AwayMissionPlayTests
 		Assert.False(Run(() => spikes.IsCurrentState<FloorHazardActiveState>() || psm.GetHealthPoints() < health, 5), StateOf(spikes) + Logged());
 		Assert.Equal("2,3", TileOf(psm));
 	}
+
 }

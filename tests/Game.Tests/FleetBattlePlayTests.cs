@@ -135,6 +135,34 @@ public class FleetBattlePlayTests
 		Assert.True(EngineLoop.LoggedExceptions.Count == 0, TestWorld.Logged());
 	}
 
+	[Fact]
+	public void A_player_who_only_ends_turns_loses_to_the_bot_which_fires_only_at_ships_in_its_ranges()
+	{
+		FBGameplayHandler handler = Battle(null, "o395");
+		FBShipStateMachine player = Side(handler, FBShipStateMachine.PlayerType.PLAYER);
+		FBShipStateMachine bot = Side(handler, FBShipStateMachine.PlayerType.BOTS);
+		FBUIManager ui = FBUIManager.Instance();
+		// Each frame of the bot's shot: its target stands in its long or short range.
+		Func<bool> lost = () =>
+		{
+			if (bot.IsCurrentState<FBShipStateAttack>())
+				Assert.True(bot.inLR_Enemies.Contains(player.gameObject) || bot.inSR_Enemies.Contains(player.gameObject), "out of range" + TestWorld.Logged());
+			return ui.looseScreen.activeSelf;
+		};
+		for (int turn = 0; !lost(); turn++)
+		{
+			Assert.True(FleetBattleTests.RunSeconds(60, () => lost() || (handler._currentPlayerGo == player.gameObject && Active(player)
+				&& CanvasButton("EndTurnButton").IsInteractable())), turn + TestWorld.Logged());
+			if (!lost())
+			{
+				CanvasButton("EndTurnButton").Press();
+				Assert.True(FleetBattleTests.RunSeconds(60, () => lost() || handler._currentPlayerGo != player.gameObject), turn + TestWorld.Logged());
+			}
+		}
+		Assert.True(handler.isGameOver);
+		Assert.True(EngineLoop.LoggedExceptions.Count == 0, TestWorld.Logged());
+	}
+
 	// ---- rules ----
 
 	[Fact]
