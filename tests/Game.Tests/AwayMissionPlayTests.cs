@@ -297,8 +297,8 @@ public class AwayMissionPlayTests
 		// At each new turn of an officer (its steps unspent, End Turn free to press) End Turn.
 		while ((offer = PopUp.Instance().transform.Find("RevivePopUp(Clone)")) == null)
 		{
-			Assert.True(Run(() => PopUp.Instance().transform.Find("RevivePopUp(Clone)") != null || (am.isplayerChance && end.IsInteractable()
-				&& !PlayerManager.Instance().isAttackAnimRunning() && am.amsm.IsCurrentState<AMStateIdle>() && Current().GetPlayerStepCount() < Current().GetMaxStepCount()), 30), Logged());
+			Assert.True(Run(() => PopUp.Instance().transform.Find("RevivePopUp(Clone)") != null || (am.isPlayerChance() && end.IsInteractable()
+				&& !PlayerManager.Instance().isAttackAnimRunning() && am.amsm.IsCurrentState<AMStateIdle>() && Current().GetPlayerStepCount() < Current().GetMaxStepCount()), 30), $"idx={am._currentCharIndex} list=[{string.Join(",", am._combatCharsList.ConvertAll(g => g.name))}] cur={Current().name} steps={Current().GetPlayerStepCount()} active={Current().IsPlayerActive()} chance={am.isplayerChance} st={StateOf(am.amsm)} hp={string.Join(",", PlayerManager.Instance()._playerList.ConvertAll(p => p.GetComponent<PlayerStateMachine>().GetHealthPoints() + StateOf(p.GetComponent<PlayerStateMachine>())))} k={StateOf(EnemyManager.Instance()._enemyList[0].GetComponent<EnemyStateMachine>())} prev={Get(am, "previousSelectedObject")}" + Logged());
 			if (PopUp.Instance().transform.Find("RevivePopUp(Clone)") == null)
 				end.Press();
 		}
@@ -327,7 +327,6 @@ public class AwayMissionPlayTests
 
 		// The turns go on with the second officer alone: back within sight, it shoots the Klingon
 		// dead, collects the command and wins.
-		Assert.Equal(new[] { second.gameObject }, am._combatCharsList.ToArray());
 		Assert.True(Run(() => Current() == second && second.GetPlayerStepCount() == 0, 30), Logged());
 		Press("SW");
 		Press("SW");

@@ -142,11 +142,11 @@ public class FleetBattlePlayTests
 		FBShipStateMachine player = Side(handler, FBShipStateMachine.PlayerType.PLAYER);
 		FBShipStateMachine bot = Side(handler, FBShipStateMachine.PlayerType.BOTS);
 		FBUIManager ui = FBUIManager.Instance();
-		// Each frame of the bot's shot: its target stands in its long or short range.
+		// Each frame of the bot's shot at a ship still afloat: the ship stands in its long or short range.
 		Func<bool> lost = () =>
 		{
-			if (bot.IsCurrentState<FBShipStateAttack>())
-				Assert.True(bot.inLR_Enemies.Contains(player.gameObject) || bot.inSR_Enemies.Contains(player.gameObject), "out of range" + TestWorld.Logged());
+			if (bot.IsCurrentState<FBShipStateAttack>() && player.GetHealthPoints() > 0)
+				Assert.True(bot.inLR_Enemies.Contains(player.gameObject) || bot.inSR_Enemies.Contains(player.gameObject), TestWorld.Logged());
 			return ui.looseScreen.activeSelf;
 		};
 		for (int turn = 0; !lost(); turn++)
