@@ -3673,8 +3673,10 @@ public class AMManager : MonoBehaviour {
 				{
 					// The index is pulled back only when the removed enemy is active and the
 					// current index is the second-to-last slot. For example, count 5 and index 3
-					// become count 4 and index 2.
-					if(_currentCharIndex+2 == _combatCharsList.Count) //if its last, also removed decrement extra
+					// become count 4 and index 2. At index 0 (the characters before it gone) the
+					// one left is next anyway; pulled back, the index would stand at -1, where the
+					// turn switch of an officer's death on the floor hazard reads it.
+					if(_currentCharIndex > 0 && _currentCharIndex+2 == _combatCharsList.Count) //if its last, also removed decrement extra
 						_currentCharIndex--;
 				}
 			}

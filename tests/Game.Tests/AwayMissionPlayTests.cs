@@ -596,4 +596,5 @@ public class AwayMissionPlayTests
 		Assert.Equal("2,3", TileOf(psm));
 	}
 
+
 }
