@@ -595,6 +595,4 @@ public class AwayMissionPlayTests
 		Assert.False(Run(() => spikes.IsCurrentState<FloorHazardActiveState>() || psm.GetHealthPoints() < health, 5), StateOf(spikes) + Logged());
 		Assert.Equal("2,3", TileOf(psm));
 	}
-
-
 }
