@@ -298,7 +298,7 @@ public class AwayMissionPlayTests
 		while ((offer = PopUp.Instance().transform.Find("RevivePopUp(Clone)")) == null)
 		{
 			Assert.True(Run(() => PopUp.Instance().transform.Find("RevivePopUp(Clone)") != null || (am.isPlayerChance() && end.IsInteractable()
-				&& !PlayerManager.Instance().isAttackAnimRunning() && am.amsm.IsCurrentState<AMStateIdle>() && Current().GetPlayerStepCount() < Current().GetMaxStepCount()), 30), $"idx={am._currentCharIndex} list=[{string.Join(",", am._combatCharsList.ConvertAll(g => g.name))}] cur={Current().name} steps={Current().GetPlayerStepCount()} active={Current().IsPlayerActive()} chance={am.isplayerChance} st={StateOf(am.amsm)} hp={string.Join(",", PlayerManager.Instance()._playerList.ConvertAll(p => p.GetComponent<PlayerStateMachine>().GetHealthPoints() + StateOf(p.GetComponent<PlayerStateMachine>())))} k={StateOf(EnemyManager.Instance()._enemyList[0].GetComponent<EnemyStateMachine>())} prev={Get(am, "previousSelectedObject")}" + Logged());
+				&& !PlayerManager.Instance().isAttackAnimRunning() && am.amsm.IsCurrentState<AMStateIdle>() && Current().GetPlayerStepCount() < Current().GetMaxStepCount()), 30), StateOf(am.amsm) + Logged());
 			if (PopUp.Instance().transform.Find("RevivePopUp(Clone)") == null)
 				end.Press();
 		}
