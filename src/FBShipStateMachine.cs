@@ -1681,13 +1681,14 @@ public class FBShipStateMachine : MachineBehaviour
                      if ((allHits[i].collider.tag == ENEMY_TAG) || (allHits[i].collider.tag == PLAYER_TAG))
                      {
                         GameObject hitObj = allHits[i].collider.gameObject;
-                        // The ray starts inside this ship's own collider, so that hit is ignored.
-                        if (hitObj == gameObject)
+                        // The ray starts inside this ship's own collider, so that hit is ignored, as is a
+                        // destroyed ship still on the map while it explodes (no range list holds it).
+                        if (hitObj == gameObject || hitObj.GetComponent<FBShipStateMachine>()._isDead)
                          {
                              continue;
                         }
 
-                        // The first ship found in the hit order, other than this one, decides the
+                        // The first ship found in the hit order, other than these, decides the
                         // result. A ship on the same side as this one blocks the shot and the
                         // method returns null, with an alert for the local player. A ship from
                         // another side becomes the target in place of the intended one.

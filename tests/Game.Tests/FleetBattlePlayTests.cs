@@ -154,29 +154,34 @@ public class FleetBattlePlayTests
 	[Fact]
 	public void A_player_who_only_ends_turns_loses_to_the_bot_which_fires_only_at_ships_in_its_ranges()
 	{
-		FBGameplayHandler handler = Battle(null, "o395");
-		FBShipStateMachine player = Side(handler, FBShipStateMachine.PlayerType.PLAYER);
-		FBShipStateMachine bot = Side(handler, FBShipStateMachine.PlayerType.BOTS);
+		// Two ships: a bot's next shot after it destroyed one may pass the wreck on its way to the other.
+		// The player owns the officer that InTheSystem gives both (the loss makes it sick).
+		FBGameplayHandler handler = Battle(h => SessionOfficerSavedData.Instance().SaveOfficerPurchased("o3001"), "o395", "o116");
+		List<FBShipStateMachine> bots = handler._battleTurnOrderList.ConvertAll(s => s.GetComponent<FBShipStateMachine>()).FindAll(s => s._type == FBShipStateMachine.PlayerType.BOTS);
 		FBUIManager ui = FBUIManager.Instance();
-		// Each frame of the bot's shot at a ship still afloat: the ship stands in its long or short range.
+		Func<FBShipStateMachine> mover = () => handler._currentPlayerGo == null ? null : handler._currentPlayerGo.GetComponent<FBShipStateMachine>();
+		// Each frame of a bot's shot at a ship still afloat: the ship stands in its long or short range.
 		Func<bool> lost = () =>
 		{
-			if (bot.IsCurrentState<FBShipStateAttack>() && player.GetHealthPoints() > 0)
-				Assert.True(bot.inLR_Enemies.Contains(player.gameObject) || bot.inSR_Enemies.Contains(player.gameObject), TestWorld.Logged());
-			return ui.looseScreen.activeSelf;
+			GameObject target = FBShipManager.Instance().attackedEnemyGO;
+			foreach (FBShipStateMachine bot in bots)
+				if (bot.IsCurrentState<FBShipStateAttack>() && target.GetComponent<FBShipStateMachine>().GetHealthPoints() > 0)
+					Assert.True(bot.inLR_Enemies.Contains(target) || bot.inSR_Enemies.Contains(target), TestWorld.Logged());
+			return ui.looseScreen.activeSelf || EngineLoop.LoggedExceptions.Count > 0;
 		};
 		for (int turn = 0; !lost(); turn++)
 		{
-			Assert.True(FleetBattleTests.RunSeconds(60, () => lost() || (handler._currentPlayerGo == player.gameObject && Active(player)
-				&& CanvasButton("EndTurnButton").IsInteractable())), turn + TestWorld.Logged());
+			Assert.True(FleetBattleTests.RunSeconds(60, () => lost() || (mover() != null && mover()._type == FBShipStateMachine.PlayerType.PLAYER
+				&& Active(mover()) && CanvasButton("EndTurnButton").IsInteractable())), turn + TestWorld.Logged());
 			if (!lost())
 			{
+				FBShipStateMachine player = mover();
 				CanvasButton("EndTurnButton").Press();
-				Assert.True(FleetBattleTests.RunSeconds(60, () => lost() || handler._currentPlayerGo != player.gameObject), turn + TestWorld.Logged());
+				Assert.True(FleetBattleTests.RunSeconds(60, () => lost() || mover() != player), turn + TestWorld.Logged());
 			}
 		}
-		Assert.True(handler.isGameOver);
 		Assert.True(EngineLoop.LoggedExceptions.Count == 0, TestWorld.Logged());
+		Assert.True(handler.isGameOver);
 	}
 
 	// ---- rules ----
