@@ -210,7 +210,7 @@ public class AMManager : MonoBehaviour {
 
 	public Dictionary<string,Sprite> fogOfWarSpritesDict;
 
-	GameObject previousSelectedObject;
+	public GameObject previousSelectedObject;
 
 	public int CENTER;
 	public int NORTH;

@@ -984,10 +984,12 @@ public class PlayerStateMachine : MachineBehaviour
         gameObject.SetActive(false);
         AMManager.Instance().isPlayerRevive = false;
         // isHitByFH is cleared after use so that the next death does not switch characters a
-        // second time.
+        // second time. A death on the hazard in another's turn (the spikes strike while an enemy
+        // acts) leaves that turn to end itself.
         if (isHitByFH)
         {
-            AMManager.Instance().SwitchChars();
+            if (AMManager.Instance().previousSelectedObject == gameObject)
+                AMManager.Instance().SwitchChars();
             AMManager.Instance().SetDirectionalButtonInteractivity(true);
             isHitByFH = false;
         }

@@ -288,9 +288,10 @@ public class AwayMissionPlayTests
 
 	/// <summary>
 	/// Presses End Turn at each officer's turn until an officer falls to the Klingon's shots; its
-	/// revive offer is declined. Returns the fallen officer.
+	/// revive offer is declined. Before each End Turn the officer's turn plays onTurn, if any.
+	/// Returns the fallen officer.
 	/// </summary>
-	static PlayerStateMachine EndTurnsUntilAnOfficerFalls()
+	static PlayerStateMachine EndTurnsUntilAnOfficerFalls(Action onTurn = null)
 	{
 		AMManager am = AMManager.Instance();
 		Button end = GameObject.Find("CombatCanvas/AttackHUD/EndTurnButton").GetComponent<Button>();
@@ -301,7 +302,10 @@ public class AwayMissionPlayTests
 			Assert.True(Run(() => PopUp.Instance().transform.Find("RevivePopUp(Clone)") != null || (am.isPlayerChance() && end.IsInteractable()
 				&& !PlayerManager.Instance().isAttackAnimRunning() && am.amsm.IsCurrentState<AMStateIdle>() && Current().GetPlayerStepCount() < Current().GetMaxStepCount()), 30), StateOf(am.amsm) + Logged());
 			if (PopUp.Instance().transform.Find("RevivePopUp(Clone)") == null)
+			{
+				onTurn?.Invoke();
 				end.Press();
+			}
 		}
 		PlayerStateMachine fallen = PlayerManager.Instance()._playerList.ConvertAll(p => p.GetComponent<PlayerStateMachine>()).Find(p => p.IsCurrentState<PlayerStateRevive>());
 		offer.Find("Panel/Button2").GetComponent<Button>().Press();
@@ -317,14 +321,21 @@ public class AwayMissionPlayTests
 		EnemyStateMachine klingon = EnemyManager.Instance()._enemyList[0].GetComponent<EnemyStateMachine>();
 		PlayerStateMachine first = Current();
 		PlayerStateMachine second = PlayerManager.Instance()._playerList[1].GetComponent<PlayerStateMachine>();
-		// The first officer stands within the Klingon's sight, the second walks out of it.
+		// The first officer stands on the spikes beside the Klingon, back on them at each of its
+		// turns, so that they strike it in the Klingon's turn; the second walks out of sight.
+		Press("SW");
 		Press("SW");
 		Press("SE");
 		GameObject.Find("CombatCanvas/AttackHUD/EndTurnButton").GetComponent<Button>().Press();
 		Assert.True(Run(() => Current() == second && second.GetPlayerStepCount() == 0 && am.amsm.IsCurrentState<AMStateIdle>(), 30), Logged());
 		Press("NE");
 		Press("NE");
-		Assert.Same(first, EndTurnsUntilAnOfficerFalls());
+		Assert.Same(first, EndTurnsUntilAnOfficerFalls(() =>
+		{
+			PathNode at = first.playerCurrentTile.GetComponent<PathNode>();
+			if (Current() == first && TileOf(first) != "3,4")
+				Press(at._row < 3 ? "SE" : at._row > 3 ? "NW" : at._col < 4 ? "SW" : "NE");
+		}));
 
 		// The turns go on with the second officer alone: back within sight, it shoots the Klingon
 		// dead, collects the command and wins.
