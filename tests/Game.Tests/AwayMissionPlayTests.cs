@@ -287,7 +287,7 @@ public class AwayMissionPlayTests
 	}
 
 	/// <summary>
-	/// Presses End Turn at each officer's turn until an officer falls to the Klingon's shots; its
+	/// Presses End Turn at each officer's turn until an officer falls (the Klingon's shots, the spikes); its
 	/// revive offer is declined. Before each End Turn the officer's turn plays onTurn, if any.
 	/// Returns the fallen officer.
 	/// </summary>
@@ -314,7 +314,7 @@ public class AwayMissionPlayTests
 	}
 
 	[Fact]
-	public void An_officer_shot_down_leaves_the_turns_and_the_other_wins_the_mission()
+	public void An_officer_falling_on_the_spikes_in_the_klingons_turn_leaves_the_turns_and_the_other_wins_the_mission()
 	{
 		AMManager am = Mission();
 		int errors = EngineLoop.LoggedExceptions.Count;
