@@ -44,7 +44,7 @@ public class FleetBattlePlayTests
 		return handler._battleTurnOrderList.FindAll(s => s.GetComponent<FBShipStateMachine>()._type == type)[n].GetComponent<FBShipStateMachine>();
 	}
 
-	static Button CanvasButton(string path) => FBUIManager.Instance()._canvasObj.transform.Find(path).GetComponent<Button>();
+	internal static Button CanvasButton(string path) => FBUIManager.Instance()._canvasObj.transform.Find(path).GetComponent<Button>();
 
 	/// <summary>A tap on the screen where the ship is.</summary>
 	static void Tap(FBShipStateMachine ship) => TestWorld.Tap(ship.transform.position);

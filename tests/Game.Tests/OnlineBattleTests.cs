@@ -250,12 +250,12 @@ public sealed class SecondGame : AssemblyLoadContext, IDisposable
 			}
 		}
 		GameObject tile = ship._currentTile;
-		Button endTurn = FBUIManager.Instance()._canvasObj.transform.Find("EndTurnButton").GetComponent<Button>();
+		Button endTurn = FleetBattlePlayTests.CanvasButton("EndTurnButton");
 		if (left >= 2 && (close ?? far) != null && (close != null || button == null))
 			Fire(ship, close ?? far);
 		else if (left >= 1 && close == null && button != null)
 		{
-			FBUIManager.Instance()._canvasObj.transform.Find("DirectionButtonPanel/" + button).GetComponent<Button>().Press();
+			FleetBattlePlayTests.CanvasButton("DirectionButtonPanel/" + button).Press();
 			Assert.True(FleetBattleTests.RunSeconds(10, () => ship._currentTile != tile), TestWorld.Logged());
 		}
 		else

@@ -113,10 +113,9 @@ public class TutorialPlayTests
 		Hud hud = Hud.Instance();
 		// The store's free officer pack: not at level 1.
 		Button close = hud.go_Shop.transform.Find("Parent/Panel/TitleTab/CloseButton").GetComponent<Button>();
+		void CloseStore() { Assert.True(TestWorld.RunUntil(close.IsInteractable, 600), TestWorld.Logged()); close.Press(); EngineLoop.RunFrames(60); }
 		Assert.False(ShopTests.OpenStoreAt("Offers", "o708").claimButton.IsInteractable());
-		Assert.True(TestWorld.RunUntil(close.IsInteractable, 600), TestWorld.Logged());
-		close.Press();
-		EngineLoop.RunFrames(60);
+		CloseStore();
 		// Level 2, the fleet's: the quest that the ship view tutorial finished claimed, a command
 		// center built with its reward, its construction's time passed, its crew's work rushed.
 		Meta.HudButton(Meta.Quests).Press();
@@ -139,9 +138,7 @@ public class TutorialPlayTests
 		Transform opening = hud.purchaseContent.transform.Find("purchaseContent");
 		Assert.True(TestWorld.RunUntil(() => opening.GetComponentInChildren<PackOpen>()?.skipAnimationButton.gameObject.activeInHierarchy == true, 900), TestWorld.Logged());
 		opening.GetComponentInChildren<PackOpen>().skipAnimationButton.Press();
-		Assert.True(TestWorld.RunUntil(close.IsInteractable, 600), TestWorld.Logged());
-		close.Press();
-		EngineLoop.RunFrames(60);
+		CloseStore();
 		Assert.Equal(4, GameInfoController.Instance().GetOfficerDataDict().Keys.Count(SessionOfficerSavedData.Instance().IsPurchased));
 
 		hud.hudBottomPanel.fleetButton.GetComponent<Button>().Press();
