@@ -749,10 +749,11 @@ public class PlayerManager
         else if (_attackAnimPlayerGO.GetComponent<PlayerStateMachine>() != null)
         {
             PlayerStateMachine tmpPlayer = _attackAnimPlayerGO.GetComponent<PlayerStateMachine>();
-            if (!tmpPlayer.IsPlayerAlive())
+            if (!tmpPlayer.IsPlayerAlive() && !tmpPlayer.IsCurrentState<PlayerStateRevive>())
             {
                 tmpPlayer.playAnimation(0, string.Empty);
-                // A dead officer is disabled 3 seconds after returning.
+                // A dead officer is disabled 3 seconds after returning; one whose revive offer runs
+                // is left to the offer.
                 tmpPlayer.Invoke("DisablePlayerAfterDeath", 3.0f);
             }
         }

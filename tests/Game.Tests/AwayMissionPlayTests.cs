@@ -288,28 +288,32 @@ public class AwayMissionPlayTests
 
 	/// <summary>
 	/// Presses End Turn at each officer's turn until an officer falls (the Klingon's shots, the spikes); its
-	/// revive offer is declined. Before each End Turn the officer's turn plays onTurn, if any.
+	/// revive offer is left to count down to its end. Before each End Turn the officer's turn plays onTurn, if any.
 	/// Returns the fallen officer.
 	/// </summary>
 	static PlayerStateMachine EndTurnsUntilAnOfficerFalls(Action onTurn = null)
 	{
 		AMManager am = AMManager.Instance();
 		Button end = GameObject.Find("CombatCanvas/AttackHUD/EndTurnButton").GetComponent<Button>();
-		Transform offer;
+		Func<PlayerStateMachine> down = () => PlayerManager.Instance()._playerList.ConvertAll(p => p.GetComponent<PlayerStateMachine>())
+			.Find(p => p.gameObject.activeSelf && p.GetHealthPoints() == 0);
 		// At each new turn of an officer (its steps unspent, End Turn free to press) End Turn.
-		while ((offer = PopUp.Instance().transform.Find("RevivePopUp(Clone)")) == null)
+		while (down() == null)
 		{
-			Assert.True(Run(() => PopUp.Instance().transform.Find("RevivePopUp(Clone)") != null || (am.isPlayerChance() && end.IsInteractable()
+			Assert.True(Run(() => down() != null || (am.isPlayerChance() && end.IsInteractable()
 				&& !PlayerManager.Instance().isAttackAnimRunning() && am.amsm.IsCurrentState<AMStateIdle>() && Current().GetPlayerStepCount() < Current().GetMaxStepCount()), 30), StateOf(am.amsm) + Logged());
-			if (PopUp.Instance().transform.Find("RevivePopUp(Clone)") == null)
+			if (down() == null)
 			{
 				onTurn?.Invoke();
 				end.Press();
 			}
 		}
-		PlayerStateMachine fallen = PlayerManager.Instance()._playerList.ConvertAll(p => p.GetComponent<PlayerStateMachine>()).Find(p => p.IsCurrentState<PlayerStateRevive>());
-		offer.Find("Panel/Button2").GetComponent<Button>().Press();
-		Assert.True(Run(() => !fallen.gameObject.activeSelf), Logged());
+		// From the fall to the offer the frames run unpaced: the close-up's end waits on a wall-clock
+		// timer, so the offer can begin before the close-up ends.
+		PlayerStateMachine fallen = down();
+		Assert.True(TestWorld.RunUntil(() => fallen.IsCurrentState<PlayerStateRevive>(), 300), Logged());
+		Transform offer = PopUp.Instance().transform.Find("RevivePopUp(Clone)");
+		Assert.True(Run(() => offer == null && !fallen.gameObject.activeSelf, 20), Logged());
 		return fallen;
 	}
 
@@ -363,9 +367,6 @@ public class AwayMissionPlayTests
 	{
 		AMManager am = Mission();
 		int errors = EngineLoop.LoggedExceptions.Count;
-		// Both officers within the Klingon's sight.
-		Press("SW");
-		Press("SE");
 		EndTurnsUntilAnOfficerFalls();
 		EndTurnsUntilAnOfficerFalls();
 
