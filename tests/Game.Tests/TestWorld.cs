@@ -175,9 +175,10 @@ public static class TestWorld
 
 	/// <summary>
 	/// A new player's first minutes, as the player plays them: the name typed and Continue, the intro
-	/// film's ship choice (the Botany Bay), the film's end in the ship view where its tutorial starts.
+	/// film's ship choice (the Botany Bay unless another is named), the film's end in the ship view
+	/// where its tutorial starts.
 	/// </summary>
-	public static void FirstMinutes(string name)
+	public static void FirstMinutes(string name, string ship = "Botany")
 	{
 		Transform panel = NamePanel();
 		panel.Find("InputField").GetComponent<InputField>().text = name;
@@ -185,7 +186,7 @@ public static class TestWorld
 		panel.Find("Continue").GetComponent<Button>().Press();
 		Assert.True(RunUntil(() => MainDriver.Instance().intro_Controller != null, 60), Logged());
 		EngineLoop.RunFrames(150);                              // the film's opening, up to the choice
-		MainDriver.Instance().intro_Controller.transform.Find("ShipChoice/Botany").GetComponent<Button>().Press();
+		MainDriver.Instance().intro_Controller.transform.Find("ShipChoice/" + ship).GetComponent<Button>().Press();
 		Assert.True(RunUntil(() => Tutorial().IsCurrentState<TutorialSVPrebuildInstructions>(), 900), Logged());
 	}
 

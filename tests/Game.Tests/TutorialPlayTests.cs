@@ -54,13 +54,32 @@ public class TutorialPlayTests
 		Assert.True(done(), TestWorld.Logged());
 	}
 
-	// ---- the ship view tutorial ----
+	// ---- a new player's tutorials, in one run of the game ----
 
 	[Fact]
-	public void A_new_player_plays_the_ship_view_tutorial_from_the_name_to_its_end()
+	public void A_new_player_plays_every_tutorial_in_one_run_from_the_name_to_the_pvp_battle_won()
+	{
+		ShipViewTutorial("Botany");
+		FleetTutorial("o116");
+		SystemTutorial();
+		AwayMissionTutorial();
+		PvpTutorial();
+		Assert.True(EngineLoop.LoggedExceptions.Count == 0, TestWorld.Logged());
+	}
+
+	[Fact]
+	public void The_dominion_choice_plays_the_fleet_setup_tutorial_buying_the_botany_bay()
+	{
+		ShipViewTutorial("Dominion");
+		FleetTutorial("o395");
+		Assert.True(EngineLoop.LoggedExceptions.Count == 0, TestWorld.Logged());
+	}
+
+	/// <summary>The ship view tutorial of a new player whose intro chose ship (its button's name), from the name to its end.</summary>
+	static void ShipViewTutorial(string ship)
 	{
 		TestWorld.NewPlayer();
-		TestWorld.FirstMinutes("Picard");
+		TestWorld.FirstMinutes("Picard", ship);
 		ShipJobTests.Stand();
 		// The captain's log: each line skipped.
 		while (Tutorial.IsCurrentState<TutorialSVPrebuildInstructions>() && Tutorial.skipButton.gameObject.activeInHierarchy)
@@ -76,10 +95,12 @@ public class TutorialPlayTests
 		RoomStateMachine lab = Ship.Instance().getRoomObjectUsingRowAndCol(3, 1).GetComponent<RoomStateMachine>();
 		Assert.Equal("o2", lab.code);
 		Assert.Equal(2, Ship.Instance()._roomsList.Count(r => r.GetComponent<RoomStateMachine>().code == "o16" && r.GetComponent<RoomStateMachine>().IsParentRoom()));
-		s_ShipView = TestWorld.Keep();
+		// The daily reward's calendar that the tutorial's end shows: closed, its reward left for later.
+		Meta.Find(DailyRewardManager.Instance().dailyRewardPopup, "CloseButton").Press();
+		EngineLoop.RunFrames(30);
 	}
 
-	// ---- the later tutorials, each reached by play from where the one before left the player ----
+	// ---- the later tutorials, each reached by play from where the one before left the player, after a restart ----
 
 	static string s_ShipView, s_Fleet, s_AwayMission;
 
@@ -109,7 +130,14 @@ public class TutorialPlayTests
 	[Fact]
 	public void The_fleet_setup_tutorial_buys_and_finishes_a_ship_gives_it_an_officer_and_makes_it_the_flagship()
 	{
-		After(ref s_ShipView, A_new_player_plays_the_ship_view_tutorial_from_the_name_to_its_end);
+		After(ref s_ShipView, () => { ShipViewTutorial("Botany"); s_ShipView = TestWorld.Keep(); });
+		FleetTutorial("o116");
+		s_Fleet = TestWorld.Keep();
+	}
+
+	/// <summary>The fleet setup tutorial from the ship view at level 1 to its end; ship is the tutorial ship it buys.</summary>
+	static void FleetTutorial(string ship)
+	{
 		Hud hud = Hud.Instance();
 		// The store's free officer pack: not at level 1.
 		Button close = hud.go_Shop.transform.Find("Parent/Panel/TitleTab/CloseButton").GetComponent<Button>();
@@ -154,15 +182,19 @@ public class TutorialPlayTests
 			return true;
 		});
 
-		Assert.Equal("o116", SessionShipSavedData.Instance().currentFlagShipCode);
-		Assert.NotEqual("o3002", SessionShipSavedData.Instance().getShipData("o116").officersAssigned.Cast<string>().Single());   // one of the pack's
-		s_Fleet = TestWorld.Keep();
+		Assert.Equal(ship, SessionShipSavedData.Instance().currentFlagShipCode);
+		Assert.DoesNotContain(SessionShipSavedData.Instance().getShipData(ship).officersAssigned.Cast<string>().Single(), new[] { "o3001", "o3002" });   // one of the pack's
 	}
 
-	/// <summary>The system tutorial played from the HUD's system button to its engage.</summary>
 	static void ThroughTheSystemTutorial()
 	{
 		After(ref s_Fleet, new TutorialPlayTests().The_fleet_setup_tutorial_buys_and_finishes_a_ship_gives_it_an_officer_and_makes_it_the_flagship);
+		SystemTutorial();
+	}
+
+	/// <summary>The system tutorial played from the HUD's system button to its engage.</summary>
+	static void SystemTutorial()
+	{
 		Hud.Instance().hudBottomPanel.systemButton.GetComponent<Button>().Press();
 		Assert.True(TestWorld.RunUntil(() => Tutorial.IsCurrentState<TutorialSystemIntroduction>(), 900), TestWorld.Logged());
 
@@ -186,6 +218,13 @@ public class TutorialPlayTests
 	public void The_away_mission_tutorial_plays_its_two_maps_from_the_objectives_to_its_completion()
 	{
 		ThroughTheSystemTutorial();
+		AwayMissionTutorial();
+		s_AwayMission = TestWorld.Keep();
+	}
+
+	/// <summary>The away mission tutorial from the system tutorial's engage, its two maps, back to the system.</summary>
+	static void AwayMissionTutorial()
+	{
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInAwayMission() && Tutorial.IsCurrentState<AMTutorialIntroduction>(), 900), TestWorld.Logged());
 		Assert.Equal("o504", AMManager.Instance().mapCode);
 
@@ -206,7 +245,6 @@ public class TutorialPlayTests
 		Assert.Equal(2, int.Parse(TutorialSessionSavedData.Instance().GetTutorialData("NOOFTUTMAPFINISHED").ToString()));
 		Assert.True(MainDriver.Instance().IsAwayMissionTutorialCompleted());
 		Assert.True(TestWorld.RunUntil(() => MainDriver.Instance().IsInSystem(), 900), TestWorld.Logged());
-		s_AwayMission = TestWorld.Keep();
 	}
 
 	/// <summary>
@@ -264,6 +302,12 @@ public class TutorialPlayTests
 	public void The_pvp_tutorial_from_the_rift_finds_a_bot_and_wins_the_battle_by_the_moves_and_shots_it_points_at()
 	{
 		After(ref s_AwayMission, The_away_mission_tutorial_plays_its_two_maps_from_the_objectives_to_its_completion);
+		PvpTutorial();
+	}
+
+	/// <summary>The PvP tutorial at level 2, from the ship view or the system, to the battle won.</summary>
+	static void PvpTutorial()
+	{
 		// Level 3, the rift's: the daily reward claimed from Quark's calendar, a training room built
 		// with it, its construction's time passed.
 		Meta.HudButton(Meta.Quark).Press();
@@ -272,7 +316,7 @@ public class TutorialPlayTests
 		Meta.Find(DailyRewardManager.Instance().dailyRewardPopup, "ClaimButton").Press();
 		EngineLoop.RunFrames(30);
 		Hud.Instance().hudBottomPanel.shipButton.GetComponent<Button>().Press();
-		EngineLoop.RunFrames(30);
+		ShipJobTests.Stand();
 		ShipJobTests.Pass(ShipJobTests.Build("o20", "OtherTab")._timer, 600);   // its ten minutes
 		LevelUp(3);
 		Hud.Instance().hudBottomPanel.systemButton.GetComponent<Button>().Press();
