@@ -527,10 +527,9 @@ public partial class Hud : MonoBehaviour
 		}
 		else
 		{
-			// The remainder is taken from the level itself, not from level minus the first level.
-			// With a first level of 5 and a period of 3, level 6 gives 6 - 0 + 3 = 9, while the
-			// unlock check above fires at 8.
-			int reminder = (m_currentLvl)%m_levelInPlist2;
+			// The remainder is taken from the level less the first level, as the unlock check above
+			// counts: with a first level of 5 and a period of 3, level 6 gives 6 - 1 + 3 = 8.
+			int reminder = (m_currentLvl - m_levelInPlist1)%m_levelInPlist2;
 			m_freeOfficerNextLevel = m_currentLvl -reminder+ m_levelInPlist2;
 		}
 		

@@ -163,6 +163,7 @@ public class TutorialPlayTests
 		ShopItem free = ShopTests.OpenStoreAt("Offers", "o708");
 		free.claimButton.Press();
 		Assert.False(free.claimButton.IsInteractable());   // claimed: not again before the next level that offers it
+		Assert.EndsWith(": 5", free.superRareOfficerGO.text);   // LevelOfficerPack 2,3: level 2, then every third level
 		Transform opening = hud.purchaseContent.transform.Find("purchaseContent");
 		Assert.True(TestWorld.RunUntil(() => opening.GetComponentInChildren<PackOpen>()?.skipAnimationButton.gameObject.activeInHierarchy == true, 900), TestWorld.Logged());
 		opening.GetComponentInChildren<PackOpen>().skipAnimationButton.Press();
