@@ -609,6 +609,7 @@ public static partial class SceneRoots
 		"FBShipStateMachine._sprite", "FBShipStateMachine._currentTile", "FBShipStateMachine._healthBar", "FBShipStateMachine._shieldBar",
 		"FBShipStateMachine._actionPtBarGO", "FBShipStateMachine._rangeGo", "FBShipStateMachine._directionalBtnsObj",
 		"FBShipStateMachine.repairAnimObj", "FBShipStateMachine.selectionRoot1", "FBShipStateMachine.selectionRoot2",
+		"PSectorManager.cutSceneObj",
 	};
 
 	static IEnumerable<FieldInfo> SerializedLinks(Type type)
