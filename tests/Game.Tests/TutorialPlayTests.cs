@@ -56,7 +56,7 @@ public class TutorialPlayTests
 
 	// ---- a new player's tutorials, in one run of the game ----
 
-	[Fact(Skip = "flaky, about one run in six each: FleetTutorial's Build(\"o1\") places no room (crew idle, command enough, a popup up), and WaitForCutSceneToBeLoaded logs a NullReferenceException at the system tutorial's engage; causes not found yet")]
+	[Fact]
 	public void A_new_player_plays_every_tutorial_in_one_run_from_the_name_to_the_pvp_battle_won()
 	{
 		ShipViewTutorial("Botany");
@@ -153,6 +153,14 @@ public class TutorialPlayTests
 		EngineLoop.RunFrames(30);
 		Meta.Find(QuestManager.Instance().questPanel, "CloseButton").Press();
 		EngineLoop.RunFrames(30);
+		// The center's 75 command: the lab that the ship view tutorial stopped gave its cycle only when
+		// stopped in the cycle's first second of the clock; the player lets it work a cycle and collects.
+		RoomStateMachine lab = Ship.Instance().getRoomObjectUsingRowAndCol(3, 1).GetComponent<RoomStateMachine>();
+		ShipRoomJobTests.Assign(lab);
+		ShipJobTests.Pass(lab._timer, 3600);
+		Transform icon = lab.transform.Find("collectibleIcons");
+		Assert.True(TestWorld.RunUntil(() => icon.gameObject.activeInHierarchy, 300), TestWorld.Logged());
+		ShipJobTests.TapAt(icon.position);
 		RoomStateMachine center = ShipJobTests.Build("o1");
 		ShipJobTests.Pass(center._timer, 600);   // its ten minutes
 		Assert.True(TestWorld.RunUntil(() => center.IsCurrentState<RoomStateIdle>() && center.assignedCharacters.Count == 0, 3000), TestWorld.Logged());
