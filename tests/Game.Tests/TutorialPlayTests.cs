@@ -12,6 +12,9 @@ public class TutorialPlayTests
 {
 	static TutorialStateMachine Tutorial => TestWorld.Tutorial();
 
+	/// <summary>The room that the ship view tutorial builds on the tile its frame is on.</summary>
+	static RoomStateMachine Lab => Ship.Instance().getRoomObjectUsingRowAndCol(3, 1).GetComponent<RoomStateMachine>();
+
 	static bool Saved(string flag) => (bool)TutorialSessionSavedData.Instance().GetTutorialData(flag);
 
 	/// <summary>
@@ -93,8 +96,7 @@ public class TutorialPlayTests
 		// crew unassigned, the crew quarters built and finished; the quests.
 		FollowUntil(() => Saved(Const.TUTORIAL_SHIPVIEW_COMPLETED));
 
-		RoomStateMachine lab = Ship.Instance().getRoomObjectUsingRowAndCol(3, 1).GetComponent<RoomStateMachine>();
-		Assert.Equal("o2", lab.code);
+		Assert.Equal("o2", Lab.code);
 		Assert.Equal(2, Ship.Instance()._roomsList.Count(r => r.GetComponent<RoomStateMachine>().code == "o16" && r.GetComponent<RoomStateMachine>().IsParentRoom()));
 		// The daily reward's calendar that the tutorial's end shows: closed, its reward left for later.
 		Meta.Find(DailyRewardManager.Instance().dailyRewardPopup, "CloseButton").Press();
@@ -155,7 +157,7 @@ public class TutorialPlayTests
 		EngineLoop.RunFrames(30);
 		// The center's 75 command: the lab that the ship view tutorial stopped gave its cycle only when
 		// stopped in the cycle's first second of the clock; the player lets it work a cycle and collects.
-		RoomStateMachine lab = Ship.Instance().getRoomObjectUsingRowAndCol(3, 1).GetComponent<RoomStateMachine>();
+		RoomStateMachine lab = Lab;
 		ShipRoomJobTests.Assign(lab);
 		ShipJobTests.Pass(lab._timer, 3600);
 		Transform icon = lab.transform.Find("collectibleIcons");
