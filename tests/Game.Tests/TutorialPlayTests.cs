@@ -261,7 +261,7 @@ public class TutorialPlayTests
 
 	/// <summary>
 	/// A move of the away mission's tutorial that Follow does not make: an officer's interaction
-	/// waited for (its clock's seconds passed with the frames), the result screen's beam-out, with no hand and
+	/// waited for (its clock's seconds passed one at a time with the frames), the result screen's beam-out, with no hand and
 	/// no line up the action the interactable's popup leaves on or the question's continue; a hand
 	/// over the HUD points at the bulb that is on, a hand over the combat canvas at the enemy in the
 	/// officer's range.
@@ -273,7 +273,13 @@ public class TutorialPlayTests
 		PlayerStateMachine current = PlayerManager.Instance().currentPlayerGO.GetComponent<PlayerStateMachine>();
 		for (int second = 0; current.IsCurrentState<PlayerStateInteracting>() && second < 10; second++)
 		{
-			foreach (Timer t in TimerManager.Instance().m_timerList.ToArray()) t.updateTimer(1);   // a second of the clock the timers read
+			// A second of the clock the timers read, added once the real clock's own second has just
+			// turned and a frame has seen it: an interaction looks for each second of its timer in turn
+			// (==), and a real second turning in the same gap between frames would skip one.
+			int stamp = TimerManager.Instance().GetTimeStamp();
+			while (TimerManager.Instance().GetTimeStamp() == stamp) System.Threading.Thread.Sleep(5);
+			EngineLoop.Frame();
+			foreach (Timer t in TimerManager.Instance().m_timerList.ToArray()) t.updateTimer(1);
 			EngineLoop.RunFrames(60);
 		}
 		if (!current.IsCurrentState<PlayerStateIdle>() && !current.IsCurrentState<PlayerStateAttack>()) return true;
