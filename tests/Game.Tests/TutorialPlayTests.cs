@@ -124,7 +124,9 @@ public class TutorialPlayTests
 		Hud hud = Hud.Instance();
 		Assert.True(TestWorld.RunUntil(() => hud.GetComponent<LevelUpUI>().levelUpPopup != null && hud.GetComponent<LevelUpUI>().levelUpPopup.activeInHierarchy, 300), hud._currentXP + "/" + hud._currentXPTotal + TestWorld.Logged());
 		Assert.Equal(level, hud._currentLevel);
-		hud.GetComponent<LevelUpUI>().levelUpPopup.GetComponent<Button>().Press();
+		// A tap while its clip plays does nothing: tapped until it closes.
+		GameObject popup = hud.GetComponent<LevelUpUI>().levelUpPopup;
+		Assert.True(TestWorld.RunUntil(() => { if (popup != null) popup.GetComponent<Button>().Press(); return popup == null; }, 600), TestWorld.Logged());
 		EngineLoop.RunFrames(30);
 		if (hud.rateMePopup != null) Meta.Find(hud.rateMePopup, "Panel/Button5").Press();
 		EngineLoop.RunFrames(30);
@@ -177,7 +179,10 @@ public class TutorialPlayTests
 		Assert.EndsWith(": 5", free.superRareOfficerGO.text);   // LevelOfficerPack 2,3: level 2, then every third level
 		Transform opening = hud.purchaseContent.transform.Find("purchaseContent");
 		Assert.True(TestWorld.RunUntil(() => opening.GetComponentInChildren<PackOpen>()?.skipAnimationButton.gameObject.activeInHierarchy == true, 900), TestWorld.Logged());
-		opening.GetComponentInChildren<PackOpen>().skipAnimationButton.Press();
+		PackOpen pack = opening.GetComponentInChildren<PackOpen>();
+		pack.skipAnimationButton.Press();
+		// The officers shown, the same button closes the opening.
+		Assert.True(TestWorld.RunUntil(() => { if (pack.skipAnimationButton.gameObject.activeInHierarchy && pack.skipAnimationButton.IsInteractable()) pack.skipAnimationButton.Press(); return !hud.purchaseContent.activeSelf; }, 900), TestWorld.Logged());
 		CloseStore();
 		Assert.Equal(4, GameInfoController.Instance().GetOfficerDataDict().Keys.Count(SessionOfficerSavedData.Instance().IsPurchased));
 
