@@ -272,6 +272,9 @@ public class AMObjective
         objectiveStartDiplomacy =  0;
         objectiveUnderStandAllPlants =  0;
         objCompleteCount = 0;
+        commandCollectionAmount = 0;
+        researchCollectionAmount = 0;
+        powerCollectionAmount = 0;
         ObjectiveRoot = AMManager.Instance().objectiveContent.gameObject;
         objectiveMessage = null;
         delayedObjectiveCompleted = false;
@@ -719,6 +722,24 @@ public class AMObjective
                                     if (goalCount == 9999)
                                     {
                                         goalCount = EnemyManager.Instance().bajoranTotalCount;
+                                    }
+                                }
+                                break;
+                            case EnemyStateMachine.RaceType.Ferengi:
+                                {
+                                    achievedCount = defeatFerengiCount;
+                                    if (goalCount == 9999)
+                                    {
+                                        goalCount = EnemyManager.Instance().ferengiTotalCount;
+                                    }
+                                }
+                                break;
+                            case EnemyStateMachine.RaceType.Vulcan:
+                                {
+                                    achievedCount = defeatVulcanCount;
+                                    if (goalCount == 9999)
+                                    {
+                                        goalCount = EnemyManager.Instance().vulcanTotalCount;
                                     }
                                 }
                                 break;
