@@ -337,8 +337,8 @@ public class AMTutorialStateMap3 : State
         // Marks player 0 done, so PlayerMoveFinished ignores player 0 from here on.
         player1TaskComplete = true;
         ShowOrHideHandGesture(false);
-        // allowClick is false, so the Next button cannot raise instructionCounter.
-        ShowInstruction(AM_TUTORIAL_INSTRUCTION3, true, false);
+        // allowClick is true, so the Next button or the skip timer raises instructionCounter.
+        ShowInstruction(AM_TUTORIAL_INSTRUCTION3, true, true);
         instance.Invoke("SkipAMMapInstruction", instance.AMMap3SkipTimer[1]);
     }
 
