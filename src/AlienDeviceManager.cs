@@ -86,7 +86,7 @@ public class AlienDeviceManager{
 	}
 	public GameObject GetPreviousDevice(AlienDeviceStateMachine currentAlienDevice){
 
-		if (currentAlienDevice.alienDeviceOrder == this._alienDeviceList.Count)
+		if (currentAlienDevice.alienDeviceOrder == 1)
 			return null;
 		for (int i=0;i<this._alienDeviceList.Count;i++){
 			AlienDeviceStateMachine alienDeviceSM = this._alienDeviceList[i].GetComponent<AlienDeviceStateMachine>();
