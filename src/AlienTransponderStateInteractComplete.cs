@@ -24,6 +24,7 @@ public class AlienTransponderStateInteractComplete : State
     {
         base.Enter();
         revealedTransponder = null;
+        checkOnce = false;
         instance = GetMachine<AlienTransponderStateMachine>();
 
         if (instance.actionType == ActionType.Engineering)
@@ -77,9 +78,7 @@ public class AlienTransponderStateInteractComplete : State
                 instance.anim.Play("Active_anim");
             }
 
-            // checkOnce makes the outcome block run once per state instance; it is never reset in
-            // Enter, so a second interaction on the same machine skips this block and currentPSM
-            // keeps its earlier value.
+            // checkOnce makes the outcome block run once per interaction; it is reset in Enter.
             if (!checkOnce && instance.timer.getRemainingTime() == MAX_TIME - 4)
             {
                 checkOnce = true;
