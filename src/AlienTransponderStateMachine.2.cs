@@ -113,8 +113,8 @@ public class AlienTransponderStateMachine : IOBase
         for (int i = Const.ZERO; i < inRangeESMList.Count; i++)
         {
             EnemyStateMachine aESM = inRangeESMList[i];
-            // Enemies with subtype None are converted along with currentSubtype matches.
-            if (aESM._subType == currentSubtype || aESM._subType == EnemyStateMachine.SubType.None)
+            // Only enemies whose subtype matches currentSubtype are converted.
+            if (aESM._subType == currentSubtype)
             {
                 // Converted enemies are made visible, even those hidden before.
                 aESM.gameObject.transform.GetComponent<SpriteRenderer>().enabled = true;
