@@ -84,7 +84,7 @@ public class AwayMissionAssetBundle : DownloadManager
 			if(ab == null){
 				commonGameplayWebRequest = UnityWebRequestAssetBundle.GetAssetBundle(sb1.filePath, sb1.ts);
 				yield return commonGameplayWebRequest.SendWebRequest();
-				commonGameplayBundle = DownloadHandlerAssetBundle.GetContent(commonGameplayWebRequest);
+				commonGameplayBundle = string.IsNullOrEmpty(commonGameplayWebRequest.error) ? DownloadHandlerAssetBundle.GetContent(commonGameplayWebRequest) : null;
 				dmInstance.UpdateBundleDict(sb1, commonGameplayBundle);
 				commonGameplayWebRequest.Dispose ();
 				commonGameplayWebRequest = null;
@@ -131,7 +131,7 @@ public class AwayMissionAssetBundle : DownloadManager
 		if (bundle == null) {
 			gameElementsWebRequest = UnityWebRequestAssetBundle.GetAssetBundle (sb.filePath, sb.ts);
 			yield return gameElementsWebRequest.SendWebRequest ();
-			gameElementsBundle = DownloadHandlerAssetBundle.GetContent (gameElementsWebRequest);
+			gameElementsBundle = string.IsNullOrEmpty(gameElementsWebRequest.error) ? DownloadHandlerAssetBundle.GetContent (gameElementsWebRequest) : null;
 			dmInstance.UpdateBundleDict (sb, gameElementsBundle);
 			gameElementsWebRequest.Dispose ();
 			gameElementsWebRequest = null;
@@ -154,7 +154,7 @@ public class AwayMissionAssetBundle : DownloadManager
 		if(bundle == null){
 			gameCommonWebRequest = UnityWebRequestAssetBundle.GetAssetBundle(sb.filePath, sb.ts);
 			yield return gameCommonWebRequest.SendWebRequest();
-			gameCommonBundle = DownloadHandlerAssetBundle.GetContent(gameCommonWebRequest);
+			gameCommonBundle = string.IsNullOrEmpty(gameCommonWebRequest.error) ? DownloadHandlerAssetBundle.GetContent(gameCommonWebRequest) : null;
 			dmInstance.UpdateBundleDict(sb, gameCommonBundle);
 			gameCommonWebRequest.Dispose ();
 			gameCommonWebRequest = null;
@@ -185,7 +185,7 @@ public class AwayMissionAssetBundle : DownloadManager
 		if(bundle == null){
 			mapCommonWebRequest = UnityWebRequestAssetBundle.GetAssetBundle(sb.filePath, sb.ts);
 			yield return mapCommonWebRequest.SendWebRequest();
-			mapCommonBundle = DownloadHandlerAssetBundle.GetContent(mapCommonWebRequest);
+			mapCommonBundle = string.IsNullOrEmpty(mapCommonWebRequest.error) ? DownloadHandlerAssetBundle.GetContent(mapCommonWebRequest) : null;
 			dmInstance.UpdateBundleDict(sb, mapCommonBundle);
 			mapCommonWebRequest.Dispose ();
 			mapCommonWebRequest = null;
@@ -214,7 +214,7 @@ public class AwayMissionAssetBundle : DownloadManager
 		if(bundle == null){
 			mapWebRequest = UnityWebRequestAssetBundle.GetAssetBundle(sb.filePath, sb.ts);
 			yield return mapWebRequest.SendWebRequest();
-			mapBundle = DownloadHandlerAssetBundle.GetContent(mapWebRequest);
+			mapBundle = string.IsNullOrEmpty(mapWebRequest.error) ? DownloadHandlerAssetBundle.GetContent(mapWebRequest) : null;
 			dmInstance.UpdateBundleDict(sb, mapBundle);
 			mapWebRequest.Dispose ();
 			mapWebRequest = null;

@@ -102,7 +102,7 @@ public class FriendShipMapAssetBundle : DownloadManager
 
                 // If the request failed, GetContent is expected to return null, so the null check
                 // below skips the load.
-                commonGameplayBundle = UnityEngine.Networking.DownloadHandlerAssetBundle.GetContent(commonGameplayWebRequest);
+                commonGameplayBundle = string.IsNullOrEmpty(commonGameplayWebRequest.error) ? UnityEngine.Networking.DownloadHandlerAssetBundle.GetContent(commonGameplayWebRequest) : null;
                 MainDriver.Instance()._downloadManager.UpdateBundleDict(sbcommonGameplay, commonGameplayBundle);
                 commonGameplayWebRequest.Dispose();
                 commonGameplayWebRequest = null;
@@ -127,7 +127,7 @@ public class FriendShipMapAssetBundle : DownloadManager
             gameCommonWebRequest = UnityEngine.Networking.UnityWebRequestAssetBundle.GetAssetBundle(sb.filePath, sb.ts, 0);
             yield return gameCommonWebRequest.SendWebRequest();
         
-            gameCommonBundle = UnityEngine.Networking.DownloadHandlerAssetBundle.GetContent(gameCommonWebRequest);
+            gameCommonBundle = string.IsNullOrEmpty(gameCommonWebRequest.error) ? UnityEngine.Networking.DownloadHandlerAssetBundle.GetContent(gameCommonWebRequest) : null;
             MainDriver.Instance()._downloadManager.UpdateBundleDict(sb, gameCommonBundle);
             gameCommonWebRequest.Dispose();
             gameCommonWebRequest = null;
@@ -153,7 +153,7 @@ public class FriendShipMapAssetBundle : DownloadManager
             shipCommonWebRequest = UnityEngine.Networking.UnityWebRequestAssetBundle.GetAssetBundle(sb.filePath, sb.ts, 0);
             yield return shipCommonWebRequest.SendWebRequest();
 
-            shipCommonBundle = UnityEngine.Networking.DownloadHandlerAssetBundle.GetContent(shipCommonWebRequest);
+            shipCommonBundle = string.IsNullOrEmpty(shipCommonWebRequest.error) ? UnityEngine.Networking.DownloadHandlerAssetBundle.GetContent(shipCommonWebRequest) : null;
             MainDriver.Instance()._downloadManager.UpdateBundleDict(sb, shipCommonBundle);
             shipCommonWebRequest.Dispose();
             shipCommonWebRequest = null;
@@ -178,7 +178,7 @@ public class FriendShipMapAssetBundle : DownloadManager
             shipWebRequest = UnityEngine.Networking.UnityWebRequestAssetBundle.GetAssetBundle(sb.filePath, sb.ts, 0);
             yield return shipWebRequest.SendWebRequest();
 
-            shipBundle = UnityEngine.Networking.DownloadHandlerAssetBundle.GetContent(shipWebRequest);
+            shipBundle = string.IsNullOrEmpty(shipWebRequest.error) ? UnityEngine.Networking.DownloadHandlerAssetBundle.GetContent(shipWebRequest) : null;
             MainDriver.Instance()._downloadManager.UpdateBundleDict(sb, shipBundle);
             shipWebRequest.Dispose();
             shipWebRequest = null;

@@ -39,7 +39,7 @@ public class LocalizationAssetBundle : DownloadManager
             {
                 localizationWebRequest = UnityEngine.Networking.UnityWebRequestAssetBundle.GetAssetBundle(sb.filePath, sb.ts, 0);
                 yield return localizationWebRequest.SendWebRequest();
-                localizationBundle = UnityEngine.Networking.DownloadHandlerAssetBundle.GetContent(localizationWebRequest);
+                localizationBundle = string.IsNullOrEmpty(localizationWebRequest.error) ? UnityEngine.Networking.DownloadHandlerAssetBundle.GetContent(localizationWebRequest) : null;
                 MainDriver.Instance()._downloadManager.UpdateBundleDict(sb, localizationBundle);
                 localizationWebRequest.Dispose();
                 localizationWebRequest = null;

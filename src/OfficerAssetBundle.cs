@@ -139,9 +139,8 @@ public class OfficerAssetBundle : DownloadManager {
 
             yield return req.SendWebRequest();
 
-            // GetContent is called without checking the request result, so a failed download can
-            // give a null bundle. That case is skipped by the null check below.
-            bundle = DownloadHandlerAssetBundle.GetContent(req);
+            // A failed download gives a null bundle, which the null check below skips.
+            bundle = string.IsNullOrEmpty(req.error) ? DownloadHandlerAssetBundle.GetContent(req) : null;
 
             MainDriver.Instance()._downloadManager.UpdateBundleDict(sb, bundle);
 
@@ -200,7 +199,7 @@ public class OfficerAssetBundle : DownloadManager {
 
             yield return req.SendWebRequest();
 
-            bundle = DownloadHandlerAssetBundle.GetContent(req);
+            bundle = string.IsNullOrEmpty(req.error) ? DownloadHandlerAssetBundle.GetContent(req) : null;
             
             MainDriver.Instance()._downloadManager.UpdateBundleDict(sb, bundle);
 
@@ -256,7 +255,7 @@ public class OfficerAssetBundle : DownloadManager {
 
             yield return req.SendWebRequest();
 
-            bundle = DownloadHandlerAssetBundle.GetContent(req);
+            bundle = string.IsNullOrEmpty(req.error) ? DownloadHandlerAssetBundle.GetContent(req) : null;
 
             MainDriver.Instance()._downloadManager.UpdateBundleDict(sb, bundle);
 
@@ -316,7 +315,7 @@ public class OfficerAssetBundle : DownloadManager {
 
             yield return req.SendWebRequest();
 
-            bundle = DownloadHandlerAssetBundle.GetContent(req);
+            bundle = string.IsNullOrEmpty(req.error) ? DownloadHandlerAssetBundle.GetContent(req) : null;
 
             MainDriver.Instance()._downloadManager.UpdateBundleDict(sb, bundle);
 
@@ -363,7 +362,7 @@ public class OfficerAssetBundle : DownloadManager {
 
             yield return req.SendWebRequest();
 
-            bundle = DownloadHandlerAssetBundle.GetContent(req);
+            bundle = string.IsNullOrEmpty(req.error) ? DownloadHandlerAssetBundle.GetContent(req) : null;
 
             MainDriver.Instance()._downloadManager.UpdateBundleDict(sb, bundle);
 

@@ -58,7 +58,7 @@ public class PVPAssetBundle : DownloadManager {
 
             yield return commonGameplayWebRequest.SendWebRequest();
 
-            commonGameplayBundle = DownloadHandlerAssetBundle.GetContent(commonGameplayWebRequest);
+            commonGameplayBundle = string.IsNullOrEmpty(commonGameplayWebRequest.error) ? DownloadHandlerAssetBundle.GetContent(commonGameplayWebRequest) : null;
 
             MainDriver.Instance()._downloadManager.UpdateBundleDict(sb1, commonGameplayBundle);
 
@@ -87,7 +87,7 @@ public class PVPAssetBundle : DownloadManager {
 
          yield return pvpGameElementWebRequest.SendWebRequest();
 
-         pvpGameElementBundle = DownloadHandlerAssetBundle.GetContent(pvpGameElementWebRequest);
+         pvpGameElementBundle = string.IsNullOrEmpty(pvpGameElementWebRequest.error) ? DownloadHandlerAssetBundle.GetContent(pvpGameElementWebRequest) : null;
 
          MainDriver.Instance()._downloadManager.UpdateBundleDict(sb, pvpGameElementBundle);
 
@@ -117,7 +117,7 @@ public class PVPAssetBundle : DownloadManager {
 
          yield return gameCommonWebRequest.SendWebRequest();
 
-         gameCommonBundle = DownloadHandlerAssetBundle.GetContent(gameCommonWebRequest);
+         gameCommonBundle = string.IsNullOrEmpty(gameCommonWebRequest.error) ? DownloadHandlerAssetBundle.GetContent(gameCommonWebRequest) : null;
 
          MainDriver.Instance()._downloadManager.UpdateBundleDict(sb, gameCommonBundle);
 
@@ -146,7 +146,7 @@ public class PVPAssetBundle : DownloadManager {
 
          yield return pvpWebRequest.SendWebRequest();
 
-         pvpMapBundle = DownloadHandlerAssetBundle.GetContent(pvpWebRequest);
+         pvpMapBundle = string.IsNullOrEmpty(pvpWebRequest.error) ? DownloadHandlerAssetBundle.GetContent(pvpWebRequest) : null;
 
          MainDriver.Instance()._downloadManager.UpdateBundleDict(sb, pvpMapBundle);
 

@@ -119,7 +119,7 @@ public class ShipMapAssetBundle : DownloadManager
 				{
 					commonGameplayWebRequest = UnityWebRequestAssetBundle.GetAssetBundle( sb1.filePath, sb1.ts, 0);
 					yield return commonGameplayWebRequest.SendWebRequest();
-					commonGameplayBundle = DownloadHandlerAssetBundle.GetContent(commonGameplayWebRequest);
+					commonGameplayBundle = string.IsNullOrEmpty(commonGameplayWebRequest.error) ? DownloadHandlerAssetBundle.GetContent(commonGameplayWebRequest) : null;
 					mainDriver._downloadManager.UpdateBundleDict(sb1, commonGameplayBundle);
 					commonGameplayWebRequest.Dispose();
 					commonGameplayWebRequest = null;
@@ -143,7 +143,7 @@ public class ShipMapAssetBundle : DownloadManager
 			{
 				gameCommonWebRequest = UnityWebRequestAssetBundle.GetAssetBundle( sb.filePath, sb.ts, 0);
 				yield return gameCommonWebRequest.SendWebRequest();
-				gameCommonBundle = DownloadHandlerAssetBundle.GetContent(gameCommonWebRequest);
+				gameCommonBundle = string.IsNullOrEmpty(gameCommonWebRequest.error) ? DownloadHandlerAssetBundle.GetContent(gameCommonWebRequest) : null;
 				mainDriver._downloadManager.UpdateBundleDict (sb, gameCommonBundle);
 				gameCommonWebRequest.Dispose ();
 				gameCommonWebRequest = null;
@@ -168,7 +168,7 @@ public class ShipMapAssetBundle : DownloadManager
 			{
 				shipCommonWebRequest = UnityWebRequestAssetBundle.GetAssetBundle( sb.filePath, sb.ts, 0);
 				yield return shipCommonWebRequest.SendWebRequest();
-				shipCommonBundle = DownloadHandlerAssetBundle.GetContent(shipCommonWebRequest);
+				shipCommonBundle = string.IsNullOrEmpty(shipCommonWebRequest.error) ? DownloadHandlerAssetBundle.GetContent(shipCommonWebRequest) : null;
 				mainDriver._downloadManager.UpdateBundleDict (sb, shipCommonBundle);
 				shipCommonWebRequest.Dispose ();
 				shipCommonWebRequest = null;
@@ -201,7 +201,7 @@ public class ShipMapAssetBundle : DownloadManager
 			{
 				shipWebRequest = UnityWebRequestAssetBundle.GetAssetBundle (sb.filePath, sb.ts, 0);
 				yield return shipWebRequest.SendWebRequest();
-				shipBundle = DownloadHandlerAssetBundle.GetContent (shipWebRequest);
+				shipBundle = string.IsNullOrEmpty(shipWebRequest.error) ? DownloadHandlerAssetBundle.GetContent (shipWebRequest) : null;
 				mainDriver._downloadManager.UpdateBundleDict (sb, shipBundle);
 				shipWebRequest.Dispose ();
 				shipWebRequest = null;
@@ -251,7 +251,7 @@ public class ShipMapAssetBundle : DownloadManager
 		{
 			shipWebRequest = UnityWebRequestAssetBundle.GetAssetBundle (sb.filePath, sb.ts, 0);
 			yield return shipWebRequest.SendWebRequest();
-			shipBundle = DownloadHandlerAssetBundle.GetContent (shipWebRequest);
+			shipBundle = string.IsNullOrEmpty(shipWebRequest.error) ? DownloadHandlerAssetBundle.GetContent (shipWebRequest) : null;
 			mainDriver._downloadManager.UpdateBundleDict (sb, shipBundle);
 			shipWebRequest.Dispose ();
 			shipWebRequest = null;
