@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -6,11 +7,13 @@ using UnityEngine;
 public class DetectAliensInRange : MonoBehaviour
 {
     int enemyCountInRange = 0;
+    List<Collider2D> enemiesInRange = new List<Collider2D>();
 
     void OnTriggerEnter2D(Collider2D other)
     {
         if (other.CompareTag("Enemy"))
         {
+            enemiesInRange.Add(other);
             enemyCountInRange++;      
         }
     }
@@ -19,14 +22,14 @@ public class DetectAliensInRange : MonoBehaviour
     {
         if (other.CompareTag("Enemy"))
         {
-            // The loop sets the same collider each pass; enemies counted on entry but not yet in
-            // Stay are not converted before the object deactivates.
+            // The loop converts every enemy counted on entry before the object deactivates.
             while (enemyCountInRange > 0)
             {
-                EnemyStateMachine aEnemy = other.gameObject.GetComponent<EnemyStateMachine>();
+                EnemyStateMachine aEnemy = enemiesInRange[enemyCountInRange - 1].gameObject.GetComponent<EnemyStateMachine>();
                 aEnemy._subType = EnemyStateMachine.SubType.Hostile;
                 enemyCountInRange--;   
             }
+            enemiesInRange.Clear();
             if (enemyCountInRange <= 0)
             {
                 // Deactivation also ends trigger callbacks, so this runs once until the object is
