@@ -12,7 +12,7 @@ public class DilithiumOutcropStateInteractComplete : Framework.StateMachine.Stat
 		{
 			// Fires once, one tick into the engineering timer (remaining time 3 - 1 = 2), so the
 			// mining feedback appears before the timer ends.
-			if (!this.checkOnce && this.timer.getRemainingTime() == this.MAX_TIME_ENGINEERING_SUCCESS - 1)
+			if (!this.checkOnce && this.instance.actionType == ActionType.Engineering && this.timer.getRemainingTime() == this.MAX_TIME_ENGINEERING_SUCCESS - 1)
 			{
 				this.checkOnce = true;
 				if (this.success == 1)
