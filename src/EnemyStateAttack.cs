@@ -135,7 +135,7 @@ public class EnemyStateAttack : State
             {
                 // While the tutorial is not completed, a player hit always takes exactly 1 point,
                 // whatever the computed damage.
-                if (!MainDriver.Instance().IsAwayMissionTutorialCompleted())
+                if (psm != null && !MainDriver.Instance().IsAwayMissionTutorialCompleted())
                 {
                     _instance._battleEffectPS.GetComponent<ParticleSystem>().playbackSpeed = 1f;
                     psm.reduceHealth(1);
