@@ -77,9 +77,11 @@ public class EnemyStateHeal : State
                     {
                         _instance.UpdateStepsCount(1);
                         _instance.HealingLoader.fillAmount = _instance.healingPoints = _instance.destHealingPoints;
-                        // This assumes the timer still exists, but the check above may already
-                        // have destroyed it in the same frame.
-                        _instance._healingTimer.Destroy();
+                        // The check above may already have destroyed the timer in the same frame.
+                        if (_instance._healingTimer != null)
+                        {
+                            _instance._healingTimer.Destroy();
+                        }
                         _instance._healingTimer = null;
                         _instance._subType = EnemyStateMachine.SubType.None;
                         _instance._enemyAction = EnemyStateMachine.AIAction.Idle;
