@@ -226,7 +226,9 @@ public class FBMapManager : MonoBehaviour {
 		if(direction== Const.DIRECTIONS.EAST){
 			for(int i=0;i<range;i++){
 				string _layerMove = "Layer 1["+(row+i)+", "+col+"]";
-				GameObject child=_layerForMove.transform.Find(_layerMove).gameObject;
+				Transform childT=_layerForMove.transform.Find(_layerMove);
+				if(childT==null)continue;
+				GameObject child=childT.gameObject;
 				Color _tmpColor = child.GetComponent<SpriteRenderer>().color;
 				if(_tmpColor.a>0.5f){
 					_tmpColor.a=0.5f;
@@ -237,7 +239,9 @@ public class FBMapManager : MonoBehaviour {
 		else if(direction== Const.DIRECTIONS.WEST){
 			for(int i=0;i<range;i++){
 				string _layerMove = "Layer 1["+(row-i)+", "+col+"]";
-				GameObject child=_layerForMove.transform.Find(_layerMove).gameObject;
+				Transform childT=_layerForMove.transform.Find(_layerMove);
+				if(childT==null)continue;
+				GameObject child=childT.gameObject;
 				Color _tmpColor = child.GetComponent<SpriteRenderer>().color;
 				if(_tmpColor.a>0.5f){
 					_tmpColor.a=0.5f;
@@ -248,7 +252,9 @@ public class FBMapManager : MonoBehaviour {
 		else if(direction== Const.DIRECTIONS.SOUTH){
 			for(int i=0;i<range;i++){
 				string _layerMove = "Layer 1["+row+", "+(col+i)+"]";
-				GameObject child=_layerForMove.transform.Find(_layerMove).gameObject;
+				Transform childT=_layerForMove.transform.Find(_layerMove);
+				if(childT==null)continue;
+				GameObject child=childT.gameObject;
 				Color _tmpColor = child.GetComponent<SpriteRenderer>().color;
 				if(_tmpColor.a>0.5f){
 					_tmpColor.a=0.5f;
@@ -259,7 +265,9 @@ public class FBMapManager : MonoBehaviour {
 		else if(direction== Const.DIRECTIONS.NORTH){
 			for(int i=0;i<range;i++){
 				string _layerMove = "Layer 1["+row+", "+(col-i)+"]";
-				GameObject child=_layerForMove.transform.Find(_layerMove).gameObject;
+				Transform childT=_layerForMove.transform.Find(_layerMove);
+				if(childT==null)continue;
+				GameObject child=childT.gameObject;
 				Color _tmpColor = child.GetComponent<SpriteRenderer>().color;
 				if(_tmpColor.a>0.5f){
 					_tmpColor.a=0.5f;
@@ -411,9 +419,12 @@ public class FBMapManager : MonoBehaviour {
 	/// </summary>
 	public PathNode getNode(int row, int col)
 	{
-		// A row or column outside the map can still give an index that belongs to another tile,
-		// because the index wraps. For example with MAX_COL 10, (1, -1) gives 9, which is the same
+		// A row or column outside the map returns null, since the index alone would wrap. For
+		// example with MAX_COL 10, (1, -1) gives 9, which is the same
 		// as (0, 9).
+		if(row<0 || col<0 || row>=MAX_ROW || col>=MAX_COL){
+			return null;
+		}
 		int _index = (row*MAX_COL )+ col;
 		for(int i=0;i<_mapTileObjs.Count;i++)
 		{
@@ -646,12 +657,16 @@ public class FBMapManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The index is not adjusted here, so removing an entry before it moves later turns forward by
-	/// one.
+	/// Removing an entry before the current index moves the index back by one, so the current turn
+	/// stays the same.
 	/// </summary>
 	public void RemovePlayerFromList(GameObject diedObject, GameObject enemyObjToRemove = null){
+		int diedIndex = _combatCharsList.IndexOf(diedObject);
+		if(diedIndex>=0 && diedIndex<_currentCharIndex)_currentCharIndex--;
 		_combatCharsList.Remove(diedObject);
 		if(enemyObjToRemove!=null){
+			int enemyIndex = _combatCharsList.IndexOf(enemyObjToRemove);
+			if(enemyIndex>=0 && enemyIndex<_currentCharIndex)_currentCharIndex--;
 			_combatCharsList.Remove(enemyObjToRemove);
 		}
 		SetTotalCharsCount(_combatCharsList.Count);
