@@ -142,7 +142,7 @@ public class FBNetworkManager : NetworkManager
 
     protected void UnlistMatch()
     {
-        if (matchMaker != null)
+        if (matchMaker != null && matchInfo != null)
         {
             // Needs matchInfo to be set by a create or join; the log reads matchInfo when the
             // reply arrives, not when the request is sent.
@@ -243,7 +243,7 @@ public class FBNetworkManager : NetworkManager
 
     public override void OnServerError(NetworkConnection conn, int errorCode)
     {
-        base.OnClientDisconnect(conn);
+        base.OnServerError(conn, errorCode);
         if (serverError != null)
             serverError(conn, errorCode);
     }
