@@ -113,7 +113,8 @@ public class FBShipManager {
       // fewer pairs than markers reaching this point throws on the index or parse. Markers past
       // the second keep their map row and col.
       if(!(bool) TutorialSessionSavedData.Instance().GetTutorialData("PVPCOMPLETED")) {
-        tutorialShipPositions = new Vector3[2];
+        if(pLength == 0 && eLength == 0)
+          tutorialShipPositions = new Vector3[2];
 
         string playerPos = MVController.Instance().getStringMasterValueBasedOnKey("PvPTutorialPlayerShipPositions").ToString();
         string[] tutPlayerPos = playerPos.Split('#');
@@ -740,7 +741,7 @@ public class FBShipManager {
     eActualFlipY = _attackAnimEnemyGO.transform.Find("Anim").GetComponent<SpriteRenderer>().flipY;
 
     _attackAnimPlayerGO.GetComponent<FBShipStateMachine>().FlipRender(false, false, 0);
-    _attackAnimPlayerGO.GetComponent<FBShipStateMachine>().FlipRender(false, false, 1);
+    _attackAnimEnemyGO.GetComponent<FBShipStateMachine>().FlipRender(false, false, 1);
 
     previousOrthoSize = Camera.main.orthographicSize;
     bAttackAnimRunning = true;
