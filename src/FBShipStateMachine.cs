@@ -236,6 +236,7 @@ public class FBShipStateMachine : MachineBehaviour
     {
         if (_opponentShipAbilityDict.Count > 0)
         {
+            SetPlayerStepCount(0);
             foreach (string abilityCode in _opponentShipAbilityDict.Keys)
             {
                 // The keys are bare numbers with no "o" prefix. int.Parse throws on any other
@@ -278,7 +279,7 @@ public class FBShipStateMachine : MachineBehaviour
             incAPCount = GetMaxStepCount() / 2;
         }
 
-        SetPlayerStepCount(incAPCount);
+        SetPlayerStepCount(Mathf.Max(GetPlayerStepCount(), incAPCount));
     }
 
     public void Init(GameObject currentTileObj, FBShipInfo shipInfo, int count = 0)
@@ -438,8 +439,8 @@ public class FBShipStateMachine : MachineBehaviour
         FBBotDataStruct fbBotData = Utility.getFBBotData(experience);
         _baseValuePercentage = fbBotData.baseValuePercentage;
         _behaviorType = fbBotData.behaviorType;
-        _shipAbilitySet = fbBotData.officerAbilitySet;
-        _officerAbilitySet = fbBotData.shipAbilitySet;
+        _shipAbilitySet = fbBotData.shipAbilitySet;
+        _officerAbilitySet = fbBotData.officerAbilitySet;
     }
 
     /* Gets the immediate child of Bot Ship
