@@ -54,8 +54,8 @@ public class FSShipStateMachine : MachineBehaviour
 				RemoveShipFromFleetShipList(ship);
 			    break;
 		    case Const.FLEETSETUPSHIP_STATE.REPAIR:
-				// Only REPAIR guards against a null ship, yet the save after the switch still
-				// dereferences it, so an empty bay fails here in every state.
+				// REPAIR and IDLE guard against a null ship, and the save after the switch is
+				// skipped for an empty bay.
 				if(ship != null)
 				{
 			    ship.isShipRepairing = true;
@@ -67,7 +67,8 @@ public class FSShipStateMachine : MachineBehaviour
 				pvpShipPlatform.EnableOrDisableTimer(false);
 			    // Adding and removing both check Contains first, so the selected fleet never holds
 			    // a code twice and removing an absent code does nothing.
-			    AddShipToFleetShipList(ship);
+			    if(ship != null)
+			    	AddShipToFleetShipList(ship);
 			    break;
 			case Const.FLEETSETUPSHIP_STATE.UPGRADE:
 				pvpShipPlatform.EnableOrDisableTimer(true);
@@ -78,7 +79,8 @@ public class FSShipStateMachine : MachineBehaviour
 			    break;
 		}
 
-        SessionShipSavedData.Instance().UpdateShipData(ship.code, ship, true);
+        if(ship != null)
+        	SessionShipSavedData.Instance().UpdateShipData(ship.code, ship, true);
 	}	
 
 	private void RemoveShipFromFleetShipList(ShipSessionData ship){
