@@ -300,7 +300,7 @@ public class FacebookManager : MonoBehaviour
 	{
 		WWW request = new WWW(profileInfo.profilePictureUrl);
 		yield return StartCoroutine(request);
-		if ( request.texture != null )
+		if ( string.IsNullOrEmpty( request.error ) && request.texture != null )
 		{
 			// The rect assumes the texture is at least 180x180, the size asked for in the request.
 			Sprite pic = Sprite.Create( request.texture , new Rect(0,0,180,180) , new Vector2(0.5f,0.5f) );
@@ -308,6 +308,11 @@ public class FacebookManager : MonoBehaviour
 			// receives that updated copy.
 			profileInfo.profilePicture = pic;
 			callback( profileInfo);
+		}
+		else
+		{
+			// Still report the friend, without a picture.
+			callback( profileInfo );
 		}
 		request.Reset();
 	}
@@ -353,9 +358,14 @@ public class FacebookManager : MonoBehaviour
 			,"NorvaDor" ,
 			result => {
 				
-				// Any result without error text counts as success and reports the friend's id.
+				// A result without error text that was not cancelled counts as success and reports the friend's id.
 				if (!String.IsNullOrEmpty(result.Error))
 				{
+					Debug.Log("AppRequest Error: " + result.Error);
+				}
+				else if (result.Cancelled)
+				{
+					Debug.Log("AppRequest Cancelled");
 				}
 				else if( onAppRequestSuccess != null )
 				{
