@@ -190,6 +190,10 @@ public class FacebookUI : SocialNetworkUI
                         {
                             UpdateFilteredFriendList(friendsListDict);
                         }
+                        else
+                        {
+                            ShowNextTenFriends();
+                        }
                     }
                 }
                 else
@@ -197,6 +201,10 @@ public class FacebookUI : SocialNetworkUI
                     if (friendsListDict != null && friendsListDict.Count > 0)
                     {
                         UpdateFilteredFriendList(friendsListDict);
+                    }
+                    else
+                    {
+                        ShowNextTenFriends();
                     }
                 }
 
