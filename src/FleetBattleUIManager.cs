@@ -394,8 +394,9 @@ public class FleetBattleUIManager : MonoBehaviour
                     searchingPanel.SetActive(true);
                     Text searchingText = searchingPanel.transform.Find("Text").GetComponent<Text>();
                     LoadingText(Const.PVP_LOADINGMSG, searchingText);
-                    // A new listener is added every time a search starts, and earlier ones are not
-                    // removed.
+                    // Earlier runtime listeners are removed before a new one is added each time a
+                    // search starts.
+                    searchingCancelButton.onClick.RemoveAllListeners();
                     searchingCancelButton.onClick.AddListener(() =>
                     {
                         TweenAnimationManager.Instance().ButtonFeedback(searchingCancelButton.transform, Vector3.one, Vector3.one*0.8f);
