@@ -61,7 +61,7 @@ public class FloorHazardActiveState : State
                         instance.HandleOnReviveOfficer();
                         instance.currentPsm.isHitByFH = true;
                     }
-                    else {
+                    else if (instance.currentPsm != null) {
                         FloorHazardManager.Instance ().MovePlayer (instance.currentPsm, instance.lastdirection);
                         instance.PlayerAnimationFlowOnDamage ();
                     }
