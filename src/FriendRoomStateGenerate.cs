@@ -58,14 +58,18 @@ public class FriendRoomStateGenerate : Framework.StateMachine.State {
 		if(_instance.finishTime > 0)
 		{
 			passedTime = _instance.finishTime;
-			_collectibleIcon.SetActive(true);
-			_collectibleIcon.transform.Find("Dilithium").gameObject.SetActive(true);
-			Hud.Instance().ShowPopUpMsg("POPUP_DILITHIUM_GENERATED",2f,Const.COLOR_COLLECTIBLES);
 		}
 		
 		generateTime = Const.DILITHIUM_GENERATING_TIME;
 		_instance._timer = new Timer (generateTime, 1, passedTime, 0);	
 		_instance.finishTime = _instance._timer.getFinishTime ();
+		
+		if (passedTime > 0 && _instance._timer.getRemainingTime() <= 0)
+		{
+			_collectibleIcon.SetActive(true);
+			_collectibleIcon.transform.Find("Dilithium").gameObject.SetActive(true);
+			Hud.Instance().ShowPopUpMsg("POPUP_DILITHIUM_GENERATED",2f,Const.COLOR_COLLECTIBLES);
+		}
 		
 		if (_instance.getMultiRoomParentRowCol () == _instance._row + "," + _instance._col)
 		{
