@@ -301,6 +301,10 @@ public class FriendRoomStateMachine : Framework.StateMachine.MachineBehaviour
                 // fillingFrameHeightOffset 200, the bar is 50 units high.
                 percentBarFactor = (float)currentStorageValue / totalStorageCapacity;
             }
+            if (fillingFrame == null)
+            {
+                fillingFrame = roomAnimationGO.transform.Find("SVRooms_AnimationBar").GetComponentInChildren<Image>();
+            }
             // Only the height changes. The width is kept from the current rect.
             fillingFrame.rectTransform.sizeDelta = new Vector2(fillingFrame.rectTransform.rect.width, percentBarFactor * fillingFrameHeightOffset);
         }

@@ -310,6 +310,10 @@ public class RoomStateMachine : global::Framework.StateMachine.MachineBehaviour
 				currentValue = (((float)this.currentStorageValue)/((float)this.totalStorageCapacity));
 			}
 			
+			if(this.fillingFrame == null)
+			{
+				this.fillingFrame = this.roomAnimationGO.transform.Find("SVRooms_AnimationBar").GetComponentInChildren<UnityEngine.UI.Image>();
+			}
 			this.fillingFrame.rectTransform.sizeDelta = new Vector2(this.fillingFrame.rectTransform.rect.width,currentValue*fillingFrameHeightOffset);
 		}
 	}
