@@ -71,7 +71,7 @@
 		}
 		// A saved finishTime and pauseTime are handed back in so a reloaded room resumes the same
 		// countdown; the result is written back at once so the next save keeps it.
-		_instance._timer = new Timer(20, 1, finish, pause_time);
+		_instance._timer = new Timer(maxRepairTime, 1, finish, pause_time);
 		_instance.finishTime = _instance._timer.getFinishTime();
 		if (pause_time > 0)
 		{
