@@ -536,6 +536,12 @@ public class FriendShip : MonoBehaviour
         if (storeRoomData.height == 1 && storeRoomData.width == 1)
         {
             GameObject parentRoomObj = GetRoomObjectWithType(FriendShipView.RoomType.EmptyRoom);
+            if (parentRoomObj == null)
+            {
+                roomsMovedToInventory++;
+                SessionRoomSavedData.Instance().addRoomInInventary(savedRoomData);
+                return;
+            }
 
             FriendRoomStateMachine _state = parentRoomObj.GetComponent<FriendRoomStateMachine>();
 
@@ -981,7 +987,7 @@ public class FriendShip : MonoBehaviour
         }
         //Load When app restart
         else if (_roomData == null && _roomState.multiParentRowCol == _roomState._row + "," + _roomState._col) {
-
+            _roomData = new RoomSessionData();
             _roomData.label = _roomState.label;
             _roomData.code = _roomState.code;
             _roomData.categoryCode = _roomState.categoryCode;
@@ -1093,7 +1099,7 @@ public class FriendShip : MonoBehaviour
                     tileList.Add(_tempRSM);
                 }
             }
-        } else if (parentRSM._row == 1) {
+        } else if (parentRSM.multiRoomHeight == 1) {
             _tempRSM = Instance().getAdjacentNode(parentRSM, Const.DIRECTIONS.NORTH);
             if (canAddRoom(_tempRSM)) {
                 tileList.Add(_tempRSM);
@@ -1127,7 +1133,7 @@ public class FriendShip : MonoBehaviour
                 }
             }
 
-        } else if (parentRSM._col == 1) {
+        } else if (parentRSM.multiRoomWidth == 1) {
             _tempRSM = Instance().getAdjacentNode(parentRSM, Const.DIRECTIONS.NORTH);
             if (canAddRoom(_tempRSM)) {
                 tileList.Add(_tempRSM);
@@ -1231,8 +1237,9 @@ public class FriendShip : MonoBehaviour
             int _itemAmountPerBinRooms = resourceAmount / (_ListStorageRooms.Count  + (isFromDestroyedRoom?0:1));
             int _temp = 0;
             foreach (FriendRoomStateMachine rsm in _ListStorageRooms) {
-                _temp = _temp + rsm.StoreCollectedResourceInStorageRoom(_itemAmountPerBinRooms);
-                resourceAmount = resourceAmount - (_itemAmountPerBinRooms - _temp);
+                int _overflow = rsm.StoreCollectedResourceInStorageRoom(_itemAmountPerBinRooms);
+                _temp = _temp + _overflow;
+                resourceAmount = resourceAmount - (_itemAmountPerBinRooms - _overflow);
             }
 
             int _temp2 = 0;
@@ -1243,7 +1250,7 @@ public class FriendShip : MonoBehaviour
                 // full.
                 while (_temp != 0) {
                     foreach (FriendRoomStateMachine rsm in _ListStorageRooms) {
-                        _temp2 = _temp2 + rsm.StoreCollectedResourceInStorageRoom(_temp);
+                        _temp2 = rsm.StoreCollectedResourceInStorageRoom(_temp);
                         _temp = _temp - (_temp - _temp2);
                         if (rsm.isFull) {
                             c++;
