@@ -1,5 +1,6 @@
  using UnityEngine; 
  using UnityEngine.UI;
+ using UnityEngine.EventSystems;
  using Framework;
 
  /// <summary>
@@ -14,7 +15,7 @@
 
   	void Update ()
    	{
-		// checks for a single touch that is released where it began
+		// checks for a single touch that is released near where it began
 		if (Input.touches.Length>0 && Input.touchCount == 1)
 		{
 		    Touch theTouch = Input.GetTouch(0);
@@ -28,7 +29,8 @@
 		   {           
               secondPressPos = new Vector2(theTouch.position.x, theTouch.position.y);
               // calculate distance
-            if(Vector2.Distance(firstPressPos, secondPressPos)==0) {
+            float tapThreshold = EventSystem.current != null ? EventSystem.current.pixelDragThreshold : 0;
+            if(Vector2.Distance(firstPressPos, secondPressPos) <= tapThreshold) {
                  TouchRelatedActions();
               }
             }
