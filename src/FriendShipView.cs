@@ -224,9 +224,9 @@ public class FriendShipView : MonoBehaviour
                             // imageIndex.
                             for (int i = 0; i < multipleRoomsList.Count; i++)
                             {
-                                string _parentRowCol = string.Empty;
-                                // Only the first cell gets the anchor's "row,col"; every other
-                                // cell is given an empty parent string.
+                                string _parentRowCol = rsm._row + "," + rsm._col;
+                                // Every cell is given the anchor's "row,col" as its parent
+                                // string.
                                 if (i == 0)
                                 {
                                     _parentRowCol = rsm._row + "," + rsm._col;
@@ -411,9 +411,8 @@ public class FriendShipView : MonoBehaviour
             Camera.main.transform.position = Vector3.MoveTowards(Camera.main.transform.position, prevTilePos, Time.deltaTime * zoomSpeed);
             if (Vector3.Distance(Camera.main.transform.position, prevTilePos) <= 0)
             {
-                // The size is compared by rounding up to whole units, so a leftover fraction does
-                // not keep the reset running; for example 4.2 and 4.9 both round to 5.
-                if((int)Math.Ceiling(Camera.main.orthographicSize) == (int)Math.Ceiling(prevOrthoSize))
+                // The reset ends only once the size has also reached the saved size.
+                if(Mathf.Approximately(Camera.main.orthographicSize, prevOrthoSize))
                 {
                     backToNormalPos = false;
                     if (_tileToZoom != null)

@@ -1135,9 +1135,8 @@ public class ShipView:MonoBehaviour
 			Camera.main.orthographicSize = Mathf.MoveTowards(Camera.main.orthographicSize, prevOrthoSize, Time.deltaTime* zoomSpeed);
 			Camera.main.transform.position = Vector3.MoveTowards(Camera.main.transform.position, prevTilePos, Time.deltaTime* zoomSpeed);
 			
-			// Zoom-out counts as done when both sizes round up to the same whole number, for
-			// example 4.2 and 5 both give 5.
-			if(Vector3.Distance(Camera.main.transform.position, prevTilePos) <= 0 && Mathf.CeilToInt(Camera.main.orthographicSize) == Mathf.CeilToInt(prevOrthoSize))
+			// Zoom-out is done once the size has also reached the saved size.
+			if(Vector3.Distance(Camera.main.transform.position, prevTilePos) <= 0 && Mathf.Approximately(Camera.main.orthographicSize, prevOrthoSize))
 			{
 				backToNormalPos = false;
 				Hud.Instance().DisableStore();
