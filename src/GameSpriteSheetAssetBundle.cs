@@ -42,8 +42,11 @@ public class GameSpriteSheetAssetBundle : DownloadManager
             {
                 gameSpriteSheetWebRequest = UnityEngine.Networking.UnityWebRequestAssetBundle.GetAssetBundle(sb.filePath, sb.ts, 0);
                 yield return gameSpriteSheetWebRequest.SendWebRequest();
-                gameSpriteSheetBundle = UnityEngine.Networking.DownloadHandlerAssetBundle.GetContent(gameSpriteSheetWebRequest);
-                MainDriver.Instance()._downloadManager.UpdateBundleDict(sb, gameSpriteSheetBundle);
+                if (string.IsNullOrEmpty(gameSpriteSheetWebRequest.error))
+                {
+                    gameSpriteSheetBundle = UnityEngine.Networking.DownloadHandlerAssetBundle.GetContent(gameSpriteSheetWebRequest);
+                    MainDriver.Instance()._downloadManager.UpdateBundleDict(sb, gameSpriteSheetBundle);
+                }
                 gameSpriteSheetWebRequest.Dispose();
                 gameSpriteSheetWebRequest = null;
             }
