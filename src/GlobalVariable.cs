@@ -160,7 +160,7 @@ public class GlobalVariable
                     // Entries are hyphen-separated, and index [1] keeps only the text between the
                     // first and second hyphen.
                     string[] mapCodeArray = GameInfoController.Instance().GetPlanetDataDict()[planetCodeSelected].missionMaps.Split(',');
-                    planetCode = mapCodeArray[0];
+                    planetCode = mapCodeArray[0].Split('-')[1];
                 }
                 else
                 {
