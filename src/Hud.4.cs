@@ -577,12 +577,14 @@ public partial class Hud : MonoBehaviour
 		reviewbtn.onClick.AddListener (delegate () {
 			TweenAnimationManager.Instance ().ButtonFeedback (reviewbtn.transform, Vector3.one, Vector3.one * 0.8f);
 			Utility.RateMeOpenStorePage ();
+			ExitTheGame.Instance ().RemoveActionFromList (CloseRateMePopUp);
 			Destroy (rateMePopup);
         });
 		feedBackBtn.onClick.RemoveAllListeners ();
 		feedBackBtn.onClick.AddListener (delegate () {
 			TweenAnimationManager.Instance ().ButtonFeedback (feedBackBtn.transform, Vector3.one, Vector3.one * 0.8f);
 			// The popup is destroyed before the settings panel opens for feedback.
+			ExitTheGame.Instance ().RemoveActionFromList (CloseRateMePopUp);
 			Destroy(rateMePopup);
 			this.FeedbackButtonAction();
 		});
