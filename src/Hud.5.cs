@@ -207,6 +207,7 @@ public partial class Hud : MonoBehaviour
             else
             {
                 DisableStore();
+                openedPanelType = type;
                 Invoke("CallStorePanelAnim",0.75f);
             }
         }else
