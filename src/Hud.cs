@@ -713,10 +713,10 @@ public partial class Hud : MonoBehaviour
                     int modulo = timeDifference % probeGenerationTimeInSeconds;
                     if (numOfProbes > 0)
                     {
-                        // When numOfProbes > 0 the end time is pushed out by numOfProbes whole
-                        // periods rather than one. Example: 1500 s past with a 600 s period gives
-                        // timeNow + 2*600 - 300 = timeNow + 900.
-                        probEndTime = timeNow + numOfProbes * probeGenerationTimeInSeconds - modulo;
+                        // When numOfProbes > 0 the end time is still pushed out by one period
+                        // minus the partial one. Example: 1500 s past with a 600 s period gives
+                        // timeNow + 600 - 300 = timeNow + 300.
+                        probEndTime = timeNow + probeGenerationTimeInSeconds - modulo;
                     }
                     else
                     {
