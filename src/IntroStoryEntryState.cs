@@ -42,8 +42,8 @@ public class IntroStoryEntryState : State
     public override void Execute()
     {
 
-        // This check passes on every frame after the cinematic clears the flag, so the saves and
-        // analytics repeat until the state changes.
+        // This check passes once after the cinematic clears the flag; the controller reference is
+        // then dropped so the saves and analytics do not repeat.
         if (animationEvent != null && !animationEvent.isIntroFinished)
         {
             // Save Introduction cinematic is completed.
@@ -58,6 +58,7 @@ public class IntroStoryEntryState : State
             }
 
             STAnalytics.Instance().OnLogEvent(STAnalytics.ANALYTICS_TYPE.ALL, STAnalytics.EVENT_NAME.SHIP_TUT_4, new Dictionary<string, object>{ {"Current_level", Hud.Instance()._currentLevel}});
+            animationEvent = null;
         }
     }
 
