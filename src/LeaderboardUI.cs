@@ -46,7 +46,7 @@ public class LeaderboardUI : MonoBehaviour
                 PlayerPVpRankInfo tempInfo = allPlayersPVPRankInfo[i + 1];
                 allPlayersPVPRankInfo[i + 1] = allPlayersPVPRankInfo[i];
                 allPlayersPVPRankInfo[i] = tempInfo;
-                i--;
+                i = Math.Max(i - 2, -1);
             }
         }
 
