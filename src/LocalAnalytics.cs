@@ -18,6 +18,7 @@ public class LocalAnalytics
 	private string xmlDataPath;
 	private string xmlTempDataPth;
 	private string sessionDetailsPath;
+	private bool uploadInProgress = false;
 
 	public LocalAnalytics ()
 	{
@@ -167,7 +168,7 @@ public class LocalAnalytics
 
 	private void SendDataToServer ()
 	{
-		if (!File.Exists (xmlDataPath) && !File.Exists (xmlTempDataPth)) {
+		if (uploadInProgress || (!File.Exists (xmlDataPath) && !File.Exists (xmlTempDataPth))) {
 			return;
 		}
 
@@ -186,6 +187,7 @@ public class LocalAnalytics
 		File.WriteAllText (xmlTempDataPth, xmlData);
 		File.Delete (xmlDataPath);
 
+		uploadInProgress = true;
 		SKApiHandler.Instance.UpdateAnalyticsDataToServer (MainDriver.Instance ().GetSKAnalyticsURL (), Encoding.UTF8.GetBytes (dataToBeSent), OnDataUploadedSuccessfully);
 	}
 
@@ -194,6 +196,7 @@ public class LocalAnalytics
 	/// </summary>
 	public void OnDataUploadedSuccessfully (bool success)
 	{
+		uploadInProgress = false;
 		if (success) {
 			File.Delete (xmlTempDataPth);
 			Utility.DebugLog ("SUCESSFULLY UPLOADED ANALYTICS DETAILS");
