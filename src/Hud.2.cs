@@ -46,8 +46,8 @@ public partial class Hud : MonoBehaviour
         // This value must hold at least two comma-separated numbers. Fewer entries throw an index
         // error, and non-numeric ones make float.Parse throw.
         string[] rewardMultiplier = mvController.getStringMasterValueBasedOnKey("DaboWheelPaidRewardIncrement").Split(',');
-        spinRewardValue1 = float.Parse(rewardMultiplier[0]);
-        spinRewardValue2 = float.Parse(rewardMultiplier[1]);
+        spinRewardValue1 = float.Parse(rewardMultiplier[0], System.Globalization.CultureInfo.InvariantCulture);
+        spinRewardValue2 = float.Parse(rewardMultiplier[1], System.Globalization.CultureInfo.InvariantCulture);
 
         // The base rewards are positional: command, research, power, dilithium, XP, probe. There
         // must be at least six integer entries.

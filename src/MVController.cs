@@ -265,15 +265,15 @@ public class MVController
 	}
 
 	/// <summary>
-	/// float.Parse follows the device's current culture, so which decimal separator is accepted
-	/// depends on locale. A missing key gives 0.
+	/// float.Parse uses the invariant culture, so a dot is the decimal separator on every
+	/// locale. A missing key gives 0.
 	/// </summary>
 	public float getFloatValueBasedOnKey(string key)
 	{
 		float value = 0f;
 		if(masterVlauesData.ContainsKey(key))
 		{
-			value = float.Parse(masterVlauesData[key].ToString());
+			value = float.Parse(masterVlauesData[key].ToString(), System.Globalization.CultureInfo.InvariantCulture);
 		}
 		return value;
 	}
