@@ -92,7 +92,7 @@ public class OfficerHealingManager : MonoBehaviour {
 					healingTimer = new Timer (1, 1, sessionOfficerData.finishHealTime);
 				}
 				officersOverrideTimer.Add (officerId, healingTimer);
-				sessionOfficerData.finishHealTime = healingTimer.getFinishTime ();
+				sessionOfficerData.finishHealTime = (entry.Value != null ? entry.Value : healingTimer).getFinishTime ();
 				SessionOfficerSavedData.Instance ().UpdateOfficerData (sessionOfficerData);
 			}
 		}
@@ -137,6 +137,7 @@ public class OfficerHealingManager : MonoBehaviour {
 									if (sessionOfficerData.isInSickBay) {
 										sessionOfficerData.isInSickBay = false;
 										sessionOfficerData.shipAssigned = string.Empty;
+										MainDriver.Instance ().UpdateSickBayBedCount (-1);
 									}
 									sessionOfficerData.finishHealTime = 0;
 									if (sessionOfficerData.jobAssigned.ToLower ().Contains ("sickbay")) {
@@ -147,7 +148,6 @@ public class OfficerHealingManager : MonoBehaviour {
 									currentTimer.Destroy ();
 									currentTimer = null;
 									allOfficerDict [officerKeys] = null;
-									MainDriver.Instance ().UpdateSickBayBedCount (-1);
 									Hud.Instance ().RefreshOfficerStore (true);
 
 									// Writing to the dictionary inside the foreach invalidates the
