@@ -266,9 +266,9 @@ public class OfficerInShipManager : MonoBehaviour {
 				SVPlayerStateMachine random = shipOfficerRoaming[UnityEngine.Random.Range(0, shipOfficerRoaming.Count)];
 				
 				SessionOfficerData ds2 = SessionOfficerSavedData.Instance().getOfficerData(random.code);
-				// With || this passes unless health is 0 and the officer is both in sick bay and
+				// This passes only when health is not 0 and the officer is neither in sick bay nor
 				// healing.
-				if(ds2.health != 0 || !ds2.isInSickBay || !ds2.isHealing)
+				if(ds2.health != 0 && !ds2.isInSickBay && !ds2.isHealing)
 				{
 					RoomStateMachine crRoomToBeAssigned = random.associatedRoom.GetComponent<RoomStateMachine>();
 					GameObject toGoObj = Ship.Instance()._staticRoomParentList[NextRoomCounter];
