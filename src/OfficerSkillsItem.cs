@@ -39,7 +39,10 @@ public class OfficerSkillsItem : MonoBehaviour
         // chosen.
         selectedSprite = this.transform.GetChild(0).GetComponent<Button>().spriteState.pressedSprite;
         officerImage = GameObject.Find("OfficerImage").GetComponent<Image>();
-        go_OfficerDilithiumStat.SetActive(false);
+        if (go_OfficerDilithiumStat != null)
+        {
+            go_OfficerDilithiumStat.SetActive(false);
+        }
     }
 
 	public void SetData(SessionOfficerData data, bool isTrue)
