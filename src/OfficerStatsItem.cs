@@ -134,9 +134,12 @@ public class OfficerStatsItem : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 
 	public void Refresh(bool isStoreOpen = false)
 	{
-		// The session data is re-read by code, so the card reflects changes made elsewhere. The
-		// null check below covers a code that is no longer stored.
-		currentOfficerData = SessionOfficerSavedData.Instance().getOfficerData(currentOfficerData.code);
+		// The session data is re-read by code, so the card reflects changes made elsewhere. A
+		// code that is no longer stored leaves the card as it was.
+		SessionOfficerData storedData = SessionOfficerSavedData.Instance().getOfficerData(currentOfficerData.code);
+		if (storedData == null)
+			return;
+		currentOfficerData = storedData;
 		
 		if(assignedStatusText != null && currentOfficerData != null){
 			ShowOfficerJob(currentOfficerData);
