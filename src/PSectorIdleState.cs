@@ -131,6 +131,7 @@ public class PSectorIdleState : State {
                     _instance.progressionIndex = planetSessionData.missionNumber - prevCount;
                 } else if(_instance.currentProgressStage == PSectorStateMachine.ProgressStage.Count) {
                     _instance.progressionIndex = int.Parse(progressStageLimit[2]);
+                    _instance.progressionTotalCount = _instance.progressionIndex;
                 }
 
                 int currentProgressIndex = (int)_instance.currentProgressStage;
@@ -145,6 +146,9 @@ public class PSectorIdleState : State {
                     PlanetSessionSavedData.Instance().UpdatePlanetData(planetSessionData);
                 }
             } else if(_instance.currentProgressStage == PSectorStateMachine.ProgressStage.Count) {
+                _instance.progressionIndex = int.Parse(progressStageLimit[2]);
+                _instance.progressionTotalCount = _instance.progressionIndex;
+
                 _instance.occupiedPanelObj.SetActive(false);
                 _instance.lockedPanelObj.SetActive(false);
 
@@ -155,8 +159,8 @@ public class PSectorIdleState : State {
                     _instance.progressPanel.SetActive(true);
             }
 
-            // If the stage is Count and was not reached through the first branch,
-            // progressionTotalCount keeps its earlier value; a zero there gives infinity or NaN.
+            // At stage Count both the index and the total are the last stage limit, so the
+            // completed fraction is 1.
             _instance.percentageCompleted = (float)_instance.progressionIndex / _instance.progressionTotalCount;
             _instance.SetPlanetProgress((int)_instance.currentProgressLevel, (int)_instance.currentProgressStage, _instance.percentageCompleted);
             
