@@ -110,6 +110,11 @@ public class PlayerManager
         }
 		mainCamera = Camera.main;
 
+		// The spawn routine already plays the sting and music once the tutorial is completed.
+		if (MainDriver.Instance ().IsAwayMissionTutorialCompleted ()) {
+			return;
+		}
+
 		//Play sound effect
 		int randomnumber = UnityEngine.Random.Range(0, 1);
 
@@ -409,6 +414,7 @@ public class PlayerManager
 			else if(!esmtmp.getPlayerIsInEnemyRange())
 			{
 				psm.inRangeEnemies.Remove(esmtmp);
+				i--;
 			}
 		}
 	}
