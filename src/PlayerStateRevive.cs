@@ -73,6 +73,7 @@ public class PlayerStateRevive : State
 	public override void Exit() 
 	{
 		base.Exit();
+		ExitTheGame.Instance().RemoveActionFromList(DismissRevivePopup);
 		GameObject.Destroy(revivePopUp);
 	}
 
