@@ -226,6 +226,12 @@ public class PopUp : MonoBehaviour
     public void DirectToAnotherScenePopUp(string description_key, string button1Name_key, int command = 0, int research = 0,
                                                      int power = 0, int dilithium = 0)
     {
+        if (_popupObject != null)
+        {
+            Destroy();
+            _popupObject = null;
+            CancelInvoke("delayFine");
+        }
         CreateResourcePopUp(description_key, command, research, power, dilithium);
         if (_popupObject.transform.Find("Panel/Button1"))
         {
@@ -525,9 +531,11 @@ public class PopUp : MonoBehaviour
     public void CreateAlertWithOneButtonSpin(string title_key, string description_key, string buttonName = "OK")
     {
         SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_POP_UP);
-        // Destroy() is called here only to start closing the old popup. The earlier reference may
-        // still be set when CreatePopUp runs, and in that case the request is skipped.
+        // Destroy() is called here only to start closing the old popup. The earlier reference is
+        // then cleared so that CreatePopUp builds the new alert.
         Destroy();
+        _popupObject = null;
+        CancelInvoke("delayFine");
         CreatePopUp(1, title_key, description_key,buttonName, string.Empty, string.Empty);
 
         Button okButton = _popupObject.transform.Find("Panel/Button1").GetComponent<Button>();
@@ -701,6 +709,8 @@ public class PopUp : MonoBehaviour
     {
         SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_POP_UP);
         Destroy();
+        _popupObject = null;
+        CancelInvoke("delayFine");
         // Three buttons are requested so that Button2 is labelled "Cancel". The unused Button3 is
         // hidden at the end of the method.
         CreatePopUp(3, title_key, description_key, "ALERT_YES", "UI_CANCEL", string.Empty);
@@ -1010,10 +1020,12 @@ public class PopUp : MonoBehaviour
 
         if (TweenAnimationManager.Instance() != null)
         {
+            GameObject closingPopup = _popupObject;
             TweenAnimationManager.Instance().PopUpOutgoing(_popupObject.transform.GetChild(1).transform, 0.15f, () =>
             {
-                Destroy(_popupObject);
-                _popupObject = null;
+                Destroy(closingPopup);
+                if (_popupObject == closingPopup)
+                    _popupObject = null;
                 if (callback != null)
                     callback();
             });
@@ -1037,21 +1049,23 @@ public class PopUp : MonoBehaviour
 
         if (TweenAnimationManager.Instance() != null)
         {
+            GameObject closingPopup = _popupTraining;
             TweenAnimationManager.Instance().PopUpOutgoing(_popupTraining.transform.GetChild(1).transform, 0.15f, () =>
             {
-                _popupTraining.gameObject.SetActive(false);
+                closingPopup.gameObject.SetActive(false);
                 // The object is already hidden when the animation ends, and destruction waits for
                 // any remaining delay. For example, a delay of 0.5 seconds waits about another
                 // 0.35 seconds.
                 if (delayDestroy > 0.15f)
                 {
-                    Destroy(_popupTraining, Mathf.Abs(0.15f - delayDestroy));
+                    Destroy(closingPopup, Mathf.Abs(0.15f - delayDestroy));
                 }
                 else
                 {
-                    Destroy(_popupTraining);
+                    Destroy(closingPopup);
                 }
-                _popupTraining = null;
+                if (_popupTraining == closingPopup)
+                    _popupTraining = null;
                 if (callback != null)
                     callback();
             });

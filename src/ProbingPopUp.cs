@@ -122,10 +122,11 @@ public class ProbingPopUp : MonoBehaviour
 					// Without a TweenAnimationManager the alert is never closed by this button.
 					if (TweenAnimationManager.Instance() != null)
 					{
-						TweenAnimationManager.Instance().PopUpOutgoing (PopUp.Instance()._popupObject.transform.GetChild(1).transform, 0.15f, () => {
-							PopUp.Instance()._popupObject.SetActive(false);
-							Destroy(PopUp.Instance()._popupObject);
-							PopUp.Instance()._popupObject = null;
+						TweenAnimationManager.Instance().PopUpOutgoing (popUp.transform.GetChild(1).transform, 0.15f, () => {
+							popUp.SetActive(false);
+							Destroy(popUp);
+							if (PopUp.Instance()._popupObject == popUp)
+								PopUp.Instance()._popupObject = null;
 						});
 					}
 					
