@@ -144,6 +144,11 @@ public class QuarkManager : MonoBehaviour
             rewardButton.SetActive(false);
             offerWallButton.SetActive(false);
         }
+        else
+        {
+            rewardButton.SetActive(true);
+            offerWallButton.SetActive(true);
+        }
 
         // The introduction runs after all buttons are wired, so the panel is usable behind it.
         if (Hud.Instance().isQuarkVisitFirstTime)
