@@ -262,11 +262,11 @@ public class QuestItem : MonoBehaviour
         Transform questContentPanel = QuestManager.Instance().questUIManager.GetComponent<QuestUIManager>().questContentPanel.transform;
         int childCounter = 0;
 
-        // The count includes this item, which is still active in the hierarchy until the delayed
+        // This item counts as inactive, since it stays active in the hierarchy until the delayed
         // destroy runs.
         for (int i = 0; i < questContentPanel.childCount; i++)
         {
-            if (!questContentPanel.GetChild(i).gameObject.activeInHierarchy)
+            if (!questContentPanel.GetChild(i).gameObject.activeInHierarchy || questContentPanel.GetChild(i) == transform)
                 childCounter++;
         }
 
