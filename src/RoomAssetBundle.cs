@@ -78,10 +78,20 @@ public class RoomAssetBundle : DownloadManager {
             
             yield return roomWebRequest.SendWebRequest();
 
-            roomBundle = DownloadHandlerAssetBundle.GetContent(roomWebRequest);
+            if (string.IsNullOrEmpty(roomWebRequest.error))
+            {
+               roomBundle = DownloadHandlerAssetBundle.GetContent(roomWebRequest);
+            }
+            else
+            {
+               Debug.LogError("Room bundle download failed: " + roomWebRequest.error);
+            }
 
-            MainDriver.Instance()._downloadManager.UpdateBundleDict(sb, roomBundle);
-            
+            if (roomBundle != null)
+            {
+               MainDriver.Instance()._downloadManager.UpdateBundleDict(sb, roomBundle);
+            }
+
             roomWebRequest.Dispose();
             roomWebRequest = null;
          }
@@ -112,7 +122,7 @@ public class RoomAssetBundle : DownloadManager {
 
             yield return roomWebRequest.SendWebRequest();
 
-            roomBundle = DownloadHandlerAssetBundle.GetContent(roomWebRequest);
+            roomBundle = string.IsNullOrEmpty(roomWebRequest.error) ? DownloadHandlerAssetBundle.GetContent(roomWebRequest) : null;
 
             MainDriver.Instance()._downloadManager.UpdateBundleDict(sb, roomBundle);
 
