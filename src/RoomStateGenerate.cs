@@ -69,22 +69,25 @@ public class RoomStateGenerate : State
         }
 
         int ifinishTime = 0;
-        // A positive saved finish time means production had already finished before the save, so
-        // the reward is shown at once.
+        // A positive saved finish time resumes the earlier production; the reward is shown at once
+        // only if that production has already finished.
         if (_instance.finishTime > 0)
         {
             ifinishTime = _instance.finishTime;
+        }
 
+        generateTime = Const.DILITHIUM_GENERATING_TIME;
+        _instance._timer = new Timer(generateTime, 1, ifinishTime, 0);
+        _instance.finishTime = _instance._timer.getFinishTime();
+
+        if (ifinishTime > 0 && _instance._timer.getRemainingTime() <= 0)
+        {
             _collectibleIcon.SetActive(true);
             _collectibleIcon.transform.Find("Dilithium").gameObject.SetActive(true);
             Hud.Instance().ShowPopUpMsg("POPUP_DILITHIUM_GENERATED",
                 2f,
                 Const.COLOR_COLLECTIBLES);
         }
-
-        generateTime = Const.DILITHIUM_GENERATING_TIME;
-        _instance._timer = new Timer(generateTime, 1, ifinishTime, 0);
-        _instance.finishTime = _instance._timer.getFinishTime();
         
 
         if (_instance.getMultiRoomParentRowCol() == _instance._row + "," + _instance._col)
