@@ -749,9 +749,9 @@ public class RoomStateMachine : global::Framework.StateMachine.MachineBehaviour
 	
 	public void RoomLightsOffOn(bool on)
 	{
-		GameObject go = this.transform.Find(this.gameObject.transform.name + "/RoomAnimation/Lights").gameObject;
-		if(go != null)
-			go.SetActive(on);
+		Transform lights = this.transform.Find("RoomAnimation/Lights");
+		if(lights != null)
+			lights.gameObject.SetActive(on);
 	}
 	
 	#endregion Room Animation Functions
