@@ -112,8 +112,8 @@ public class RoomStateRepair : State
             _iMaxRepairTime += _iMaxRepairTime * iRoomRepairTimerPercen / _iMAXPERCENTAGE;
         }
 
-        // The timer is built from the fixed start time, not from the computed repair time.
-        _ptrInstance._timer = new Timer(_iSTARTTIME, _iONE, _iFinishTime, _iPauseTime);
+        // The timer is built from the computed repair time.
+        _ptrInstance._timer = new Timer(_iMaxRepairTime, _iONE, _iFinishTime, _iPauseTime);
         _ptrInstance.finishTime = _ptrInstance._timer.getFinishTime();
 
         // A saved pause time restores a paused timer, and the new paused time is written back for
