@@ -54,8 +54,8 @@ public class RoomStateTraining : State
         {
             return;
         }
-		// Each training room type has its own bar colour; a plain Training room leaves the
-		// training type string unset.
+		// Each training room type has its own bar colour; a plain Training room takes the
+		// training type string from the officer below.
 		if (this._instance.GetRoomType() == ShipView.RoomType.Training) 
 		{
             this._instance.svroomPrefab = this._instance.createRoomAnimPrefab("TRAINING", _TRAININGCOLOR, true);
@@ -103,6 +103,10 @@ public class RoomStateTraining : State
         // The duration comes from the officer's training type, with minutes turned into seconds,
         // e.g. 15 gives 900.
         this._iTotalTrainingTime = GameInfoController.Instance().GetTrainingCost(this._ptrPsm._trainingType).time * 60;
+        if (this._instance.GetRoomType() == ShipView.RoomType.Training)
+        {
+            _strTrainingType = this._ptrPsm._trainingType.ToString();
+        }
         this._instance._timer = new Timer(this._iTotalTrainingTime, 1, this._iFinishTime, this._iPauseTime);
         // The finish time is written back so the saved room can resume the same countdown.
         this._instance.finishTime = this._instance._timer.m_finishTime;
