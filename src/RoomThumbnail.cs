@@ -747,9 +747,9 @@ public class RoomThumbnail : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
     public void setRoomUnlockStatus(bool status)
     {
         isUnlocked = status;
-        // Only true is persisted. Setting false clears the flag for this card but leaves the saved
-        // status as it was.
-        if (isUnlocked)
+        // True is always persisted. False is persisted when the saved status is still true, so a
+        // used-up dilithium unlock does not come back when the card is initialized again.
+        if (isUnlocked || SessionRoomSavedData.Instance().getRoomUnlockedStatus(this.code))
         {
             SessionRoomSavedData.Instance().updateRoomUnlockedStatus(this.code, this.isUnlocked);
         }
