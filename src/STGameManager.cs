@@ -401,7 +401,7 @@ public class STGameManager {
 				SessionShipSavedData.Instance().fleetShipsSelected.Remove(CheckedShipCodes[i]);
 			}
 			// Every officer of a removed ship is marked as no longer in the fleet.
-			for (int j = 0; j < _data.officersAssigned.Count; j++) {
+			for (int j = 0; _data.officersAssigned != null && j < _data.officersAssigned.Count; j++) {
 				SessionOfficerData _offData=SessionOfficerSavedData.Instance().getOfficerData(_data.officersAssigned[j]  as string);
 				SessionOfficerSavedData.Instance().saveOfficerInFleet(_data.officersAssigned[j] as string, false);
 			}
