@@ -424,17 +424,18 @@ public class SVPlayerManager : MonoBehaviour
 			// before characters are moved.
 			yield return new WaitForSeconds (.5f);
 			SVPlayerStateMachine crew = null;
+			int keptCount = 0;
 
 			var assignedCount = sourceRSM.assignedCharacters.Count;
 			for (int i=0; i< assignedCount; i++) {
-				// Always reads index 0 because each handled character is removed from the list, so
-				// the next one shifts to the front. The loop count is taken once beforehand, since
-				// the list shrinks as it runs.
-				crew = sourceRSM.assignedCharacters [0];
-				// The room's own parent crew, standing in its home room, stays put. Hitting
-				// continue here does not remove it, so the same character is read again on later
-				// passes.
+				// Reads the first character not kept in place, because each handled character is
+				// removed from the list, so the next one shifts forward. The loop count is taken
+				// once beforehand, since the list shrinks as it runs.
+				crew = sourceRSM.assignedCharacters [keptCount];
+				// The room's own parent crew, standing in its home room, stays put. It is not
+				// removed, so later passes read past it.
 				if (sourceRSM.parentCrew == crew.code && crew._crewRoomParent == sourceRSM.gameObject) {
+					keptCount++;
 					continue;
 				}
 
@@ -578,10 +579,9 @@ public class SVPlayerManager : MonoBehaviour
 				// the training cost.
 				ShowOfficerTrainingCompletePopUp(officerData.code,"COMBAT", combatSkills);
 				officerData.combatSkills  += combatSkills;
-				officerData.phaserPoints += combatSkillToDamage;
-				// The second percentage scales the whole phaser total, including earlier gains,
-				// not just this training's gain. For example (20 + 10) x 80/100 gives 24.
-				officerData.phaserPoints = (int) ((int.Parse(split[1]) / 100f) * officerData.phaserPoints);
+				// The second percentage scales only this training's phaser gain. For example
+				// 20 + 10 x 80/100 gives 28.
+				officerData.phaserPoints += (int) ((int.Parse(split[1]) / 100f) * combatSkillToDamage);
 				officerData.health += combatSkillsToHealth;
 				officerData.maxHealth += combatSkillsToHealth;
 				SessionOfficerSavedData.Instance().UpdateOfficerData(officerData);
@@ -611,8 +611,7 @@ public class SVPlayerManager : MonoBehaviour
 				officerData.diplomacySkills = officerData.diplomacySkills + diplomacySkill;
 				officerData.engineeringSkills = officerData.engineeringSkills + engineeringskill;
 				officerData.scienceSkills = officerData.scienceSkills + sciSkill;
-				officerData.phaserPoints = officerData.phaserPoints + combatSkillToDamage;
-				officerData.phaserPoints = (int) ((int.Parse(split[1]) / 100f) * officerData.phaserPoints);
+				officerData.phaserPoints = officerData.phaserPoints + (int) ((int.Parse(split[1]) / 100f) * combatSkillToDamage);
 				officerData.health += combatSkillsToHealth;
 				officerData.maxHealth += combatSkillsToHealth;
 				SessionOfficerSavedData.Instance().UpdateOfficerData(officerData);
