@@ -90,7 +90,7 @@ public partial class Hud : MonoBehaviour
 		int baseResource_research = odStructForStoreLink.healingCost.research;
 		int baseResource_power = odStructForStoreLink.healingCost.power;
 
-		float currentHealthPercent = sessionODForStoreLink.health / sessionODForStoreLink.maxHealth;
+		float currentHealthPercent = (float)sessionODForStoreLink.health / sessionODForStoreLink.maxHealth;
 
 		int commandCount = baseResource_command - (int)(baseResource_command * currentHealthPercent);
 		int researchCount = baseResource_research - (int)(baseResource_research * currentHealthPercent);
@@ -126,7 +126,7 @@ public partial class Hud : MonoBehaviour
 		int researchCost = psm.GetPlayerHealingCost () ["Research"];
 		int powerCost = psm.GetPlayerHealingCost () ["Power"];
 		
-		float currentHealthPercent = psm.health / psm.maxHealth;
+		float currentHealthPercent = (float)psm.health / psm.maxHealth;
 
 		int commandCount = commandCost - (int)(commandCost * currentHealthPercent);
 		int researchCount = researchCost - (int)(researchCost * currentHealthPercent);

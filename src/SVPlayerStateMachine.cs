@@ -639,7 +639,7 @@ public class SVPlayerStateMachine : MachineBehaviour
 
         if (_parentRoomRSM.GetRoomState() != ShipView.RoomState.Decay)
 		{					
-			if (_parentRoomRSM.assignedCharacters.Count > 1)
+			if (_parentRoomRSM.assignedCharacters.Count > 1 && _parentRoomRSM._timer != null)
 			{
                 if (_parentRoomRSM.IsSickbayRoom()) return;
 				int timeRemaining = _parentRoomRSM._timer.getRemainingTime();
@@ -727,9 +727,9 @@ public class SVPlayerStateMachine : MachineBehaviour
 			int researchHealingCost = GetPlayerHealingCost()["Research"];
 			int powerHealingCost = GetPlayerHealingCost()["Power"];
 
-			// Both operands are int, so the division truncates before the cast: below full health
-			// this is 0, and the full cost is charged.
-			float healthPercentage = (float)(health / maxHealth);
+			// Health is cast to float before dividing, so the charged cost scales with missing
+			// health.
+			float healthPercentage = (float)health / maxHealth;
 
 			int tempCommandHealingCost = commandHealingCost - (int)((float)commandHealingCost * healthPercentage);
 			int tempResearchHealingCost = researchHealingCost - (int)((float)researchHealingCost * healthPercentage);
@@ -1659,14 +1659,13 @@ public class SVPlayerStateMachine : MachineBehaviour
 			keyList.Sort();	
 		}
         int randomKeyValue = UnityEngine.Random.Range(0, keyList.Count);
-		// Throws when the dictionary has no keys, since Range(0, 0) returns 0 and the list is
-		// empty.
-		randomFloor = keyList[randomKeyValue];
+		// When the dictionary has no keys the floor stays 0.
+		randomFloor = keyList.Count > 0 ? keyList[randomKeyValue] : 0;
 		if (keyList.Count != 0 && keyList.Count > 0)
 		{
 			// Redraws while the pick differs from currentFloor and equals the parent room's _col;
-			// with one key that matches both this loop never ends.
-			while (randomFloor != currentFloor && randomFloor == associatedRoomParent.GetComponent<RoomStateMachine>()._col)
+			// a single key is kept as drawn.
+			while (keyList.Count > 1 && randomFloor != currentFloor && randomFloor == associatedRoomParent.GetComponent<RoomStateMachine>()._col)
 			{  
                 randomKeyValue = UnityEngine.Random.Range(0, keyList.Count);
 				randomFloor = keyList[randomKeyValue];
