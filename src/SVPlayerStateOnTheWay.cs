@@ -29,10 +29,13 @@ public class SVPlayerStateOnTheWay : Framework.StateMachine.State
       source = _instance._pathFinder.solvedPath[0].gameObject;
       destinition = _instance._pathFinder.solvedPath[_instance._pathFinder.solvedPath.Count - 1].gameObject;
     }
+    else
+    {
+      destinition = null;
+    }
 
-    // If the path is empty and no destination was set before, destinition is null and this line
-    // throws.
-    if (_instance.transform.position.x < destinition.transform.position.x)
+    // If the path is empty, destinition is null and the default facing is used.
+    if (destinition != null && _instance.transform.position.x < destinition.transform.position.x)
     {
       _instance.animDir = -1;
       _instance.playerFlip(true);
