@@ -542,7 +542,7 @@ public class SessionCommon
 	}
 
 	/// <summary>
-	/// When a key is missing, the defaults 1 and 0 are stored instead of the arguments. This method
+	/// When a key is missing, it is added with the given argument. This method
 	/// writes nothing to disk; the values reach the file on the next SaveDataToFile.
 	/// </summary>
 	public void SaveProductionMultiplierPackData(int index, int resetTime)
@@ -553,7 +553,7 @@ public class SessionCommon
 		}
 		else
 		{
-			commonHashData.Add(KEY_PRODUCTION_MULTIPLIER_INDEX, 1);
+			commonHashData.Add(KEY_PRODUCTION_MULTIPLIER_INDEX, index);
 		}
 		if (commonHashData.ContainsKey(KEY_PRODUCTION_MULTIPLIER_RESET_TIME))
 		{
@@ -561,7 +561,7 @@ public class SessionCommon
 		}
 		else
 		{
-			commonHashData.Add(KEY_PRODUCTION_MULTIPLIER_RESET_TIME, 0);
+			commonHashData.Add(KEY_PRODUCTION_MULTIPLIER_RESET_TIME, resetTime);
 		}
 	}
 
