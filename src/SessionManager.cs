@@ -189,13 +189,15 @@ public class SessionManager: MonoBehaviour
 			;
 		WWW www = new WWW(url);
 
-        while(Math.Abs(www.progress-1)>0)
+        while(!www.isDone && Math.Abs(www.progress-1)>0)
         {
             Utility.LoagLoadingFlow("Loading ======= Upload Progress: "+ www.uploadProgress+" Progress: "+www.progress);
+            yield return null;
        }
        while(!www.isDone)
        {
             Utility.LoagLoadingFlow("Loading ======= Read User Info www.isDone");
+            yield return null;
        }
        
        Utility.LoagLoadingFlow("Loading ======= Upload Progress: "+ www.uploadProgress+" Progress: "+www.progress);
