@@ -324,8 +324,8 @@ public class Settings : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Local data is wiped only after the server reports success. On failure the error is logged
-	/// and local data stays, yet the same "reset done" alert is still shown.
+	/// Local data is wiped only after the server reports success. On failure the error is logged,
+	/// local data stays and the reset button can be used again.
 	/// </summary>
 	IEnumerator DeleteUser ()
 	{
@@ -357,6 +357,10 @@ public class Settings : MonoBehaviour
 
 		} else {
 			Utility.DebugLogError (userName + " not deleted: " + www.error);
+			www.Dispose ();
+			resetingDataBG.SetActive (false);
+			resetData.interactable = true;
+			yield break;
 		}
 		www.Dispose ();
 		www = null;
