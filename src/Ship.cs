@@ -1316,6 +1316,7 @@ public class Ship : MonoBehaviour
 				roomSavedData.isInShip = true;
 				SessionRoomSavedData.Instance ().SetRoomDataToStateMachine (rsm, roomSavedData);
 		} else if (roomSessionData == null && rsm.multiParentRowCol == (rsm._row + "," + rsm._col)) {
+			roomSessionData = new RoomSessionData();
 			roomSessionData.label = rsm.label;
 			roomSessionData.code = rsm.code;
 			roomSessionData.categoryCode = rsm.categoryCode;
@@ -1565,7 +1566,7 @@ public class Ship : MonoBehaviour
 				{
 					foreach(RoomStateMachine rsm in rsmList)
 					{
-						resAmount += rsm.StoreCollectedResourceInStorageRoom(resAmountToStore);
+						resAmount = rsm.StoreCollectedResourceInStorageRoom(resAmountToStore);
 						resAmountToStore -= resAmountToStore - resAmount;
 						if (rsm.isFull)
 						{
