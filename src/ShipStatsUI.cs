@@ -24,6 +24,7 @@ public class ShipStatsUI : UnityEngine.MonoBehaviour {
         SetOtherStats(shipData.hullValue, shipData.shieldValue, shipData.officerSlots, roomCount);
     }
     public void SetShipStats(ShipDataStruct shipData, UnityEngine.Sprite shipSprite) {
+        SetShipImage(shipSprite);
         SetShipShadow(shipSprite);
         DisplayActionPoint(shipData.actionPoints);
         // The catalogue string is comma-separated, and only fields 1 and 4 are read here. It needs
