@@ -180,6 +180,8 @@ public class ShipStore
         // inventory. Otherwise the existing children are registered.
         if (RoomStore.Instance._inventoryShipsConentObj.transform.childCount != _shipCodes.Count)
         {
+            foreach (Transform child in RoomStore.Instance._inventoryShipsConentObj.transform)
+                Object.Destroy(child.gameObject);
             for (int i = 0; i < _shipCodes.Count; i++)
             {
                 GameObject tempObj = Resources.Load("Prefabs/FleetSetup/ShipNew") as GameObject;
