@@ -251,7 +251,7 @@ public class ShipThumbnail : MonoBehaviour
 		}
 		else
         {
-            isUnlocked = false;
+            isUnlocked = isUnlocked || SessionShipSavedData.Instance().GetShipUnlockStatus(shipCode);
         }
 	}
 	#region Inventory
