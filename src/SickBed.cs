@@ -59,8 +59,9 @@ public class SickBed : MonoBehaviour
     {
         _ptrSpeedUpCostText.text = player.GetPlayerHealingSpeedUpCost().ToString();
         _ptrSpeedUpButtonName.text = LocalizationManager.Instance.GetText("UI_FINISH");
-        // A listener is added on each call and none is removed, so calling this again for the same
-        // bed adds another listener.
+        // Earlier runtime listeners are removed on each call, so only the latest player is bound to
+        // this bed's button.
+        _ptrSpeedUpButton.onClick.RemoveAllListeners();
         _ptrSpeedUpButton.onClick.AddListener(() => 
         {
             SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_TAP_CONFIRM);
