@@ -183,17 +183,21 @@ public class SoundManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// When no "SoundManager" object exists, this also creates the "Sounds" root that playSound
+	/// When no "Sounds" object exists, this also creates the "Sounds" root that playSound
 	/// parents every clip under.
 	/// </summary>
 	public static SoundManager Instance()
 	{
 		if (soundManager == null)
 		{
-			if (GameObject.Find("SoundManager") == null)
+			if (GameObject.Find("Sounds") == null)
 			{
 				soundObj = new GameObject("Sounds");
 				soundObj.AddComponent<DontDestroyOnLoad>();
+			}
+			soundObj = GameObject.Find("Sounds");
+			if (GameObject.Find("SoundManager") == null)
+			{
 				GameObject gameObject = UnityEngine.Object.Instantiate(ResourceDatabase.Instance().GetPrefab("SoundManager"));
 				gameObject.name = "SoundManager";
 			}
@@ -307,7 +311,7 @@ public class SoundManager : MonoBehaviour
 		GameObject gameObject = GameObject.Find("Sounds").gameObject;
 		for (int i = 0; i < gameObject.transform.childCount; i++)
 		{
-			string text = "Sound_" + i.ToString();
+			string text = "Sound_" + soundID.ToString();
 			if (gameObject.transform.GetChild(i).name.ToString() == text)
 			{
 				AudioSource component = gameObject.transform.GetChild(i).GetComponent<AudioSource>();
@@ -319,7 +323,7 @@ public class SoundManager : MonoBehaviour
 				AudioSource component2 = gameObject.transform.GetChild(i).GetComponent<AudioSource>();
 				return component2;
 			}
-			return null;
+			continue;
 		}
 		return null;
 	}
@@ -389,7 +393,7 @@ public class SoundManager : MonoBehaviour
 	public void stopAllSoundsExceptMusic()
 	{
 		// Starts at 1 so objects named "Sound_0" are kept.
-		for (int i = 1; i < soundObject.transform.childCount; i++)
+		for (int i = 1; i < soundObj.transform.childCount; i++)
 		{
 			GameObject gameObject = GameObject.Find("Sounds/Sound_" + i);
 			if (gameObject != null)
@@ -481,6 +485,7 @@ public class SoundManager : MonoBehaviour
 		if (stop)
 		{
 			// By enum value, 29 is LOOP_AM and 136 to 138 are AM_LOOP_TWO to AM_LOOP_FOUR.
+			Instance().stopMusic();
 			Instance().stopSound(29);
 			Instance().stopSound(136);
 			Instance().stopSound(137);
