@@ -21,7 +21,7 @@ namespace SourceCode
 		
 		public Tile getTile(int row,int col)
 		{
-			if (col > Const.MAP_HEIGHT || col < 0 || row > Const.MAP_WIDTH || row < 0) {
+			if (col >= Const.MAP_WIDTH || col < 0 || row >= Const.MAP_HEIGHT || row < 0) {
 				return null;
 			}
 
@@ -49,6 +49,10 @@ namespace SourceCode
 			
 			Map.getMapInstance().m_mapTileList[(sourceRow * Const.MAP_WIDTH + sourceCol)] = destinition;
 			Map.getMapInstance().m_mapTileList[(destinationRow * Const.MAP_WIDTH + destinationCol)] = source;
+			source.row = destinationRow;
+			source.col = destinationCol;
+			destinition.row = sourceRow;
+			destinition.col = sourceCol;
 		}
 		//Returns tile using index specified
 		public Tile getTile(int index)
