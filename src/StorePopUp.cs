@@ -41,8 +41,8 @@ public class StorePopUp : MonoBehaviour
     
     public void CreateStorePopUp( string title_key, string description_key, string pack_name)
     {
-        // Starts the outgoing tween on the old pop-up, but _popupObject is then replaced straight
-        // away, so the tween callback clears the field of the new pop-up.
+        // Starts the outgoing tween on the old pop-up, then _popupObject is replaced straight
+        // away; the tween callback only destroys the old pop-up.
         if (_popupObject != null)
         {
             Destroy();
@@ -100,9 +100,13 @@ public class StorePopUp : MonoBehaviour
         // With no TweenAnimationManager nothing is destroyed and _popupObject stays set.
         if(TweenAnimationManager.Instance() != null)
         {
-            TweenAnimationManager.Instance().PopUpOutgoing(_popupObject.transform.GetChild(1).transform,0.15f,()=> {
-                Destroy(_popupObject);
-                _popupObject = null;
+            GameObject popup = _popupObject;
+            TweenAnimationManager.Instance().PopUpOutgoing(popup.transform.GetChild(1).transform,0.15f,()=> {
+                Destroy(popup);
+                if (_popupObject == popup)
+                {
+                    _popupObject = null;
+                }
             });
         }
     }
