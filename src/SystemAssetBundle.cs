@@ -13,7 +13,7 @@ public class SystemAssetBundle : DownloadManager {
 	public override void LoadAssetBundle(System.Collections.Generic.Dictionary<int, object> paramDict, System.Action callback = null)
 	{
 		base.LoadAssetBundle (paramDict, null);
-		StartCoroutine (LoadSYSTEMAssetBundle());
+		StartCoroutine (LoadSYSTEMAssetBundle(callback));
 	}
 
 	public override void UnloadAssetBundle()
@@ -35,7 +35,7 @@ public class SystemAssetBundle : DownloadManager {
 				{
 					planetAnimWebRequest = UnityWebRequestAssetBundle.GetAssetBundle (sb.filePath, sb.ts, 0);
 					yield return planetAnimWebRequest.SendWebRequest();
-					planetAnimBundle = DownloadHandlerAssetBundle.GetContent (planetAnimWebRequest);
+					planetAnimBundle = string.IsNullOrEmpty (planetAnimWebRequest.error) ? DownloadHandlerAssetBundle.GetContent (planetAnimWebRequest) : null;
 					MainDriver.Instance()._downloadManager.UpdateBundleDict (sb, planetAnimBundle);
 					planetAnimWebRequest.Dispose ();
 					planetAnimWebRequest = null;            
