@@ -53,9 +53,9 @@ public class TriggerAlienTransponder : MonoBehaviour
         _atsm.playerInterected = psm;
 
         int stepsRemaining = psm.GetMaxStepCount() - psm.GetPlayerStepCount();
-        // Both actions must be affordable to open the popup at all; with 5 steps left and costs 3
-        // and 6, only the warning shows.
-        if (stepsRemaining < _atsm.action1Points || stepsRemaining < _atsm.action2Points)
+        // At least one action must be affordable to open the popup at all; with 5 steps left and
+        // costs 6 and 7, only the warning shows.
+        if (stepsRemaining < _atsm.action1Points && stepsRemaining < _atsm.action2Points)
         {
             ShowWarning();
             return;
