@@ -47,9 +47,9 @@ public class TriggerBlockage : MonoBehaviour
         _bsm.playerInterected = playerSM = psm;
 
         int totalAPremaining = psm.GetMaxStepCount() - psm.GetPlayerStepCount(); ;
-        // The warning is shown when either cost exceeds the remaining points. With 3 points left
-        // and costs 2 and 4, no choice opens even though combat alone would be affordable.
-        if (totalAPremaining < _bsm.action1Points || totalAPremaining < _bsm.action2Points)
+        // The warning is shown only when both costs exceed the remaining points; otherwise the
+        // choice opens and the unaffordable action is disabled below.
+        if (totalAPremaining < _bsm.action1Points && totalAPremaining < _bsm.action2Points)
         {
             ShowWarning();
             return;
@@ -217,9 +217,8 @@ public class TriggerBlockage : MonoBehaviour
         BlockageManager.Instance().currentIntractable = _bsm.gameObject;
         _bsm.actionType = type;
         _bsm.playerInterected = psm;
-        // Deducts action2Points whatever the given type, so a combat attempt through this path
-        // costs the engineering amount.
-        _bsm.playerInterected.UpdatePlayerStepCount(_bsm.action2Points);
+        // Deducts the cost of the given type: action1Points for combat, action2Points otherwise.
+        _bsm.playerInterected.UpdatePlayerStepCount(type == ActionType.Combat ? _bsm.action1Points : _bsm.action2Points);
         psm.ChangeState<PlayerStateInteracting>();
     }
 
