@@ -159,10 +159,11 @@ public class TriggerCloaked : MonoBehaviour
         PlayerStateMachine psm = player.GetComponent<PlayerStateMachine>();
         PathNode playerNode = psm.playerCurrentTile.GetComponent<PathNode>();
         PathNode intNode = csm.currentTile.GetComponent<PathNode>();
-        // Leaving while still one tile away from the collider's perspective is ignored, so the
-        // popup is hidden only on an in-range exit.
+        // The popup is hidden on any exit, whether or not the nodes are still one tile apart.
         if (STGameManager.Instance().IsOneTileRange(playerNode, intNode) == false)
         {
+            csm.EnableCloakedPopUp(false);
+            enteredOnce = false;
             return;
         }
         csm.EnableCloakedPopUp(false);
