@@ -13,6 +13,7 @@ public class TriggerCombat : MonoBehaviour {
     
     EnemyStateMachine		esm;
     Camera					mainCam;
+    bool					clickPending						= false;
     
     AMManager				ammanagerInstance					= null;
     STGameManager			stgamemanagerInstance				= null;
@@ -34,10 +35,15 @@ public class TriggerCombat : MonoBehaviour {
         mainCam = Camera.main;
     }
 
+    private void Update() {
+        if(Input.GetMouseButtonDown(0))
+            clickPending = true;
+    }
+
     private void FixedUpdate() {
-        // Mouse input is polled in FixedUpdate, so a click that falls between two physics steps
-        // can be missed.
-        if(Input.GetMouseButtonDown(0)) {
+        // Mouse clicks are recorded in Update and handled here on the next physics step.
+        if(clickPending) {
+            clickPending = false;
             Ray			ray = mainCam.ScreenPointToRay(Input.mousePosition);
             // Only colliders on the player layer and the "EnemyCollision" layer are hit; the bulb
             // collider must sit on one of them to be clickable.
@@ -122,9 +128,9 @@ public class TriggerCombat : MonoBehaviour {
             // The other popup layouts are only reached when the race type is not Lifeform.
             if(interactingESM._subType == EnemyStateMachine.SubType.InjuredNPC) {
 				int		actionPoints		= psm.GetRemainingSteps();
-                // Both actions must be affordable before the popup opens; with 5 points, costs of
-                // 3 and 6 show only the warning.
-                if(actionPoints < interactingESM.action1Points || actionPoints < interactingESM.action2Points) {
+                // At least one action must be affordable before the popup opens; with 5 points,
+                // costs of 6 and 7 show only the warning.
+                if(actionPoints < interactingESM.action1Points && actionPoints < interactingESM.action2Points) {
                     ShowWarning();
                 } else {
                     PopUp.Instance().createInteractivePopUpCommon(LocalizationManager.Instance.GetText(interactingESM.label)
