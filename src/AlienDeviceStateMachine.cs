@@ -293,9 +293,8 @@ public class AlienDeviceStateMachine : IOBase
         PopUp.Instance().Destroy();	//	Destroy immediately
         AlienDeviceManager.Instance().currentInteractable = gameObject;
 
-        // Points are charged to playerInterected, which the range trigger last set, while psm is
-        // the player whose state changes.
-        playerInterected.UpdatePlayerStepCount(action1Points);
+        // Points are charged to psm, the player whose state changes.
+        psm.UpdatePlayerStepCount(action1Points);
 		actionType = ActionType.Science;
 
         psm.ChangeState<PlayerStateInteracting>();
@@ -325,7 +324,7 @@ public class AlienDeviceStateMachine : IOBase
 
         AlienDeviceManager.Instance().currentInteractable = gameObject;
         // Engineering costs action2Points, matching the second popup section.
-        playerInterected.UpdatePlayerStepCount(action2Points);
+        psm.UpdatePlayerStepCount(action2Points);
         actionType = ActionType.Engineering;
 
         psm.ChangeState<PlayerStateInteracting>();

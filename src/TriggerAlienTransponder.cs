@@ -228,7 +228,7 @@ public class TriggerAlienTransponder : MonoBehaviour
         PopUp.Instance().Destroy(0);
 
         AlienTransponderManager.Instance().currentIntractable = _atsm.gameObject;
-        _atsm.playerInterected.UpdatePlayerStepCount(actionpoints);
+        psm.UpdatePlayerStepCount(actionpoints);
         _atsm.actionType = actionType;
         _atsm.playerInterected = psm;
         // Moving the player into the interacting state is what starts the interaction; it must

@@ -77,6 +77,7 @@ public class TriggerDilithiumOutcrop : MonoBehaviour
         engBtn.onClick.RemoveAllListeners();
         engBtn.onClick.AddListener(() =>
         {
+            _ism.playerInteracted = player;
             engineeringButtonAction(_ism.action2Points);
             engBtn.onClick.RemoveAllListeners();
         });
@@ -135,9 +136,8 @@ public class TriggerDilithiumOutcrop : MonoBehaviour
 
         PopUp.Instance().Destroy();
 
-        // The cost is charged to the crew member stored earlier, before playerInteracted is set to
-        // psm.
-        _ism.playerInteracted.UpdatePlayerStepCount(_ism.action1Points);
+        // The cost is charged to the crew member performing the action.
+        psm.UpdatePlayerStepCount(_ism.action1Points);
 
         _ism.actionType = ActionType.Science;
         _ism.playerInteracted = psm;
@@ -244,16 +244,13 @@ public class TriggerDilithiumOutcrop : MonoBehaviour
         PathNode playerCurrentPathNode = player.playerCurrentTile.GetComponent<PathNode>();
         PathNode outcropCurrentPathNode = _ism.currentTile.GetComponent<PathNode>();
 
-        // The list entry is removed only when still one tile away on exit; at a greater distance
-        // the entry stays.
-        if (STGameManager.Instance().IsOneTileRange(playerCurrentPathNode, outcropCurrentPathNode))
+        // The list entry is removed and the marker hidden whenever the crew member leaves the
+        // trigger, whatever the distance.
+        if (player.inRangeInteractables.Contains(_ism.gameObject))
         {
-            if (player.inRangeInteractables.Contains(_ism.gameObject))
-            {
-                player.inRangeInteractables.Remove(_ism.gameObject);
-            }
-            _ism.EnableDilithiumOutcropPopUp(false);
+            player.inRangeInteractables.Remove(_ism.gameObject);
         }
+        _ism.EnableDilithiumOutcropPopUp(false);
     }
 
     void UpdateOutcropPopup(PlayerStateMachine psm)
