@@ -68,8 +68,9 @@ public class TutorialFleetShipDetails : Framework.StateMachine.State
 			instance.TutorialPanel.SetActive(true);
 			instance.Invoke("NextIntroInstruction", 5f);
 			instance.TutorialNextButton.gameObject.SetActive(true);
-			// Listeners from the previous state are not cleared here, so the old ones also run on
+			// Listeners from the previous state are cleared here, so only this handler runs on
 			// this tap.
+			instance.TutorialNextButton.onClick.RemoveAllListeners();
 			instance.TutorialNextButton.onClick.AddListener(() =>
 			{
 				SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_TAP_CONFIRM);
