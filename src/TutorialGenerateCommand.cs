@@ -31,6 +31,7 @@ public class TutorialGenerateCommand : State
     Button continueBtn;
     RectTransform rectTrans;
     Text instructionText;
+    Coroutine delayedSwitch;
 
     bool isSpeedUp = false;
     bool isVoiceDone = false;
@@ -179,7 +180,8 @@ public class TutorialGenerateCommand : State
             isCommandCollected = true;
             continueBtn.onClick.RemoveAllListeners();
             continueBtn.onClick.AddListener(() => {
-                instance.StopCoroutine("changeStateWithDelay");
+                if (delayedSwitch != null)
+                    instance.StopCoroutine(delayedSwitch);
                 SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_TAP_CONFIRM);
                 instance.ChangeState<TutorialSVUnassignCrew>();
             });
@@ -188,8 +190,8 @@ public class TutorialGenerateCommand : State
             else
                 ShowInstruction(LocalizationManager.Instance.GetText("TUTORIAL_GENERATE_COMMAND3_USER_B"));
             // Advances to the unassign state after 4 seconds unless continue is pressed first. The
-            // continue handler stops this coroutine by name.
-            instance.StartCoroutine(instance.changeStateWithDelay("TutorialSVUnassignCrew", 4));
+            // continue handler stops this coroutine.
+            delayedSwitch = instance.StartCoroutine(instance.changeStateWithDelay("TutorialSVUnassignCrew", 4));
         }
         // Exit unsubscribes from this event. Without that, a later state would still receive
         // collect events handled by this one.
@@ -213,10 +215,11 @@ public class TutorialGenerateCommand : State
             ShowInstruction(LocalizationManager.Instance.GetText("TUTORIAL_GENERATE_COMMAND3_USER_B"));
         TutorialSessionSavedData.Instance().SaveTutorialData("COLLRESOURCE", true);
         STGameManager.Instance().TriggerTutorialEventOtherThanKongregate(STAnalytics.EVENT_NAME.SHIP_TUT_19);
-        instance.StartCoroutine(instance.changeStateWithDelay("TutorialSVUnassignCrew", 4));
+        delayedSwitch = instance.StartCoroutine(instance.changeStateWithDelay("TutorialSVUnassignCrew", 4));
         continueBtn.onClick.RemoveAllListeners();
         continueBtn.onClick.AddListener(() => {
-            instance.StopCoroutine("changeStateWithDelay");
+            if (delayedSwitch != null)
+                instance.StopCoroutine(delayedSwitch);
             SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_TAP_CONFIRM);
             instance.ChangeState<TutorialSVUnassignCrew>();
         });

@@ -18,6 +18,7 @@ public class TutorialSVBuildRoom : State
 	private GameObject roomObj;
 	private GameObject roomObjTemp;
 	private Button continueButton;
+	private Coroutine delayedSwitch;
 
 	private BoxCollider2D boxCollider;
 	private Text textObject, tapInstructionText;
@@ -48,11 +49,12 @@ public class TutorialSVBuildRoom : State
 		rsm = roomObjTemp.GetComponent<RoomStateMachine>();
 		indicator.transform.SetParent(roomObjTemp.transform, false);
 		indicator.transform.localPosition = new Vector3(0.0f, 0.75f, 1f);
-		// ChangeState does not return here, so the lines below still run on rsm and must cope with
-		// this path.
+		// ChangeState does not return by itself, so Enter returns here to keep the lines below
+		// from running on a missing rsm.
 		if (rsm == null)
 		{
 			instance.ChangeState<TutorialDestroy>();
+			return;
 		}
 		boxCollider = rsm.gameObject.GetComponent<BoxCollider2D>();
 		boxCollider.enabled = true;
@@ -96,7 +98,7 @@ public class TutorialSVBuildRoom : State
 		// If user has already placed room
 		if (MainDriver.Instance()._tutManager.tutorialLastCompletedForShipView == TutorialManager.TutorialData.BUYROOM.ToString())
 		{
-			instance.StartCoroutine(instance.changeStateWithDelay("TutorialGenerateCommand", 6.5f, true));
+			delayedSwitch = instance.StartCoroutine(instance.changeStateWithDelay("TutorialGenerateCommand", 6.5f, true));
 			isRoomPlacedAlready = true;
 			UIManager.Instance().filledRoomClicked = rsm.gameObject;
 			ShipView.Instance().setTileToZoom(rsm.gameObject, 15f);
@@ -115,9 +117,12 @@ public class TutorialSVBuildRoom : State
 		continueButton.onClick.RemoveAllListeners();
 		continueButton.onClick.AddListener(() =>
 		{
-			// The delayed switch is stopped by name so it cannot fire a second ChangeState after
+			// The delayed switch is stopped so it cannot fire a second ChangeState after
 			// this click has already changed state.
-			instance.StopCoroutine("changeStateWithDelay");
+			if (delayedSwitch != null)
+			{
+				instance.StopCoroutine(delayedSwitch);
+			}
 			SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_TAP_CONFIRM);
 			instance.TutorialPanel.SetActive(false);
 			instance.ChangeState<TutorialGenerateCommand>();
@@ -167,7 +172,7 @@ public class TutorialSVBuildRoom : State
 		// asking for the purchase again.
 		if (rsm.roomState == ShipView.RoomState.Construction && !isRoomConstructing)
 		{
-			instance.StartCoroutine(instance.changeStateWithDelay("TutorialGenerateCommand", 6.5f, true));
+			delayedSwitch = instance.StartCoroutine(instance.changeStateWithDelay("TutorialGenerateCommand", 6.5f, true));
 			STGameManager.Instance().TriggerTutorialEventOtherThanKongregate(STAnalytics.EVENT_NAME.SHIP_TUT_11);
 			instance.Invoke("StepBuildRoomDeFocus", 0.1f);
 			instance.Invoke("ChangeParentofFocusObj", 0.6f);
@@ -193,6 +198,10 @@ public class TutorialSVBuildRoom : State
 				SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_TAP_CONFIRM);
 				instance.TutorialPanel.SetActive(false);
 				TutorialSessionSavedData.Instance().SaveTutorialData("FINISHROOM", true);
+				if (delayedSwitch != null)
+				{
+					instance.StopCoroutine(delayedSwitch);
+				}
 				instance.ChangeState<TutorialGenerateCommand>();
 			}
 			// Runs once, on the first frame after construction starts or is restored.
