@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
+using UnityEngine.Events;
 using Framework.StateMachine;
 
 /// <summary>
@@ -20,6 +21,7 @@ public class TutorialSystemAfterProbe : State
 	/// </summary>
 	Vector3 handGestureOffset = new Vector3(80,-50,0);
 	bool checkForOfficerPanelIsOpened = false;
+	UnityAction latePlanetTapAction;
 
 	public override void Enter()
 	{
@@ -59,16 +61,18 @@ public class TutorialSystemAfterProbe : State
 	{
 		// If the planets panel was missing in Enter, the planet is found here instead. Tapping it
 		// then changes state at once, without waiting for the officer list.
-		if (planetObj == null) {
+		if (planetObj == null && PSectorManager.Instance().planetsPanel != null) {
 			planetObj = PSectorManager.Instance().planetsPanel.transform.Find ("o74").gameObject;
 			instance.TutorialHandTapGesture.transform.SetParent (planetObj.transform, false);
 			instance.TutorialHandTapGesture.transform.localScale = Vector3.one;
 			instance.TutorialHandTapGesture.transform.localPosition = instance.TutorialHandTapGesture.transform.localPosition + handGestureOffset;
 			planetButton = planetObj.GetComponent<Button> ();
+			instance.TutorialHandTapGesture.SetActive (true);
 
-			planetButton.onClick.AddListener (() => {
+			latePlanetTapAction = () => {
 				instance.ChangeState<TutorialSystemAssignOfficer> ();
-			});
+			};
+			planetButton.onClick.AddListener (latePlanetTapAction);
 		}
 
 		if (checkForOfficerPanelIsOpened) {
@@ -88,6 +92,10 @@ public class TutorialSystemAfterProbe : State
 		// The hand gets hidden on leaving, so it does not stay attached to the planet during the
 		// next step.
 		instance.TutorialHandTapGesture.SetActive (false);
+		if (planetButton != null && latePlanetTapAction != null) {
+			planetButton.onClick.RemoveListener (latePlanetTapAction);
+			latePlanetTapAction = null;
+		}
 	}
 
 	#region Private Functions
