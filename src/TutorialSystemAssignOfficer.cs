@@ -30,6 +30,7 @@ public class TutorialSystemAssignOfficer : Framework.StateMachine.State
     bool _bSecOfficerPointed;
     bool _bMissionLoaded;
     bool isengaged;
+    UnityEngine.Events.UnityAction engageHandler;
 
     public override void Enter()
     {
@@ -176,9 +177,9 @@ public class TutorialSystemAssignOfficer : Framework.StateMachine.State
                 _bMissionLoaded=true;
 			}
 		}
-		// AddListener is called on every Enter with no RemoveAllListeners, so re-entering this
-		// state stacks duplicate engage handlers.
-		engageButton.onClick.AddListener (() =>
+		// The engage handler is kept so Exit can remove it, which stops re-entering this state
+		// from stacking duplicate engage handlers.
+		engageButton.onClick.AddListener (engageHandler = () =>
         {
             instance.ShowInstructionAtCutScene(LocalizationManager.Instance.GetText("TUTORIAL_SYSTEM_APPROACHING_PLANET"));
             // Saving SYSCOMPLETED before switching to idle means a restart after this point will
@@ -291,6 +292,7 @@ public class TutorialSystemAssignOfficer : Framework.StateMachine.State
 	public override void Exit()
 	{
         base.Exit();
+        engageButton.onClick.RemoveListener(engageHandler);
         instance.EnableDisableUIPanels(true, "o2");
         instance.EnableDisableAssinButton(true);
         instance.ShowAllButton(true);
@@ -340,8 +342,8 @@ public class TutorialSystemAssignOfficer : Framework.StateMachine.State
        }
        else if(SessionCommon.Instance().GetOfficersAssignedToAM().Count==1)
        {
-            OfficerStatsItemList.Add(RoomStore.Instance.GetAlreadyAssignedOfficer());
             OfficerStatsItemList.Add(RoomStore.Instance.GetFreeOfficerStats(1)[0]);
+            OfficerStatsItemList.Add(RoomStore.Instance.GetAlreadyAssignedOfficer());
        }
         // Each item is moved to first sibling in turn, so the last item in the list ends up at
         // index 0.
