@@ -228,7 +228,10 @@ public class TweenAnimationManager : MonoBehaviour
 		Sequence flashSeqence;
 		flashSeqence = DOTween.Sequence();
 		if (flashCount < 0)
+		{
+			flashSeqence.Append(textObj.DOColor(Color.clear, 0.1f)).AppendInterval(0.05f).Append(textObj.DOColor(orgColor, 0.1f));
 			flashSeqence.SetLoops(-1);
+		}
 		else
 		{
 			for(int i=0; i<flashCount; i++)
