@@ -204,6 +204,8 @@ public class Zoom : MonoBehaviour
             if (isPinchZoomWorking)
             {
                 isPinchZoomWorking = false;
+                if (MainDriver.Instance().IsInShipView())
+                    SnapPixelPerfectCameraToNearestZoom();
 
                 // Integer division: MAX_ORTHO 26 gives 13, and 25 gives 12. Room animators run
                 // only at or below that size.
@@ -216,7 +218,7 @@ public class Zoom : MonoBehaviour
 
                 // A null list, null entries, inactive objects and objects without an Animator are
                 // all skipped.
-                List<GameObject> anims = Ship.Instance()._roomsAnimationsList;
+                List<GameObject> anims = Ship.Instance() != null ? Ship.Instance()._roomsAnimationsList : null;
                 for (int i = 0; anims != null && i < anims.Count; ++i)
                 {
                     if (anims[i] != null && anims[i].activeInHierarchy && anims[i].GetComponent<Animator>() != null)
@@ -253,6 +255,8 @@ public class Zoom : MonoBehaviour
                 {
                     shipBackgroundSprite[i].color = new Color(1, 1, 1, 1);
                 }
+                // Kept so the next pinch, which turns the projection off, starts from this size.
+                savedOrthoSize = mainCamera.orthographicSize;
                 mainCamera.GetComponent<PPCProjectionMatrixCamera>().enabled = true;
             }
         }
