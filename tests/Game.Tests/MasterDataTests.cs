@@ -1,6 +1,8 @@
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class MasterDataTests
@@ -132,5 +134,23 @@ public class MasterDataTests
 		masterValues.Remove("RoomUpgradePriceIncrement");
 		Assert.Equal(0, mv.getRoomDamagePercent(45));
 		Assert.Equal(0, mv.getRoomUpgradePriceIncrementBasedOnLevel(3));
+	}
+
+	// A returning player on a German device (comma decimals) opens the build panel: the first o1
+	// costs its base 50 command times RoomCostIncrementValue ("1.5" in gameinfo.json), 75, not 750.
+	[Fact]
+	public void A_decimal_master_value_reads_the_same_on_a_comma_decimal_device()
+	{
+		TestWorld.Player();   // the kept returning player, made on the usual device
+		CultureInfo usual = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			ShipJobTests.Boot();
+			Assert.Equal(1.5f, MVController.Instance().getFloatValueBasedOnKey("RoomCostIncrementValue"));
+			ShipJobTests.Press(ShipJobTests.Hud.go_SideButtonPanel.buildButtonObject.transform);
+			Assert.Equal("75", ShipJobTests.Store("RoomsScroll View/Viewport/Content/o1/CostPanel/CommandBg/count").GetComponent<Text>().text);
+		}
+		finally { CultureInfo.CurrentCulture = usual; }
 	}
 }
