@@ -385,6 +385,23 @@ public class AwayMissionPlayTests
 	}
 
 	[Fact]
+	public void The_back_button_after_a_revive_offer_ran_out_asks_to_abort_the_mission()
+	{
+		// An officer falls and its revive offer runs out; then the player presses the device's back
+		// button: nothing throws, and with the offer gone it asks whether to abort the mission.
+		Mission();
+		int errors = EngineLoop.LoggedExceptions.Count;
+		EndTurnsUntilAnOfficerFalls();
+		Input.SetKey(KeyCode.Escape, true);
+		EngineLoop.Frame();
+		Input.SetKey(KeyCode.Escape, false);
+		EngineLoop.Frame();
+		Assert.True(EngineLoop.LoggedExceptions.Count == errors, Logged());
+		Assert.True(PopUp.IsPopupExists(), "no abort question");
+		Assert.Equal("POPUP_MISSION_ABORT", PopUp.Instance()._popupObject.transform.Find("Panel/descText").GetComponent<Text>().text);
+	}
+
+	[Fact]
 	public void Aborting_the_mission_from_the_side_panel_beams_back_to_the_system()
 	{
 		Mission();
