@@ -221,6 +221,21 @@ public class FleetBattlePlayTests
 	}
 
 	[Fact]
+	public void The_battle_map_links_each_tile_only_to_its_neighbours_inside_the_map()
+	{
+		// The player reaches a battle against a bot: every tile of its map links only to tiles one
+		// step away in row or column, none across the map's edge to the far side of another row.
+		Battle(null, "o395");
+		foreach (GameObject tile in FBMapManager.Instance()._mapTileObjs)
+		{
+			PathNode node = tile.GetComponent<PathNode>();
+			foreach (PathNode link in node.connections)
+				Assert.True(Math.Abs(link._row - node._row) + Math.Abs(link._col - node._col) == 1,
+					$"({node._row},{node._col}) links to ({link._row},{link._col})");
+		}
+	}
+
+	[Fact]
 	public void Destroying_the_last_bot_wins_stops_the_turns_frees_its_tile_and_the_win_screen_leads_back()
 	{
 		Hud hud = null;
