@@ -90,6 +90,25 @@ public class TimerTests
 	}
 
 	[Fact]
+	public void A_returning_player_gets_the_probes_made_while_away_and_the_next_one_after_the_rest_of_its_period()
+	{
+		// The player quits with no probes and a probe timer that ended two and a half periods ago, then
+		// starts the game again: the ended timer's probe and one for each whole period since are there, and
+		// the next is due in the half period left, not whole periods later.
+		Hud hud = ProbeHud(0);
+		int period = hud.probeGenerationTimeInSeconds;
+		hud.probeTimerFinishTime = TimerManager.Instance().GetTimeStamp() - period * 5 / 2;
+		SessionCommon.Instance().UpdateProbeCount();
+		TestWorld.Restart(EngineSettings.PersistentDataPath);
+		ShipJobTests.Stand();
+
+		hud = Hud.Instance();
+		Assert.Equal(3, hud._probeCount);
+		Assert.Equal("3/5", hud.probeCountText.text);
+		Assert.InRange(hud.probeTimer.getRemainingTime(), period / 2 - 5, period / 2);
+	}
+
+	[Fact]
 	public void Rewards_go_past_the_cap_and_stop_the_timer_filling_stops_at_five()
 	{
 		Hud hud = ProbeHud(3);
