@@ -310,6 +310,10 @@ public class RoomStateMachine : global::Framework.StateMachine.MachineBehaviour
 				currentValue = (((float)this.currentStorageValue)/((float)this.totalStorageCapacity));
 			}
 			
+			if(this.fillingFrame == null)
+			{
+				this.fillingFrame = this.roomAnimationGO.transform.Find("SVRooms_AnimationBar").GetComponentInChildren<UnityEngine.UI.Image>();
+			}
 			this.fillingFrame.rectTransform.sizeDelta = new Vector2(this.fillingFrame.rectTransform.rect.width,currentValue*fillingFrameHeightOffset);
 		}
 	}
@@ -745,9 +749,9 @@ public class RoomStateMachine : global::Framework.StateMachine.MachineBehaviour
 	
 	public void RoomLightsOffOn(bool on)
 	{
-		GameObject go = this.transform.Find(this.gameObject.transform.name + "/RoomAnimation/Lights").gameObject;
-		if(go != null)
-			go.SetActive(on);
+		Transform lights = this.transform.Find("RoomAnimation/Lights");
+		if(lights != null)
+			lights.gameObject.SetActive(on);
 	}
 	
 	#endregion Room Animation Functions
