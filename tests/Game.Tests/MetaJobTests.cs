@@ -184,7 +184,7 @@ public class MetaJobTests
 		Meta.Run();
 	}
 
-	// ---- Hud.5.cs:13, shortage popup ----
+	// ---- Hud.ShowInsufficientResourcePopup, shortage popup ----
 
 	[Fact]
 	public void The_shortage_popup_asks_only_for_the_shortfall_and_quick_buy_fills_it_for_dilithium()
