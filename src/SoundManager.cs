@@ -484,12 +484,11 @@ public class SoundManager : MonoBehaviour
 		}
 		if (stop)
 		{
-			// By enum value, 29 is LOOP_AM and 136 to 138 are AM_LOOP_TWO to AM_LOOP_FOUR.
 			Instance().stopMusic();
-			Instance().stopSound(29);
-			Instance().stopSound(136);
-			Instance().stopSound(137);
-			Instance().stopSound(138);
+			Instance().stopSound((int)SOUND_ID.LOOP_AM);
+			Instance().stopSound((int)SOUND_ID.AM_LOOP_TWO);
+			Instance().stopSound((int)SOUND_ID.AM_LOOP_THREE);
+			Instance().stopSound((int)SOUND_ID.AM_LOOP_FOUR);
 		}
 	}
 }
