@@ -170,7 +170,7 @@ public class PSectorManager : MonoBehaviour
         GameObject[] removeButtonGO = { Hud.Instance().go_HUDInfoBox, Hud.Instance().go_HUDBottomPanel, Hud.Instance().go_HUDInfoBoxMiddlePanel, Hud.Instance().go_ResourcePanel, Hud.Instance().probeButtonObject };
         Hud.Instance().EnableOrDisableGameobjects(removeButtonGO, true);
         Hud.Instance().go_SideButtonPanel.SetSideButtonsInteractivity(true);
-        SoundManager.Instance().stopSound(118);
+        SoundManager.Instance().stopSound((int)SoundManager.SOUND_ID.LOOP_TUTORIAL_BG);
         SoundManager.Instance().playSound(SoundManager.SOUND_ID.LOOP_SYSTEM, true, false, 1, false);
         // Counts the planets in the order the dictionary returns them. That count becomes each
         // planet's planetIndex, which click handling compares against the allowed index range.
