@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Away-mission play (J15) on a mission engaged from the star system (EngageTests.Engage): the map
+/// Away-mission play on a mission engaged from the star system (EngageTests.Engage): the map
 /// from the planet's bundle, the officers, enemies and interactables of its "Entities" layer placed
 /// by PlayerManager / EnemyManager / IOManager, then moves by the direction buttons, fights in
 /// attack mode, the interactables' action popups, the end of the mission and the way back to the

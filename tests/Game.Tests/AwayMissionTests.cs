@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The star system (J13) and the officers picked for a mission (J14) on the booted game: a
+/// The star system and the officers picked for a mission on the booted game: a
 /// returning player opens the system with the HUD's button and presses the planets, the probe's
 /// alert, the mission panel's slots and buttons. Also the objective records' rule.
 /// </summary>

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J1 the start and J29 the session on the game server: the program's own boot from the
+/// The start and the session on the game server: the program's own boot from the
 /// PermissionCheck scene through MainDriver, with the scene roots the host builds
 /// (host/SceneRoots.cs) and the game-server stand-in on loopback.
 /// </summary>

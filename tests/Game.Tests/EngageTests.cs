@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J14: officers picked for an away mission on the System scene and the mission engaged: the
+/// Officers picked for an away mission on the System scene and the mission engaged: the
 /// planet probed, its mission panel opened (its map packs fetched from the server stand-in), the
 /// officers in the panel's slots, engage, the warp cut scene and the AwayMission scene, where the
 /// officers beam in.

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The fleet battle against a bot (job J17) as the player plays it: from the star system's lobby
+/// The fleet battle against a bot as the player plays it: from the star system's lobby
 /// into the PvP scene that the game loads, a move, an attack, a ship and an officer ability, the
 /// end of the battle (or its abort) and the way back to the star system; and the rules of the turn order and of
 /// the end of the game. Everything comes from SceneRoots (the scenes and the prefabs of the
@@ -62,7 +62,7 @@ public class FleetBattlePlayTests
 
 	static bool Active(FBShipStateMachine ship) => ship.IsCurrentState<FBShipStateActive>();
 
-	// ---- J17: a battle against a bot, to its end and back to the star system ----
+	// ---- a battle against a bot, to its end and back to the star system ----
 
 	[Fact]
 	public void Battle_against_a_bot_with_move_attack_and_abilities_ends_in_a_loss_and_returns_to_the_system()

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Fleet battles (jobs J16, J17): finding an opponent from the star system's rift, the lobby with a
+/// Fleet battles: finding an opponent from the star system's rift, the lobby with a
 /// bot when no player answers, engage; and the rules they rest on. A returning player booted
 /// through SceneRoots (TestWorld.Player) goes to the star system and presses what the player
 /// presses; the lobby is the System scene's, the battle the PvP scene's that the game loads.
@@ -59,7 +59,7 @@ public class FleetBattleTests
 		return until();
 	}
 
-	// ---- J16: find an opponent (a player: OnlineBattleTests) ----
+	// ---- find an opponent (a player: OnlineBattleTests) ----
 
 	[Fact]
 	public void Rift_search_without_a_player_gives_a_bot_opponent_in_the_lobby_and_engage_loads_the_battle()

@@ -13,7 +13,7 @@ using Xunit;
 /// </summary>
 public class MetaJobTests
 {
-	// ---- J19 ----
+	// ---- the shop: an officer pack ----
 
 	[Fact]
 	public void Buy_an_officer_pack_with_dilithium_and_open_it()
@@ -50,7 +50,7 @@ public class MetaJobTests
 		Assert.Equal(0, opening.childCount);
 	}
 
-	// ---- J21 ----
+	// ---- achievements ----
 
 	[Fact]
 	public void Claim_an_achievement_only_past_its_target_and_only_once()
@@ -88,7 +88,7 @@ public class MetaJobTests
 		Assert.True(achievements.AchievementPanel == null);
 	}
 
-	// ---- J26 ----
+	// ---- level up and rate-me ----
 
 	/// <summary>The player past the XP threshold of the current level: the level-up popup.</summary>
 	static GameObject LevelUp(Hud hud)
@@ -138,7 +138,7 @@ public class MetaJobTests
 		Assert.False(hud.IsToShowRatePopUp());
 	}
 
-	// ---- J32 ----
+	// ---- sharing ----
 
 	[Fact]
 	public void Sharing_while_signed_out_signs_in_first_then_shares_and_the_settings_sign_out()

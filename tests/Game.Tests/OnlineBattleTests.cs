@@ -12,7 +12,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The online fleet battle (job J16) between two games on this machine: the test's game and a second
+/// The online fleet battle between two games on this machine: the test's game and a second
 /// game in its own load context (SecondGame), each with its own device folder and game server, both
 /// on the first one's matchmaker, each pressing what its player presses. Kira hosts with two ships,
 /// Worf joins with one of the same kind as her first.

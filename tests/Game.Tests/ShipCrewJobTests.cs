@@ -25,7 +25,7 @@ public class ShipCrewJobTests
 		EngineLoop.RunFrames(3);
 	}
 
-	// ---- J7 move a room ----
+	// ---- move a room ----
 
 	[Fact]
 	public void A_moved_room_takes_its_level_and_state_to_the_empty_tile_it_is_dropped_on()
@@ -50,7 +50,7 @@ public class ShipCrewJobTests
 		NoErrors();
 	}
 
-	// ---- J10 train an officer ----
+	// ---- train an officer ----
 
 	/// <summary>The officer list's card of an officer (the room store's officer tab).</summary>
 	internal static OfficerStatsItem Card(string officerCode) =>
@@ -101,7 +101,7 @@ public class ShipCrewJobTests
 		NoErrors();
 	}
 
-	// ---- J12 fleet setup ----
+	// ---- fleet setup ----
 
 	/// <summary>The fleet: the HUD's FLEET button, until the saved fleet stands on its platforms.</summary>
 	internal static SpaceStation Fleet()

@@ -141,7 +141,7 @@ public class ShipJobTests
 		EngineLoop.RunFrames(frames);
 	}
 
-	// ---- J6 build and place a room ----
+	// ---- build and place a room ----
 
 	[Fact]
 	public void Building_a_room_from_the_store_takes_its_cost_places_it_under_construction_and_saves_it()

@@ -38,7 +38,7 @@ public class ShipRoomJobTests
 		return room.assignedCharacters.Last();
 	}
 
-	// ---- J7 finish and upgrade ----
+	// ---- finish and upgrade ----
 
 	[Fact]
 	public void Finish_pays_dilithium_for_the_build_and_upgrade_takes_its_cost_and_raises_the_level()
@@ -102,7 +102,7 @@ public class ShipRoomJobTests
 		Assert.Equal(before, Stock());
 	}
 
-	// ---- J7 sell ----
+	// ---- sell ----
 
 	[Fact]
 	public void Selling_a_room_refunds_a_quarter_of_its_base_cost_and_frees_the_tile()
@@ -126,7 +126,7 @@ public class ShipRoomJobTests
 		NoErrors();
 	}
 
-	// ---- J8 crew in rooms, J9 generate and collect ----
+	// ---- crew in rooms, generate and collect ----
 
 	[Fact]
 	public void Assigned_crew_walks_to_the_room_which_starts_working_and_unassign_sends_it_home()
@@ -171,7 +171,7 @@ public class ShipRoomJobTests
 		NoErrors();
 	}
 
-	// ---- J7 rush, fire and repair ----
+	// ---- rush, fire and repair ----
 
 	/// <summary>RUSH on a working room once its hurry has recharged, and RUSH in the popup; the outcome shows after the rush time.</summary>
 	internal static void Rush(RoomStateMachine room)

@@ -31,7 +31,7 @@ public class ShipStoryTests
 		Press(ShipCrewJobTests.Card(officerCode).assignButton.transform);
 	}
 
-	// ---- J11 heal an officer in the sick bay ----
+	// ---- heal an officer in the sick bay ----
 
 	/// <summary>Kira (o3001) and the other officers join the crew with the given health (back from a mission), and the game starts again.</summary>
 	static SVPlayerStateMachine Wounded(int health, params string[] others)
@@ -129,7 +129,7 @@ public class ShipStoryTests
 		NoErrors();
 	}
 
-	// ---- J31 an officer story ----
+	// ---- an officer story ----
 
 	/// <summary>Kira (o3001), whose story o1201 (from level 1, one step in the bridge) waits, joins the crew; the game starts again.</summary>
 	static SVPlayerStateMachine Kira()

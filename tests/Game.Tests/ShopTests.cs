@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// J19 the shop, opened from the HUD's store button in a game booted through SceneRoots: its tabs,
+/// The shop, opened from the HUD's store button in a game booted through SceneRoots: its tabs,
 /// its rows as the shop makes them from the master data, and their buy buttons.
 /// </summary>
 public class ShopTests

@@ -12,7 +12,7 @@ public class TutorialTests
 {
 	static TutorialStateMachine Tutorial => TestWorld.Tutorial();
 
-	// ---- J28 localization at run time ----
+	// ---- localization at run time ----
 
 	[Fact]
 	public void Registered_texts_follow_the_language_and_a_missing_one_falls_back_to_English()
@@ -39,7 +39,7 @@ public class TutorialTests
 		Assert.Equal("TAP_TO_ENTER", LocalizationManager.Instance.GetText("TAP_TO_ENTER"));
 	}
 
-	// ---- J4 intro: ship and captain ----
+	// ---- intro: ship and captain ----
 
 	[Fact]
 	public void The_intro_choice_sets_the_flagship_and_its_captain_from_master_data_and_a_second_tap_changes_nothing()
@@ -68,7 +68,7 @@ public class TutorialTests
 		Assert.Equal("o116", SessionShipSavedData.Instance().currentFlagShipCode);
 	}
 
-	// ---- J5 the tutorial's steps ----
+	// ---- the tutorial's steps ----
 
 	[Fact]
 	public void The_system_tutorial_walks_its_intro_saves_the_step_and_a_finished_one_is_not_resumed()
