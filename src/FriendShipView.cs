@@ -227,10 +227,6 @@ public class FriendShipView : MonoBehaviour
                                 string _parentRowCol = rsm._row + "," + rsm._col;
                                 // Every cell is given the anchor's "row,col" as its parent
                                 // string.
-                                if (i == 0)
-                                {
-                                    _parentRowCol = rsm._row + "," + rsm._col;
-                                }
                                 multipleRoomsList[i].imageIndex = i;
                                 multipleRoomsList[i].setMultiRoomParentRowCol(_parentRowCol);
                                 multipleRoomsList[i].isMultipleRoom = true;
