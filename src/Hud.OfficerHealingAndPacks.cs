@@ -502,9 +502,9 @@ public partial class Hud : MonoBehaviour
 			int m_levelInPlist2 = int.Parse(freeOfficerDetailsString[1]);
 		
 			// The pack unlocks (value 0) at the first level from the config and then every period
-			// after it. With 5 and 3, levels 5, 8 and 11 unlock it. A period of zero throws
-			// DivideByZeroException.
-			if(_currentLevel == m_levelInPlist1 || (_currentLevel-m_levelInPlist1)%m_levelInPlist2 == 0)
+			// after it. With 5 and 3, levels 5, 8 and 11 unlock it, and level 2 does not. A period
+			// of zero throws DivideByZeroException.
+			if(_currentLevel == m_levelInPlist1 || (_currentLevel > m_levelInPlist1 && (_currentLevel-m_levelInPlist1)%m_levelInPlist2 == 0))
 			{
 				isFreeOfficerPackUnlocked = 0;
 				SessionCommon.Instance().SaveFreeOfficerPackStatus();
