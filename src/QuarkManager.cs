@@ -556,7 +556,7 @@ public class QuarkManager : MonoBehaviour
         {
             Hud.Instance().quarkVideoCount = 1;
         } // if the timestamp is updated as current timestamp make rewarding counter as 1
-        SessionCommon.Instance().UpdateDoubleRewardTimeAndCount();
+        SessionCommon.Instance().UpdateQuarkRewardTimeAndCount();
     }
 
     public static bool CheckIfVideoRewardsToShowRevive()
