@@ -36,8 +36,8 @@ public class TutorialSYSprobing : State
 
 		instance.CreateTutorialSpeechBubble (Hud.Instance().transform);
 		speedUpText = instance.TutorialPanel.transform.Find ("PopUpBG/Speech/Title").GetComponent<Text> ();
-		// This Text belongs to the TutorialStepTwo prefab, not to a spawned copy. Setting it
-		// changes what later Instantiate calls show.
+		// This Text belongs to the TutorialStepTwo prefab. It is replaced by the title of each
+		// spawned copy before its text is set.
 		speedUpTextTitle = textGO.transform.Find ("PopUpBG/Speech/Title").GetComponent<Text> ();
 		continueButton = instance.TutorialPanel.transform.Find ("PopUpBG/Speech/Continue").GetComponent<Button> ();
 		speedUpText.text = LocalizationManager.Instance.GetText ("TUTORIAL_SYS_PROBING_SPEED_UP4");
@@ -79,6 +79,7 @@ public class TutorialSYSprobing : State
 				textOnly.GetComponent<RectTransform>().anchoredPosition = new Vector2(157f, 0);
 			}
 			textOnly.transform.SetParent (Hud.Instance().gameObject.transform);
+			speedUpTextTitle = textOnly.transform.Find ("PopUpBG/Speech/Title").GetComponent<Text> ();
 			speedUpTextTitle.text = LocalizationManager.Instance.GetText ("TUTORIAL_SYS_PROBING_SPEED_UP1");
 			isProbeGenerated = true;
 		}
@@ -113,6 +114,8 @@ public class TutorialSYSprobing : State
 			if(MainDriver.Instance()._bdeviceIsIphoneX) {
 				textOnly.GetComponent<RectTransform>().anchoredPosition = new Vector2(157f, 0);
 			}
+			textOnly.transform.SetParent (Hud.Instance().gameObject.transform);
+			speedUpTextTitle = textOnly.transform.Find ("PopUpBG/Speech/Title").GetComponent<Text> ();
 			speedUpTextTitle.text = LocalizationManager.Instance.GetText ("TUTORIAL_SYS_PROBING_SPEED_UP3");
 			isEngaged = true;
 		}
