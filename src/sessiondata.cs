@@ -171,20 +171,19 @@ public class SessionAwayMissionData
                 playerList = new List<SessionAMPlayerData>();
             }
 
-            // When the saved list is shorter, one entry per live player is appended on top of the
-            // existing ones; with 2 saved and 3 live players the list grows to 5.
+            // When the saved list is shorter, it is filled up to one entry per live player; with 2
+            // saved and 3 live players the list grows to 3.
             if (playerList.Count < PlayerManager.Instance()._playerList.Count)
             {
-                for (int temp = 0; temp < PlayerManager.Instance()._playerList.Count; temp++)
+                for (int temp = playerList.Count; temp < PlayerManager.Instance()._playerList.Count; temp++)
                 {
                     playerList.Add(new SessionAMPlayerData());
                 }
             }
 
-            // The loop runs over the saved list, not the live one, so a saved list longer than the
-            // live player list indexes past the live list and throws, which the empty catch below
-            // swallows and leaves the rest unsaved.
-            for (int temp = 0; temp < playerList.Count; temp++)
+            // The loop runs over the live list, so a saved list longer than it keeps its extra
+            // entries as they were.
+            for (int temp = 0; temp < PlayerManager.Instance()._playerList.Count; temp++)
             {
                 PlayerStateMachine playerPLS = PlayerManager.Instance()._playerList[temp].GetComponent<PlayerStateMachine>();
                 playerList[temp].position = playerPLS.gameObject.transform.position;
@@ -225,11 +224,11 @@ public class SessionAwayMissionData
                 enemyList = new List<SessionAMEnemyData>();
             }
 
-            // The same growth rule as in savePlayerData: a shorter list gets one new entry per
-            // live enemy appended, so its length can exceed the enemy count.
+            // The same growth rule as in savePlayerData: a shorter list is filled up to one entry
+            // per live enemy.
             if (enemyList.Count < EnemyManager.Instance()._enemyList.Count)
             {
-                for (int temp = 0; temp < EnemyManager.Instance()._enemyList.Count; temp++)
+                for (int temp = enemyList.Count; temp < EnemyManager.Instance()._enemyList.Count; temp++)
                 {
                     enemyList.Add(new SessionAMEnemyData());
                 }
@@ -237,7 +236,7 @@ public class SessionAwayMissionData
 
             // Saved and live enemies are matched by position in the list, so the enemy list order
             // must stay the same between save and load.
-            for (int temp = 0; temp < enemyList.Count; temp++)
+            for (int temp = 0; temp < EnemyManager.Instance()._enemyList.Count; temp++)
             {
                 EnemyStateMachine esm = EnemyManager.Instance()._enemyList[temp].GetComponent<EnemyStateMachine>();
                 enemyList[temp].position = esm.gameObject.transform.position;
@@ -363,13 +362,13 @@ public class SessionAwayMissionData
         // Growth and index matching follow the same rule as the player and enemy saves.
         if (sessionBlockageList.Count < BlockageManager.Instance()._blockageList.Count)
         {
-            for (int temp = 0; temp < BlockageManager.Instance()._blockageList.Count; temp++)
+            for (int temp = sessionBlockageList.Count; temp < BlockageManager.Instance()._blockageList.Count; temp++)
             {
                 sessionBlockageList.Add(new SessionAMBlockageData());
             }
         }
 
-        for (int temp = 0; temp < sessionBlockageList.Count; temp++)
+        for (int temp = 0; temp < BlockageManager.Instance()._blockageList.Count; temp++)
         {
             BlockageStateMachine bsm = BlockageManager.Instance()._blockageList[temp].GetComponent<BlockageStateMachine>();
             sessionBlockageList[temp].isActive = bsm.isActive;
@@ -395,13 +394,13 @@ public class SessionAwayMissionData
         // the ID and order of its state machine.
         if (sessionAlienTransponderList.Count < AlienTransponderManager.Instance()._alienTransponderList.Count)
         {
-            for (int temp = 0; temp < AlienTransponderManager.Instance()._alienTransponderList.Count; temp++)
+            for (int temp = sessionAlienTransponderList.Count; temp < AlienTransponderManager.Instance()._alienTransponderList.Count; temp++)
             {
                 sessionAlienTransponderList.Add(new SessionAMAlienTransporterData());
             }
         }
 
-        for (int temp = 0; temp < sessionAlienTransponderList.Count; temp++)
+        for (int temp = 0; temp < AlienTransponderManager.Instance()._alienTransponderList.Count; temp++)
         {
             AlienTransponderStateMachine ATsm = AlienTransponderManager.Instance()._alienTransponderList[temp].GetComponent<AlienTransponderStateMachine>();
 
@@ -429,13 +428,13 @@ public class SessionAwayMissionData
 
         if (sessionAlienDeviceList.Count < AlienDeviceManager.Instance()._alienDeviceList.Count)
         {
-            for (int temp = 0; temp < AlienDeviceManager.Instance()._alienDeviceList.Count; temp++)
+            for (int temp = sessionAlienDeviceList.Count; temp < AlienDeviceManager.Instance()._alienDeviceList.Count; temp++)
             {
                 sessionAlienDeviceList.Add(new SessionAMAlienDeviceData());
             }
         }
 
-        for (int temp = 0; temp < sessionAlienDeviceList.Count; temp++)
+        for (int temp = 0; temp < AlienDeviceManager.Instance()._alienDeviceList.Count; temp++)
         {
             AlienDeviceStateMachine ADsm = AlienDeviceManager.Instance()._alienDeviceList[temp].GetComponent<AlienDeviceStateMachine>();
 
@@ -485,13 +484,13 @@ public class SessionAwayMissionData
         // interactables.
         if (sessionDilOutList.Count < DilithiumOutcropManager.Instance()._dilOutList.Count)
         {
-            for (int temp = 0; temp < DilithiumOutcropManager.Instance()._dilOutList.Count; temp++)
+            for (int temp = sessionDilOutList.Count; temp < DilithiumOutcropManager.Instance()._dilOutList.Count; temp++)
             {
                 sessionDilOutList.Add(new SessionAMDilOutData());
             }
         }
 
-        for (int temp = 0; temp < sessionDilOutList.Count; temp++)
+        for (int temp = 0; temp < DilithiumOutcropManager.Instance()._dilOutList.Count; temp++)
         {
             DilithiumOutcropStateMachine dosm = DilithiumOutcropManager.Instance()._dilOutList[temp].GetComponent<DilithiumOutcropStateMachine>();
 
@@ -941,13 +940,11 @@ public class SessionSectorData
 
         for (int temp = 0; temp < planetData.Count; temp++)
         {
-            // Only a child whose planetIndex equals its position in the panel is copied, and every
-            // matching child is written into the same entry, so each entry ends up holding the
-            // last matching planet.
+            // Each entry holds the planet whose planetIndex equals the entry's position.
             for (int index = 0; index < PSectorManager.Instance().planetsPanel.transform.childCount; index++)
             {
                 PSectorStateMachine psm = PSectorManager.Instance().planetsPanel.transform.GetChild(index).GetComponent<PSectorStateMachine>();
-                if (psm.planetIndex == index)
+                if (psm.planetIndex == temp)
                 {
                     planetData[temp].index = psm.planetIndex;
                     planetData[temp].planetState = (int)psm.state;
