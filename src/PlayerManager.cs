@@ -376,7 +376,7 @@ public class PlayerManager
 
 	/// <summary>
 	/// Other living enemies of the attacked race that are in the attacker's range list and have the
-	/// player in their own range become hostile. Each is recolored, queued with AMManager when it
+	/// player in their own range become hostile, except a neutralized lifeform. Each is recolored, queued with AMManager when it
 	/// sees any player, and added to combatEnemies once.
 	/// </summary>
 	private void checkForSameRaceEnemy(EnemyStateMachine.RaceType attackedEnemyRace) 
@@ -396,7 +396,6 @@ public class PlayerManager
 					esmtmp._subType = EnemyStateMachine.SubType.Hostile;
 				}
 
-				esmtmp._subType = EnemyStateMachine.SubType.Hostile;
 				esmtmp.UpdateBaseColor();
 
 				if (esmtmp.inRangePlayers.Count > 0) {
