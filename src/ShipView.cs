@@ -1175,7 +1175,7 @@ public class ShipView:MonoBehaviour
 	}
     #endregion
 
-    private void OnDestory()
+    private void OnDestroy()
 	{
 		QuestSessionSavedData.Instance().saveQuests(true);
 		instance = null;
