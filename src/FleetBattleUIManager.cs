@@ -664,9 +664,8 @@ public class FleetBattleUIManager : MonoBehaviour
     {
         MainDriver.Instance().sceneLoading = Const.SCENE.PvP.ToString();
         SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_TAP_CONFIRM);
-        // This coroutine runs on this object, so it stops when the scene load unloads the lobby.
-        // The battle id may therefore never arrive.
-        StartCoroutine(UpdateBattleStarted());
+        // The request runs on MainDriver, which outlives the scene load that unloads the lobby.
+        MainDriver.Instance().StartCoroutine(UpdateBattleStarted());
 
         MainDriver.Instance().enableLoading(true, true, false);
         Resources.UnloadUnusedAssets();
