@@ -743,14 +743,15 @@ public partial class Hud : MonoBehaviour
             
             private void ShipviewLoadSystem()
             {
-                // The healing timer is paused before the tutorial check. An early return here
-                // still leaves it paused.
+                // The healing timer is paused before the tutorial check, and an early return here
+                // starts it again.
                 OfficerHealingManager.Instance().PauseHealingTimer();
                 SoundManager.Instance().playSound(SoundManager.SOUND_ID.SFX_TAP_GENERIC, false, false, 1.0f, false);
                 TriggerSystemButtonTapAnalyticEvent();
                 if (!(bool)TutorialSessionSavedData.Instance().GetTutorialData(Const.TUTORIAL_STATUS.SYSCOMPLETED) && SessionOfficerSavedData.Instance().OfficerUnavailableForTutorial(Const.SCENE.System.ToString()))
                 {
                     PopUp.Instance().CreateAlertWithOneButton("ALERT_TITLE", "POPUP_NO_OFFICER_FOR_SYSTEM_TUTORIAL", "OK", null, false);
+                    OfficerHealingManager.Instance().ResumeHealingTimer();
                     return;
                 }
 
