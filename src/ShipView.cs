@@ -1175,7 +1175,7 @@ public class ShipView:MonoBehaviour
 	}
     #endregion
 
-    private void OnDestroy()
+    private void OnDestory()
 	{
 		QuestSessionSavedData.Instance().saveQuests(true);
 		instance = null;
