@@ -419,6 +419,41 @@ public class AwayMissionPlayTests
 	}
 
 	[Fact]
+	public void Aborting_a_second_mission_with_more_officers_and_aliens_saves_one_entry_each()
+	{
+		// o501 on o401 with one officer (one Klingon there), aborted; then o504 on o74 with two
+		// officers (two aliens there), aborted too: the shared saved lists follow the live ones.
+		EngageTests.Engage("o3001");
+		int errors = EngineLoop.LoggedExceptions.Count;
+		Action abort = () =>
+		{
+			Button button = Hud.Instance().go_SideButtonPanel.abortButtonObject.GetComponent<Button>();
+			Assert.True(Run(() => button.gameObject.activeInHierarchy && button.IsInteractable()), Logged());
+			button.Press();
+			PopUp.Instance()._popupObject.transform.Find("Panel/Button2").GetComponent<Button>().Press();
+			Assert.True(Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == nameof(Const.SCENE.System)
+				&& PSectorManager.Instance() != null && AwayMissionTests.Planet("o74") != null, 15), Logged());
+			EngineLoop.RunFrames(5);
+		};
+		abort();
+		Assert.Equal(1, SessionAwayMissionData.getSessionAwayMissionData().playerList.Count);
+
+		SessionOfficerSavedData.Instance().SaveOfficerPurchased("o3002");
+		AwayMissionTests.Probe(AwayMissionTests.Planet("o74"));
+		// The panel keeps o3001 in its slot from the last mission: o3002 joins it.
+		AwayMissionTests.Assign("o3002");
+		PSectorManager.Instance().AwayMissionSelectionPanel.transform.Find("AwayMission/NextButton").GetComponent<Button>().Press();
+		Assert.True(TestWorld.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == nameof(Const.SCENE.AwayMission)
+			&& PlayerManager.Instance().currentPlayerGO != null && Current().IsCurrentState<PlayerStateIdle>(), 900), TestWorld.Logged());
+		Assert.Equal("o504", AMManager.Instance().mapCode);
+		Assert.Equal((2, 2), (PlayerManager.Instance()._playerList.Count, EnemyManager.Instance()._enemyList.Count));
+		abort();
+		SessionAwayMissionData saved = SessionAwayMissionData.getSessionAwayMissionData();
+		Assert.Equal((2, 2), (saved.playerList.Count, saved.enemyList.Count));
+		Assert.True(EngineLoop.LoggedExceptions.Count == errors, Logged());
+	}
+
+	[Fact]
 	public void Back_from_a_won_mission_the_ship_view_stands_with_its_own_crew()
 	{
 		Mission();
