@@ -660,10 +660,6 @@ public class QuarkManager : MonoBehaviour
                 return;
             }
 
-            // The daily count is updated when the button is pressed, before the rewarded video
-            // plays, so every press that passes the check uses up one slot.
-            UpdateValueOnRewardingQuark();
-
             if (Hud.Instance()._currentLevel < Hud.Instance().MIN_LVL_TO_REWADVIDEO)
             {
                 PopUp.Instance().CreateAlertWithOneButtonSpin("ALERT_TITLE", string.Empty, "OK");
