@@ -193,6 +193,32 @@ public class MetaTests
 	}
 
 	[Fact]
+	public void Quarks_own_video_stops_at_its_daily_cap_with_no_new_videos()
+	{
+		Hud hud = Meta.Player();
+		Meta.UpToSocial(hud); // past the level that shows Quark's video buttons
+		Meta.HudButton(Meta.Quark).Press();
+		Meta.Run();
+		Button video = Meta.Find(hud.quarkPrefab, "VideoAd 1");
+		int cap = int.Parse(MVController.Instance().getStringMasterValueBasedOnKey("Adcap").Split(',')[2]); // Quark's: 2 a day
+		IronSource.Calls.Clear();
+
+		for (int press = 0; press < cap; press++)
+		{
+			video.Press();
+			System.Threading.Thread.Sleep(1100); // the video plays; its reward follows when it ends
+			Meta.Run();
+			PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().Press(); // the reward's OK (or the alert's)
+			Meta.Run();
+		}
+		// The same day, once more: no video, the alert.
+		video.Press();
+		Meta.Run();
+		Assert.Equal(LocalizationManager.Instance.GetText("NO_NEW_VIDEOS_AVAILABLE"), PopUp.Instance()._popupObject.transform.Find("Panel/descText").GetComponent<Text>().text);
+		Assert.InRange(IronSource.Calls.Count(c => c.StartsWith("showRewardedVideo")), 1, cap);
+	}
+
+	[Fact]
 	public void Spin_multiplier_is_one_then_first_increment_then_both_and_paid_spins_add_the_bonus()
 	{
 		Hud hud = Meta.Player();
