@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.Reflection;
 using System.Threading;
@@ -46,6 +47,30 @@ public class TimerTests
 		Assert.True(timer.isTimerCompleted);
 		timer.Destroy();
 		Assert.DoesNotContain(timer, TimerManager.Instance().m_timerList);
+	}
+
+	[Fact]
+	public void Time_stamps_count_seconds_since_the_Unix_epoch_on_a_device_in_summer_time()
+	{
+		// A device whose zone is in daylight time now (Sydney in the southern summer, Berlin in the
+		// northern): the stamps the saves keep, the clock's and a timer's finish, are Unix seconds.
+		string zone = TimeZoneInfo.FindSystemTimeZoneById("Europe/Berlin").IsDaylightSavingTime(DateTime.UtcNow) ? "Europe/Berlin" : "Australia/Sydney";
+		string saved = Environment.GetEnvironmentVariable("TZ");
+		Environment.SetEnvironmentVariable("TZ", zone);
+		TimeZoneInfo.ClearCachedData();
+		try
+		{
+			Hud hud = ProbeHud(5);
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			Assert.InRange(TimerManager.Instance().GetTimeStamp(), now - 1, now + 2);
+			hud.DecreaseProbeCount();
+			Assert.InRange((int)SessionCommon.Instance().GetValue("probeEndTime"), now + hud.probeGenerationTimeInSeconds - 1, now + hud.probeGenerationTimeInSeconds + 2);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("TZ", saved);
+			TimeZoneInfo.ClearCachedData();
+		}
 	}
 
 	/// <summary>A returning player's HUD (its probe values from master data: Probetimer minutes) with that many probes.</summary>
