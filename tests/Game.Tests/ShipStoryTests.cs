@@ -129,6 +129,28 @@ public class ShipStoryTests
 		NoErrors();
 	}
 
+	[Fact]
+	public void The_system_buttons_no_officer_alert_keeps_the_player_in_the_ship_view_with_the_wounded_officer_healing()
+	{
+		SVPlayerStateMachine kira = Wounded(40);
+		// The system tutorial not played yet, and it wants two free officers: Kira is the only one
+		// (the captain commands the flagship).
+		TutorialSessionSavedData.Instance().SaveTutorialData(Const.TUTORIAL_SYS_COMPLETED, false);
+
+		Press(Hud.hudBottomPanel.systemButton.transform);
+		EngineLoop.RunFrames(30);
+		Assert.Equal(LocalizationManager.Instance.GetText("POPUP_NO_OFFICER_FOR_SYSTEM_TUTORIAL"), Popup("descText").GetComponent<Text>().text);
+		Press(Popup("Button1"));   // OK
+		EngineLoop.RunFrames(30);
+		Assert.True(MainDriver.Instance().IsInShipView());
+
+		// Kira's 60 missing health still heal in the 18 minutes.
+		PassAll(1080, 30);
+		Assert.Equal(100, SessionOfficerSavedData.Instance().getOfficerData("o3001").health);
+		Assert.Equal(100, kira.health);
+		NoErrors();
+	}
+
 	// ---- an officer story ----
 
 	/// <summary>Kira (o3001), whose story o1201 (from level 1, one step in the bridge) waits, joins the crew; the game starts again.</summary>
