@@ -206,7 +206,7 @@ public class MetaTests
 		for (int press = 0; press < cap; press++)
 		{
 			video.Press();
-			System.Threading.Thread.Sleep(1100); // the video plays; its reward follows when it ends
+			System.Threading.Thread.Sleep(1100); // the video plays for a while; its reward is paid when it ends
 			Meta.Run();
 			PopUp.Instance()._popupObject.transform.Find("Panel/Button1").GetComponent<Button>().Press(); // the reward's OK (or the alert's)
 			Meta.Run();
@@ -215,7 +215,7 @@ public class MetaTests
 		video.Press();
 		Meta.Run();
 		Assert.Equal(LocalizationManager.Instance.GetText("NO_NEW_VIDEOS_AVAILABLE"), PopUp.Instance()._popupObject.transform.Find("Panel/descText").GetComponent<Text>().text);
-		Assert.InRange(IronSource.Calls.Count(c => c.StartsWith("showRewardedVideo")), 1, cap);
+		Assert.Equal(cap, IronSource.Calls.Count(c => c.StartsWith("showRewardedVideo")));
 	}
 
 	[Fact]
