@@ -67,7 +67,6 @@ public class TweenAnimationManager : MonoBehaviour
 
 		Sequence mySequence = DOTween.Sequence ();
 		mySequence.Append (objSource.DOMove (objTarget.position, duration));
-		mySequence.Insert(0f,objSource.DOMoveX(4f, mySequence.Duration(true)).SetRelative(true));
 		if (loopCount > 0)
 			mySequence.SetLoops (loopCount, LoopType.Restart);
 	}
