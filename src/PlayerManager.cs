@@ -376,8 +376,8 @@ public class PlayerManager
 
 	/// <summary>
 	/// Other living enemies of the attacked race that are in the attacker's range list and have the
-	/// player in their own range become hostile, except a neutralized lifeform. Each is recolored, queued with AMManager when it
-	/// sees any player, and added to combatEnemies once.
+	/// player in their own range become hostile, except a neutralized lifeform. Each is recolored,
+	/// queued with AMManager when it sees any player, and added to combatEnemies once.
 	/// </summary>
 	private void checkForSameRaceEnemy(EnemyStateMachine.RaceType attackedEnemyRace) 
 	{

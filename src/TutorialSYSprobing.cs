@@ -36,9 +36,6 @@ public class TutorialSYSprobing : State
 
 		instance.CreateTutorialSpeechBubble (Hud.Instance().transform);
 		speedUpText = instance.TutorialPanel.transform.Find ("PopUpBG/Speech/Title").GetComponent<Text> ();
-		// This Text belongs to the TutorialStepTwo prefab. It is replaced by the title of each
-		// spawned copy before its text is set.
-		speedUpTextTitle = textGO.transform.Find ("PopUpBG/Speech/Title").GetComponent<Text> ();
 		continueButton = instance.TutorialPanel.transform.Find ("PopUpBG/Speech/Continue").GetComponent<Button> ();
 		speedUpText.text = LocalizationManager.Instance.GetText ("TUTORIAL_SYS_PROBING_SPEED_UP4");
 		instance.getPlayerNameGO = instance.TutorialPanel;
